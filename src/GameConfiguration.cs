@@ -1,0 +1,5 @@
+[System.Serializable()]
+public class GameConfiguration
+{
+    public bool dummy = false;
+}

@@ -1,0 +1,101 @@
+public class PanelLevelNode : global::UnityEngine.MonoBehaviour
+{
+	public global::UnityEngine.UI.Image imageLogo;
+
+	public global::UnityEngine.UI.Text labelLevelName;
+
+	public global::UnityEngine.UI.Text labelLockRank;
+
+	public global::UnityEngine.UI.Text labelFee;
+
+	public global::UnityEngine.RectTransform panelLocked;
+
+	public global::System.Action onWatchVideoClicked;
+
+	public global::UnityEngine.RectTransform panelFee;
+
+	public global::GameModeDefinition gameMode;
+
+	public global::EventDefinition eventDefinition;
+
+	private global::LevelDefinition levelDefinition_;
+
+	private bool isLocked_;
+
+	public global::LevelDefinition levelDefinition
+	{
+		get
+		{
+			return levelDefinition_;
+		}
+		set
+		{
+			levelDefinition_ = value;
+			// With no logo, the previous sprite stays.
+			if (levelDefinition_.logo != null)
+			{
+				imageLogo.sprite = levelDefinition_.logo;
+			}
+			labelLevelName.text = levelDefinition_.levelName;
+			labelLockRank.text = "Rank " + levelDefinition.lockRankFreeRide;
+			labelFee.text = string.Empty + levelDefinition.fee.ToString("N0");
+			// A fee of zero hides the fee panel, so free levels show no cost.
+			if (levelDefinition.fee == 0)
+			{
+				panelFee.gameObject.SetActive(false);
+			}
+			else
+			{
+				panelFee.gameObject.SetActive(true);
+			}
+			Refresh();
+		}
+	}
+
+	/// <summary>
+	/// A player who is not logged in never sees a level as locked, whatever value was stored.
+	/// </summary>
+	public bool isLocked
+	{
+		get
+		{
+			if (!global::GameEngineSingleton<global::PlayerAccount>.Instance.IsUserLoggedIn())
+			{
+				return false;
+			}
+			return isLocked_;
+		}
+		set
+		{
+			// The value is forced to false when logged out, so the stored flag and the panel both
+			// stay unlocked.
+			if (!global::GameEngineSingleton<global::PlayerAccount>.Instance.IsUserLoggedIn())
+			{
+				value = false;
+			}
+			isLocked_ = value;
+			panelLocked.gameObject.SetActive(isLocked_);
+		}
+	}
+
+	public void TestRefreshProgress()
+	{
+		Refresh();
+	}
+
+	public void Refresh()
+	{
+	}
+
+	public void Awake()
+	{
+	}
+
+	public void OnWatchVideoClicked()
+	{
+		if (onWatchVideoClicked != null)
+		{
+			onWatchVideoClicked();
+		}
+	}
+}

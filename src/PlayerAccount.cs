@@ -1,0 +1,363 @@
+public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccount>
+{
+	public global::PlayerAccountSpinConfigurations spinConfigurations;
+
+	public static event global::System.Action onSpinWheelConfigurationReceived;
+
+	public override void Awake()
+	{
+		// The spin configuration is created before the base Awake runs, so it is never null during
+		// base startup.
+		spinConfigurations = new global::PlayerAccountSpinConfigurations();
+		base.Awake();
+	}
+
+	public override void OnPlayerLoggedIn(global::GameEnginePlayerAccountLoginResult loginResult)
+	{
+		base.OnPlayerLoggedIn(loginResult);
+		if (loginResult.newPlayerAccount)
+		{
+			global::UnityEngine.Debug.Log("PlayerAccount: New user '" + userProfile.userDisplayName + "' logged in");
+		}
+		else
+		{
+			global::UnityEngine.Debug.Log("PlayerAccount: Existing user '" + userProfile.userDisplayName + "' logged in");
+		}
+	}
+
+	public override void OnPlayerLogin(global::GameEnginePlayerAccountLoginResult result)
+	{
+		base.OnPlayerLogin(result);
+		// After every login the spin state is reset and fetched again from the server.
+		SpinUpdateConfigurations(null, null);
+	}
+
+	public override void OnTitleDataReceived()
+	{
+		base.OnTitleDataReceived();
+	}
+
+	public override void OnAccountInfoUpdated()
+	{
+		base.OnAccountInfoUpdated();
+		if (global::GameEngineSingleton<global::PlayerAccount>.Instance.IsUserLoggedIn())
+		{
+			if (global::GameEngineSingleton<global::PlayerAccount>.Instance.IsGuest())
+			{
+				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.SetCustomDimension(1, "Guest");
+			}
+			else
+			{
+				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.SetCustomDimension(1, "Registered");
+			}
+			// Dimension 1 records whether the account is a guest, and dimension 2 records the
+			// league derived from current XP.
+			global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.SetCustomDimension(2, global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp).league.name);
+		}
+	}
+
+	/// <summary>
+	/// Server-side check before the event starts; insufficient funds comes from the presence of the
+	/// key, not its value.
+	/// </summary>
+	public void PrepareStartEvent(global::EventDefinition eventDefinition, global::System.Action onReadyToStart, global::System.Action onInsufficientCoins, global::System.Action _error)
+	{
+		ExecuteCloudScript("PrepareStartEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		{
+			{ "Fee", eventDefinition.fee },
+			{ "Currency", "CN" }
+		}, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		{
+			if (resultArguments != null && resultArguments.ContainsKey("InsufficientFunds"))
+			{
+				global::UnityEngine.Debug.Log("PrepareStartEvent: InsufficientCoins");
+				// onInsufficientCoins is called without a null check, so callers must always
+				// supply it.
+				onInsufficientCoins();
+			}
+			else
+			{
+				onReadyToStart();
+			}
+		}, delegate
+		{
+			if (_error != null)
+			{
+				_error();
+			}
+		});
+	}
+
+	public void StartEvent(global::EventDefinition eventDefinition, global::System.Action onReadyToStart, global::System.Action onInsufficientCoins, global::System.Action _error)
+	{
+		ExecuteCloudScript("StartEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		{
+			{ "Fee", eventDefinition.fee },
+			{ "Currency", "CN" },
+			{ "Event", eventDefinition.eventID }
+		}, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		{
+			if (resultArguments != null && resultArguments.ContainsKey("InsufficientFunds"))
+			{
+				global::UnityEngine.Debug.Log("InsufficientCoins");
+				onInsufficientCoins();
+			}
+			else
+			{
+				// The fee spent is reported to analytics only after the server accepts the start.
+				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.VirtualCurrencyChanged(-eventDefinition.fee, "CN", null, "Event", eventDefinition.eventName);
+				onReadyToStart();
+			}
+		}, delegate
+		{
+			if (_error != null)
+			{
+				_error();
+			}
+		});
+	}
+
+	public void StartFreeRide(global::LevelDefinition levelDefinition, global::System.Action onReadyToStart, global::System.Action onInsufficientCoins, global::System.Action _error)
+	{
+		// Free ride reuses the StartEvent script, sending Level instead of Event.
+		ExecuteCloudScript("StartEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		{
+			{ "Fee", levelDefinition.fee },
+			{ "Currency", "CN" },
+			{ "Level", levelDefinition.levelName }
+		}, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		{
+			if (resultArguments != null && resultArguments.ContainsKey("InsufficientFunds"))
+			{
+				global::UnityEngine.Debug.Log("InsufficientCoins");
+				onInsufficientCoins();
+			}
+			else
+			{
+				// A free level logs no currency change.
+				if (levelDefinition.fee > 0)
+				{
+					global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.VirtualCurrencyChanged(-levelDefinition.fee, "CN", null, "Freeride", levelDefinition.levelName);
+				}
+				onReadyToStart();
+			}
+		}, delegate
+		{
+			if (_error != null)
+			{
+				_error();
+			}
+		});
+	}
+
+	/// <summary>
+	/// Works out the XP and pot from the result: a win pays the prize and xpWin, a draw refunds the
+	/// fee with xpLose, and a loss gives xpLose with no pot.
+	/// </summary>
+	public void FinishedEvent(global::EventDefinition eventDefinition, global::MultiplayerResult multiplayerResult, global::System.Action _result, global::System.Action _error)
+	{
+		int xp = global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp;
+		int pot = 0;
+		int num = 0;
+		int num2 = 0;
+		if (multiplayerResult.win)
+		{
+			num2 = eventDefinition.xpWin;
+			pot = eventDefinition.prize;
+			num = 2;
+		}
+		else if (multiplayerResult.draw)
+		{
+			num2 = eventDefinition.xpLose;
+			pot = eventDefinition.fee;
+			num = 1;
+		}
+		else
+		{
+			num2 = eventDefinition.xpLose;
+			pot = 0;
+			num = 0;
+		}
+		bool rankedUp = false;
+		// The rank change is judged on XP before zeroing for XPLoss, so RankedUp and Rank reflect
+		// the gain that would have been earned.
+		global::RankInfo rankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
+		global::RankInfo rankInfo2 = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp + num2);
+		if (rankInfo.rank != rankInfo2.rank)
+		{
+			rankedUp = true;
+		}
+		// When XPLoss is set, the server receives 0 XP but the flag still travels with it.
+		if (multiplayerResult.xpLoss)
+		{
+			num2 = 0;
+		}
+		ExecuteCloudScript("FinishedEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		{
+			{ "XP", num2 },
+			{ "Result", num },
+			{ "Event", eventDefinition.eventID },
+			{ "Score", multiplayerResult.score.Value },
+			{ "Pot", pot },
+			{ "Currency", "CN" },
+			{ "Rank", rankInfo2.rank },
+			{ "LastRank", rankInfo.rank },
+			{ "LastXP", xp },
+			{ "RankedUp", rankedUp },
+			{ "LastLeague", rankInfo.league.name },
+			{ "League", rankInfo2.league.name },
+			{ "XPLoss", multiplayerResult.xpLoss }
+		}, delegate
+		{
+			if (pot > 0)
+			{
+				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.VirtualCurrencyChanged(pot, "CN", null, "Event", eventDefinition.eventName);
+			}
+			if (rankedUp)
+			{
+				UpdateStores();
+			}
+			// The league is read again after the server call, so the achievement matches the
+			// updated XP.
+			global::RankInfo rankInfo3 = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
+			global::GameEngineSingleton<global::GameEngineGameCenter>.Instance.UnlockAchievement(rankInfo3.league.achievementIndex);
+			if (_result != null)
+			{
+				_result();
+			}
+		}, delegate
+		{
+			if (_error != null)
+			{
+				_error();
+			}
+		});
+	}
+
+	public override void OnCatalogItemsReceived()
+	{
+		base.OnCatalogItemsReceived();
+		// The item min and max are rebuilt whenever the catalog arrives.
+		global::GameEngineSingleton<global::Items>.Instance.RebuildMinMax();
+	}
+
+	public override void ExecuteCloudScriptParseResultArguments(global::System.Collections.Generic.Dictionary<string, object> dictionary)
+	{
+		base.ExecuteCloudScriptParseResultArguments(dictionary);
+	}
+
+	public virtual void CheckNotifications()
+	{
+		CheckForNotifications(delegate
+		{
+			// Spins are fetched again only when the player cannot spin now but holds an SF
+			// balance.
+			if (!SpinCanSpin() && global::GameEngineSingleton<global::PlayerAccount>.Instance.GetVirtualCurrencyBalance("SF", null) > 0)
+			{
+				SpinUpdateConfigurations(delegate
+				{
+					if (SpinCanSpin())
+					{
+						OnInventoryUpdated();
+					}
+				}, null);
+			}
+		});
+	}
+
+	public void SpinUpdateConfigurations(global::System.Action _result = null, global::System.Action<global::GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
+	{
+		// The configuration is reset before the call, so until the reply arrives nothing is
+		// spinnable.
+		spinConfigurations = new global::PlayerAccountSpinConfigurations();
+		if (IsUserLoggedIn())
+		{
+			global::GameEngineSingleton<global::PlayerAccount>.Instance.ExecuteCloudScript("UpdateSpins", null, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+			{
+				// resultArguments is used without a null check here.
+				if (resultArguments.ContainsKey("Spins"))
+				{
+					SpinGotConfiguration(resultArguments["Spins"].ToString());
+				}
+				if (_result != null)
+				{
+					_result();
+				}
+			}, delegate(global::GameEnginePlayerAccountErrorExecuteCloudScript error)
+			{
+				if (_error != null)
+				{
+					_error(error);
+				}
+			});
+		}
+	}
+
+	public void SpinWatchedVideo(global::System.Action _result = null, global::System.Action<global::GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
+	{
+		global::GameEngineSingleton<global::PlayerAccount>.Instance.ExecuteCloudScript("UpdateSpinsVideoWatched", null, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		{
+			if (resultArguments.ContainsKey("Spins"))
+			{
+				SpinGotConfiguration(resultArguments["Spins"].ToString());
+			}
+			if (_result != null)
+			{
+				_result();
+			}
+		}, delegate(global::GameEnginePlayerAccountErrorExecuteCloudScript error)
+		{
+			if (_error != null)
+			{
+				_error(error);
+			}
+		});
+	}
+
+	public void SpinGotConfiguration(string json)
+	{
+		// A null, empty or unparsable reply falls back to defaults in which neither wheel can
+		// spin.
+		if (string.IsNullOrEmpty(json))
+		{
+			spinConfigurations = null;
+		}
+		else
+		{
+			spinConfigurations = global::PlayFab.Json.JsonWrapper.DeserializeObject<global::PlayerAccountSpinConfigurations>(json);
+		}
+		if (spinConfigurations == null)
+		{
+			spinConfigurations = new global::PlayerAccountSpinConfigurations();
+		}
+	}
+
+	public bool SpinCanSpin()
+	{
+		if (spinConfigurations.Free.CanSpin)
+		{
+			return true;
+		}
+		if (spinConfigurations.Premium.CanSpin)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Premium takes precedence over free; null means neither can spin.
+	/// </summary>
+	public global::PlayerAccountSpinConfiguration SpinGetSpinnable()
+	{
+		if (spinConfigurations.Premium.CanSpin)
+		{
+			return spinConfigurations.Premium;
+		}
+		if (spinConfigurations.Free.CanSpin)
+		{
+			return spinConfigurations.Free;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Tournament settings from title data.
+/// </summary>
+public class PlayerAccountTitleDataTournamentConfiguration
+{
+	public int[] Ranks;
+
+	public string StatisticName;
+}

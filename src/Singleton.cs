@@ -1,0 +1,201 @@
+using UnityEngine;
+using System;
+using System.Reflection;
+
+/// <summary>
+/// Put this attribute on a class that derives from <code>GameEngineSingleton</code> to 
+/// control the name of the prefab that is loaded when an instance of the singleton 
+/// is created and doesn't already exist.
+/// </summary>
+[AttributeUsage (AttributeTargets.Class, Inherited = true)]
+public class PrefabAttribute : System.Attribute {
+    private String _name;
+
+    public PrefabAttribute() {
+        _name = string.Empty;
+    }
+
+    public PrefabAttribute(String name) {
+        _name = name;
+    }
+
+    public string Name {
+        get { return _name; }
+    }
+}
+
+/// <summary>
+/// Put this attribute on a class that derives from <code>GameEngineSingleton</code> 
+/// to keep the instance from being kept alive between scene loads. This makes sure you will 
+/// have a new instance of the singleton on each level and also allows to control 
+/// when exactly the singleton will be initialized.
+/// </summary>
+[AttributeUsage (AttributeTargets.Class, Inherited = true)]
+public class SceneLoadShouldDestroyInstance : System.Attribute {
+    public SceneLoadShouldDestroyInstance() {
+    }
+}
+
+/// <summary>
+/// A approach to a more-standard singleton pattern in Unity.
+///
+/// * It is a component, so it can be initialized in the Unity editor, and it can also be easily put
+/// in any scene (see prefab management below).
+/// * It implements lazy instantiation (i.e. will be only created when Instance is first touched).
+/// * It implements an optional prefab prescription, so it will be put into some prefab without any additional editing.
+/// * Once the application is quitting, Instance returns null instead of creating a new object.
+/// 
+/// Usage is as follows:
+///
+/// 	public class MyClass : GameEngineSingleton<MyClass> { ... }
+///
+/// 	MyClass.Instance
+///
+/// If you wish to create a prefab prescription, use the Prefab attribute:
+///  
+/// 	[Prefab("path/to/prefab")]
+/// 	public class MyClass : GameEngineSingleton<MyClass> { ... }
+///
+/// If you wish to control the destruction of the singleton on scene load you can use attribute
+///  
+///		[SceneLoadShouldDestroyInstance]
+/// 	public class MyClass : GameEngineSingleton<MyClass> { ... }
+/// </summary>
+/// <typeparam name="T">Concreate class type inherits this singleton</typeparam>
+public abstract class GameEngineSingleton<T> : MonoBehaviour where T : GameEngineSingleton<T> {
+    private static T _instance;
+
+    private static bool quitting = false;
+
+
+    protected GameEngineSingleton() {}
+
+    public static bool IsAwake {
+        get { return _instance != null; }
+    }
+
+    /// <summary>
+    /// Once set, the flag is never cleared, and it is shared by every instance of the same T.
+    /// </summary>
+    private void OnApplicationQuit() {
+        quitting = true;
+    }
+
+    /// <summary>
+    /// Initializes the <code>Singleton</code> instance, this method is usefull
+    /// when we want to control exactly when instance will be intialized
+    /// </summary>
+	public static void Initialize() {
+        // Reading Instance is enough to create it; the value itself is unused.
+        T instance = Instance;
+    }
+
+    public void DummyWarning() {}
+
+    /// <summary>
+    /// Indicates if any <code>Singleton</code> instance was created 
+    /// </summary>
+    /// <returns><code>True</code> if instance exists, <code>False</code> otherwise</returns>
+	public static bool Instantiated() {
+        return _instance != null;
+    }
+
+    /// <summary>
+    /// Loads the <code>Singleton</code> instance if exists, otherwise initializes a new instance.
+    /// If there's a prefab defined through the <code>Prefab</code> attribute the instance will be the one defined in prefab.
+    /// </summary>
+    /// <code>
+	/// PrefabAttribute.Name
+	/// </code>
+	/// <returns>The <code>Singleton</code> object instance</returns>
+    public static T Instance {
+        get {
+            Type type = typeof(T);
+
+            // Lookup order: any live component of type T, then a GameObject named after the type
+            // or its "(Clone)" name, then a prefab if the attribute is present, and finally a new
+            // empty GameObject.
+            if (_instance == null) {
+                // Returns null while quitting, so callers that run during teardown must handle
+                // null.
+                if (quitting) {
+                    Debug.LogWarning("GameEngineSingleton: requested Instance while terminating " + type);
+                    return null; // Singleton is terminating this can happen
+                }
+
+                // First we try to find singleton of self class in the scene
+                _instance = (T) FindObjectOfType(type);
+
+                if (_instance == null) {
+                    String typeName = type.ToString();
+                    GameObject go = GameObject.Find(typeName);
+                    if (go == null) {
+                        go = GameObject.Find(typeName + "(Clone)");
+                    }
+                    if (go == null) {
+                        var hasPrefab = IsPrefabAttributeDefined(type);
+                        if (hasPrefab) {
+                            // If there's a Prefab attribute, instantiate Singleton from the the prefab
+                            String prefabName = GetPrefabAttributeName(type);
+                            // A missing Resources prefab makes Instantiate throw; the exception is
+                            // swallowed and go stays null, so a plain GameObject is used instead.
+                            try {
+                                if (prefabName != String.Empty) {
+                                    go = (GameObject) Instantiate(Resources.Load(prefabName, typeof(GameObject)), Vector3.zero, Quaternion.identity);   
+                                } else {
+                                    go = (GameObject) Instantiate(Resources.Load(typeName, typeof(GameObject)), Vector3.zero, Quaternion.identity);
+                                }
+                            } catch (Exception) {
+                            }
+                        }
+                        if (go == null) {
+                            go = new GameObject();
+                            go.name = typeName;
+                        }
+                    }
+
+                    // An object found by name may not carry T, so T is added to it.
+                    _instance = go.GetComponent<T>();
+                    if (_instance == null) {
+                        _instance = go.AddComponent<T>();
+                    }
+                } else {
+                    // Sanity check: more than one instance in the scene is an error
+                    int numSingletons = FindObjectsOfType(type).Length;
+                    if (numSingletons > 1) {
+                        Debug.LogError("Singleton: there are " + numSingletons + " of " + type.Name);
+                        throw new Exception("Too many (" + numSingletons + ") prefab singletons of type: " + type.Name);
+                    }
+                }
+
+                // Also applied to objects that already existed in the scene, which moves them out
+                // of scene-bound lifetime.
+                if (!IsSceneLoadShouldDestroyInstanceAttributeDefined(type)) {
+                	// Make sure singleton is kept between scene loads
+                	DontDestroyOnLoad(_instance.gameObject);
+                }
+            }
+            
+            return _instance;
+        }
+    }
+
+    /// Check whether the SceneLoadShouldDestroyInstance attribute is attached to the type
+    /// @param type - type to check if the attribute is attached to
+    private static bool IsSceneLoadShouldDestroyInstanceAttributeDefined(Type type) {
+    	return Attribute.IsDefined(type, typeof(SceneLoadShouldDestroyInstance));
+    }
+    
+    private static bool IsPrefabAttributeDefined(Type type) {
+    	return Attribute.IsDefined(type, typeof(PrefabAttribute));
+    }
+    
+    private static String GetPrefabAttributeName(Type type) {
+    	PrefabAttribute atrib = (PrefabAttribute) Attribute.GetCustomAttribute (
+    			type, typeof(PrefabAttribute));
+    	
+    	// An attribute built without a name yields an empty string, which makes the getter load
+    	// the prefab by the type name.
+    	return atrib != null ? atrib.Name : String.Empty;
+    }
+}
