@@ -1768,7 +1768,7 @@ public class Game : MonoBehaviour
 
             if (noOtherRailsInReach)
             {
-                skateboard.DetachRail();
+                skateboard.DetachRail(false);
                 addGrindScore = true;
             }
         }

@@ -253,7 +253,7 @@ public class PlayerSkater : MonoBehaviour {
 
 	[PunRPC]
 	public void OnRotation (float rotation, float rotAirStart) {
-		skateboard.rot3dnow = rotation;
+		skateboard.rot3dnowSync = rotation;
 		skateboard.inAirStartRot3d = rotAirStart;
 	}
 

@@ -15,6 +15,9 @@ public class RecordObject
 		SavePhysics = 0x4,
 		RecordEnabled = 0x8,
 		RecordSpriteRendererActive = 0x10,
+		LocalTransform = 0x20,	// position & rotation are recorded as local values
+		ActiveState = RecordEnabled,	// the GameObject's active state
+		RecordTransform = RecordPosition | RecordRotation,
 		
 		RecordDefaults = RecordPosition | RecordRotation	// record position & rotation by default
 	}
