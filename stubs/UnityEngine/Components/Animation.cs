@@ -3,15 +3,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Animator : Behaviour {
-		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-		readonly HashSet<string> triggers = new HashSet<string>();
+		// Parameters are run-time state: a copy starts with none.
+		[System.NonSerialized] Dictionary<string, int> ints;
+		[System.NonSerialized] HashSet<string> triggers;
+		Dictionary<string, int> Ints { get { return ints ?? (ints = new Dictionary<string, int>()); } }
+		HashSet<string> Triggers { get { return triggers ?? (triggers = new HashSet<string>()); } }
 		public float speed = 1f;
 		public void Play(string stateName) { }
 		public void CrossFade(string stateName, float transitionDuration) { }
-		public void SetInteger(string name, int value) { ints[name] = value; }
-		public int GetInteger(string name) { int v; ints.TryGetValue(name, out v); return v; }
-		public void SetTrigger(string name) { triggers.Add(name); }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
+		public void SetInteger(string name, int value) { Ints[name] = value; }
+		public int GetInteger(string name) { int v; Ints.TryGetValue(name, out v); return v; }
+		public void SetTrigger(string name) { Triggers.Add(name); }
+		public void ResetTrigger(string name) { Triggers.Remove(name); }
 	}
 
 	public class ParticleSystem : Component {

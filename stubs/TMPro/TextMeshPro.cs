@@ -1,0 +1,11 @@
+// Stand-in for TextMesh Pro's TMP_Text and TextMeshPro: not TextMesh Pro's code. A text field; nothing is drawn.
+using UnityEngine;
+
+namespace TMPro {
+	public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic {
+		string value = "";
+		public string text { get { return value; } set { this.value = value ?? ""; } }
+	}
+
+	public class TextMeshPro : TMP_Text { }
+}

@@ -1,0 +1,86 @@
+// Stand-in for Unity's UI (Graphic, Text, Image, Selectable, Navigation, Button, InputField, ScrollRect, GridLayoutGroup): not Unity's code.
+// Nothing is laid out or drawn; every part keeps the values the code sets and reads back.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+	public abstract class Graphic : UIBehaviour {
+		public Color color = Color.white;
+		public bool raycastTarget = true;
+	}
+
+	public abstract class MaskableGraphic : Graphic { }
+
+	public class Text : MaskableGraphic {
+		string value = "";
+		public string text { get { return value; } set { this.value = value ?? ""; } }
+		public Font font { get; set; }
+		public int fontSize = 14;
+		public TextAnchor alignment;
+	}
+
+	public class Image : MaskableGraphic {
+		public Sprite sprite { get; set; }
+	}
+
+	public struct Navigation {
+		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+		public Mode mode;
+		public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+		public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
+	}
+
+	public class Selectable : UIBehaviour {
+		public bool interactable = true;
+		public Navigation navigation = Navigation.defaultNavigation;
+		/// <summary>Selects this object in the current EventSystem.</summary>
+		public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
+		/// <summary>Only explicit navigation names neighbours: there is no layout to search.</summary>
+		public Selectable FindSelectableOnUp() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnUp : null; }
+		public Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnDown : null; }
+		public Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnLeft : null; }
+		public Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnRight : null; }
+		public bool IsInteractable() { return interactable; }
+	}
+
+	public class Button : Selectable, ISubmitHandler {
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		/// <summary>A submit (controller or keyboard press) clicks an active, interactable button.</summary>
+		public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
+	}
+
+	public class InputField : Selectable {
+		public class SubmitEvent : UnityEvent<string> { }
+		public class OnChangeEvent : UnityEvent<string> { }
+		string value = "";
+		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+		/// <summary>Setting the text raises onValueChanged when it changes, as typing does.</summary>
+		public string text {
+			get { return value; }
+			set { string v = value ?? ""; if (v == this.value) return; this.value = v; onValueChanged.Invoke(v); }
+		}
+	}
+
+	public class ScrollRect : UIBehaviour {
+		public RectTransform content { get; set; }
+		public RectTransform viewport { get; set; }
+		public bool horizontal = true, vertical = true;
+		public Vector2 velocity;
+		public Vector2 normalizedPosition;
+		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
+		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
+		public void StopMovement() { velocity = Vector2.zero; }
+	}
+
+	public class GridLayoutGroup : UIBehaviour {
+		public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+		public enum Axis { Horizontal = 0, Vertical = 1 }
+		public Constraint constraint;
+		public int constraintCount = 2;
+		public Vector2 cellSize = new Vector2(100f, 100f), spacing;
+		public Axis startAxis;
+	}
+}
