@@ -8,6 +8,7 @@ namespace UnityEngine.UI {
 	public abstract class Graphic : UIBehaviour {
 		public Color color = Color.white;
 		public bool raycastTarget = true;
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -34,6 +35,9 @@ namespace UnityEngine.UI {
 	public class Selectable : UIBehaviour {
 		public bool interactable = true;
 		public Navigation navigation = Navigation.defaultNavigation;
+		public Graphic targetGraphic { get; set; }
+		/// <summary>The target graphic as an Image (the Image beside it when none was set).</summary>
+		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 		/// <summary>Selects this object in the current EventSystem.</summary>
 		public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
 		/// <summary>Only explicit navigation names neighbours: there is no layout to search.</summary>
@@ -41,7 +45,14 @@ namespace UnityEngine.UI {
 		public Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnDown : null; }
 		public Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnLeft : null; }
 		public Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnRight : null; }
-		public bool IsInteractable() { return interactable; }
+		/// <summary>Interactable, and no enabled CanvasGroup above it (or on it) forbids interaction.</summary>
+		public bool IsInteractable() {
+			for (Transform t = transform; t != null; t = t.parent) {
+				CanvasGroup g = t.GetComponent<CanvasGroup>();
+				if (g != null && g.enabled && !g.interactable) return false;
+			}
+			return interactable;
+		}
 	}
 
 	public class Button : Selectable, ISubmitHandler {
@@ -52,16 +63,8 @@ namespace UnityEngine.UI {
 	}
 
 	public class InputField : Selectable {
-		public class SubmitEvent : UnityEvent<string> { }
-		public class OnChangeEvent : UnityEvent<string> { }
 		string value = "";
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-		/// <summary>Setting the text raises onValueChanged when it changes, as typing does.</summary>
-		public string text {
-			get { return value; }
-			set { string v = value ?? ""; if (v == this.value) return; this.value = v; onValueChanged.Invoke(v); }
-		}
+		public string text { get { return value; } set { this.value = value ?? ""; } }
 	}
 
 	public class ScrollRect : UIBehaviour {
