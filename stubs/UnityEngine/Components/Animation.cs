@@ -8,7 +8,6 @@ namespace UnityEngine {
 		[System.NonSerialized] HashSet<string> triggers;
 		Dictionary<string, int> Ints { get { return ints ?? (ints = new Dictionary<string, int>()); } }
 		HashSet<string> Triggers { get { return triggers ?? (triggers = new HashSet<string>()); } }
-		public float speed = 1f;
 		public void Play(string stateName) { }
 		public void CrossFade(string stateName, float transitionDuration) { }
 		public void SetInteger(string name, int value) { Ints[name] = value; }

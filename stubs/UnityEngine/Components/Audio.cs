@@ -7,13 +7,12 @@ namespace UnityEngine {
 
 	public class AudioListener : Behaviour {
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class AudioSource : Behaviour {
 		public AudioClip clip { get; set; }
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute;
+		public bool loop;
 		bool playing;
 		float startedAt;
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics (Rigidbody, colliders, PhysicMaterial, Physics, RaycastHit, Collision): not Unity's code.
+// Stand-in for Unity's physics (Rigidbody, MeshCollider, PhysicMaterial, Physics, RaycastHit, Collision): not Unity's code.
 // There is no level geometry: a Rigidbody integrates its forces, velocity and gravity; nothing collides.
 using System;
 

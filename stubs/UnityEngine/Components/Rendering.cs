@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering (Renderer kinds, Material, Mesh, MeshFilter, Camera, textures, Sprite, Font, GUI): not Unity's code.
+// Stand-in for Unity's rendering (renderers, Material, Mesh, MeshFilter, Camera, textures, Sprite, GUI, Canvas, CanvasGroup): not Unity's code.
 // Nothing is drawn; every part keeps the values the code sets and reads back.
 using System;
 using System.Collections.Generic;
@@ -9,29 +9,23 @@ namespace UnityEngine {
 	public class Material : Object {
 		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		public Material() { }
 		public Material(Material source) {
 			name = source.name;
 			foreach (var p in source.vectors) vectors[p.Key] = p.Value;
 			foreach (var p in source.floats) floats[p.Key] = p.Value;
-			foreach (var p in source.textures) textures[p.Key] = p.Value;
 		}
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public Color GetColor(string n) { Vector4 v; return vectors.TryGetValue(n, out v) ? (Color)v : Color.white; }
 		public void SetColor(string n, Color c) { vectors[n] = c; }
 		public Vector4 GetVector(string n) { Vector4 v; vectors.TryGetValue(n, out v); return v; }
 		public void SetVector(string n, Vector4 v) { vectors[n] = v; }
 		public float GetFloat(string n) { float f; floats.TryGetValue(n, out f); return f; }
 		public void SetFloat(string n, float f) { floats[n] = f; }
-		public Texture GetTexture(string n) { Texture t; textures.TryGetValue(n, out t); return t; }
-		public void SetTexture(string n, Texture t) { textures[n] = t; }
 		public Vector2 GetTextureOffset(string n) { Vector4 v; return vectors.TryGetValue(n + "_ST", out v) ? new Vector2(v.z, v.w) : Vector2.zero; }
 		public void SetTextureOffset(string n, Vector2 o) { Vector2 s = GetTextureScale(n); vectors[n + "_ST"] = new Vector4(s.x, s.y, o.x, o.y); }
-		public Vector2 GetTextureScale(string n) { Vector4 v; return vectors.TryGetValue(n + "_ST", out v) ? new Vector2(v.x, v.y) : Vector2.one; }
+		public Vector2 GetTextureScale(string n) { Vector4 v; return vectors.TryGetValue(n + "_ST", out v) ? new Vector2(v.x, v.y) : new Vector2(1f, 1f); }
 		public void SetTextureScale(string n, Vector2 s) { Vector2 o = GetTextureOffset(n); vectors[n + "_ST"] = new Vector4(s.x, s.y, o.x, o.y); }
 	}
 
@@ -41,7 +35,6 @@ namespace UnityEngine {
 
 	public class MeshFilter : Component {
 		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component {
@@ -96,13 +89,10 @@ namespace UnityEngine {
 	public class TrailRenderer : Renderer { }
 
 	public class SpriteRenderer : Renderer {
-		public Sprite sprite { get; set; }
 		public Color color = Color.white;
 	}
 
 	public class Camera : Behaviour { }
-
-	public class Font : Object { }
 
 	public class Texture : Object {
 		public int width { get; protected set; }
@@ -196,11 +186,10 @@ namespace UnityEngine {
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
 			if (texture == null) throw new ArgumentNullException("texture");
 			if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height) throw new ArgumentException("Sprite.Create: the rect lies outside the texture");
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture.name };
+			return new Sprite { texture = texture, rect = rect, name = texture.name };
 		}
 	}
 
@@ -226,6 +215,6 @@ namespace UnityEngine {
 
 	public class CanvasGroup : Behaviour {
 		public float alpha = 1f;
-		public bool interactable = true, blocksRaycasts = true;
+		public bool interactable = true;
 	}
 }

@@ -22,7 +22,6 @@ namespace UnityEngine.EventSystems {
 		public static EventSystem current { get; set; }
 		public bool sendNavigationEvents = true;
 		public GameObject currentSelectedGameObject { get; private set; }
-		public GameObject firstSelectedGameObject { get; set; }
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 		protected virtual void OnEnable() { current = this; }
 		protected virtual void OnDisable() { if (current == this) current = null; }

@@ -7,8 +7,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI {
 	public abstract class Graphic : UIBehaviour {
 		public Color color = Color.white;
-		public bool raycastTarget = true;
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
+		public RectTransform rectTransform { get { return transform as RectTransform ?? GetComponent<RectTransform>(); } }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -16,9 +15,6 @@ namespace UnityEngine.UI {
 	public class Text : MaskableGraphic {
 		string value = "";
 		public string text { get { return value; } set { this.value = value ?? ""; } }
-		public Font font { get; set; }
-		public int fontSize = 14;
-		public TextAnchor alignment;
 	}
 
 	public class Image : MaskableGraphic {
@@ -68,14 +64,12 @@ namespace UnityEngine.UI {
 	}
 
 	public class ScrollRect : UIBehaviour {
-		public RectTransform content { get; set; }
-		public RectTransform viewport { get; set; }
+		// Fields, so that the scene wiring gives them their "content" and "viewport" objects.
+		public RectTransform content, viewport;
 		public bool horizontal = true, vertical = true;
-		public Vector2 velocity;
 		public Vector2 normalizedPosition;
 		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
 		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 
 	public class GridLayoutGroup : UIBehaviour {
