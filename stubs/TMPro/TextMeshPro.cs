@@ -3,8 +3,7 @@ using UnityEngine;
 
 namespace TMPro {
 	public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic {
-		string value = "";
-		public string text { get { return value; } set { this.value = value ?? ""; } }
+		public string text = "";
 	}
 
 	public class TextMeshPro : TMP_Text { }

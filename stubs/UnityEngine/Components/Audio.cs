@@ -10,7 +10,7 @@ namespace UnityEngine {
 	}
 
 	public class AudioSource : Behaviour {
-		public AudioClip clip { get; set; }
+		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop;
 		bool playing;

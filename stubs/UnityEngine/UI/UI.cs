@@ -13,12 +13,11 @@ namespace UnityEngine.UI {
 	public abstract class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic {
-		string value = "";
-		public string text { get { return value; } set { this.value = value ?? ""; } }
+		public string text = "";
 	}
 
 	public class Image : MaskableGraphic {
-		public Sprite sprite { get; set; }
+		public Sprite sprite;
 	}
 
 	public struct Navigation {
@@ -59,8 +58,7 @@ namespace UnityEngine.UI {
 	}
 
 	public class InputField : Selectable {
-		string value = "";
-		public string text { get { return value; } set { this.value = value ?? ""; } }
+		public string text = "";
 	}
 
 	public class ScrollRect : UIBehaviour {
