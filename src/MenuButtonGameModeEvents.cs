@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI.ScrollableNumber;
 
 public class MenuButtonGameModeEvents : MenuButtonGameMode
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UI.ScrollableNumber;
 
 public class MenuButtonGameModeFreeCoins : MenuButtonGameMode
 {

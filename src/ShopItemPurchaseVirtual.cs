@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MiniJSON;
 
 /// <summary>
 /// Store tile bought with in-game currency, with an optional rank lock and stat bars.

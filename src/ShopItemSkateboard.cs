@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MiniJSON;
 
 /// <summary>
 /// Skateboard tile with speed, ground-rotation and air-rotation bars.
