@@ -43,9 +43,10 @@ public class NetworkingPeer {
 		State = ClientState.Connecting;
 		new Thread(() => {
 			PhotonLink l = PhotonLink.Open();
-			if (l == null) { Enqueue(new JObject { ["op"] = "failed" }); return; }
+			if (l == null) { Enqueue(new JObject { ["op"] = closing ? "closed" : "failed" }); return; }
 			link = l;
-			Enqueue(new JObject { ["op"] = "tcp" });
+			if (closing) l.Close();
+			else Enqueue(new JObject { ["op"] = "tcp" });
 			l.Send(new JObject { ["op"] = "hello", ["version"] = version, ["nick"] = local.NickName });
 			JObject m;
 			while ((m = l.Receive()) != null) Enqueue(m);
@@ -55,10 +56,10 @@ public class NetworkingPeer {
 	}
 
 	internal void Disconnect() {
-		if (link == null) return;
+		if (State == ClientState.PeerCreated || State == ClientState.Disconnected || State == ClientState.Disconnecting) return;
 		closing = true;
 		State = ClientState.Disconnecting;
-		link.Close();
+		if (link != null) link.Close();
 	}
 
 	internal bool Send(JObject m, bool needsRoom = false) {
@@ -146,6 +147,7 @@ public class NetworkingPeer {
 	}
 
 	void Handle(JObject m) {
+		if (State == ClientState.Disconnecting && (string)m["op"] != "closed") return;
 		switch ((string)m["op"]) {
 			case "tcp":
 				SendCallback("OnConnectedToPhoton");
@@ -216,14 +218,12 @@ public class NetworkingPeer {
 				if (p == null) break;
 				players.Remove(p.ID);
 				DestroyInstantiated(p.ID);
+				bool switched = room.masterClientId != (int)m["master"];
+				room.masterClientId = (int)m["master"];
 				SendCallback("OnPhotonPlayerDisconnected", p);
+				if (switched) SendCallback("OnMasterClientSwitched", Player(room.masterClientId));
 				break;
 			}
-			case "master":
-				if (!InRoom) break;
-				room.masterClientId = (int)m["id"];
-				SendCallback("OnMasterClientSwitched", Player(room.masterClientId));
-				break;
 			case "props": {
 				if (!InRoom) break;
 				int actor = (int)m["actor"];

@@ -56,6 +56,7 @@ namespace ExitGames.Client.Photon.Chat {
 				PhotonLink l = PhotonLink.Open();
 				if (l == null) { Enqueue(new JObject { ["op"] = "closed" }); return; }
 				link = l;
+				if (closing) l.Close();
 				l.Send(new JObject { ["op"] = "chat", ["user"] = user });
 				JObject m;
 				while ((m = l.Receive()) != null) Enqueue(m);
@@ -65,10 +66,10 @@ namespace ExitGames.Client.Photon.Chat {
 		}
 
 		public void Disconnect() {
-			if (link == null) return;
+			if (State != ChatState.ConnectingToFrontEnd && State != ChatState.ConnectedToFrontEnd) return;
 			closing = true;
 			SetState(ChatState.Disconnecting);
-			link.Close();
+			if (link != null) link.Close();
 		}
 
 		/// <summary>Delivers the chat callbacks received since the last call.</summary>
@@ -81,6 +82,7 @@ namespace ExitGames.Client.Photon.Chat {
 						listener.OnChatStateChange((ChatState)(int)m["state"]);
 						break;
 					case "chatOk":
+						if (closing) break;
 						State = ChatState.ConnectedToFrontEnd;
 						listener.OnChatStateChange(State);
 						listener.OnConnected();

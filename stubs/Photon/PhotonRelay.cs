@@ -261,15 +261,11 @@ namespace ExitGames.Client.Photon {
 				r.cache.RemoveAll(c => (int)c["sender"] == p.actor);
 				if (r.players.Count == 0) rooms.Remove(r);
 				else {
+					if (r.master == p.actor) r.master = r.players[0].actor;
 					JObject e = Msg("playerLeft");
 					e["id"] = p.actor;
+					e["master"] = r.master;
 					SendRoom(r, e, null);
-					if (r.master == p.actor) {
-						r.master = r.players[0].actor;
-						JObject s = Msg("master");
-						s["id"] = r.master;
-						SendRoom(r, s, null);
-					}
 				}
 			}
 			if (answer) p.link.Send(Msg("left"));
