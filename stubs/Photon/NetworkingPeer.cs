@@ -73,10 +73,17 @@ public class NetworkingPeer {
 	}
 
 	internal bool SendRoomOperation(JObject m) {
+		if (InRoom || State == ClientState.Joining) { Debug.LogError("Photon " + m["op"] + " failed: the client is in a room or joining one (" + State + ")."); return false; }
 		if (!Send(m)) return false;
 		if (State != ClientState.Joining) stateBeforeJoin = State;
 		State = ClientState.Joining;
 		return true;
+	}
+
+	internal bool JoinLobby(TypedLobby typedLobby) {
+		if (InRoom) { Debug.LogError("JoinLobby failed: the client is in a room."); return false; }
+		lobby = typedLobby ?? TypedLobby.Default;
+		return Send(new JObject { ["op"] = "joinLobby", ["lobby"] = Lobby(lobby) });
 	}
 
 	static JObject Lobby(TypedLobby l) {
@@ -256,7 +263,7 @@ public class NetworkingPeer {
 	}
 
 	void ToMaster() {
-		if (PhotonNetwork.autoJoinLobby) Send(new JObject { ["op"] = "joinLobby", ["lobby"] = Lobby(null) });
+		if (PhotonNetwork.autoJoinLobby) JoinLobby(lobby);
 		else SendCallback("OnConnectedToMaster");
 	}
 

@@ -47,10 +47,7 @@ public static class PhotonNetwork {
 	public static void Disconnect() { networkingPeer.Disconnect(); }
 
 	public static bool JoinLobby() { return JoinLobby(null); }
-	public static bool JoinLobby(TypedLobby typedLobby) {
-		lobby = typedLobby ?? TypedLobby.Default;
-		return networkingPeer.Send(new Newtonsoft.Json.Linq.JObject { ["op"] = "joinLobby", ["lobby"] = new Newtonsoft.Json.Linq.JObject { ["name"] = lobby.Name ?? "", ["type"] = (int)lobby.Type } });
-	}
+	public static bool JoinLobby(TypedLobby typedLobby) { return networkingPeer.JoinLobby(typedLobby); }
 	public static bool LeaveLobby() { return networkingPeer.Send(new Newtonsoft.Json.Linq.JObject { ["op"] = "leaveLobby" }); }
 
 	public static bool CreateRoom(string roomName) { return CreateRoom(roomName, null, null); }
