@@ -25,7 +25,7 @@ namespace UnityEngine {
 		static void RunPosted() {
 			List<Action> now;
 			lock (gate) { now = new List<Action>(posted); posted.Clear(); }
-			foreach (Action a in now) Life.Guard(a);
+			foreach (Action a in now) CoreLife.Guard(a);
 		}
 
 		/// <summary>Runs one frame of dt seconds (unscaled).</summary>
@@ -43,19 +43,19 @@ namespace UnityEngine {
 						Time.fixedTime += fdt;
 						try {
 							Action<float> fs = FixedStep;
-							if (fs != null) Life.Guard(() => fs(fdt));
-							Life.Broadcast("FixedUpdate");
-							Coroutines.Run(Coroutines.Phase.Fixed);
+							if (fs != null) CoreLife.Guard(() => fs(fdt));
+							CoreLife.Broadcast("FixedUpdate");
+							CoreCoroutines.Run(CoreCoroutines.Phase.Fixed);
 						} finally { Time.inFixed = false; }
 					}
 				}
-				Life.StartAll();
-				Life.Broadcast("Update");
-				Coroutines.Run(Coroutines.Phase.Frame);
-				Life.RunTimers();
-				Life.Broadcast("LateUpdate");
-				Coroutines.Run(Coroutines.Phase.EndOfFrame);
-				Life.RunDestroys();
+				CoreLife.StartAll();
+				CoreLife.Broadcast("Update");
+				CoreCoroutines.Run(CoreCoroutines.Phase.Frame);
+				CoreLife.RunTimers();
+				CoreLife.Broadcast("LateUpdate");
+				CoreCoroutines.Run(CoreCoroutines.Phase.EndOfFrame);
+				CoreLife.RunDestroys();
 				SceneManagement.SceneManager.EndOfFrame();
 				RunPosted();
 			} finally { inStep = false; }
@@ -66,10 +66,10 @@ namespace UnityEngine {
 		/// <summary>For tests: drops every object (no messages), queues, timers, coroutines, time, scene state, input and cached assets.</summary>
 		public static void Reset() {
 			lock (gate) posted.Clear();
-			foreach (GameObject go in Life.live) { go.destroyed = true; foreach (Component c in go.comps) c.destroyed = true; }
-			foreach (ScriptableObject so in Life.assets) so.destroyed = true;
-			Life.live.Clear(); Life.behaviours.Clear(); Life.assets.Clear(); Life.timers.Clear(); Life.pendingDestroys.Clear();
-			Coroutines.all.Clear();
+			foreach (GameObject go in CoreLife.live) { go.destroyed = true; foreach (Component c in go.comps) c.destroyed = true; }
+			foreach (ScriptableObject so in CoreLife.assets) so.destroyed = true;
+			CoreLife.live.Clear(); CoreLife.behaviours.Clear(); CoreLife.assets.Clear(); CoreLife.timers.Clear(); CoreLife.pendingDestroys.Clear();
+			CoreCoroutines.all.Clear();
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
 			Resources.Clear();
@@ -80,7 +80,7 @@ namespace UnityEngine {
 	}
 
 	// The object registry and the lifecycle messages.
-	internal static class Life {
+	internal static class CoreLife {
 		internal static readonly List<GameObject> live = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
@@ -95,7 +95,7 @@ namespace UnityEngine {
 			catch (Exception e) { Debug.LogException(e); }
 		}
 		internal static object Call(object target, string method) {
-			MethodInfo m = Messages.Find(target.GetType(), method, 0);
+			MethodInfo m = CoreMessages.Find(target.GetType(), method, 0);
 			if (m == null) return null;
 			object r = null;
 			Guard(() => r = m.Invoke(target, null));
@@ -116,7 +116,7 @@ namespace UnityEngine {
 			foreach (Transform ch in go.tr.children.ToArray()) if (ch.go.self) Activate(ch.go);
 		}
 		internal static void Deactivate(GameObject go) {
-			foreach (Component c in go.comps.ToArray()) if (c is MonoBehaviour mb) { Disable(mb); Coroutines.Stop(mb, co => true); }
+			foreach (Component c in go.comps.ToArray()) if (c is MonoBehaviour mb) { Disable(mb); CoreCoroutines.Stop(mb, co => true); }
 			foreach (Transform ch in go.tr.children.ToArray()) if (ch.go.self) Deactivate(ch.go);
 		}
 
@@ -124,7 +124,7 @@ namespace UnityEngine {
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (!mb.started && !mb.destroyed && mb.awoken && mb.on && mb.go.activeInHierarchy) {
 					mb.started = true;
-					if (Call(mb, "Start") is IEnumerator e) Coroutines.Start(mb, e, "Start");
+					if (Call(mb, "Start") is IEnumerator e) CoreCoroutines.Start(mb, e, "Start");
 				}
 		}
 		internal static void Broadcast(string message) {
@@ -135,10 +135,10 @@ namespace UnityEngine {
 			for (bool again = true; again;) {
 				again = false;
 				foreach (Timer t in timers.ToArray()) {
-					if (t.due > Time.time || !timers.Contains(t)) continue;
+					if (t.due > Time.time + 1e-5f || !timers.Contains(t)) continue;
 					if (t.owner.destroyed) { timers.Remove(t); continue; }
-					if (t.rate > 0f) { t.due += t.rate; again |= t.due <= Time.time; } else timers.Remove(t);
-					MethodInfo m = Messages.Find(t.owner.GetType(), t.method, 0);
+					if (t.rate > 0f) { t.due += t.rate; again |= t.due <= Time.time + 1e-5f; } else timers.Remove(t);
+					MethodInfo m = CoreMessages.Find(t.owner.GetType(), t.method, 0);
 					if (m == null) Debug.LogError("Trying to Invoke method: " + t.owner.GetType().Name + "." + t.method + " couldn't be called.");
 					else Guard(() => m.Invoke(t.owner, null));
 				}
@@ -146,7 +146,7 @@ namespace UnityEngine {
 		}
 		internal static void RunDestroys() {
 			foreach (var p in pendingDestroys.ToArray())
-				if (p.Value <= Time.time) { pendingDestroys.Remove(p); DestroyNow(p.Key); }
+				if (p.Value <= Time.time + 1e-5f) { pendingDestroys.Remove(p); DestroyNow(p.Key); }
 		}
 
 		internal static void DestroyNow(Object o) {
@@ -172,11 +172,11 @@ namespace UnityEngine {
 			live.Remove(go);
 			foreach (Transform ch in go.tr.children.ToArray()) Kill(ch.go);
 		}
-		static void Forget(MonoBehaviour mb) { behaviours.Remove(mb); timers.RemoveAll(t => t.owner == (object)mb); Coroutines.Stop(mb, c => true); }
+		static void Forget(MonoBehaviour mb) { behaviours.Remove(mb); timers.RemoveAll(t => t.owner == (object)mb); CoreCoroutines.Stop(mb, c => true); }
 	}
 
 	// Finds lifecycle and message methods by name, whatever their access, most-derived first.
-	internal static class Messages {
+	internal static class CoreMessages {
 		static readonly Dictionary<(Type, string, int), MethodInfo> cache = new Dictionary<(Type, string, int), MethodInfo>();
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -205,7 +205,7 @@ namespace UnityEngine {
 					any = true;
 					ParameterInfo[] ps = m.GetParameters();
 					object[] args = ps.Length == 0 ? null : new[] { Convert(value, ps[0].ParameterType) };
-					Life.Guard(() => m.Invoke(c, args));
+					CoreLife.Guard(() => m.Invoke(c, args));
 				}
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
@@ -248,7 +248,7 @@ namespace UnityEngine {
 		internal bool done;
 	}
 
-	internal static class Coroutines {
+	internal static class CoreCoroutines {
 		internal enum Phase { Frame, EndOfFrame, Fixed }
 		internal static readonly List<Coroutine> all = new List<Coroutine>();
 
@@ -277,7 +277,7 @@ namespace UnityEngine {
 			}
 			if (phase != Phase.Frame) return false;
 			switch (co.wait) {
-				case WaitForSeconds _: return Time.time >= co.until;
+				case WaitForSeconds _: return Time.time + 1e-5f >= co.until;
 				case Coroutine c: return c.done;
 				case AsyncOperation a: return a.isDone;
 				default: return Time.frameCount > co.frame;

@@ -41,9 +41,9 @@ namespace UnityEngine {
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Life.pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
-		public static void DestroyImmediate(Object obj) { Life.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Life.DestroyNow(obj); }
+		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) CoreLife.pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
+		public static void DestroyImmediate(Object obj) { CoreLife.DestroyNow(obj); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { CoreLife.DestroyNow(obj); }
 		public static void DestroyObject(Object obj) { Destroy(obj); }
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -52,26 +52,26 @@ namespace UnityEngine {
 			go.sceneName = "DontDestroyOnLoad";
 		}
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, true, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, true, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, true, position, rotation); }
+		public static Object Instantiate(Object original) { return CoreCloner.Clone(original, null, false, null, null); }
+		public static Object Instantiate(Object original, Transform parent) { return CoreCloner.Clone(original, parent, false, null, null); }
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return CoreCloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CoreCloner.Clone(original, null, true, position, rotation); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return CoreCloner.Clone(original, parent, true, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)CoreCloner.Clone(original, null, false, null, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)CoreCloner.Clone(original, parent, false, null, null); }
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)CoreCloner.Clone(original, parent, worldPositionStays, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)CoreCloner.Clone(original, null, true, position, rotation); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)CoreCloner.Clone(original, parent, true, position, rotation); }
 
 		public static Object[] FindObjectsOfType(Type type) {
 			var found = new List<Object>();
-			foreach (GameObject go in Life.live.ToArray()) {
+			foreach (GameObject go in CoreLife.live.ToArray()) {
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.comps) if (type.IsInstanceOfType(c)) found.Add(c);
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
-				foreach (ScriptableObject so in Life.assets) if (!so.destroyed && type.IsInstanceOfType(so)) found.Add(so);
+				foreach (ScriptableObject so in CoreLife.assets) if (!so.destroyed && type.IsInstanceOfType(so)) found.Add(so);
 			Array arr = Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
 			return (Object[])arr;
@@ -91,11 +91,11 @@ namespace UnityEngine {
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
-			template = Life.templateDepth > 0;
+			template = CoreLife.templateDepth > 0;
 			tr = new RectTransform();
 			tr.go = this;
 			comps.Add(tr);
-			if (!template) { sceneName = SceneManagement.SceneManager.activeName; Life.live.Add(this); }
+			if (!template) { sceneName = SceneManagement.SceneManager.activeName; CoreLife.live.Add(this); }
 		}
 		public GameObject(string name, params Type[] components) : this(name) { foreach (Type t in components) AddComponent(t); }
 
@@ -115,8 +115,8 @@ namespace UnityEngine {
 			bool was = activeInHierarchy;
 			self = value;
 			bool now = activeInHierarchy;
-			if (!was && now) Life.Activate(this);
-			else if (was && !now) Life.Deactivate(this);
+			if (!was && now) CoreLife.Activate(this);
+			else if (was && !now) CoreLife.Deactivate(this);
 		}
 
 		public Component AddComponent(Type type) {
@@ -125,8 +125,8 @@ namespace UnityEngine {
 				foreach (Type need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
 					if (need != null && GetComponent(need) == null) AddComponent(need);
 			Component c = AddRaw(type);
-			Serial.Defaults(c);
-			Life.Created(c);
+			CoreSerial.Defaults(c);
+			CoreLife.Created(c);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -135,7 +135,7 @@ namespace UnityEngine {
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
 			comps.Add(c);
-			if (c is MonoBehaviour mb) Life.behaviours.Add(mb);
+			if (c is MonoBehaviour mb) CoreLife.behaviours.Add(mb);
 			return c;
 		}
 
@@ -174,35 +174,35 @@ namespace UnityEngine {
 			if (dir < 0 && go.tr.parent != null) Walk(go.tr.parent.go, type, inactive, dir, found);
 		}
 
-		public void SendMessage(string methodName) { Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null, false, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { Messages.Send(this, methodName, value, true, options); }
+		public void SendMessage(string methodName) { CoreMessages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { CoreMessages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { CoreMessages.Send(this, methodName, null, false, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { CoreMessages.Send(this, methodName, value, true, options); }
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			Messages.Send(this, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
+			CoreMessages.Send(this, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
 			foreach (Transform ch in tr.children.ToArray()) ch.go.BroadcastMessage(methodName, parameter, options);
 		}
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			for (Transform t = tr; t != null; t = t.parent) Messages.Send(t.go, methodName, value, value != null, SendMessageOptions.DontRequireReceiver);
+			for (Transform t = tr; t != null; t = t.parent) CoreMessages.Send(t.go, methodName, value, value != null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name) {
 			if (name == null) return null;
 			if (name.Contains("/")) {
 				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-				foreach (GameObject g in Life.live.ToArray())
+				foreach (GameObject g in CoreLife.live.ToArray())
 					if (!g.destroyed && g.tr.parent == null && g.name == parts[0] && g.activeInHierarchy) {
 						Transform t = g.tr.Find(parts[1]);
 						if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 					}
 				return null;
 			}
-			foreach (GameObject g in Life.live.ToArray()) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
+			foreach (GameObject g in CoreLife.live.ToArray()) if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Life.live.FindAll(g => !g.destroyed && g.activeInHierarchy && g.goTag == tag).ToArray(); }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return CoreLife.live.FindAll(g => !g.destroyed && g.activeInHierarchy && g.goTag == tag).ToArray(); }
 	}
 
 	public class Component : Object {
@@ -246,7 +246,7 @@ namespace UnityEngine {
 			set {
 				if (on == value) return;
 				on = value;
-				if (this is MonoBehaviour mb && !destroyed && go.activeInHierarchy && mb.awoken) { if (value) Life.Enable(mb); else Life.Disable(mb); }
+				if (this is MonoBehaviour mb && !destroyed && go.activeInHierarchy && mb.awoken) { if (value) CoreLife.Enable(mb); else CoreLife.Disable(mb); }
 			}
 		}
 		public bool isActiveAndEnabled { get { return on && go != null && go.activeInHierarchy; } }
@@ -258,46 +258,46 @@ namespace UnityEngine {
 
 		public static void print(object message) { Debug.Log(message); }
 
-		public void Invoke(string methodName, float time) { Life.timers.Add(new Life.Timer { owner = this, method = methodName, due = Time.time + time, rate = -1f }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Life.timers.Add(new Life.Timer { owner = this, method = methodName, due = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { Life.timers.RemoveAll(t => t.owner == (object)this); }
-		public void CancelInvoke(string methodName) { Life.timers.RemoveAll(t => t.owner == (object)this && t.method == methodName); }
-		public bool IsInvoking() { return Life.timers.Exists(t => t.owner == (object)this); }
-		public bool IsInvoking(string methodName) { return Life.timers.Exists(t => t.owner == (object)this && t.method == methodName); }
+		public void Invoke(string methodName, float time) { CoreLife.timers.Add(new CoreLife.Timer { owner = this, method = methodName, due = Time.time + time, rate = -1f }); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { CoreLife.timers.Add(new CoreLife.Timer { owner = this, method = methodName, due = Time.time + time, rate = repeatRate }); }
+		public void CancelInvoke() { CoreLife.timers.RemoveAll(t => t.owner == (object)this); }
+		public void CancelInvoke(string methodName) { CoreLife.timers.RemoveAll(t => t.owner == (object)this && t.method == methodName); }
+		public bool IsInvoking() { return CoreLife.timers.Exists(t => t.owner == (object)this); }
+		public bool IsInvoking(string methodName) { return CoreLife.timers.Exists(t => t.owner == (object)this && t.method == methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!"); return null; }
-			return Coroutines.Start(this, routine, null);
+			return CoreCoroutines.Start(this, routine, null);
 		}
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) {
-			MethodInfo m = Messages.Find(GetType(), methodName, value != null ? 1 : 0);
+			MethodInfo m = CoreMessages.Find(GetType(), methodName, value != null ? 1 : 0);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			if (!go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!"); return null; }
-			return Coroutines.Start(this, (IEnumerator)m.Invoke(this, value != null ? new[] { value } : null), methodName);
+			return CoreCoroutines.Start(this, (IEnumerator)m.Invoke(this, value != null ? new[] { value } : null), methodName);
 		}
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.Root == routine); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.method == methodName); }
-		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+		public void StopCoroutine(IEnumerator routine) { CoreCoroutines.Stop(this, c => c.Root == routine); }
+		public void StopCoroutine(Coroutine routine) { CoreCoroutines.Stop(this, c => c == routine); }
+		public void StopCoroutine(string methodName) { CoreCoroutines.Stop(this, c => c.method == methodName); }
+		public void StopAllCoroutines() { CoreCoroutines.Stop(this, c => true); }
 	}
 
 	public class ScriptableObject : Object {
 		public static ScriptableObject CreateInstance(Type type) {
 			ScriptableObject so = Create(type);
-			Life.Call(so, "Awake");
-			Life.Call(so, "OnEnable");
+			CoreLife.Call(so, "Awake");
+			CoreLife.Call(so, "OnEnable");
 			return so;
 		}
-		public static ScriptableObject CreateInstance(string className) { return CreateInstance(Serial.FindType(className)); }
+		public static ScriptableObject CreateInstance(string className) { return CreateInstance(CoreSerial.FindType(className)); }
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		internal static ScriptableObject Create(Type type) {
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
 			so.name = "";
-			Serial.Defaults(so);
-			Life.assets.Add(so);
+			CoreSerial.Defaults(so);
+			CoreLife.assets.Add(so);
 			return so;
 		}
 	}

@@ -44,7 +44,7 @@ namespace UnityEngine {
 		public static void Quit() {
 			if (quitRequested) return;
 			quitRequested = true;
-			foreach (MonoBehaviour mb in Life.behaviours.ToArray()) if (!mb.destroyed && mb.go.activeInHierarchy) Life.Call(mb, "OnApplicationQuit");
+			foreach (MonoBehaviour mb in CoreLife.behaviours.ToArray()) if (!mb.destroyed && mb.go.activeInHierarchy) CoreLife.Call(mb, "OnApplicationQuit");
 			EngineLoop.RaiseQuit();
 		}
 	}

@@ -25,7 +25,7 @@ namespace UnityEngine.SceneManagement {
 		public bool isLoaded { get { return sceneName != null; } }
 		public int buildIndex { get { return -1; } }
 		public bool IsValid() { return sceneName != null; }
-		public GameObject[] GetRootGameObjects() { string n = sceneName; return Life.live.FindAll(g => !g.destroyed && g.tr.parent == null && g.sceneName == n).ToArray(); }
+		public GameObject[] GetRootGameObjects() { string n = sceneName; return CoreLife.live.FindAll(g => !g.destroyed && g.tr.parent == null && g.sceneName == n).ToArray(); }
 		public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName; }
 		public static bool operator !=(Scene a, Scene b) { return a.sceneName != b.sceneName; }
 		public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -78,8 +78,8 @@ namespace UnityEngine.SceneManagement {
 
 		static void Load(string name) {
 			Scene old = GetActiveScene();
-			foreach (GameObject go in Life.live.ToArray())
-				if (!go.destroyed && go.tr.parent == null && go.sceneName != "DontDestroyOnLoad") Life.DestroyNow(go);
+			foreach (GameObject go in CoreLife.live.ToArray())
+				if (!go.destroyed && go.tr.parent == null && go.sceneName != "DontDestroyOnLoad") CoreLife.DestroyNow(go);
 			sceneUnloaded?.Invoke(old);
 			activeName = name;
 			Time.levelLoadTime = Time.time;
@@ -90,12 +90,12 @@ namespace UnityEngine.SceneManagement {
 
 		// Runs a builder with Awake held back, wires every object of the scene, then sends Awake/OnEnable.
 		internal static void Build(Action builder) {
-			Life.deferDepth++;
+			CoreLife.deferDepth++;
 			try {
-				Life.Guard(builder);
-				foreach (GameObject root in Life.live.ToArray()) if (!root.destroyed && root.tr.parent == null && root.sceneName == activeName) SceneWiring.Wire(root);
-			} finally { Life.deferDepth--; }
-			foreach (GameObject root in Life.live.ToArray()) if (!root.destroyed && root.tr.parent == null) Life.Activate(root);
+				CoreLife.Guard(builder);
+				foreach (GameObject root in CoreLife.live.ToArray()) if (!root.destroyed && root.tr.parent == null && root.sceneName == activeName) SceneWiring.Wire(root);
+			} finally { CoreLife.deferDepth--; }
+			foreach (GameObject root in CoreLife.live.ToArray()) if (!root.destroyed && root.tr.parent == null) CoreLife.Activate(root);
 		}
 
 		internal static void Reset() { activeName = ""; pending = null; loading.Clear(); }

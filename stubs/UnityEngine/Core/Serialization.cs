@@ -8,7 +8,7 @@ using System.Reflection;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine {
-	internal static class Serial {
+	internal static class CoreSerial {
 		const BindingFlags Own = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<Type, FieldInfo[]> serialCache = new Dictionary<Type, FieldInfo[]>(), allCache = new Dictionary<Type, FieldInfo[]>();
 		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
@@ -84,8 +84,15 @@ namespace UnityEngine {
 			}
 		}
 		// A concrete type to create for a field of this (possibly abstract) type.
+		static readonly Dictionary<Type, Type> concreteCache = new Dictionary<Type, Type>();
 		internal static Type Concrete(Type t) {
 			if (!t.IsAbstract && !t.IsInterface) return t;
+			lock (concreteCache) {
+				if (!concreteCache.TryGetValue(t, out Type c)) concreteCache[t] = c = FindConcrete(t);
+				return c;
+			}
+		}
+		static Type FindConcrete(Type t) {
 			foreach (Type c in (t.Assembly == stubs ? new[] { stubs } : new[] { t.Assembly, stubs }).SelectMany(a => a.GetTypes()))
 				if (!c.IsAbstract && t.IsAssignableFrom(c) && c.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return c;
 			return null;
@@ -99,7 +106,7 @@ namespace UnityEngine {
 
 		/// <summary>Wires every component under root. Scene loads do this for each root their builder makes.</summary>
 		public static void Wire(GameObject root) {
-			List<GameObject> scope = root.template ? All(root) : Life.live;
+			List<GameObject> scope = root.template ? All(root) : CoreLife.live;
 			WireTree(root, scope, 0);
 		}
 		static List<GameObject> All(GameObject root) { var l = new List<GameObject> { root }; foreach (Transform c in root.tr.children) l.AddRange(All(c.go)); return l; }
@@ -109,7 +116,7 @@ namespace UnityEngine {
 			foreach (Transform k in kids) WireTree(k.go, scope, depth);
 		}
 		internal static void WireFields(object target, GameObject owner, List<GameObject> scope, int depth) {
-			foreach (FieldInfo f in Serial.Fields(target.GetType())) {
+			foreach (FieldInfo f in CoreSerial.Fields(target.GetType())) {
 				if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), true)) continue;
 				if (!Object.IsNull((Object)f.GetValue(target))) continue;
 				Object v = Resolve(f.Name, f.FieldType, owner, scope, depth);
@@ -123,11 +130,11 @@ namespace UnityEngine {
 					if (!g.destroyed && string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase) && (isGo || g.GetComponent(type) != null))
 						return isGo ? g : (Object)g.GetComponent(type);
 				if (depth >= MaxDepth) return null;
-				Type concrete = isGo ? null : Serial.Concrete(type);
+				Type concrete = isGo ? null : CoreSerial.Concrete(type);
 				if (!isGo && concrete == null) return null;
 				GameObject child;
 				if (owner != null && owner.template == false) { child = new GameObject(name); child.tr.SetParent(owner.tr, false); }
-				else { Life.templateDepth++; try { child = new GameObject(name); if (owner != null) child.tr.SetParent(owner.tr, false); } finally { Life.templateDepth--; } }
+				else { CoreLife.templateDepth++; try { child = new GameObject(name); if (owner != null) child.tr.SetParent(owner.tr, false); } finally { CoreLife.templateDepth--; } }
 				if (concrete != null) child.AddComponent(concrete);
 				scope.Add(child);
 				WireTree(child, scope, depth + 1);
@@ -136,14 +143,16 @@ namespace UnityEngine {
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) {
 				Object asset = Resources.Load(name, type) ?? Resources.Load(type.Name, type);
 				if (asset != null) return asset;
-				Type concrete = Serial.Concrete(type);
+				Type concrete = CoreSerial.Concrete(type);
 				if (concrete == null) return null;
 				ScriptableObject so = ScriptableObject.Create(concrete);
 				so.name = name;
 				WireFields(so, null, new List<GameObject>(), depth + 1);
+				CoreLife.Call(so, "Awake");
+				CoreLife.Call(so, "OnEnable");
 				return so;
 			}
-			Type art = Serial.Concrete(type);
+			Type art = CoreSerial.Concrete(type);
 			if (art == null || art.GetConstructor(Type.EmptyTypes) == null) return null;
 			var o = (Object)Activator.CreateInstance(art);
 			o.name = name;
@@ -193,32 +202,32 @@ namespace UnityEngine {
 		static Object Read(string path, JObject j) {
 			string name = Path.GetFileName(path);
 			if (j["type"] is JValue tv && tv.Type == JTokenType.String) {
-				Type t = Serial.FindType((string)tv);
+				Type t = CoreSerial.FindType((string)tv);
 				if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) throw new InvalidDataException("Resources/" + path + ": unknown asset type " + tv);
 				ScriptableObject so = ScriptableObject.Create(t);
 				so.name = name;
 				lock (cache) cache[path] = so;
-				Json.Fill(so, j, null);
+				CoreData.Fill(so, j, null);
 				SceneWiring.WireFields(so, null, new List<GameObject>(), 1);
-				Life.Call(so, "Awake");
-				Life.Call(so, "OnEnable");
+				CoreLife.Call(so, "Awake");
+				CoreLife.Call(so, "OnEnable");
 				return so;
 			}
-			Life.templateDepth++;
+			CoreLife.templateDepth++;
 			try {
 				var go = new GameObject(name);
 				lock (cache) cache[path] = go;
 				var fills = new List<KeyValuePair<object, JObject>>();
-				Json.Build(go, j, fills);
-				foreach (var p in fills) Json.Fill(p.Key, p.Value, go);
+				CoreData.Build(go, j, fills);
+				foreach (var p in fills) CoreData.Fill(p.Key, p.Value, go);
 				SceneWiring.Wire(go);
 				return go;
-			} finally { Life.templateDepth--; }
+			} finally { CoreLife.templateDepth--; }
 		}
 	}
 
 	// Reads the JSON data format of DESIGN.md "Data" into objects.
-	internal static class Json {
+	internal static class CoreData {
 		internal static void Build(GameObject go, JObject j, List<KeyValuePair<object, JObject>> fills) {
 			foreach (JProperty p in j.Properties()) {
 				switch (p.Name) {
@@ -234,7 +243,7 @@ namespace UnityEngine {
 						}
 						continue;
 				}
-				Type t = Serial.FindType(p.Name);
+				Type t = CoreSerial.FindType(p.Name);
 				if (t == null || !typeof(Component).IsAssignableFrom(t)) throw new InvalidDataException("Unknown component type " + p.Name + " on " + go.name);
 				Component c = go.GetComponent(t) is Component have && (typeof(Transform).IsAssignableFrom(t) || have.GetType() == t) ? have : go.AddComponent(t);
 				if (p.Value is JObject fj) fills.Add(new KeyValuePair<object, JObject>(c, fj));
@@ -245,7 +254,7 @@ namespace UnityEngine {
 			Type type = target.GetType();
 			foreach (JProperty p in j.Properties()) {
 				if (p.Name == "type" && target is ScriptableObject) continue;
-				FieldInfo f = Serial.CopyFields(type).FirstOrDefault(x => x.Name == p.Name);
+				FieldInfo f = CoreSerial.CopyFields(type).FirstOrDefault(x => x.Name == p.Name);
 				if (f != null) { f.SetValue(target, Value(p.Value, f.FieldType, scopeRoot)); continue; }
 				PropertyInfo pi = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);
 				if (pi != null && pi.CanWrite) { pi.SetValue(target, Value(p.Value, pi.PropertyType, scopeRoot)); continue; }
@@ -259,12 +268,12 @@ namespace UnityEngine {
 				if (typeof(ScriptableObject).IsAssignableFrom(t)) {
 					if (tok.Type == JTokenType.String) return Need(Resources.Load((string)tok, t), (string)tok, t);
 					JObject oj = (JObject)tok;
-					Type st = oj["type"] != null ? Serial.FindType((string)oj["type"]) : Serial.Concrete(t);
+					Type st = oj["type"] != null ? CoreSerial.FindType((string)oj["type"]) : CoreSerial.Concrete(t);
 					ScriptableObject so = ScriptableObject.Create(st);
 					so.name = (string)oj["name"] ?? "";
 					Fill(so, oj, scopeRoot);
-					Life.Call(so, "Awake");
-					Life.Call(so, "OnEnable");
+					CoreLife.Call(so, "Awake");
+					CoreLife.Call(so, "OnEnable");
 					return so;
 				}
 				string name = (string)tok;
@@ -274,7 +283,7 @@ namespace UnityEngine {
 					if (res is GameObject rg && t != typeof(GameObject)) res = rg.GetComponent(t);
 					return Need(res, name, t);
 				}
-				Object art = (Object)Activator.CreateInstance(Serial.Concrete(t));
+				Object art = (Object)Activator.CreateInstance(CoreSerial.Concrete(t));
 				art.name = name;
 				return art;
 			}
@@ -286,14 +295,14 @@ namespace UnityEngine {
 				for (int i = 0; i < items.Length; i++) a.SetValue(Value(items[i], et, scopeRoot), i);
 				return a;
 			}
-			if (Serial.IsList(t)) {
+			if (CoreSerial.IsList(t)) {
 				var l = (IList)Activator.CreateInstance(t);
 				foreach (JToken item in tok.Children()) l.Add(Value(item, t.GetGenericArguments()[0], scopeRoot));
 				return l;
 			}
-			if (tok is JObject jo && (Serial.IsSerializableClass(t) || t.IsValueType && !t.IsPrimitive)) {
-				object o = Serial.New(t);
-				if (t.IsClass) Serial.Defaults(o);
+			if (tok is JObject jo && (CoreSerial.IsSerializableClass(t) || t.IsValueType && !t.IsPrimitive)) {
+				object o = CoreSerial.New(t);
+				if (t.IsClass) CoreSerial.Defaults(o);
 				foreach (JProperty p in jo.Properties()) {
 					FieldInfo f = t.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 					if (f == null) throw new InvalidDataException("No field " + p.Name + " on " + t.Name);
@@ -315,34 +324,34 @@ namespace UnityEngine {
 	}
 
 	// Instantiate: deep copy of a hierarchy, references inside it re-pointed to the copies.
-	internal static class Cloner {
+	internal static class CoreCloner {
 		internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot) {
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			if (!(original is GameObject) && !(original is Component)) {
 				var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				Object copy0 = (Object)Serial.New(original.GetType());
+				Object copy0 = (Object)CoreSerial.New(original.GetType());
 				map0[original] = copy0;
-				foreach (FieldInfo f in Serial.CopyFields(original.GetType())) f.SetValue(copy0, Copy(f.GetValue(original), map0, 0));
+				foreach (FieldInfo f in CoreSerial.CopyFields(original.GetType())) f.SetValue(copy0, Copy(f.GetValue(original), map0, 0));
 				copy0.name = original.name + "(Clone)";
-				if (copy0 is ScriptableObject so) { Life.assets.Add(so); Life.Call(so, "Awake"); Life.Call(so, "OnEnable"); }
+				if (copy0 is ScriptableObject so) { CoreLife.assets.Add(so); CoreLife.Call(so, "Awake"); CoreLife.Call(so, "OnEnable"); }
 				return copy0;
 			}
 			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-			int savedTemplate = Life.templateDepth;
-			Life.templateDepth = 0;
-			Life.deferDepth++;
+			int savedTemplate = CoreLife.templateDepth;
+			CoreLife.templateDepth = 0;
+			CoreLife.deferDepth++;
 			GameObject copy;
 			try {
 				copy = Tree(src, map);
 				copy.name = src.name + "(Clone)";
 				foreach (var p in map.ToArray())
 					if (p.Key is Component c && !(c is Transform))
-						foreach (FieldInfo f in Serial.CopyFields(c.GetType())) f.SetValue(p.Value, Copy(f.GetValue(c), map, 0));
+						foreach (FieldInfo f in CoreSerial.CopyFields(c.GetType())) f.SetValue(p.Value, Copy(f.GetValue(c), map, 0));
 				if (parent != null) copy.tr.SetParent(parent, worldStays);
 				if (pos.HasValue) { copy.tr.position = pos.Value; copy.tr.rotation = rot.Value; }
-			} finally { Life.deferDepth--; Life.templateDepth = savedTemplate; }
-			Life.Activate(copy);
+			} finally { CoreLife.deferDepth--; CoreLife.templateDepth = savedTemplate; }
+			CoreLife.Activate(copy);
 			return (Object)map[original];
 		}
 
@@ -377,14 +386,14 @@ namespace UnityEngine {
 				for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), map, depth + 1), i);
 				return n;
 			}
-			if (Serial.IsList(t)) {
+			if (CoreSerial.IsList(t)) {
 				var n = (IList)Activator.CreateInstance(t);
 				foreach (object e in (IList)v) n.Add(Copy(e, map, depth + 1));
 				return n;
 			}
-			if (Serial.IsSerializableClass(t)) {
+			if (CoreSerial.IsSerializableClass(t)) {
 				if (map.TryGetValue(v, out object seen)) return seen;
-				object n = Serial.New(t);
+				object n = CoreSerial.New(t);
 				map[v] = n;
 				for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 					foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -35,7 +35,7 @@ namespace UnityEngine {
 				ls = new Vector3(Div(wsc.x, ps.x), Div(wsc.y, ps.y), Div(wsc.z, ps.z));
 			}
 			bool now = go.activeInHierarchy;
-			if (!was && now) Life.Activate(go); else if (was && !now) Life.Deactivate(go);
+			if (!was && now) CoreLife.Activate(go); else if (was && !now) CoreLife.Deactivate(go);
 		}
 		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
 		public int GetSiblingIndex() { return par != null ? par.children.IndexOf(this) : 0; }
@@ -56,65 +56,65 @@ namespace UnityEngine {
 		public Transform FindChild(string n) { return Find(n); }
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = TMath.Norm(value); } }
+		public Quaternion localRotation { get { return lr; } set { lr = CoreMath.Norm(value); } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
-		public Vector3 localEulerAngles { get { return TMath.ToEuler(lr); } set { lr = TMath.Euler(value.x, value.y, value.z); } }
+		public Vector3 localEulerAngles { get { return CoreMath.ToEuler(lr); } set { lr = CoreMath.Euler(value.x, value.y, value.z); } }
 		public Vector3 position {
 			get { return par == null ? lp : par.TransformPoint(lp); }
 			set { lp = par == null ? value : par.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation {
-			get { return par == null ? lr : TMath.Mul(par.rotation, lr); }
-			set { lr = TMath.Norm(par == null ? value : TMath.Mul(TMath.Inv(par.rotation), value)); }
+			get { return par == null ? lr : CoreMath.Mul(par.rotation, lr); }
+			set { lr = CoreMath.Norm(par == null ? value : CoreMath.Mul(CoreMath.Inv(par.rotation), value)); }
 		}
-		public Vector3 eulerAngles { get { return TMath.ToEuler(rotation); } set { rotation = TMath.Euler(value.x, value.y, value.z); } }
+		public Vector3 eulerAngles { get { return CoreMath.ToEuler(rotation); } set { rotation = CoreMath.Euler(value.x, value.y, value.z); } }
 		public Vector3 lossyScale { get { Vector3 p = par != null ? par.lossyScale : new Vector3(1, 1, 1); return new Vector3(p.x * ls.x, p.y * ls.y, p.z * ls.z); } }
-		public Vector3 right { get { return TMath.Rot(rotation, new Vector3(1, 0, 0)); } set { rotation = TMath.FromTo(new Vector3(1, 0, 0), value); } }
-		public Vector3 up { get { return TMath.Rot(rotation, new Vector3(0, 1, 0)); } set { rotation = TMath.FromTo(new Vector3(0, 1, 0), value); } }
-		public Vector3 forward { get { return TMath.Rot(rotation, new Vector3(0, 0, 1)); } set { rotation = TMath.Look(value, new Vector3(0, 1, 0)); } }
+		public Vector3 right { get { return CoreMath.Rot(rotation, new Vector3(1, 0, 0)); } set { rotation = CoreMath.FromTo(new Vector3(1, 0, 0), value); } }
+		public Vector3 up { get { return CoreMath.Rot(rotation, new Vector3(0, 1, 0)); } set { rotation = CoreMath.FromTo(new Vector3(0, 1, 0), value); } }
+		public Vector3 forward { get { return CoreMath.Rot(rotation, new Vector3(0, 0, 1)); } set { rotation = CoreMath.Look(value, new Vector3(0, 1, 0)); } }
 		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		public Vector3 TransformPoint(Vector3 p) {
-			Vector3 q = TMath.Add(TMath.Rot(lr, new Vector3(p.x * ls.x, p.y * ls.y, p.z * ls.z)), lp);
+			Vector3 q = CoreMath.Add(CoreMath.Rot(lr, new Vector3(p.x * ls.x, p.y * ls.y, p.z * ls.z)), lp);
 			return par == null ? q : par.TransformPoint(q);
 		}
 		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) {
 			Vector3 q = par == null ? p : par.InverseTransformPoint(p);
-			q = TMath.Rot(TMath.Inv(lr), TMath.Sub(q, lp));
+			q = CoreMath.Rot(CoreMath.Inv(lr), CoreMath.Sub(q, lp));
 			return new Vector3(Div(q.x, ls.x), Div(q.y, ls.y), Div(q.z, ls.z));
 		}
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-		public Vector3 TransformDirection(Vector3 d) { return TMath.Rot(rotation, d); }
+		public Vector3 TransformDirection(Vector3 d) { return CoreMath.Rot(rotation, d); }
 		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return TMath.Rot(TMath.Inv(rotation), d); }
+		public Vector3 InverseTransformDirection(Vector3 d) { return CoreMath.Rot(CoreMath.Inv(rotation), d); }
 		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 v) { return TMath.Sub(TransformPoint(v), TransformPoint(new Vector3(0, 0, 0))); }
-		public Vector3 InverseTransformVector(Vector3 v) { return TMath.Sub(InverseTransformPoint(v), InverseTransformPoint(new Vector3(0, 0, 0))); }
+		public Vector3 TransformVector(Vector3 v) { return CoreMath.Sub(TransformPoint(v), TransformPoint(new Vector3(0, 0, 0))); }
+		public Vector3 InverseTransformVector(Vector3 v) { return CoreMath.Sub(InverseTransformPoint(v), InverseTransformPoint(new Vector3(0, 0, 0))); }
 
 		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-		public void Translate(Vector3 t, Space relativeTo) { position = TMath.Add(position, relativeTo == Space.World ? t : TransformDirection(t)); }
+		public void Translate(Vector3 t, Space relativeTo) { position = CoreMath.Add(position, relativeTo == Space.World ? t : TransformDirection(t)); }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Translate(Vector3 t, Transform relativeTo) { position = TMath.Add(position, relativeTo != null ? relativeTo.TransformDirection(t) : t); }
+		public void Translate(Vector3 t, Transform relativeTo) { position = CoreMath.Add(position, relativeTo != null ? relativeTo.TransformDirection(t) : t); }
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space relativeTo) { Turn(TMath.Euler(eulers.x, eulers.y, eulers.z), relativeTo); }
+		public void Rotate(Vector3 eulers, Space relativeTo) { Turn(CoreMath.Euler(eulers.x, eulers.y, eulers.z), relativeTo); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) { Turn(TMath.AngleAxis(angle, axis), relativeTo); }
-		void Turn(Quaternion q, Space relativeTo) { if (relativeTo == Space.Self) localRotation = TMath.Mul(lr, q); else rotation = TMath.Mul(q, rotation); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo) { Turn(CoreMath.AngleAxis(angle, axis), relativeTo); }
+		void Turn(Quaternion q, Space relativeTo) { if (relativeTo == Space.Self) localRotation = CoreMath.Mul(lr, q); else rotation = CoreMath.Mul(q, rotation); }
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = TMath.AngleAxis(angle, axis);
-			position = TMath.Add(point, TMath.Rot(q, TMath.Sub(position, point)));
-			rotation = TMath.Mul(q, rotation);
+			Quaternion q = CoreMath.AngleAxis(angle, axis);
+			position = CoreMath.Add(point, CoreMath.Rot(q, CoreMath.Sub(position, point)));
+			rotation = CoreMath.Mul(q, rotation);
 		}
 		public void LookAt(Transform target) { LookAt(target.position, new Vector3(0, 1, 0)); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, new Vector3(0, 1, 0)); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
-			Vector3 d = TMath.Sub(worldPosition, position);
-			if (TMath.Dot(d, d) > 1e-12f) rotation = TMath.Look(d, worldUp);
+			Vector3 d = CoreMath.Sub(worldPosition, position);
+			if (CoreMath.Dot(d, d) > 1e-12f) rotation = CoreMath.Look(d, worldUp);
 		}
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
@@ -166,7 +166,7 @@ namespace UnityEngine {
 	}
 
 	// Rotation math on the fields alone, so the transform does not rest on which Quaternion members exist.
-	internal static class TMath {
+	internal static class CoreMath {
 		const float D2R = (float)(Math.PI / 180.0), R2D = (float)(180.0 / Math.PI);
 		internal static Vector3 Add(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		internal static Vector3 Sub(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
