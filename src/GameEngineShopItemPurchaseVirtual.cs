@@ -71,7 +71,7 @@ public class GameEngineShopItemPurchaseVirtual : GameEngineShopItem
 		}else{
 			if(storeItem.prices.purchaseAble && storeItem.prices.purchaseWithVirtualCurrency)
 			{
-				if(storeItem.itemDefinition.rewardCondition.rewardConditionType == GameEngineItemDefinition.RewardConditionType.None)
+				if(storeItem.itemDefinition.rewardCondition.rewardConditionType == RewardConditionType.None)
 				{
 					buttonPurchaseVirtual.gameObject.SetActive(true);
 					labelPurchaseVirtualPrice.text = "" + storeItem.prices.purchasePrice.ToString("N0");
@@ -87,7 +87,7 @@ public class GameEngineShopItemPurchaseVirtual : GameEngineShopItem
 			}
 		}
 
-		if(storeItem.itemDefinition.rewardCondition.rewardConditionType == GameEngineItemDefinition.RewardConditionType.None)
+		if(storeItem.itemDefinition.rewardCondition.rewardConditionType == RewardConditionType.None)
 		{
 			imageProgressFrame.gameObject.SetActive(false);
 		}else{
