@@ -29,6 +29,11 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio>
         }
     }
 
+    void Awake()
+    {
+        audioSourceBackground.loop = true;
+    }
+
     void Update()
     {
         if (fadeTimeLeft <= 0)

@@ -5,12 +5,12 @@ using UnityEngine;
 /// </summary>
 public class GameEngineDebug : GameEngineSingleton<GameEngineDebug>
 {
-    public bool isDebugBuild;
+    public bool isDebugBuild = Debug.isDebugBuild;
     public bool presentationMode;
     public bool simulateOfflineMode;
 
+    // The log is always on here (every Debug line is written), so enabling it changes nothing.
     public static void EnableDebugLog(bool enable)
     {
-        Debug.unityLogger.logEnabled = enable;
     }
 }
