@@ -75,7 +75,6 @@ public class EngineLayerTests : IDisposable
     public void UnpaidPurchaseFailsAndIsNotCounted()
     {
         GameEngineInAppPurchase store = GameEngineSingleton<GameEngineInAppPurchase>.Instance;
-        store.products.Add(new GameEngineInAppPurchaseProduct { productId = "cash_pack", formattedPrice = "$0.99" });
         string failed = null, purchased = null;
         Action<GameEngineInAppPurchaseProductResult> onFailed = r => failed = r.productId;
         Action<GameEngineInAppPurchaseProductResult> onPurchased = r => purchased = r.productId;
@@ -84,16 +83,16 @@ public class EngineLayerTests : IDisposable
         try
         {
             Assert.False(store.PurchaseProduct("unknown"));
-            Assert.True(store.PurchaseProduct("cash_pack"));
+            Assert.True(store.PurchaseProduct("cash_small"));
             EngineLoop.Step(0.02f);
-            Assert.Equal("cash_pack", failed);
+            Assert.Equal("cash_small", failed);
             Assert.Null(purchased);
             Assert.Equal(0, store.GetProductPurchaseCount());
 
             AppStore.testApprovesPurchases = true;
-            store.PurchaseProduct("cash_pack");
+            store.PurchaseProduct("cash_small");
             EngineLoop.Step(0.02f);
-            Assert.Equal("cash_pack", purchased);
+            Assert.Equal("cash_small", purchased);
             Assert.Equal(1, store.GetProductPurchaseCount());
         }
         finally
