@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Sits on a ScrollRect: Reset stops its movement after the list is rebuilt, and the vertical
+/// Sits on a ScrollRect: Reset puts a rebuilt list back at its start (top left), and the vertical
 /// position is the ScrollRect's.
 /// </summary>
 public class GameEngineScrollView : MonoBehaviour
@@ -33,6 +33,6 @@ public class GameEngineScrollView : MonoBehaviour
 
 	public void Reset()
 	{
-		scrollRect.StopMovement();
+		scrollRect.normalizedPosition = new Vector2(0f, 1f);
 	}
 }

@@ -109,7 +109,6 @@ public class MenuHeader : MonoBehaviour
     {
         alphaTarget = alpha;
         canvasGroup.interactable = alpha > 0f;
-        canvasGroup.blocksRaycasts = alpha > 0f;
         if (seconds <= 0f)
         {
             canvasGroup.alpha = alpha;
