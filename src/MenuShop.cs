@@ -16,12 +16,12 @@ public class MenuShop : Menu
     // null for the items tab, else the currency shown: "CN" coins or "CA" cash.
     private string currency;
 
-    private MenuManagerMainScene menuManager;
+    private MenuManager menuManager;
 
     public override void Awake()
     {
         base.Awake();
-        menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
+        menuManager = GameObject.Find("MenuManager").GetComponent<MenuManager>();
     }
 
     public override void OnMenuOpen()

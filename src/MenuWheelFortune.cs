@@ -13,12 +13,12 @@ public class MenuWheelFortune : Menu
     // Set by WheelOfFortune when a spin starts.
     public bool lastSpinWasFreeSpin;
 
-    private MenuManagerMainScene menuManager;
+    private MenuManager menuManager;
 
     public override void Awake()
     {
         base.Awake();
-        menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
+        menuManager = GameObject.Find("MenuManager").GetComponent<MenuManager>();
     }
 
     public override void OnMenuOpen()
