@@ -604,7 +604,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
         return false;
     }
 
-    public virtual void GrantItem(GameEngineItemDefinition item, Action<GameEnginePlayerAccountGrantItemResult> _result, Action<GameEnginePlayerAccountErrorExecuteCloudScript> _error)
+    public virtual void GrantItem(GameEngineItemDefinition item, Action<GameEnginePlayerAccountGrantItemResult> _result = null, Action<GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
     {
         if (GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn() == false)
         {
@@ -680,7 +680,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             GameEnginePlayerAccountErrorPurchase error = new GameEnginePlayerAccountErrorPurchase();
 
             if (_error != null)
-                _error(FormatError(error, "Item is not purchasable"));
+                _error((GameEnginePlayerAccountErrorPurchase)FormatError(error, "Item is not purchasable"));
         }
     }
 
@@ -699,7 +699,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             GameEnginePlayerAccountErrorPurchase error = new GameEnginePlayerAccountErrorPurchase();
 
             if (_error != null)
-                _error(FormatError(error, "Item is not purchasable"));
+                _error((GameEnginePlayerAccountErrorPurchase)FormatError(error, "Item is not purchasable"));
         }
     }
 
@@ -728,7 +728,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
                 instance.insufficientFunds = true;
 
             if (_error != null)
-                _error(FormatError(instance, error));
+                _error((GameEnginePlayerAccountErrorPurchase)FormatError(instance, error));
         });
     }
 
@@ -752,7 +752,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             GameEnginePlayerAccountErrorPurchase error = new GameEnginePlayerAccountErrorPurchase();
 
             if (_error != null)
-                _error(FormatError(error, "Item is not purchasable"));
+                _error((GameEnginePlayerAccountErrorPurchase)FormatError(error, "Item is not purchasable"));
         }
     }
 
@@ -797,7 +797,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
                 GameEnginePlayerAccountErrorPurchase instance = new GameEnginePlayerAccountErrorPurchase();
 
                 if (purchase.error != null)
-                    purchase.error(FormatError(instance, error));
+                    purchase.error((GameEnginePlayerAccountErrorPurchase)FormatError(instance, error));
             });
         }
     }
@@ -812,7 +812,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             GameEnginePlayerAccountErrorPurchase error = new GameEnginePlayerAccountErrorPurchase();
 
             if (purchase.error != null)
-                purchase.error(FormatError(error, "Failed to purchase item from store"));
+                purchase.error((GameEnginePlayerAccountErrorPurchase)FormatError(error, "Failed to purchase item from store"));
         }
     }
 
