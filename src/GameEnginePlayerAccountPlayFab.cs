@@ -436,6 +436,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 
         PlayFabClientAPI.ConsumeItem(request, delegate(ConsumeItemResult result)
         {
+            instance.usageLeft = result.RemainingUses;
             instance.itemDefinition.ConsumeInstance(instance);
 
             if (_result != null)
