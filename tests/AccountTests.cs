@@ -1,0 +1,262 @@
+using System;
+using System.IO;
+using PlayFab;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class AccountTests : IDisposable
+{
+	readonly string dataPath;
+
+	public AccountTests()
+	{
+		dataPath = Path.Combine(Path.GetTempPath(), "account-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		EngineLoop.Reset();
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+	}
+
+	static PlayerAccount Account { get { return PlayerAccount.Instance; } }
+
+	static void StepUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 600 && !done(); i++)
+			EngineLoop.Step(1f / 60f);
+		Assert.True(done(), "timed out");
+	}
+
+	static void Steps(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+			EngineLoop.Step(1f / 60f);
+	}
+
+	static GameEnginePlayerAccountLoginResult GuestLogin()
+	{
+		GameEnginePlayerAccountLoginResult result = null;
+		Action<GameEnginePlayerAccountLoginResult> handler = r => result = r;
+		GameEnginePlayerAccount<PlayerAccount>.onPlayerLoginWithResult += handler;
+		try
+		{
+			Account.Login();
+			StepUntil(() => result != null);
+		}
+		finally
+		{
+			GameEnginePlayerAccount<PlayerAccount>.onPlayerLoginWithResult -= handler;
+		}
+		// The catalog and stores follow the login.
+		StepUntil(() => Account.GetStore("Items") != null && Account.GetStore("Items").storeItems.Count > 0);
+		return result;
+	}
+
+	static GameEngineStoreItem StoreItem(string store, string itemId)
+	{
+		GameEngineStoreItem item = Account.GetStore(store).GetStoreItem(itemId);
+		Assert.NotNull(item);
+		return item;
+	}
+
+	[Fact]
+	public void GuestLoginEndsInLoginResultWithTheTitlesCoins()
+	{
+		GameEnginePlayerAccountLoginResult result = GuestLogin();
+
+		Assert.Null(result.error);
+		Assert.True(result.newPlayerAccount);
+		Assert.True(Account.IsUserLoggedIn());
+		Assert.True(Account.IsGuest());
+		Assert.Equal(500, Account.userProfile.coins);
+		Assert.False(string.IsNullOrEmpty(Account.userProfile.userPlayerAccountID));
+		Assert.NotEmpty(Account.titleData.Stores);
+		Assert.NotNull(Items.Instance.GetItemDefinitionByID("trick_05").catalogPrices);
+		Assert.Equal(500, Items.Instance.GetItemDefinitionByID("trick_05").catalogPrices.purchasePrice);
+	}
+
+	[Fact]
+	public void AFailedLoginReportsItsError()
+	{
+		GameEnginePlayerAccountError error = null;
+		GameEnginePlayerAccountLoginResult result = null;
+		Action<GameEnginePlayerAccountLoginResult> handler = r => result = r;
+		GameEnginePlayerAccount<PlayerAccount>.onPlayerLoginWithResult += handler;
+		try
+		{
+			Account.LoginWithZendatorID("nobody", "secret1", r => Assert.Fail("logged in"), e => error = e);
+			StepUntil(() => error != null && result != null);
+		}
+		finally
+		{
+			GameEnginePlayerAccount<PlayerAccount>.onPlayerLoginWithResult -= handler;
+		}
+
+		Assert.Equal(PlayFabErrorCode.AccountNotFound, error.playFabError.Error);
+		Assert.False(string.IsNullOrEmpty(error.errorMessage));
+		Assert.NotNull(result.error);
+		Assert.False(Account.IsUserLoggedIn());
+	}
+
+	[Fact]
+	public void RegisteredAccountIsFoundByUsernameOnAFreshStart()
+	{
+		GuestLogin();
+		string playerID = Account.userProfile.userPlayerAccountID;
+		bool registered = false;
+		Account.AddZendatorID("skater1", "secret1", "skater1@example.com", r => registered = true, e => Assert.Fail(e.errorMessage));
+		StepUntil(() => registered);
+		Assert.False(Account.IsGuest());
+
+		EngineLoop.Reset();
+
+		GameEnginePlayerAccountLoginResult result = null;
+		Account.LoginWithZendatorID("skater1", "secret1", r => result = r, e => Assert.Fail(e.errorMessage));
+		StepUntil(() => result != null && Account.userProfile.userAccountInfo != null);
+
+		Assert.Equal(playerID, Account.userProfile.userPlayerAccountID);
+		Assert.False(result.newPlayerAccount);
+		Assert.False(Account.IsGuest());
+	}
+
+	[Fact]
+	public void PasswordRecoveryForAnUnknownMailFails()
+	{
+		GameEnginePlayerAccountError error = null;
+		Account.SendRecoveryMail("nobody@example.com", r => Assert.Fail("mail sent"), e => error = e);
+		StepUntil(() => error != null);
+
+		Assert.Equal(PlayFabErrorCode.AccountNotFound, error.playFabError.Error);
+	}
+
+	[Fact]
+	public void BuyingWithCoinsTakesThePriceAndAddsTheItem()
+	{
+		GuestLogin();
+		GameEngineStoreItem trick = StoreItem("Items", "trick_05");
+		Assert.False(trick.itemDefinition.unlocked);
+		Assert.True(trick.prices.purchaseWithVirtualCurrency);
+
+		GameEnginePurchaseItemResult result = null;
+		Account.PurchaseItem(trick, r => result = r, e => Assert.Fail(e.errorMessage));
+		StepUntil(() => result != null);
+
+		Assert.Equal(500 - trick.prices.purchasePrice, Account.userProfile.coins);
+		Assert.True(trick.itemDefinition.unlocked);
+		Assert.Contains(Account.userProfile.userInventory, i => i.ItemId == "trick_05");
+	}
+
+	[Fact]
+	public void BuyingWithoutEnoughCoinsReportsInsufficientFundsAndChangesNothing()
+	{
+		GuestLogin();
+		GameEngineStoreItem board = StoreItem("Items", "skateboard_street");
+		Assert.True(board.prices.purchasePrice > Account.userProfile.coins);
+
+		GameEnginePlayerAccountErrorPurchase error = null;
+		Account.PurchaseItem(board, r => Assert.Fail("bought"), e => error = e);
+		StepUntil(() => error != null);
+		Account.UpdateUserInventory();
+		Steps(10);
+
+		Assert.True(error.insufficientFunds);
+		Assert.Equal(500, Account.userProfile.coins);
+		Assert.False(board.itemDefinition.unlocked);
+	}
+
+	[Fact]
+	public void ARealMoneyPurchaseFailsUnpaid()
+	{
+		GuestLogin();
+		GameEngineStoreItem coins = StoreItem("Coins", "coins_small");
+		Assert.True(coins.prices.purchaseWithRealCurrency);
+		Assert.False(coins.prices.purchaseWithVirtualCurrency);
+
+		GameEnginePlayerAccountErrorPurchase error = null;
+		Account.PurchaseItem(coins, r => Assert.Fail("paid"), e => error = e);
+		StepUntil(() => error != null);
+		Steps(10);
+
+		Assert.False(error.insufficientFunds);
+		Assert.Empty(Account.activePurchases);
+		Assert.Equal(500, Account.userProfile.coins);
+	}
+
+	[Fact]
+	public void GrantAndConsumeItems()
+	{
+		GuestLogin();
+		GameEngineItemDefinition reward = Items.Instance.GetItemDefinitionByID("reward_tutorial");
+		bool granted = false;
+		Account.GrantItem(reward, r => granted = true, e => Assert.Fail(e.errorMessage));
+		StepUntil(() => granted);
+		Assert.True(reward.unlocked);
+		Assert.Equal(600, Account.userProfile.coins);
+
+		GameEngineItemDefinition extraTime = Items.Instance.GetItemDefinitionByID("extra_time");
+		bool bought = false;
+		Account.PurchaseItem(StoreItem("Items", "extra_time"), r => bought = true, e => Assert.Fail(e.errorMessage));
+		StepUntil(() => bought);
+		Assert.Equal(1, extraTime.RemainingUses());
+
+		bool consumed = false;
+		Account.ConsumeItem(extraTime.instances[0], () => consumed = true, e => Assert.Fail(e.errorMessage));
+		StepUntil(() => consumed);
+		Assert.Equal(0, extraTime.RemainingUses());
+
+		Account.UpdateUserInventory();
+		Steps(10);
+		Assert.Equal(0, extraTime.RemainingUses());
+	}
+
+	[Fact]
+	public void RewardUnlocksAtValueRequired()
+	{
+		GuestLogin();
+		GameEngineItemDefinition reward = Items.Instance.GetItemDefinitionByID("reward_games_played");
+		Assert.Equal(3, reward.rewardCondition.valueRequired);
+
+		Items.Instance.AccountForReward(RewardConditionType.GamesPlayed);
+		Items.Instance.AccountForReward(RewardConditionType.GamesPlayed);
+		Steps(10);
+		Assert.False(reward.rewardUnlockedInThisSession);
+		Assert.Equal(200f / 3f, Items.Instance.GetUnlockProgressForItem(reward), 3);
+
+		Items.Instance.AccountForReward(RewardConditionType.GamesPlayed);
+		Assert.True(reward.rewardUnlockedInThisSession);
+		Assert.True(Items.Instance.isNewRewardAvailable);
+		StepUntil(() => reward.unlocked);
+		Assert.Equal(100f, Items.Instance.GetUnlockProgressForItem(reward));
+	}
+
+	[Fact]
+	public void ReLoginIsRequiredAfterTheSessionOrOnAnInvalidSession()
+	{
+		Assert.Equal(3600, Account.loginSessionDurationInSeconds);
+
+		// A call without a session marks the session invalid.
+		bool failed = false;
+		GameEnginePlayerAccountPlayFab.Instance.UpdateUserInvectory(null, e => failed = true);
+		StepUntil(() => failed);
+		Assert.True(Account.invalidSession);
+		Assert.True(Account.IsReLoginRequired());
+
+		GuestLogin();
+		Assert.False(Account.invalidSession);
+		Assert.False(Account.IsReLoginRequired());
+
+		Account.loginTime = DateTime.Now.AddSeconds(-3590);
+		Assert.False(Account.IsReLoginRequired());
+		Account.loginTime = DateTime.Now.AddSeconds(-3601);
+		Assert.True(Account.IsReLoginRequired());
+
+		Account.loginTime = DateTime.Now;
+		Account.invalidGameVersion = true;
+		Assert.True(Account.IsReLoginRequired());
+	}
+}
