@@ -435,7 +435,7 @@ public class GameSynchronizer : Photon.PunBehaviour,INetworkManagerListener,IGam
     [PunRPC]
     public void OnMultiplier( int index, PhotonMessageInfo info )
     {
-        Global.global.game.ActivateMultiplier( index );
+        Global.global.game.ActivateMultiplier( index, true );
     }
         
     /// <summary>
