@@ -57,9 +57,14 @@ public class NetworkManager : GameEngineNetworkManager<NetworkManager>
         return true;
     }
 
+    // The same rule as GameSynchronizer.GetPlayerState, for callers holding the network manager
     public PlayerState GetPlayerState(PhotonView photonView)
     {
-        return Global.global.gameSynchronizer.GetPlayerState(photonView);
+        if (photonView == null || !IsMultiPlayer(false))
+        {
+            return PlayerState.SinglePlayer;
+        }
+        return photonView.isMine ? PlayerState.MultiplayerMine : PlayerState.MultiplayerRemote;
     }
 
     public string GetNewRevengeRoomName()
