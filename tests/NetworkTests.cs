@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class NetworkTests : IDisposable
+{
+	readonly string dataPath;
+
+	public NetworkTests()
+	{
+		dataPath = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		// A relay of this test's own (started in this process), so no other game meets it
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + port);
+		EngineLoop.Reset();
+	}
+
+	public void Dispose()
+	{
+		NetworkManager.Instance.Disconnect();
+		EngineLoop.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
+	}
+
+	static void StepUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 3000 && !done(); i++)
+		{
+			EngineLoop.Step(1f / 60f);
+			Thread.Sleep(2);
+		}
+		Assert.True(done(), "timed out");
+	}
+
+	public class Probe : NetworkManagerInterfaceMonoBehaviour
+	{
+		public bool connected, connectedMaster;
+		public string lobby;
+		public int randomJoinFailures;
+
+		public override void OnNetworkConnected() { connected = true; }
+		public override void OnNetworkConnectedMaster() { connectedMaster = true; }
+		public override void OnNetworkLobbyJoined(string name) { lobby = name; }
+		public override void OnNetworkRoomJoinRandomFailed(int errorCode) { randomJoinFailures++; }
+	}
+
+	static void LogInAndConnect(Probe probe)
+	{
+		NetworkManager.Instance.AddListener(probe);
+		PlayerAccount.Instance.Login();
+		// The login itself connects Photon and the chat (NetworkManager.PlayerAccountChanged)
+		StepUntil(() => probe.connectedMaster);
+	}
+
+	[Fact]
+	public void ListenerHearsTheConnectOnLoginAndTheLobbyJoined()
+	{
+		Probe probe = new GameObject("Probe").AddComponent<Probe>();
+		LogInAndConnect(probe);
+		Assert.True(probe.connected);
+		Assert.True(NetworkManager.Instance.IsConnectedAndReady());
+
+		NetworkManager.Instance.JoinLobby("event_1vs1", LobbyType.SqlLobby);
+		StepUntil(() => probe.lobby != null);
+		Assert.Equal("event_1vs1", probe.lobby);
+	}
+
+	[Fact]
+	public void MenuMatchWidensTheRankWindowOnEachMissThenOpensARoomWithItsRank()
+	{
+		Probe probe = new GameObject("Probe").AddComponent<Probe>();
+		LogInAndConnect(probe);
+		EventDefinition eventDefinition = ScriptableObject.CreateInstance<EventDefinition>();
+		eventDefinition.eventID = "event_1vs1";
+		PlayerProfile.Instance.selectedEventDefinition = eventDefinition;
+
+		// The menu's own failure handler drives the search (an inactive object: no menu Awake)
+		GameObject menuObject = new GameObject("MenuMatch");
+		menuObject.SetActive(false);
+		MenuMatch menuMatch = menuObject.AddComponent<MenuMatch>();
+		NetworkManager.Instance.AddListener(menuMatch);
+
+		NetworkManager.Instance.Match(0);
+		StepUntil(() => PhotonNetwork.room != null);
+
+		// Windows 0, then per round the closest (5) and a wider one (5, 10, 15...), until the
+		// window covers the whole rank scale on both sides
+		int rank = PlayerAccount.Instance.userProfile.rank;
+		int maxRank = PlayerProfile.Instance.rankDefinition.maxRank;
+		int lastWindow = 5;
+		while (rank - lastWindow > 0 || rank + lastWindow <= maxRank) lastWindow += 5;
+		Assert.Equal(lastWindow, menuMatch.rankRange);
+		Assert.Equal(2 * lastWindow / 5, probe.randomJoinFailures);
+		Assert.Equal(rank, PhotonNetwork.room.CustomProperties["C0"]);
+		Assert.Equal(2, PhotonNetwork.room.MaxPlayers);
+		Assert.NotNull(NetworkManager.Instance.localPlayer);
+		Assert.Equal(PlayerAccount.Instance.userProfile.userPlayerAccountID, NetworkManager.Instance.localPlayer.playFabId);
+		Assert.False(NetworkManager.Instance.IsMultiPlayer());
+	}
+
+	[Fact]
+	public void MultiplayerResultGiveUpsDecideElseTheScores()
+	{
+		NetworkPlayer local = new NetworkPlayer { name = "Me", rank = 4, location = "SE" };
+		NetworkPlayer opponent = new NetworkPlayer { name = "Other", rank = 9, location = "FI" };
+
+		MultiplayerResult won = new MultiplayerResult(MultiplayerResult.Reason.MatchEnd, local, opponent, 1200, 800);
+		Assert.True(won.win);
+		Assert.False(won.draw);
+		Assert.Equal(1200, won.score.Value);
+		Assert.Equal(800, won.opponentScore);
+		Assert.Equal("Me", won.name);
+		Assert.Equal("Other", won.oppponenName);
+		Assert.Equal(9, won.opponentRank);
+		Assert.Equal("FI", won.opponentCountry);
+
+		MultiplayerResult lost = new MultiplayerResult(MultiplayerResult.Reason.MatchEnd, local, opponent, 100, 300);
+		Assert.False(lost.win);
+		Assert.False(lost.draw);
+
+		// The refund of a fee is a MatchEnd at 0:0
+		MultiplayerResult refund = new MultiplayerResult(MultiplayerResult.Reason.MatchEnd, local, opponent, 0, 0, false);
+		Assert.True(refund.draw);
+		Assert.False(refund.win);
+
+		MultiplayerResult opponentGaveUp = new MultiplayerResult(MultiplayerResult.Reason.GiveUpOpponent, local, opponent, 0, 500);
+		Assert.True(opponentGaveUp.win);
+		Assert.False(opponentGaveUp.draw);
+
+		MultiplayerResult gaveUp = new MultiplayerResult(MultiplayerResult.Reason.GiveUpLocal, local, null, 900, 0, true);
+		Assert.False(gaveUp.win);
+		Assert.False(gaveUp.draw);
+		Assert.True(gaveUp.xpLoss);
+		Assert.Null(gaveUp.oppponenName);
+
+		MultiplayerResult simulatedDraw = new MultiplayerResult(MultiplayerResult.Reason.Simulate, local, opponent, 6000, 6000);
+		Assert.True(simulatedDraw.draw);
+	}
+}
