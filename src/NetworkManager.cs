@@ -118,7 +118,7 @@ public class NetworkManager : GameEngineNetworkManager<NetworkManager>
         properties["PlayFabId"] = profile.userPlayerAccountID;
         properties["Rank"] = profile.rank;
         properties["Location"] = profile.userCountryCode;
-        if (profile.userProfilePicture != null)
+        if (profile.userProfilePicture != null && profile.userProfilePicture.texture != null)
         {
             properties["Picture"] = GameEngineMisc.TextureToString(profile.userProfilePicture.texture, TextureFormat.RGB24, true, 30000);
         }
