@@ -173,6 +173,7 @@ public class NetworkTests : IDisposable
 		GameSynchronizer synchronizer = level.AddComponent<GameSynchronizer>();
 		game.messages = messages;
 		game.gameSynchronizer = synchronizer;
+		synchronizer.networkManager = NetworkManager.Instance;
 		game.audioClipScoreEffect1 = new AudioClip();
 		FieldInfo multipliers = typeof(Game).GetField("multipliers", BindingFlags.NonPublic | BindingFlags.Instance);
 		((List<Multiplier>)multipliers.GetValue(game)).Add(pickup);
