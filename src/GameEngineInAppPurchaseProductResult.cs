@@ -6,4 +6,5 @@ public class GameEngineInAppPurchaseProductResult
 {
     public string productId;
     public string receipt;
+    public string signature;
 }

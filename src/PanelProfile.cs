@@ -55,7 +55,7 @@ public class PanelProfile : global::UnityEngine.MonoBehaviour
 		labelLeague.text = "League: " + rankInfo.league.name;
 		// The 4 units subtracted keep the fill inside the frame's border. For example, a 204-wide
 		// frame at 50% gives a 100-wide fill.
-		xpBarFill.SetSizeWithCurrentAnchors(global::UnityEngine.RectTransform.Axis.Horizontal, (xpBarFrame.rect.width - 4f) * rankInfo.xpRequiredForNextRankPercent);
+		xpBarFill.SetSizeWithCurrentAnchors(global::UnityEngine.RectTransform.Axis.Horizontal, (float)((xpBarFrame.rect.width - 4f) * rankInfo.xpRequiredForNextRankPercent));
 		labelXP.text = string.Concat(string.Empty, rankInfo.xpRelativeToRank, " / ", rankInfo.xpRequiredForNextRank);
 		// Only the local user's coins are shown, and only the local user sees the share hint.
 		if (profile.isLocalUser)

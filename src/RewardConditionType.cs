@@ -6,5 +6,6 @@ public enum RewardConditionType
 {
     None,
     TutorialStarted,
-    GamesPlayed
+    GamesPlayed,
+    OpenedRewardsMenu
 }

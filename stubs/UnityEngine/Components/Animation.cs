@@ -14,6 +14,7 @@ namespace UnityEngine {
 		public int GetInteger(string name) { int v; Ints.TryGetValue(name, out v); return v; }
 		public void SetTrigger(string name) { Triggers.Add(name); }
 		public void ResetTrigger(string name) { Triggers.Remove(name); }
+		public bool GetBool(string name) { return Triggers.Contains(name); }
 	}
 
 	public class ParticleSystem : Component {
