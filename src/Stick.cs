@@ -560,9 +560,8 @@ public class Stick : MonoBehaviour {
 		}
 		float dt = Game.deltaTime;
 
-		// A taunt is the animation Game sets on the animator with the "Taunt" trigger.
-		if (animator != null && animator.GetInteger ("TauntAnimation") != 0) {
-			animator.SetInteger ("TauntAnimation", 0);
+		// A taunt is the "Taunt" trigger Game sets on the animator.
+		if (animator != null && animator.GetBool ("Taunt")) {
 			animator.ResetTrigger ("Taunt");
 			tauntTimer = 3f;
 		}
