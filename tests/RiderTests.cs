@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -19,9 +20,10 @@ public class RiderTestCleanup : MonoBehaviour {
 	}
 }
 
-// The rider in a level built as the scene would hold it: Global, Recorder, Game with its HUD,
-// joypad, camera and messages, a start position and a spawn point; the run is started and the
-// rider is driven by the right stick, the ollie button and the contacts a test sets.
+// The rider in a level built as a scene would hold it (Global, Recorder, Game with its HUD,
+// joypad and camera, the synchronizer, a start position, a spawn point; the wiring gives the
+// rest), in a free ride. Without level geometry the board is in the air unless a test sets its
+// floor contact; the rider is driven by the right stick and the ollie button.
 public class RiderTests : IDisposable {
 	const float frame = 1f / 60f;
 	readonly string dataPath;
@@ -113,5 +115,128 @@ public class RiderTests : IDisposable {
 		Step(0.05f);
 		Assert.Same(Profile.trickUp, Rider.trickDef);
 		Assert.NotEqual(0, Rider.trick);
+	}
+
+	[Fact]
+	public void TwoStepsPickTheComboAndALockedTrickFallsToItsNearerNeighbour() {
+		StartRun();
+		// UpRight is locked: the stick a little nearer Right than Up takes Right's trick.
+		Assert.False(Profile.trickUpRight.unlocked);
+		joypad.joyR = new Vector2(0.8f, 0.6f);
+		Step(0.05f);
+		Assert.Same(Profile.trickRight, Rider.trickDef);
+		joypad.joyR = Vector2.zero;
+		Step(0.05f);
+		Assert.Equal(0, Rider.trick);
+
+		// Up, then UpLeft: the combo trick once it is owned.
+		GameEngineItemDefinition.ItemType type = Profile.trickUpThenUpLeft.itemType;
+		Profile.trickUpThenUpLeft.itemType = GameEngineItemDefinition.ItemType.AlwaysUnlocked;
+		try {
+			joypad.joyR = new Vector2(0, 1);
+			Step(0.03f);
+			Assert.Same(Profile.trickUp, Rider.trickDef);
+			joypad.joyR = new Vector2(-0.7071f, 0.7071f);
+			Step(0.05f);
+			Assert.Same(Profile.trickUpThenUpLeft, Rider.trickDef);
+		}
+		finally {
+			Profile.trickUpThenUpLeft.itemType = type;
+		}
+	}
+
+	// In a new run, presses the ollie button for the given time on the ground from rest; the
+	// board's rise after the release.
+	float Ollie(float pressTime, out int ollieWhilePressed) {
+		EngineLoop.Reset();
+		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
+		StartRun();
+		Board.floorCollide = 1;
+		Step(0.1f);
+		ReInput.SetButton("Ollie", true);
+		Step(pressTime);
+		ollieWhilePressed = Rider.ollie;
+		Board.rigid.velocity = Vector3.zero;
+		ReInput.SetButton("Ollie", false);
+		Step(0.04f);
+		Assert.Equal(2, Rider.ollie);
+		return Board.rigid.velocity.y;
+	}
+
+	[Fact]
+	public void TheOllieButtonJumpsLowOnAShortPressAndFullOnALongOne() {
+		int crouched;
+		float low = Ollie(0.1f, out crouched);
+		Assert.Equal(1, crouched);
+		Assert.True(joypad.buttonPressTime < 0.2f);
+		float full = Ollie(0.5f, out crouched);
+		Assert.Equal(1, crouched);
+		Assert.True(joypad.buttonPressTime > 0.2f);
+		Assert.True(low > 0);
+		Assert.True(full > low);
+	}
+
+	[Fact]
+	public void ALandedComboScoresItsPointsTimesTheComboWithTheVariationBonus() {
+		StartRun();
+		joypad.joyR = new Vector2(0, 1);
+		Step(0.6f);
+		joypad.joyR = Vector2.zero;
+		Step(0.05f);
+		joypad.joyR = new Vector2(-1, 0);
+		Step(0.6f);
+		joypad.joyR = Vector2.zero;
+		Step(0.05f);
+		int points = ((Message)typeof(Game).GetField("currentMessage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).points;
+		Assert.True(points > 0);
+		Assert.Equal(0, game.score.Value);
+
+		Board.rigid.velocity = Vector3.zero;
+		Board.floorCollide = 1;
+		Step(0.05f);
+		// Two tricks: combo 2, and two different tricks: a bonus of a fifth.
+		Assert.True(Rider.isSkating);
+		Assert.Equal(points * 2 + (int)(points * 2 * 0.2f), game.score.Value);
+	}
+
+	[Fact]
+	public void LandingWithTheTrickStillHeldFaintsAndTheRiderIsPutBackOnHisBoard() {
+		StartRun();
+		joypad.joyR = new Vector2(0, 1);
+		Step(0.4f);
+		Board.rigid.velocity = Vector3.zero;
+		Board.floorCollide = 1;
+		Step(0.05f);
+		Assert.NotEqual(0, Rider.faint);
+		Assert.False(Rider.isSkating);
+		Assert.Equal(0, game.score.Value);
+
+		joypad.joyR = Vector2.zero;
+		Step(2.7f);
+		Assert.Equal(0, Rider.faint);
+		Assert.True(Rider.isSkating);
+		Assert.Equal(0, Rider.trick);
+	}
+
+	[Fact]
+	public void TheChosenCharacterIsStoredAndTheNextRunsRiderTakesIt() {
+		StartRun();
+		CharacterDefinition second = Profile.characterDefinitions[1];
+		GameEngineItemDefinition.ItemType type = second.itemType;
+		second.itemType = GameEngineItemDefinition.ItemType.AlwaysUnlocked;
+		try {
+			game.localPlayerSkater.SwitchToNextAnimatedCharacter();
+			Assert.Equal(1, Rider.skaterIndex);
+			Assert.Same(second, Rider.GetCharacterDefinition(-1));
+			Step(0.05f);
+		}
+		finally {
+			second.itemType = type;
+		}
+
+		EngineLoop.Reset();
+		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
+		StartRun();
+		Assert.Equal(1, Rider.skaterIndex);
 	}
 }
