@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The prize wheel: a free or premium spin when the account has one; otherwise the wheel offers a
-/// premium spin, unlocked by watching a video when the spin configuration allows it.
+/// premium spin, bought from the "Wheel" store, and a free spin for a video when the free wheel
+/// offers one.
 /// </summary>
 public class MenuWheelFortune : Menu
 {
@@ -13,12 +14,12 @@ public class MenuWheelFortune : Menu
     // Set by WheelOfFortune when a spin starts.
     public bool lastSpinWasFreeSpin;
 
-    private MenuManager menuManager;
+    private MenuManagerMainScene menuManager;
 
     public override void Awake()
     {
         base.Awake();
-        menuManager = GameObject.Find("MenuManager").GetComponent<MenuManager>();
+        menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
     }
 
     public override void OnMenuOpen()
@@ -45,18 +46,63 @@ public class MenuWheelFortune : Menu
         {
             wheelOfFortune.Configure(spin);
         }
+        GameEngineStoreItem premiumSpin = PremiumSpinItem();
+        if (premiumSpin != null)
+        {
+            wheelOfFortune.labelPrice.text = premiumSpin.prices.purchasePrice.ToString("N0");
+        }
+    }
+
+    private GameEngineStoreItem PremiumSpinItem()
+    {
+        GameEngineStore store = GameEngineSingleton<PlayerAccount>.Instance.GetStore("Wheel");
+        return store != null && store.storeItems.Count > 0 ? store.storeItems[0] : null;
     }
 
     public void PurchasePremiumSpin()
     {
-        if (wheelOfFortune.spinConfiguration == null || !wheelOfFortune.spinConfiguration.VideoSpinAvailable)
+        GameEngineStoreItem premiumSpin = PremiumSpinItem();
+        if (premiumSpin == null)
         {
             return;
         }
         ShowSpinner();
+        GameEngineSingleton<PlayerAccount>.Instance.PurchaseItem(premiumSpin, (GameEnginePurchaseItemResult result) =>
+        {
+            GameEngineSingleton<PlayerAccount>.Instance.SpinUpdateConfigurations(() =>
+            {
+                HideSpinner();
+                UpdateAvailableSpin();
+            }, (GameEnginePlayerAccountErrorExecuteCloudScript error) =>
+            {
+                HideSpinner();
+            });
+        }, (GameEnginePlayerAccountErrorPurchase error) =>
+        {
+            HideSpinner();
+            if (error.insufficientFunds && IsOpen)
+            {
+                menuManager.ShowMenu(menuManager.menuItems);
+                menuManager.menuItems.ShowCurrency(premiumSpin.prices.purchaseCurrencyID, "Insufficient cash");
+            }
+        });
+    }
+
+    /// <summary>
+    /// A free spin for a watched video, when the free wheel offers one.
+    /// </summary>
+    public void OnVideoSpinClicked()
+    {
+        PlayerAccount account = GameEngineSingleton<PlayerAccount>.Instance;
+        if (!account.spinConfigurations.Free.VideoSpinAvailable || !wheelOfFortune.buttonSpin.interactable)
+        {
+            return;
+        }
+        GameEngineSingleton<GameEngineAudio>.Instance.Click();
+        ShowSpinner();
         bool shown = GameEngineSingleton<GameEngineAds>.Instance.ShowRewardedVideo(() =>
         {
-            GameEngineSingleton<PlayerAccount>.Instance.SpinWatchedVideo(() =>
+            account.SpinWatchedVideo(() =>
             {
                 HideSpinner();
                 UpdateAvailableSpin();
