@@ -405,7 +405,6 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
     {
         ValidateGooglePlayPurchaseRequest request = new ValidateGooglePlayPurchaseRequest();
         request.ReceiptJson = product.receipt;
-        request.Signature = product.signature;
 
         PlayFabClientAPI.ValidateGooglePlayPurchase(request, delegate(ValidateGooglePlayPurchaseResult result)
         {
