@@ -4,7 +4,6 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-[Collection("Engine")]
 public class AccountTests : IDisposable
 {
 	readonly string dataPath;
