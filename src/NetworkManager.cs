@@ -20,12 +20,14 @@ public class NetworkManager : GameEngineNetworkManager<NetworkManager>
     public override void Awake()
     {
         base.Awake();
-        GameEnginePlayerAccount<PlayerAccount>.onPlayerLogin += PlayerAccountChanged;
+        // Once, whatever instance wakes: the login is handed to the live network manager
+        GameEnginePlayerAccount<PlayerAccount>.onPlayerLogin -= OnPlayerLogin;
+        GameEnginePlayerAccount<PlayerAccount>.onPlayerLogin += OnPlayerLogin;
     }
 
-    public void OnDestroy()
+    private static void OnPlayerLogin()
     {
-        GameEnginePlayerAccount<PlayerAccount>.onPlayerLogin -= PlayerAccountChanged;
+        Instance.PlayerAccountChanged();
     }
 
     // Called on every login: connects Photon (MenuMain waits for the master) and the chat as the account's ID

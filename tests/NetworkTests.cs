@@ -11,28 +11,40 @@ using Xunit;
 
 public class NetworkTests : IDisposable
 {
+	// A relay of the tests' own (started in this process on first use), so no running game meets them
+	static readonly int relayPort = FreePort();
 	readonly string dataPath;
+	Probe probe;
 
 	public NetworkTests()
 	{
 		dataPath = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		// A relay of this test's own (started in this process), so no other game meets it
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + port);
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + relayPort);
 		EngineLoop.Reset();
 	}
 
 	public void Dispose()
 	{
-		NetworkManager.Instance.Disconnect();
+		// Photon's client is static: it ends disconnected, not halfway, for the next test
+		if (probe != null && NetworkManager.Instance.IsConnected())
+		{
+			NetworkManager.Instance.Disconnect();
+			StepUntil(() => probe.disconnected);
+		}
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
+	}
+
+	static int FreePort()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
 	}
 
 	static void StepUntil(Func<bool> done)
@@ -47,18 +59,20 @@ public class NetworkTests : IDisposable
 
 	public class Probe : NetworkManagerInterfaceMonoBehaviour
 	{
-		public bool connected, connectedMaster;
-		public string lobby;
-		public int randomJoinFailures;
+		[NonSerialized] public bool connected, connectedMaster, disconnected;
+		[NonSerialized] public string lobby;
+		[NonSerialized] public int randomJoinFailures;
 
 		public override void OnNetworkConnected() { connected = true; }
 		public override void OnNetworkConnectedMaster() { connectedMaster = true; }
+		public override void OnNetworkDisconnected() { disconnected = true; }
 		public override void OnNetworkLobbyJoined(string name) { lobby = name; }
 		public override void OnNetworkRoomJoinRandomFailed(int errorCode) { randomJoinFailures++; }
 	}
 
-	static void LogInAndConnect(Probe probe)
+	void LogInAndConnect()
 	{
+		probe = new GameObject("Probe").AddComponent<Probe>();
 		NetworkManager.Instance.AddListener(probe);
 		PlayerAccount.Instance.Login();
 		// The login itself connects Photon and the chat (NetworkManager.PlayerAccountChanged)
@@ -68,8 +82,7 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void ListenerHearsTheConnectOnLoginAndTheLobbyJoined()
 	{
-		Probe probe = new GameObject("Probe").AddComponent<Probe>();
-		LogInAndConnect(probe);
+		LogInAndConnect();
 		Assert.True(probe.connected);
 		Assert.True(NetworkManager.Instance.IsConnectedAndReady());
 
@@ -81,8 +94,7 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void MenuMatchWidensTheRankWindowOnEachMissThenOpensARoomWithItsRank()
 	{
-		Probe probe = new GameObject("Probe").AddComponent<Probe>();
-		LogInAndConnect(probe);
+		LogInAndConnect();
 		EventDefinition eventDefinition = ScriptableObject.CreateInstance<EventDefinition>();
 		eventDefinition.eventID = "event_1vs1";
 		PlayerProfile.Instance.selectedEventDefinition = eventDefinition;
