@@ -38,8 +38,22 @@ public class RiderTests : IDisposable {
 	}
 
 	public void Dispose() {
-		EngineLoop.Reset();
+		EndLevel();
+		// The level woke the network manager, which from then on connects Photon on every login
+		// (a static handler); the tests that log in later bring their own relay.
+		typeof(GameEnginePlayerAccount<PlayerAccount>).GetEvent("onPlayerLogin").RemoveEventHandler(null,
+			Delegate.CreateDelegate(typeof(Action), typeof(NetworkManager).GetMethod("OnPlayerLogin", BindingFlags.NonPublic | BindingFlags.Static)));
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+
+	// Leaves the level as the pause menu does: the game's static handlers go with it.
+	void EndLevel() {
+		if (game != null) {
+			game.RemoveDelegates();
+			game.hud.UnregisterCallbacks();
+			game = null;
+		}
+		EngineLoop.Reset();
 	}
 
 	static void BuildLevel() {
@@ -148,7 +162,7 @@ public class RiderTests : IDisposable {
 	// In a new run, presses the ollie button for the given time on the ground from rest; the
 	// board's rise after the release.
 	float Ollie(float pressTime, out int ollieWhilePressed) {
-		EngineLoop.Reset();
+		EndLevel();
 		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
 		StartRun();
 		Board.floorCollide = 1;
@@ -234,7 +248,7 @@ public class RiderTests : IDisposable {
 			second.itemType = type;
 		}
 
-		EngineLoop.Reset();
+		EndLevel();
 		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
 		StartRun();
 		Assert.Equal(1, Rider.skaterIndex);
