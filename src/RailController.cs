@@ -8,8 +8,8 @@ using UnityEngine;
 public class RailController : MonoBehaviour
 {
     /// <summary>
-    /// Across the rail, a board this close is near enough to be steered onto it, and this close
-    /// is over it.
+    /// Across the rail (and in height), a board this close is near enough to be steered onto it;
+    /// across it, this close is over it.
     /// </summary>
     public float reach = 1.5f;
     public float overDistance = 0.3f;
@@ -19,21 +19,33 @@ public class RailController : MonoBehaviour
     /// </summary>
     public float sameHeight = 0.3f;
 
-    public bool horizontal;
+    /// <summary>
+    /// True when the rail runs along world x.
+    /// </summary>
+    public bool horizontal
+    {
+        get
+        {
+            EnsurePoints();
+            return isHorizontal;
+        }
+    }
 
+    private bool isHorizontal;
     private Vector3 start;
     private Vector3 end;
     private bool hasPoints;
-
-    private void Awake()
-    {
-        FindPoints();
-    }
 
     /// <summary>
     /// Reads the end points from the first two RailPoint children and derives the axis; until
     /// both exist (EditorMarkRails adds them after the controller) it tries again on each query.
     /// </summary>
+    private void EnsurePoints()
+    {
+        if (!hasPoints)
+            FindPoints();
+    }
+
     private void FindPoints()
     {
         RailPoint[] railPoints = GetComponentsInChildren<RailPoint>(true);
@@ -44,20 +56,18 @@ public class RailController : MonoBehaviour
         }
         start = railPoints[0].transform.position;
         end = railPoints[1].transform.position;
-        horizontal = Mathf.Abs(end.x - start.x) > Mathf.Abs(end.z - start.z);
+        isHorizontal = Mathf.Abs(end.x - start.x) > Mathf.Abs(end.z - start.z);
         hasPoints = true;
     }
 
     private float Along(Vector3 pos)
     {
-        if (!hasPoints)
-            FindPoints();
-        return horizontal ? pos.x : pos.z;
+        return isHorizontal ? pos.x : pos.z;
     }
 
     private float Across(Vector3 pos)
     {
-        return horizontal ? pos.z : pos.x;
+        return isHorizontal ? pos.z : pos.x;
     }
 
     /// <summary>
@@ -81,7 +91,7 @@ public class RailController : MonoBehaviour
     private Vector3 PointOnRail(Vector3 pos)
     {
         Vector3 point = Vector3.Lerp(start, end, Fraction(pos));
-        return horizontal ? new Vector3(pos.x, point.y, point.z) : new Vector3(point.x, point.y, pos.z);
+        return isHorizontal ? new Vector3(pos.x, point.y, point.z) : new Vector3(point.x, point.y, pos.z);
     }
 
     private float DistanceAcross(Vector3 pos)
@@ -94,6 +104,7 @@ public class RailController : MonoBehaviour
     /// </summary>
     public float GetRailHeight(Vector3 pos)
     {
+        EnsurePoints();
         return Mathf.Lerp(start.y, end.y, Mathf.Clamp01(Fraction(pos)));
     }
 
@@ -104,15 +115,16 @@ public class RailController : MonoBehaviour
     /// </summary>
     public Vector3 NextPosition(Vector3 pos, Vector3 vel, float speedXZ, bool locked)
     {
+        EnsurePoints();
         float step = speedXZ * Time.fixedDeltaTime;
         float direction = Along(vel) >= 0f ? 1f : -1f;
-        Vector3 next = horizontal ? pos + new Vector3(direction * step, 0f, 0f) : pos + new Vector3(0f, 0f, direction * step);
+        Vector3 next = isHorizontal ? pos + new Vector3(direction * step, 0f, 0f) : pos + new Vector3(0f, 0f, direction * step);
         if (!locked)
         {
             float min = Mathf.Min(Along(start), Along(end));
             float max = Mathf.Max(Along(start), Along(end));
             float along = Mathf.Clamp(Along(next), min, max);
-            next = horizontal ? new Vector3(along, next.y, next.z) : new Vector3(next.x, next.y, along);
+            next = isHorizontal ? new Vector3(along, next.y, next.z) : new Vector3(next.x, next.y, along);
         }
         Vector3 onRail = PointOnRail(next);
         onRail.y = GetRailHeight(next);
@@ -120,11 +132,13 @@ public class RailController : MonoBehaviour
     }
 
     /// <summary>
-    /// Beside the rail between its ends, within reach across it and not moving away from it.
+    /// Beside the rail between its ends, within reach across it and in height, and not moving
+    /// away from it.
     /// </summary>
     public bool isNearRail(Vector3 pos, Vector3 vel)
     {
-        if (!IsAlongRail(pos))
+        EnsurePoints();
+        if (!IsAlongRail(pos) || Mathf.Abs(pos.y - GetRailHeight(pos)) > reach)
             return false;
 
         float offset = Across(pos) - Across(PointOnRail(pos));
@@ -140,6 +154,7 @@ public class RailController : MonoBehaviour
     /// </summary>
     public bool isOverRail(Vector3 pos)
     {
+        EnsurePoints();
         return IsAlongRail(pos) && DistanceAcross(pos) <= overDistance;
     }
 
