@@ -202,4 +202,44 @@ public class LevelTests {
 			Assert.Same(material, triggers[0].sharedMaterial);
 		}
 	}
+
+	[Fact]
+	public void TheRecorderPlaysBackWhatItRecordedAndRestoresWhatItSaved() {
+		Recorder recorder = Make<Recorder>("Recorder", Vector3.zero);
+		Transform board = new GameObject("Board").transform;
+		Transform arrow = new GameObject("Arrow").transform;
+		arrow.SetParent(board);
+		recorder.AddObject(board, RecordObject.RecordFlags.RecordDefaults);
+		recorder.AddObject(arrow, RecordObject.RecordFlags.ActiveState | RecordObject.RecordFlags.RecordTransform | RecordObject.RecordFlags.LocalTransform);
+		for (int i = 0; i < 10; i++) {
+			board.position = new Vector3(i, 0, 0);
+			arrow.localPosition = new Vector3(0, 1 + i, 0);
+			arrow.gameObject.SetActive(i % 2 == 0);
+			recorder.Record(i / 60f, 1f / 60f);
+			recorder.RecordNextFrame();
+		}
+		board.position = new Vector3(50, 5, 0);
+		arrow.localPosition = new Vector3(0, 7, 0);
+		arrow.gameObject.SetActive(true);
+
+		recorder.SaveObjects();
+		Game.playbackModeActive = true;
+		try {
+			EngineLoop.Step(1f / 60f);
+			Assert.Equal(new Vector3(0, 0, 0), board.position);
+			Assert.Equal(new Vector3(0, 1, 0), arrow.localPosition);
+			Assert.True(arrow.gameObject.activeSelf);
+			EngineLoop.Step(1f / 60f);
+			// The arrow's local place is played back, not its world place.
+			Assert.Equal(new Vector3(1, 2, 0), arrow.position);
+			Assert.False(arrow.gameObject.activeSelf);
+		} finally {
+			Game.playbackModeActive = false;
+		}
+
+		recorder.RestoreObjects();
+		Assert.Equal(new Vector3(50, 5, 0), board.position);
+		Assert.Equal(new Vector3(0, 7, 0), arrow.localPosition);
+		Assert.True(arrow.gameObject.activeSelf);
+	}
 }
