@@ -242,4 +242,28 @@ public class LevelTests {
 		Assert.Equal(new Vector3(0, 7, 0), arrow.localPosition);
 		Assert.True(arrow.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void ACollectedMultiplierRaisesOnlyTheNextTricksPoints() {
+		new GameObject("Global").AddComponent<Global>();
+		Make<Multiplier>("Far", new Vector3(9, 0, 0));
+		Multiplier near = Make<Multiplier>("Near", new Vector3(-9, 0, 0));
+		Game game = new GameObject("Game").AddComponent<Game>();
+		Assert.Equal(0, near.index);
+		game.messages = MakeMessages();
+		game.audioSourceScore = game.gameObject.AddComponent<AudioSource>();
+		Game.recorder = Make<Recorder>("Recorder", Vector3.zero);
+		// As Game.Start sets it.
+		typeof(Game).GetField("pp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(game, PlayerProfile.Instance);
+
+		game.ActivateMultiplier(near);
+		game.GrindTextUpdate(100);
+		game.TrickTextAllTricksEnd();
+		Assert.Equal(200, game.GetActiveMessagePoints());
+
+		game.SetMessagesNull();
+		game.GrindTextUpdate(100);
+		game.TrickTextAllTricksEnd();
+		Assert.Equal(100, game.GetActiveMessagePoints());
+	}
 }
