@@ -266,4 +266,19 @@ public class LevelTests {
 		game.TrickTextAllTricksEnd();
 		Assert.Equal(100, game.GetActiveMessagePoints());
 	}
+
+	[Fact]
+	public void EditorSpawnPointsHidesItsAreaAndReplacesOldPointsWithNoneOverNothing() {
+		GameObject area = new GameObject("SpawnArea");
+		MeshRenderer renderer = area.AddComponent<MeshRenderer>();
+		area.AddComponent<MeshFilter>().sharedMesh = Box(new Vector3(10, 1, 10));
+		EditorSpawnPoints tool = area.AddComponent<EditorSpawnPoints>();
+		Assert.False(renderer.enabled);
+		Make<SpawnPoint>("SpawnPoint (Generated)", Vector3.one, area.transform);
+
+		// The stand-in has no ground for its rays to hit, so no new point is made.
+		tool.CreateSpawnPoints();
+		EngineLoop.Step(1f / 60f);
+		Assert.Empty(Object.FindObjectsOfType<SpawnPoint>());
+	}
 }
