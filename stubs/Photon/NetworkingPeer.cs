@@ -25,6 +25,7 @@ public class NetworkingPeer {
 	internal readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
 	readonly Dictionary<int, List<GameObject>> instantiated = new Dictionary<int, List<GameObject>>();
 	int lastViewNumber;
+	int generation;
 	static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
 
 	/// <summary>The region connected to: the preferred one when the settings name a cloud region, else none.</summary>
@@ -32,6 +33,21 @@ public class NetworkingPeer {
 
 	internal bool Connected { get { return State >= ClientState.ConnectedToMaster && State <= ClientState.Leaving; } }
 	internal bool InRoom { get { return State == ClientState.Joined && room != null; } }
+
+	public NetworkingPeer() { EngineLoop.Resetting += Drop; }
+
+	// EngineLoop.Reset (tests): the link and the room state are dropped without callbacks; a link still opening is let go.
+	void Drop() {
+		generation++;
+		if (link != null) link.Close();
+		link = null;
+		lock (incoming) incoming.Clear();
+		instantiated.Clear();
+		views.Clear();
+		ClearRoom();
+		insideLobby = false;
+		State = ClientState.PeerCreated;
+	}
 
 	internal bool Connect(string gameVersion) {
 		if (State != ClientState.PeerCreated && State != ClientState.Disconnected) {
@@ -41,16 +57,18 @@ public class NetworkingPeer {
 		version = gameVersion;
 		closing = false;
 		State = ClientState.Connecting;
+		int gen = generation;
 		new Thread(() => {
 			PhotonLink l = PhotonLink.Open();
+			if (gen != generation) { if (l != null) l.Close(); return; }
 			if (l == null) { Enqueue(new JObject { ["op"] = closing ? "closed" : "failed" }); return; }
 			link = l;
 			if (closing) l.Close();
 			else Enqueue(new JObject { ["op"] = "tcp" });
 			l.Send(new JObject { ["op"] = "hello", ["version"] = version, ["nick"] = local.NickName });
 			JObject m;
-			while ((m = l.Receive()) != null) Enqueue(m);
-			Enqueue(new JObject { ["op"] = "closed" });
+			while ((m = l.Receive()) != null && gen == generation) Enqueue(m);
+			if (gen == generation) Enqueue(new JObject { ["op"] = "closed" });
 		}) { IsBackground = true, Name = "PhotonClient" }.Start();
 		return true;
 	}

@@ -61,10 +61,15 @@ namespace UnityEngine {
 			} finally { inStep = false; }
 		}
 
+		/// <summary>Raised first by Reset, for the stand-ins that keep static state (Photon's client).</summary>
+		public static event Action Resetting;
+
 		internal static void RaiseQuit() { Action q = QuitRequested; if (q != null) q(); }
 
 		/// <summary>For tests: drops every object (no messages), queues, timers, coroutines, time, scene state, input and cached assets.</summary>
 		public static void Reset() {
+			Action resetting = Resetting;
+			if (resetting != null) resetting();
 			lock (gate) posted.Clear();
 			foreach (GameObject go in CoreLife.live) { go.destroyed = true; foreach (Component c in go.comps) c.destroyed = true; }
 			foreach (ScriptableObject so in CoreLife.assets) so.destroyed = true;
