@@ -39,10 +39,6 @@ public class RiderTests : IDisposable {
 
 	public void Dispose() {
 		EndLevel();
-		// The level woke the network manager, which from then on connects Photon on every login
-		// (a static handler); the tests that log in later bring their own relay.
-		typeof(GameEnginePlayerAccount<PlayerAccount>).GetEvent("onPlayerLogin").RemoveEventHandler(null,
-			Delegate.CreateDelegate(typeof(Action), typeof(NetworkManager).GetMethod("OnPlayerLogin", BindingFlags.NonPublic | BindingFlags.Static)));
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
 	}
 
