@@ -115,9 +115,19 @@ namespace UnityEngine {
 			foreach (Component c in go.comps.ToArray()) WireFields(c, go, scope, depth);
 			foreach (Transform k in kids) WireTree(k.go, scope, depth);
 		}
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> none = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+
+		/// <summary>Marks references that stay None, as a scene file leaves them (a data file says so with an explicit null).</summary>
+		public static void LeaveNone(object component, params string[] fields) {
+			none.GetOrCreateValue(component).UnionWith(fields);
+		}
+
 		internal static void WireFields(object target, GameObject owner, List<GameObject> scope, int depth) {
+			HashSet<string> leave;
+			none.TryGetValue(target, out leave);
 			foreach (FieldInfo f in CoreSerial.Fields(target.GetType())) {
 				if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), true)) continue;
+				if (leave != null && leave.Contains(f.Name)) continue;
 				if (!Object.IsNull((Object)f.GetValue(target))) continue;
 				Object v = Resolve(f.Name, f.FieldType, owner, scope, depth);
 				if (v != null) f.SetValue(target, v);
@@ -255,7 +265,11 @@ namespace UnityEngine {
 			foreach (JProperty p in j.Properties()) {
 				if (p.Name == "type" && target is ScriptableObject) continue;
 				FieldInfo f = CoreSerial.CopyFields(type).FirstOrDefault(x => x.Name == p.Name);
-				if (f != null) { f.SetValue(target, Value(p.Value, f.FieldType, scopeRoot)); continue; }
+				if (f != null) {
+					if (p.Value.Type == JTokenType.Null) SceneWiring.LeaveNone(target, f.Name);
+					f.SetValue(target, Value(p.Value, f.FieldType, scopeRoot));
+					continue;
+				}
 				PropertyInfo pi = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);
 				if (pi != null && pi.CanWrite) { pi.SetValue(target, Value(p.Value, pi.PropertyType, scopeRoot)); continue; }
 				throw new InvalidDataException("No field " + p.Name + " on " + type.Name);
