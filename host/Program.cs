@@ -1,13 +1,304 @@
-// The start: does the Unity player's part (for now: runs the engine loop at 60 frames a second of game time).
+// The start: does the Unity player's part. Registers the scene builders, loads "Menu", runs frames at
+// 60 a second of game time and applies typed commands in place of the touch screen and the controller.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program {
-	public static void Main(string[] args) {
-		const float frame = 1f / 60f;
-		while (true) {
-			EngineLoop.Step(frame);
-			Thread.Sleep(16);
+	public const float Frame = 1f / 60f;
+
+	// The "Menu" scene: name | components | parent | "off" when it starts inactive.
+	// The menus start inactive: the menu manager shows them.
+	static readonly string[] MenuObjects = {
+		"MenuManager|MenuManagerMainScene",
+		"EventSystem|EventSystem",
+		"Background|Background",
+		"MenuHeader|MenuHeader",
+		"MenuMain|MenuMain||off",
+		"MenuGameMode|MenuGameMode||off",
+		"MenuButtonGameModeTutorial|MenuButtonGameModeTutorial,Button,CanvasGroup|MenuGameMode",
+		"MenuButtonGameModeQuickGame|MenuButtonGameModeQuickGame,Button,CanvasGroup|MenuGameMode",
+		"MenuButtonGameModeOnline|MenuButtonGameModeOnline,Button,CanvasGroup|MenuGameMode",
+		"MenuButtonGameModeEvents|MenuButtonGameModeEvents,Button,CanvasGroup|MenuGameMode",
+		"MenuButtonGameModeReward|MenuButtonGameModeReward,Button,CanvasGroup|MenuGameMode",
+		"MenuButtonGameModeFreeCoins|MenuButtonGameModeFreeCoins,Button,CanvasGroup|MenuGameMode",
+		"MenuQuickGame|MenuQuickGame||off",
+		"MenuOnlineChallenges|MenuOnlineChallenges||off",
+		"MenuMatch|MenuMatch||off",
+		"MenuMatchResult|MenuMatchResult||off",
+		"MenuLeaderboard|MenuLeaderboard||off",
+		"MenuFriends|MenuFriends||off",
+		"MenuNotificationPopup|MenuNotificationPopup||off",
+		"MenuChallengeRequest|MenuChallengeRequest||off",
+		"MenuLoginZendator|MenuLoginZendator||off",
+		"MenuShop|MenuShop||off",
+		"MenuWheelFortune|MenuWheelFortune||off",
+		"MenuMoreGames|GameEngineMoreGamesMenu||off",
+		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
+		"MenuPlayerProfile|Menu||off",
+		"MenuOptions|Menu||off",
+	};
+	// Object.field = objects by name (components of the field's type), @resource, or ~ (left empty).
+	static readonly string[] MenuLinks = {
+		"MenuManager.initialMenu=MenuMain",
+		"MenuManager.menuItems=MenuShop",
+		"MenuManager.menuWheel=MenuWheelFortune",
+		"MenuMain.backToMenus=MenuGameMode,MenuQuickGame,MenuMatchResult",
+		"MenuQuickGame.menuItems=MenuShop",
+		"MenuGameMode.menuButtonGameModes=MenuButtonGameModeTutorial,MenuButtonGameModeQuickGame,MenuButtonGameModeOnline,MenuButtonGameModeEvents,MenuButtonGameModeReward,MenuButtonGameModeFreeCoins",
+		"MenuButtonGameModeTutorial.gameModeDefinition=@GameModeTutorial",
+		"MenuButtonGameModeTutorial.levelDefinitionTutorial=@LevelTutorial",
+		"MenuButtonGameModeTutorial.menuToOpen=~",
+		"MenuButtonGameModeQuickGame.gameModeDefinition=@GameModeFreeRide",
+		"MenuButtonGameModeQuickGame.menuToOpen=MenuQuickGame",
+		"MenuButtonGameModeOnline.gameModeDefinition=@GameModeOneVsOne",
+		"MenuButtonGameModeOnline.menuToOpen=MenuOnlineChallenges",
+		"MenuButtonGameModeEvents.gameModeDefinition=@GameModeOneVsOne",
+		"MenuButtonGameModeEvents.menuToOpen=MenuOnlineChallenges",
+		"MenuButtonGameModeReward.menuToOpen=MenuShop",
+		"MenuButtonGameModeFreeCoins.menuToOpen=~",
+	};
+
+	// A level scene ("Level_..."): the same objects for every level.
+	static readonly string[] LevelObjects = {
+		"MenuManager|MenuManager",
+		"EventSystem|EventSystem",
+		"Global|Global",
+		"Recorder|Recorder",
+		"Game|Game,AudioListener",
+		"MainCamera|Camera,CameraMove",
+		"HUD|HUD",
+		"Joypad|Joypad",
+		"Messages|Messages",
+		"GameSynchronizer|GameSynchronizer,PhotonView",
+		"StartPositionPlayer1|StartPosition",
+		"StartPositionPlayer2|StartPosition",
+		"SpawnPoints|",
+		"SpawnPointController|SpawnPointController|SpawnPoints",
+		"SpawnPoint1|SpawnPoint|SpawnPointController",
+		"SpawnPoint2|SpawnPoint|SpawnPointController",
+		"MenuPause|MenuPause||off",
+		"MenuPrepare|MenuPrepare||off",
+		"DialogTutor|DialogTutor||off",
+		"contentRect||DialogTutor",
+		"Line1|TutorialText|contentRect", "Line2|TutorialText|contentRect", "Line3|TutorialText|contentRect", "Line4|TutorialText|contentRect",
+		"Step1|", "Step2|", "Step3|", "Step4|", "Step5|", "Step6|",
+		"Glitter|ParticleSystem|Step1", "Glitter|ParticleSystem|Step2", "Glitter|ParticleSystem|Step3",
+		"Glitter|ParticleSystem|Step4", "Glitter|ParticleSystem|Step5", "Glitter|ParticleSystem|Step6",
+		"TutorFinger|Image,Animator",
+		"TutorStickman|Animator",
+		"CameraRotate (Lookat)|", "CameraRotate (1)|Camera", "CameraRotate (2)|Camera",
+	};
+	static readonly string[] LevelLinks = {
+		"MenuManager.initialMenu=~",
+		"Game.mainCamera=MainCamera",
+		"Game.prefabPlayer=@PlayerSkater",
+		"Game.skater=~", "Game.skateboard=~", "Game.localPlayerSkater=~", "Game.opponentPlayerSkater=~",
+		"StartPositionPlayer2.secondPlayer=true",
+		"GameSynchronizer.networkManager=~",
+	};
+
+	// Prefab references that stay empty until the game sets them (the wiring gave them new children).
+	static readonly string[] PrefabEmpty = {
+		"PlayerSkater:Skateboard.game", "PlayerSkater:Skateboard.gameSynchronizer", "PlayerSkater:Skateboard.attachedRail",
+		"PlayerSkater:Skateboard.lastAttachedRail", "PlayerSkater:Skateboard.lastTouchedRamp", "PlayerSkater:Stick.trickDef",
+	};
+
+	static readonly List<Tuple<FieldInfo, object, object>> leftEmpty = new List<Tuple<FieldInfo, object, object>>();
+	static readonly List<GameObject> holders = new List<GameObject>();
+
+	/// <summary>Registers the builders of "Menu" and of the level scenes the data names.</summary>
+	public static void RegisterScenes() {
+		EngineLoop.RegisterScene("Menu", () => Build(MenuObjects, MenuLinks));
+		foreach (string level in new[] { "Level_Tutorial", "Level_SkatePark", "Level_Harbour" })
+			EngineLoop.RegisterScene(level, () => Build(LevelObjects, LevelLinks));
+		SceneManager.sceneLoaded -= ClearLeftEmpty;
+		SceneManager.sceneLoaded += ClearLeftEmpty;
+	}
+
+	static Type TypeNamed(string name) {
+		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
+			Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name) ?? a.GetType("UnityEngine.UI." + name) ?? a.GetType("UnityEngine.EventSystems." + name);
+			if (t != null) return t;
 		}
+		return Type.GetType(name + ", Game");
+	}
+
+	static void Build(string[] objects, string[] links) {
+		foreach (string entry in PrefabEmpty) {
+			string[] p = entry.Split(':', '.');
+			var prefab = Resources.Load(p[0], typeof(GameObject)) as GameObject;
+			Component comp = prefab == null ? null : prefab.GetComponentInChildren(TypeNamed(p[1]), true);
+			FieldInfo f = comp == null ? null : comp.GetType().GetField(p[2]);
+			if (f == null || f.GetValue(comp) == null) continue;
+			if (f.GetValue(comp) is Component wired && wired.transform.parent != null && wired.name == p[2]) UnityEngine.Object.DestroyImmediate(wired.gameObject);
+			else if (f.GetValue(comp) is GameObject wiredGo && wiredGo.name == p[2]) UnityEngine.Object.DestroyImmediate(wiredGo);
+			f.SetValue(comp, null);
+		}
+		var made = new Dictionary<string, GameObject>();
+		foreach (string row in objects) {
+			string[] c = (row + "|||").Split('|');
+			var go = new GameObject(c[0]);
+			if (c[2] != "") go.transform.SetParent(made[c[2]].transform, false);
+			foreach (string type in c[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
+				Type t = TypeNamed(type);
+				if (t == null) { UnityEngine.Debug.LogError("host: no component type " + type); continue; }
+				if (go.GetComponent(t) == null) go.AddComponent(t);
+			}
+			if (c[3] == "off") go.SetActive(false);
+			if (!made.ContainsKey(c[0])) made[c[0]] = go;
+		}
+		foreach (string link in links) {
+			int dot = link.IndexOf('.'), eq = link.IndexOf('=');
+			string obj = link.Substring(0, dot), field = link.Substring(dot + 1, eq - dot - 1), value = link.Substring(eq + 1);
+			foreach (Component comp in made[obj].GetComponents<Component>()) {
+				FieldInfo f = comp.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null) { f.SetValue(comp, Value(comp, f, value, made)); break; }
+			}
+		}
+	}
+
+	static object Value(Component comp, FieldInfo f, string value, Dictionary<string, GameObject> made) {
+		Type t = f.FieldType;
+		if (value == "~") {
+			// Left empty: the scene wiring fills every null reference, so the field holds a
+			// component of an inactive holder until the scene is built, and is cleared then.
+			var holder = new GameObject("(empty " + f.Name + ")");
+			holder.SetActive(false);
+			holders.Add(holder);
+			object hold = t == typeof(GameObject) ? holder : (object)holder.AddComponent(t);
+			leftEmpty.Add(Tuple.Create(f, (object)comp, hold));
+			return hold;
+		}
+		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && !t.IsArray) return Convert.ChangeType(value, t);
+		Type et = t.IsArray ? t.GetElementType() : t;
+		object[] items = value.Split(',').Select(v => v.StartsWith("@") ? Resources.Load(v.Substring(1), et)
+			: et == typeof(GameObject) ? made[v] : (object)made[v].GetComponent(et)).ToArray();
+		if (!t.IsArray) return items[0];
+		Array a = Array.CreateInstance(et, items.Length);
+		for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i);
+		return a;
+	}
+
+	// After the wiring and Awake: the fields meant to stay empty that still hold their holder are emptied.
+	static void ClearLeftEmpty(Scene scene, LoadSceneMode mode) {
+		foreach (GameObject holder in holders) UnityEngine.Object.DestroyImmediate(holder);
+		holders.Clear();
+		foreach (var e in leftEmpty) if (ReferenceEquals(e.Item1.GetValue(e.Item2), e.Item3)) e.Item1.SetValue(e.Item2, null);
+		leftEmpty.Clear();
+	}
+
+	// ---- commands ----
+
+	/// <summary>Applies one typed command; returns false on quit.</summary>
+	public static bool Command(string line, out float wait) {
+		wait = 0;
+		string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0 || w[0].StartsWith("#")) return true;
+		switch (w[0]) {
+			case "send": {
+				if (w.Length < 3) { Console.WriteLine("usage: send OBJECT METHOD [ARG]"); return true; }
+				string[] ma = w[2].Split(new[] { ' ' }, 2);
+				GameObject go = GameObject.Find(w[1]);
+				if (go == null) Console.WriteLine("no active object " + w[1]);
+				else if (ma.Length > 1) go.SendMessage(ma[0], ma[1]);
+				else go.SendMessage(ma[0]);
+				return true;
+			}
+			case "text": {
+				GameObject go = w.Length > 1 ? GameObject.Find(w[1]) : null;
+				var field = go == null ? null : go.GetComponent<UnityEngine.UI.InputField>();
+				if (field == null) Console.WriteLine("no input field on " + (w.Length > 1 ? w[1] : "?"));
+				else field.text = w.Length > 2 ? w[2] : "";
+				return true;
+			}
+			case "axis":
+			case "button": {
+				float v;
+				if (w.Length < 3 || !float.TryParse(w[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v)) { Console.WriteLine("usage: " + w[0] + " NAME VALUE"); return true; }
+				if (w[0] == "axis") Rewired.ReInput.SetAxis(w[1], v); else Rewired.ReInput.SetButton(w[1], v != 0);
+				return true;
+			}
+			case "wait":
+				if (w.Length < 2 || !float.TryParse(w[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out wait)) Console.WriteLine("usage: wait SECONDS");
+				return true;
+			case "show": Console.Write(Show()); return true;
+			case "quit": Application.Quit(); return false;
+		}
+		Console.WriteLine("unknown command: " + w[0] + " (send, text, axis, button, wait, show, quit)");
+		return true;
+	}
+
+	/// <summary>The screen: the open menus, bottom first, with the text of every active Text under them, then the header and the HUD.</summary>
+	public static string Show() {
+		var sb = new StringBuilder();
+		var open = new List<Component>();
+		GameEngineMenuManager manager = GameEngineMenuManager.globalMenuManager();
+		FieldInfo stack = typeof(GameEngineMenuManager).GetField("stack", BindingFlags.Instance | BindingFlags.NonPublic);
+		if (manager != null && stack != null) open.AddRange(((IEnumerable)stack.GetValue(manager)).Cast<Component>());
+		foreach (string overlay in new[] { "MenuHeader", "HUD" }) {
+			Type t = TypeNamed(overlay);
+			if (t != null) open.AddRange(UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().Where(c => c.transform.parent == null));
+		}
+		sb.AppendLine("scene " + SceneManager.GetActiveScene().name + (open.Count == 0 ? ": no menu open" : ""));
+		foreach (Component c in open) {
+			if (c == null || !c.gameObject.activeInHierarchy) continue;
+			sb.AppendLine("[" + c.name + "]" + (c is GameEngineMenu m && m.IsSpinnerActive() ? " (spinner)" : ""));
+			Texts(c.transform, c.transform, sb);
+		}
+		return sb.ToString();
+	}
+	static void Texts(Transform t, Transform root, StringBuilder sb) {
+		if (!t.gameObject.activeInHierarchy || t != root && t.GetComponent<GameEngineMenu>() != null) return;
+		foreach (Component c in t.GetComponents<Component>()) {
+			string s = c is UnityEngine.UI.Text x ? x.text : c is TMPro.TMP_Text y ? y.text : null;
+			if (!string.IsNullOrEmpty(s) && ((Behaviour)c).enabled) sb.AppendLine("  " + t.name + ": " + s.Replace("\n", " / "));
+		}
+		foreach (Transform ch in t) Texts(ch, root, sb);
+	}
+
+	// ---- the loop ----
+
+	public static void Main(string[] args) {
+		bool quit = false;
+		EngineLoop.QuitRequested += () => quit = true;
+		RegisterScenes();
+		SceneManager.LoadScene("Menu");
+
+		bool piped = Console.IsInputRedirected, eof = false;
+		var typed = new BlockingCollection<string>();
+		if (!piped) new Thread(() => { string l; while ((l = Console.In.ReadLine()) != null) typed.Add(l); typed.CompleteAdding(); }) { IsBackground = true }.Start();
+
+		var clock = Stopwatch.StartNew();
+		double gameTime = 0;
+		float wait = 0;
+		while (!quit && !Application.quitRequested) {
+			if (wait <= 0 && !eof) {
+				string line;
+				if (piped) { line = Console.In.ReadLine(); eof = line == null; }
+				else typed.TryTake(out line);
+				if (line != null && !Command(line, out wait)) break;
+			}
+			EngineLoop.Step(Frame);
+			wait -= Frame;
+			gameTime += Frame;
+			// Piped commands run as fast as the frames go; a typing player and a game left running
+			// without input go at real time.
+			if (!piped || eof) {
+				double ahead = gameTime - clock.Elapsed.TotalSeconds;
+				if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+				else if (ahead < -1) gameTime = clock.Elapsed.TotalSeconds;
+			}
+		}
+		Console.Out.Flush();
+		Environment.Exit(0);
 	}
 }
