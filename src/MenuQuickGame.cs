@@ -8,7 +8,7 @@ using UnityEngine;
 public class MenuQuickGame : Menu
 {
     public PanelLevelNode prefabLevelNode;
-    public RectTransform content;
+    public RectTransform contentLevels;
     public Menu menuGameMode;
     public MenuShop menuItems;
 
@@ -26,7 +26,7 @@ public class MenuQuickGame : Menu
     {
         base.OnMenuOpen();
 
-        foreach (Transform node in content)
+        foreach (Transform node in contentLevels)
         {
             Destroy(node.gameObject);
         }
@@ -42,7 +42,7 @@ public class MenuQuickGame : Menu
             {
                 continue;
             }
-            PanelLevelNode node = Instantiate(prefabLevelNode.gameObject, content, false).GetComponent<PanelLevelNode>();
+            PanelLevelNode node = Instantiate(prefabLevelNode.gameObject, contentLevels, false).GetComponent<PanelLevelNode>();
             node.name = "Level" + level.levelName;
             node.gameObject.SetActive(true);
             node.levelDefinition = level;
@@ -55,7 +55,7 @@ public class MenuQuickGame : Menu
     /// </summary>
     public void OnLevelClicked(string levelName)
     {
-        Transform node = content.Find("Level" + levelName);
+        Transform node = contentLevels.Find("Level" + levelName);
         if (node == null || node.GetComponent<PanelLevelNode>().isLocked || IsInteractable() == false)
         {
             return;
