@@ -11,8 +11,6 @@ using Xunit;
 
 public class NetworkTests : IDisposable
 {
-	// A relay of the tests' own (started in this process on first use), so no running game meets them
-	static readonly int relayPort = FreePort();
 	readonly string dataPath;
 	Probe probe;
 
@@ -21,7 +19,6 @@ public class NetworkTests : IDisposable
 		dataPath = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + relayPort);
 		EngineLoop.Reset();
 	}
 
@@ -35,16 +32,6 @@ public class NetworkTests : IDisposable
 		}
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
-	}
-
-	static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 
 	static void StepUntil(Func<bool> done)
