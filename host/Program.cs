@@ -15,7 +15,8 @@ using UnityEngine.SceneManagement;
 public static class Program {
 	public const float Frame = 1f / 60f;
 
-	// The "Menu" scene: name | components | parent | "off" when it starts inactive.
+	// The "Menu" scene: name | components | parent | "off" when it starts inactive, "own" when its
+	// references are children of its own (as a prefab holds them), not scene objects of the same name.
 	// The menus start inactive: the menu manager shows them.
 	static readonly string[] MenuObjects = {
 		"MenuManager|MenuManagerMainScene",
@@ -35,6 +36,8 @@ public static class Program {
 		"MenuOnlineChallenges|MenuOnlineChallenges||off",
 		"MenuMatch|MenuMatch||off",
 		"MenuMatchResult|MenuMatchResult||off",
+		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
+		"previewOwn|PlayerMatchPreviewNode|MenuMatchResult|own", "previewOther|PlayerMatchPreviewNode|MenuMatchResult|own",
 		"MenuLeaderboard|MenuLeaderboard||off",
 		"MenuFriends|MenuFriends||off",
 		"buttonBack|Button,GameEngineFocusable|MenuFriends",
@@ -50,7 +53,7 @@ public static class Program {
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
 		"MenuOptions|Menu||off",
 	};
-	// Object.field = objects by name (components of the field's type), @resource, or ~ (left empty).
+	// Object.field = objects by name (components of the field's type), @resource, * (a blank art placeholder), or ~ (left empty).
 	static readonly string[] MenuLinks = {
 		"MenuManager.initialMenu=MenuMain",
 		"MenuManager.menuItems=MenuShop",
@@ -66,6 +69,8 @@ public static class Program {
 		"MenuOnlineChallenges.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuItems=MenuShop",
 		"MenuMatch.menuGameModeSelect=MenuGameMode",
+		"MenuMatch.searchPics=*",
+		"previewOwn.labelWinner.text=WINNER", "previewOther.labelWinner.text=WINNER",
 		"MenuMain.backToMenus=MenuGameMode,MenuQuickGame,MenuMatchResult",
 		"MenuQuickGame.menuItems=MenuShop",
 		"MenuGameMode.menuButtonGameModes=MenuButtonGameModeTutorial,MenuButtonGameModeQuickGame,MenuButtonGameModeOnline,MenuButtonGameModeEvents,MenuButtonGameModeReward,MenuButtonGameModeFreeCoins",
@@ -91,6 +96,7 @@ public static class Program {
 		"Game|Game,AudioListener",
 		"MainCamera|Camera,CameraMove",
 		"HUD|HUD",
+		"playerInfoLocal|PlayerInfo|HUD|own", "playerInfoOpponent|PlayerInfo|HUD|own",
 		"Joypad|Joypad",
 		"Messages|Messages",
 		"GameSynchronizer|GameSynchronizer,PhotonView",
@@ -172,15 +178,32 @@ public static class Program {
 			}
 			if (c[3] == "off") go.SetActive(false);
 			if (!made.ContainsKey(c[0])) made[c[0]] = go;
+			if (c[3] == "own") Own(go, c[0], made, 0);
 		}
 		foreach (string link in links) {
-			int dot = link.IndexOf('.'), eq = link.IndexOf('=');
+			int eq = link.IndexOf('='), dot = link.LastIndexOf('.', eq);
 			string obj = link.Substring(0, dot), field = link.Substring(dot + 1, eq - dot - 1), value = link.Substring(eq + 1);
 			foreach (Component comp in made[obj].GetComponents<Component>()) {
 				FieldInfo f = comp.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) { f.SetValue(comp, Value(comp, f, value, made)); break; }
+				PropertyInfo text = comp.GetType().GetProperty(field);
+				if (text != null && text.PropertyType == typeof(string)) { text.SetValue(comp, value); break; }
 			}
 		}
+	}
+
+	// A node's component references become children of its own, named NODE.FIELD (a plain field name
+	// would draw the scene wiring of other objects to them), two levels deep.
+	static void Own(GameObject go, string path, Dictionary<string, GameObject> made, int depth) {
+		foreach (Component comp in go.GetComponents<Component>())
+			foreach (FieldInfo f in comp.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+				if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract || f.GetValue(comp) != null) continue;
+				var child = new GameObject(path + "." + f.Name);
+				child.transform.SetParent(go.transform, false);
+				made[child.name] = child;
+				f.SetValue(comp, child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType));
+				if (depth == 0) Own(child, child.name, made, 1);
+			}
 	}
 
 	static object Value(Component comp, FieldInfo f, string value, Dictionary<string, GameObject> made) {
@@ -197,7 +220,7 @@ public static class Program {
 		}
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && !t.IsArray) return Convert.ChangeType(value, t);
 		Type et = t.IsArray ? t.GetElementType() : t;
-		object[] items = value.Split(',').Select(v => v.StartsWith("@") ? Resources.Load(v.Substring(1), et)
+		object[] items = value.Split(',').Select(v => v == "*" ? Activator.CreateInstance(et) : v.StartsWith("@") ? Resources.Load(v.Substring(1), et)
 			: et == typeof(GameObject) ? made[v] : (object)made[v].GetComponent(et)).ToArray();
 		if (!t.IsArray) return items[0];
 		Array a = Array.CreateInstance(et, items.Length);

@@ -1,5 +1,6 @@
 // Stand-in for the PlayFab backend title behind the client SDK: not PlayFab's code. One in-process title whose
-// configuration is PlayFab/title.json and whose player state is saved to Application.persistentDataPath/playfab.json.
+// configuration is PlayFab/title.json and whose player state is saved to Application.persistentDataPath/playfab.json
+// (or the file PLAYFAB_STATE names, which several game processes may share: each call reloads it under a file lock).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,8 +70,10 @@ namespace PlayFab {
 				TResult result = default(TResult);
 				PlayFabError error = null;
 				lock (gate) {
+					FileStream shared = null;
 					try {
 						EnsureLoaded();
+						shared = Share();
 						Settle();
 						result = work();
 						Save();
@@ -79,6 +82,8 @@ namespace PlayFab {
 					} catch (Exception e) {
 						UnityEngine.Debug.LogError("PlayFab: " + e);
 						error = new PlayFabError { Error = PlayFabErrorCode.Unknown, ErrorMessage = "Internal server error", HttpCode = 500, HttpStatus = "InternalServerError" };
+					} finally {
+						if (shared != null) shared.Dispose();
 					}
 				}
 				if (error != null) {
@@ -100,11 +105,25 @@ namespace PlayFab {
 
 		static void EnsureLoaded() {
 			if (title == null) title = LoadTitle(Path.Combine(AppContext.BaseDirectory, "PlayFab", "title.json"));
-			string path = Path.Combine(UnityEngine.Application.persistentDataPath, "playfab.json");
+			string path = Environment.GetEnvironmentVariable("PLAYFAB_STATE");
+			if (string.IsNullOrEmpty(path)) path = Path.Combine(UnityEngine.Application.persistentDataPath, "playfab.json");
 			if (path == statePath) return;
 			statePath = path;
 			sessionPlayFabId = null;
 			state = File.Exists(path) ? JsonConvert.DeserializeObject<TitleState>(File.ReadAllText(path)) : new TitleState();
+		}
+
+		// A state file shared with other processes: held locked for the call and read again, as their calls changed it.
+		static FileStream Share() {
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PLAYFAB_STATE"))) return null;
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(statePath)));
+			for (int i = 0; ; i++) {
+				try {
+					FileStream held = new FileStream(statePath + ".lock", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+					if (File.Exists(statePath)) state = JsonConvert.DeserializeObject<TitleState>(File.ReadAllText(statePath));
+					return held;
+				} catch (IOException) when (i < 200) { System.Threading.Thread.Sleep(10); }
+			}
 		}
 
 		static void Save() {
