@@ -19,7 +19,7 @@ public static class Program {
 	// The menus start inactive: the menu manager shows them.
 	static readonly string[] MenuObjects = {
 		"MenuManager|MenuManagerMainScene",
-		"EventSystem|EventSystem",
+		"EventSystem|EventSystem,Rewired.Integration.UnityUI.RewiredStandaloneInputModule",
 		"Background|Background",
 		"MenuHeader|MenuHeader",
 		"MenuMain|MenuMain||off",
@@ -36,18 +36,43 @@ public static class Program {
 		"MenuMatch|MenuMatch||off",
 		"MenuMatchResult|MenuMatchResult||off",
 		"MenuLeaderboard|MenuLeaderboard||off",
+		"buttonTournamentDaily|Button,Image,GameEngineFocusable|MenuLeaderboard",
+		"buttonTournamentWeekly|Button,Image,GameEngineFocusable|MenuLeaderboard",
+		"buttonTournamentLeague|Button,Image,GameEngineFocusable|MenuLeaderboard",
+		"leaderboardBack|Button,GameEngineFocusable|MenuLeaderboard",
+		"leaderboardScroll|ScrollRect,GameEngineScrollView|MenuLeaderboard",
+		"leaderboardContent|RectTransform|leaderboardScroll",
+		"playerEntry|LeaderboardEntry|MenuLeaderboard",
+		"playerRank|Text|playerEntry", "playerName|Text|playerEntry", "playerScore|Text|playerEntry",
+		"playerCountry|Image|playerEntry", "playerPicture|Image|playerEntry",
 		"MenuFriends|MenuFriends||off",
 		"buttonBack|Button,GameEngineFocusable|MenuFriends",
 		"buttonAdd|Button,GameEngineFocusable|MenuFriends",
+		"panelAddFriend|RectTransform|MenuFriends",
+		"inputUsername|InputField|panelAddFriend", "buttonBackAddFriendPanel|Button|panelAddFriend",
+		"friendsScroll|ScrollRect,GameEngineScrollView|MenuFriends",
+		"friendsContent|RectTransform|friendsScroll",
 		"MenuNotificationPopup|MenuNotificationPopup||off",
 		"MenuChallengeRequest|MenuChallengeRequest||off",
 		"MenuLogin|MenuLoginZendator||off",
+		"panelLogin|RectTransform|MenuLogin", "panelRegister|RectTransform|MenuLogin", "panelForgotPassword|RectTransform|MenuLogin",
+		"inputLoginUserName|InputField|panelLogin", "inputLoginPassword|InputField|panelLogin", "labelStatusLogin|Text|panelLogin",
+		"inputRegisterUserName|InputField|panelRegister", "inputRegisterPassword|InputField|panelRegister",
+		"inputRegisterEMail|InputField|panelRegister", "labelStatusRegister|Text|panelRegister",
+		"inputForgotPasswordEMail|InputField|panelForgotPassword", "labelStatusForgotPassword|Text|panelForgotPassword",
 		"MenuShop|MenuShop||off",
 		"prefabDialogItemPurchased|DialogItemPurchased|MenuShop|off",
 		"MenuWheelFortune|MenuWheelFortune||off",
 		"wheelOfFortune|WheelOfFortune|MenuWheelFortune",
-		"MenuMoreGames|GameEngineMoreGamesMenu||off",
+		"MenuMoreGames|GameEngineMoreGamesMenu,AudioSource||off",
+		"moreGamesScroll|ScrollRect,GameEngineSnapScrollView|MenuMoreGames",
+		"entriesList|RectTransform,GridLayoutGroup|moreGamesScroll",
+		"moreGamesEntry|GameEngineMoreGamesEntry|entriesList",
+		"gamePreview|Image|moreGamesEntry", "gameDescription|Text|moreGamesEntry", "gameTrailer|Image|moreGamesEntry",
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
+		"panelProfile|PanelProfile|MenuPlayerProfilePopup",
+		"profileName|Text|panelProfile", "profileCoins|Text|panelProfile", "profileCountry|Image|panelProfile",
+		"profileRank|RankStatus|panelProfile", "profileRankLabel|Text|profileRank", "profileLeague|Image|profileRank",
 		"MenuOptions|Menu||off",
 	};
 	// Object.field = objects by name (components of the field's type), @resource, or ~ (left empty).
@@ -59,9 +84,23 @@ public static class Program {
 		"MenuManager.caller=~",
 		"wheelOfFortune.menuWheel=MenuWheelFortune",
 		"MenuFriends.menuLogin=MenuLogin",
+		"MenuFriends.initialSelectedGameObject=buttonBack",
+		"MenuLeaderboard.initialSelectedGameObject=leaderboardBack",
 		"MenuManager.menuLoginZendator=MenuLogin",
 		"MenuFriends.menuProfilePopup=MenuPlayerProfilePopup",
 		"MenuLeaderboard.menuProfilePopup=MenuPlayerProfilePopup",
+		"MenuLeaderboard.prefabLeaderboardEntry=@LeaderboardEntry",
+		"MenuLeaderboard.buttonBack=leaderboardBack",
+		"MenuLeaderboard.scrollRect=leaderboardScroll", "MenuLeaderboard.scrollView=leaderboardScroll", "leaderboardScroll.content=leaderboardContent",
+		"playerEntry.labelRank=playerRank", "playerEntry.labelName=playerName", "playerEntry.labelScore=playerScore",
+		"playerEntry.imageCountry=playerCountry", "playerEntry.imageProfile=playerPicture",
+		"MenuMoreGames.scrollRect=moreGamesScroll", "moreGamesScroll.content=entriesList", "MenuMoreGames.gridLayoutGroup=entriesList",
+		"MenuMoreGames.prefabGameEngineMoreGames=@GameEngineMoreGames", "MenuMoreGames.sourceEntry=moreGamesEntry",
+		"moreGamesEntry.imagePreview=gamePreview", "moreGamesEntry.labelDescription=gameDescription", "moreGamesEntry.imagePlayVideo=gameTrailer",
+		"MenuFriends.scrollRect=friendsScroll", "MenuFriends.scrollView=friendsScroll", "friendsScroll.content=friendsContent",
+		"MenuFriends.prefabFriendEntry=@FriendEntry",
+		"panelProfile.labelUserName=profileName", "panelProfile.labelCoins=profileCoins", "panelProfile.imageCountry=profileCountry",
+		"panelProfile.rankStatus=profileRank", "profileRank.labelRank=profileRankLabel", "profileRank.imageLeague=profileLeague",
 		"MenuMatchResult.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuItems=MenuShop",
@@ -169,6 +208,8 @@ public static class Program {
 				Type t = TypeNamed(type);
 				if (t == null) { UnityEngine.Debug.LogError("host: no component type " + type); continue; }
 				if (go.GetComponent(t) == null) go.AddComponent(t);
+				// A menu selects nothing on opening unless a link names its first selection.
+				if (typeof(GameEngineMenu).IsAssignableFrom(t)) SceneWiring.LeaveNone(go.GetComponent(t), "initialSelectedGameObject");
 			}
 			if (c[3] == "off") go.SetActive(false);
 			if (!made.ContainsKey(c[0])) made[c[0]] = go;
@@ -266,9 +307,11 @@ public static class Program {
 			if (t != null) open.AddRange(UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().Where(c => c.transform.parent == null));
 		}
 		sb.AppendLine("scene " + SceneManager.GetActiveScene().name + (open.Count == 0 ? ": no menu open" : ""));
+		GameObject selected = UnityEngine.EventSystems.EventSystem.current == null ? null : UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 		foreach (Component c in open) {
 			if (c == null || !c.gameObject.activeInHierarchy) continue;
 			sb.AppendLine("[" + c.name + "]" + (c is GameEngineMenu m && m.IsSpinnerActive() ? " (spinner)" : ""));
+			if (selected != null && selected.activeInHierarchy && selected.transform.IsChildOf(c.transform)) sb.AppendLine("  (selected " + selected.name + ")");
 			Texts(c.transform, c.transform, sb);
 		}
 		return sb.ToString();
@@ -278,6 +321,7 @@ public static class Program {
 		foreach (Component c in t.GetComponents<Component>()) {
 			string s = c is UnityEngine.UI.Text x ? x.text : c is TMPro.TMP_Text y ? y.text : null;
 			if (!string.IsNullOrEmpty(s) && ((Behaviour)c).enabled) sb.AppendLine("  " + t.name + ": " + s.Replace("\n", " / "));
+			else if (c is UnityEngine.UI.Image image && !image.enabled) sb.AppendLine("  " + t.name + ": (hidden)");
 		}
 		foreach (Transform ch in t) Texts(ch, root, sb);
 	}
