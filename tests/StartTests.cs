@@ -8,6 +8,8 @@ using Xunit;
 // The start as the host runs it: its scene builders, the buttons' messages and the screen it shows.
 public class StartTests : IDisposable
 {
+	// A process runs one relay: these tests meet the network tests' one.
+	static readonly int relayPort = (int)typeof(NetworkTests).GetField("relayPort", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 	readonly string dataPath;
 
 	public StartTests()
@@ -15,6 +17,7 @@ public class StartTests : IDisposable
 		dataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + relayPort);
 		EngineLoop.Reset();
 		Program.RegisterScenes();
 	}
@@ -25,10 +28,19 @@ public class StartTests : IDisposable
 		// messages.
 		if (GameEngineMenuManager.globalMenuManager() != null)
 			GameEngineMenuManager.globalMenuManager().ShowMenu();
+		// Photon's client is static: it ends disconnected for the next test.
 		if (NetworkManager.Instance.IsConnected())
+		{
 			NetworkManager.Instance.Disconnect();
+			for (int i = 0; i < 300 && NetworkManager.Instance.IsConnected(); i++)
+			{
+				EngineLoop.Step(Program.Frame);
+				System.Threading.Thread.Sleep(2);
+			}
+		}
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
 	}
 
 	static void StepUntil(Func<bool> done, float seconds = 10)
