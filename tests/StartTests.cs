@@ -8,8 +8,6 @@ using Xunit;
 // The start as the host runs it: its scene builders, the buttons' messages and the screen it shows.
 public class StartTests : IDisposable
 {
-	// A process runs one relay: these tests meet the network tests' one.
-	static readonly int relayPort = (int)typeof(NetworkTests).GetField("relayPort", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 	readonly string dataPath;
 
 	public StartTests()
@@ -17,7 +15,6 @@ public class StartTests : IDisposable
 		dataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + relayPort);
 		EngineLoop.Reset();
 		Program.RegisterScenes();
 	}
@@ -40,7 +37,6 @@ public class StartTests : IDisposable
 		}
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", null);
 	}
 
 	static void StepUntil(Func<bool> done, float seconds = 10)
