@@ -84,7 +84,7 @@ namespace UnityEngine {
 	public sealed class GameObject : Object {
 		internal readonly List<Component> comps = new List<Component>();
 		internal Transform tr;
-		internal bool self = true, template;
+		internal bool self = true, template, wiredChild;
 		internal string sceneName;
 		string goTag = "Untagged";
 

@@ -136,7 +136,9 @@ namespace UnityEngine {
 		static Object Resolve(string name, Type type, GameObject owner, List<GameObject> scope, int depth) {
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
 				bool isGo = type == typeof(GameObject);
-				foreach (GameObject g in scope.ToArray())
+				// The owner's own objects first; elsewhere only the objects the scene placed: a child the wiring made belongs to its owner.
+				List<GameObject> near = owner != null ? All(owner) : new List<GameObject>();
+				foreach (GameObject g in near.Concat(scope.Where(x => !x.wiredChild)).ToArray())
 					if (!g.destroyed && string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase) && (isGo || g.GetComponent(type) != null))
 						return isGo ? g : (Object)g.GetComponent(type);
 				if (depth >= MaxDepth) return null;
@@ -145,6 +147,7 @@ namespace UnityEngine {
 				GameObject child;
 				if (owner != null && owner.template == false) { child = new GameObject(name); child.tr.SetParent(owner.tr, false); }
 				else { CoreLife.templateDepth++; try { child = new GameObject(name); if (owner != null) child.tr.SetParent(owner.tr, false); } finally { CoreLife.templateDepth--; } }
+				child.wiredChild = true;
 				if (concrete != null) child.AddComponent(concrete);
 				scope.Add(child);
 				WireTree(child, scope, depth + 1);
