@@ -25,8 +25,16 @@ public class StartTests : IDisposable
 		// messages.
 		if (GameEngineMenuManager.globalMenuManager() != null)
 			GameEngineMenuManager.globalMenuManager().ShowMenu();
+		// Photon's client is static: it ends disconnected for the next test.
 		if (NetworkManager.Instance.IsConnected())
+		{
 			NetworkManager.Instance.Disconnect();
+			for (int i = 0; i < 300 && NetworkManager.Instance.IsConnected(); i++)
+			{
+				EngineLoop.Step(Program.Frame);
+				System.Threading.Thread.Sleep(2);
+			}
+		}
 		EngineLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 	}
