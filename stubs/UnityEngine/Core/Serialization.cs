@@ -414,7 +414,7 @@ namespace UnityEngine {
 				map[v] = n;
 				for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 					foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						f.SetValue(n, Copy(f.GetValue(v), map, depth + 1));
+						if (!f.IsNotSerialized) f.SetValue(n, Copy(f.GetValue(v), map, depth + 1));
 				return n;
 			}
 			return v;

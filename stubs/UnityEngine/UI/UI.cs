@@ -51,7 +51,7 @@ namespace UnityEngine.UI {
 	}
 
 	public class Button : Selectable, ISubmitHandler {
-		public class ButtonClickedEvent : UnityEvent { }
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 		/// <summary>A submit (controller or keyboard press) clicks an active, interactable button.</summary>
 		public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
