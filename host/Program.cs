@@ -17,7 +17,7 @@ public static class Program {
 
 	// The "Menu" scene: name | components | parent | "off" when it starts inactive.
 	// The menus start inactive: the menu manager shows them.
-	static readonly string[] MenuObjects = {
+	static readonly string[] MenuObjects = new[] {
 		"MenuManager|MenuManagerMainScene",
 		"EventSystem|EventSystem",
 		"Background|Background",
@@ -43,15 +43,25 @@ public static class Program {
 		"MenuChallengeRequest|MenuChallengeRequest||off",
 		"MenuLogin|MenuLoginZendator||off",
 		"MenuShop|MenuShop||off",
-		"prefabDialogItemPurchased|DialogItemPurchased|MenuShop|off",
+		"shopLabelMessage|Text|MenuShop",
+		"showPanelItems|GameEngineShopPanel|MenuShop",
+		"shopItemsScroll|ScrollRect,GameEngineScrollView|showPanelItems",
+		"shopItemsContent||shopItemsScroll",
+		"shopPanelCurrency|GameEngineShopPanel|MenuShop",
+		"shopCurrencyScroll|ScrollRect,GameEngineScrollView|shopPanelCurrency",
+		"shopCurrencyContent||shopCurrencyScroll",
 		"MenuWheelFortune|MenuWheelFortune||off",
 		"wheelOfFortune|WheelOfFortune|MenuWheelFortune",
 		"MenuMoreGames|GameEngineMoreGamesMenu||off",
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
 		"MenuOptions|Menu||off",
-	};
+		"wheelLabelHeader|Text|wheelOfFortune", "wheelLabelHeaderSmall|Text|wheelOfFortune", "wheelLabelPrice|Text|wheelOfFortune",
+		"wheelButtonBack|Button|MenuWheelFortune",
+		"coinMoverCoins|CoinMover|wheelOfFortune", "coinMoverCash|CoinMover|wheelOfFortune",
+		"notificationLabelHeader|Text|MenuNotificationPopup",
+	}.Concat(Enumerable.Range(1, 12).SelectMany(i => new[] { "pie" + i + "|WheelPie|wheelOfFortune", "pie" + i + "Value|Text|pie" + i, "pie" + i + "Type|Image|pie" + i })).ToArray();
 	// Object.field = objects by name (components of the field's type), @resource, or ~ (left empty).
-	static readonly string[] MenuLinks = {
+	static readonly string[] MenuLinks = new[] {
 		"MenuManager.initialMenu=MenuMain",
 		"MenuManager.menuItems=MenuShop",
 		"MenuManager.menuWheel=MenuWheelFortune",
@@ -79,8 +89,20 @@ public static class Program {
 		"MenuButtonGameModeEvents.gameModeDefinition=@GameModeOneVsOne",
 		"MenuButtonGameModeEvents.menuToOpen=MenuOnlineChallenges",
 		"MenuButtonGameModeReward.menuToOpen=MenuShop",
+		"MenuShop.prefabDialogItemPurchased=@DialogItemPurchased", "MenuShop.labelMessage=shopLabelMessage",
+		"showPanelItems.scrollRect=shopItemsScroll", "showPanelItems.scrollView=shopItemsScroll", "shopItemsScroll.content=shopItemsContent",
+		"showPanelItems.prefabNodeItem=@ShopItemPurchaseVirtual",
+		"shopPanelCurrency.scrollRect=shopCurrencyScroll", "shopPanelCurrency.scrollView=shopCurrencyScroll", "shopCurrencyScroll.content=shopCurrencyContent",
+		"shopPanelCurrency.prefabNodeItem=@ShopItemPurchaseVirtual",
 		"MenuButtonGameModeFreeCoins.menuToOpen=~",
-	};
+		"MenuGameMode.notificationsAllowed=Notification,Reward,Offer,Wheel,News,Challenge",
+		"wheelOfFortune.labelHeader=wheelLabelHeader", "wheelOfFortune.labelHeaderSmall=wheelLabelHeaderSmall", "wheelOfFortune.labelPrice=wheelLabelPrice",
+		"MenuWheelFortune.buttonBack=wheelButtonBack",
+		// The wheel's coins fly for the ten ticks of its count-up (one each 0.2 s), which stops them at the tenth.
+		"coinMoverCoins.interval=0.2", "coinMoverCash.interval=0.2",
+		"MenuNotificationPopup.labelHeader=notificationLabelHeader", "MenuNotificationPopup.prefabDialogItemPurchased=@DialogItemPurchased",
+		"wheelOfFortune.wheelPies=" + string.Join(",", Enumerable.Range(1, 12).Select(i => "pie" + i)),
+	}.Concat(Enumerable.Range(1, 12).SelectMany(i => new[] { "pie" + i + ".labelValue=pie" + i + "Value", "pie" + i + ".imageType=pie" + i + "Type" })).ToArray();
 
 	// A level scene ("Level_..."): the same objects for every level.
 	static readonly string[] LevelObjects = {
@@ -195,6 +217,7 @@ public static class Program {
 			leftEmpty.Add(Tuple.Create(f, (object)comp, hold));
 			return hold;
 		}
+		if (t.IsEnum) return Enum.Parse(t, value);
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && !t.IsArray) return Convert.ChangeType(value, t);
 		Type et = t.IsArray ? t.GetElementType() : t;
 		object[] items = value.Split(',').Select(v => v.StartsWith("@") ? Resources.Load(v.Substring(1), et)
@@ -225,6 +248,8 @@ public static class Program {
 				if (w.Length < 3) { Console.WriteLine("usage: send OBJECT METHOD [ARG]"); return true; }
 				string[] ma = w[2].Split(new[] { ' ' }, 2);
 				GameObject go = GameObject.Find(w[1]);
+				// A name with spaces (a shop row such as "Tricks_Varial Flip"): the words are joined until an object is found.
+				for (string name = w[1]; go == null && ma.Length > 1; go = GameObject.Find(name)) { name += " " + ma[0]; ma = ma[1].Split(new[] { ' ' }, 2); }
 				if (go == null) Console.WriteLine("no active object " + w[1]);
 				else if (ma.Length > 1) go.SendMessage(ma[0], ma[1]);
 				else go.SendMessage(ma[0]);

@@ -255,7 +255,7 @@ public class Menu : GameEngineMenu, INetworkManagerListener, IGameEngineNetworkM
         }
 
         // notificationsAllowed is a flag set; a type whose bit is not set is refused.
-        if ((notificationsAllowed & notificationType) == 0)
+        if ((notificationsAllowed & notificationType) == 0 || NotificationCanShow(notificationType) == false)
         {
             return false;
         }
