@@ -43,25 +43,17 @@ public static class Program {
 		"MenuChallengeRequest|MenuChallengeRequest||off",
 		"MenuLogin|MenuLoginZendator||off",
 		"MenuShop|MenuShop||off",
-		"shopLabelMessage|Text|MenuShop",
 		"showPanelItems|GameEngineShopPanel|MenuShop",
-		"shopItemsScroll|ScrollRect,GameEngineScrollView|showPanelItems",
-		"shopItemsContent||shopItemsScroll",
 		"shopPanelCurrency|GameEngineShopPanel|MenuShop",
-		"shopCurrencyScroll|ScrollRect,GameEngineScrollView|shopPanelCurrency",
-		"shopCurrencyContent||shopCurrencyScroll",
 		"MenuWheelFortune|MenuWheelFortune||off",
 		"wheelOfFortune|WheelOfFortune|MenuWheelFortune",
 		"MenuMoreGames|GameEngineMoreGamesMenu||off",
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
 		"MenuOptions|Menu||off",
-		"wheelLabelHeader|Text|wheelOfFortune", "wheelLabelHeaderSmall|Text|wheelOfFortune", "wheelLabelPrice|Text|wheelOfFortune",
-		"wheelButtonBack|Button|MenuWheelFortune",
 		"coinMoverCoins|CoinMover|wheelOfFortune", "coinMoverCash|CoinMover|wheelOfFortune",
-		"notificationLabelHeader|Text|MenuNotificationPopup",
-	}.Concat(Enumerable.Range(1, 12).SelectMany(i => new[] { "pie" + i + "|WheelPie|wheelOfFortune", "pie" + i + "Value|Text|pie" + i, "pie" + i + "Type|Image|pie" + i })).ToArray();
+	}.Concat(Enumerable.Range(1, 12).Select(i => "pie" + i + "|WheelPie|wheelOfFortune")).ToArray();
 	// Object.field = objects by name (components of the field's type), @resource, or ~ (left empty).
-	static readonly string[] MenuLinks = new[] {
+	static readonly string[] MenuLinks = {
 		"MenuManager.initialMenu=MenuMain",
 		"MenuManager.menuItems=MenuShop",
 		"MenuManager.menuWheel=MenuWheelFortune",
@@ -89,20 +81,16 @@ public static class Program {
 		"MenuButtonGameModeEvents.gameModeDefinition=@GameModeOneVsOne",
 		"MenuButtonGameModeEvents.menuToOpen=MenuOnlineChallenges",
 		"MenuButtonGameModeReward.menuToOpen=MenuShop",
-		"MenuShop.prefabDialogItemPurchased=@DialogItemPurchased", "MenuShop.labelMessage=shopLabelMessage",
-		"showPanelItems.scrollRect=shopItemsScroll", "showPanelItems.scrollView=shopItemsScroll", "shopItemsScroll.content=shopItemsContent",
+		"MenuShop.prefabDialogItemPurchased=@DialogItemPurchased",
 		"showPanelItems.prefabNodeItem=@ShopItemPurchaseVirtual",
-		"shopPanelCurrency.scrollRect=shopCurrencyScroll", "shopPanelCurrency.scrollView=shopCurrencyScroll", "shopCurrencyScroll.content=shopCurrencyContent",
 		"shopPanelCurrency.prefabNodeItem=@ShopItemPurchaseVirtual",
 		"MenuButtonGameModeFreeCoins.menuToOpen=~",
 		"MenuGameMode.notificationsAllowed=Notification,Reward,Offer,Wheel,News,Challenge",
-		"wheelOfFortune.labelHeader=wheelLabelHeader", "wheelOfFortune.labelHeaderSmall=wheelLabelHeaderSmall", "wheelOfFortune.labelPrice=wheelLabelPrice",
-		"MenuWheelFortune.buttonBack=wheelButtonBack",
 		// The wheel's coins fly for the ten ticks of its count-up (one each 0.2 s), which stops them at the tenth.
 		"coinMoverCoins.interval=0.2", "coinMoverCash.interval=0.2",
-		"MenuNotificationPopup.labelHeader=notificationLabelHeader", "MenuNotificationPopup.prefabDialogItemPurchased=@DialogItemPurchased",
+		"MenuNotificationPopup.prefabDialogItemPurchased=@DialogItemPurchased",
 		"wheelOfFortune.wheelPies=" + string.Join(",", Enumerable.Range(1, 12).Select(i => "pie" + i)),
-	}.Concat(Enumerable.Range(1, 12).SelectMany(i => new[] { "pie" + i + ".labelValue=pie" + i + "Value", "pie" + i + ".imageType=pie" + i + "Type" })).ToArray();
+	};
 
 	// A level scene ("Level_..."): the same objects for every level.
 	static readonly string[] LevelObjects = {
