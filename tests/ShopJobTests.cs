@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The shop, the free coins and offers, the wheel, the rewards for playing and the notifications, as
+// the host's "Menu" scene runs them: the buttons' messages and the screen the host shows.
+public class ShopJobTests : IDisposable
+{
+	readonly string dataPath = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
+
+	public ShopJobTests()
+	{
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		Boot();
+	}
+
+	public void Dispose()
+	{
+		Stop();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+	}
+
+	static void Stop()
+	{
+		if (GameEngineMenuManager.globalMenuManager() != null)
+			GameEngineMenuManager.globalMenuManager().ShowMenu();
+		if (NetworkManager.Instance.IsConnected())
+			NetworkManager.Instance.Disconnect();
+		EngineLoop.Reset();
+	}
+
+	static void Boot()
+	{
+		EngineLoop.Reset();
+		Program.RegisterScenes();
+		SceneManager.LoadScene("Menu");
+		StepUntil(() => Top("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn() && !Manager.CurrentMenu.IsSpinnerActive());
+	}
+
+	static GameEngineMenuManager Manager { get { return GameEngineMenuManager.globalMenuManager(); } }
+	static int Coins { get { return PlayerAccount.Instance.userProfile.coins; } }
+	static int Cash { get { return PlayerAccount.Instance.userProfile.cash; } }
+	static GameEngineItemDefinition Item(string id) { return Items.Instance.GetItemDefinitionByID(id); }
+
+	static bool Top(string menu)
+	{
+		return Manager != null && Manager.CurrentMenu != null && Manager.CurrentMenu.name == menu && Manager.CurrentMenu.IsOpen;
+	}
+
+	static void StepUntil(Func<bool> done, float seconds = 10)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++)
+			EngineLoop.Step(Program.Frame);
+		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
+	}
+
+	static void Send(string line)
+	{
+		float wait;
+		Program.Command("send " + line, out wait);
+		EngineLoop.Step(Program.Frame);
+	}
+
+	static void Play()
+	{
+		Send("MenuMain OnPlayClicked");
+		StepUntil(() => Top("MenuGameMode"));
+	}
+
+	[Fact]
+	public void TheShopSellsForCoinsAndARealMoneyPackFailsUnpaid()
+	{
+		Send("MenuHeader OnShopClicked");
+		StepUntil(() => Top("MenuShop") && Program.Show().Contains("labelName: VARIAL FLIP") && Item("reward_rewards_menu").unlocked);
+		Assert.Contains("labelLockedText: Rank 2", Program.Show());
+
+		int coins = Coins;
+		Send("Tricks_Varial Flip OnPurchaseVirtualCurrencyClicked");
+		StepUntil(() => Top("DialogItemPurchased(Clone)"));
+		Assert.Equal(coins - 500, Coins);
+		Assert.True(Item("trick_05").unlocked);
+		string screen = Program.Show();
+		Assert.Contains("labelHeader: Varial Flip", screen);
+		Assert.Contains("labelCoins: " + Coins.ToString("N0"), screen);
+		Send("DialogItemPurchased(Clone) OnActionClicked");
+
+		// Ten cash buys no board of forty: the cash tab opens.
+		Send("Skateboards_Gold Board OnPurchaseVirtualCurrencyClicked");
+		StepUntil(() => Program.Show().Contains("Insufficient cash"));
+		Assert.Contains("labelName: 20 CASH", Program.Show());
+
+		coins = Coins;
+		Send("MenuShop OnCoinsClicked");
+		Send("Coins_1,000 Coins OnPurchaseRealCurrencyClicked");
+		StepUntil(() => !Manager.CurrentMenu.IsSpinnerActive());
+		EngineLoop.Step(1f);
+		Assert.True(Top("MenuShop"));
+		Assert.Equal(coins, Coins);
+		Assert.False(Item("coins_small").unlocked);
+	}
+
+	[Fact]
+	public void FreeCoinsAndOffersAreGrantedAndTheCounterMoves()
+	{
+		Play();
+		int coins = Coins;
+		Send("MenuButtonGameModeFreeCoins OnClicked");
+		StepUntil(() => Coins == coins + 50 && Program.Show().Contains("labelCoins: " + Coins.ToString("N0")));
+
+		Send("MenuHeader OnShopClicked");
+		StepUntil(() => Top("MenuShop") && Item("reward_rewards_menu").unlocked && Coins == coins + 150);
+		Send("MenuShop OnCoinsClicked");
+		StepUntil(() => Program.Show().Contains("LIKE US ON FACEBOOK"));
+		Send("Offers_Like us on Facebook OnFacebookLikeClicked");
+		StepUntil(() => Coins == coins + 400 && !Program.Show().Contains("LIKE US ON FACEBOOK"));
+
+		Send("Offers_Free Coins OnGrantableItemClicked");
+		StepUntil(() => Coins == coins + 500 && Program.Show().Contains("labelGrantable: NEXT IN"));
+		// Recharging: a second collect before the time is up gives nothing.
+		Send("Offers_Free Coins OnGrantableItemClicked");
+		EngineLoop.Step(1f);
+		Assert.Equal(coins + 500, Coins);
+	}
+
+	[Fact]
+	public void TheWheelPaysTheFreeSpinThenSellsAndPaysAPremiumOne()
+	{
+		var menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
+		menuManager.ShowMenu(menuManager.menuWheel);
+		StepUntil(() => Top("MenuWheelFortune") && Program.Show().Contains("FREE SPIN"));
+
+		for (int spin = 0; spin < 2; spin++)
+		{
+			PlayerAccountSpinConfiguration config = PlayerAccount.Instance.SpinGetSpinnable();
+			PlayerAccountSpinConfigurationPie pie = config.Pies[config.Target];
+			int coins = Coins, cash = Cash;
+			Send("wheelOfFortune PushClicked false");
+			StepUntil(() => Program.Show().Contains("GET A PREMIUM SPIN"), 30);
+			Assert.Equal(coins + (pie.Type == "CN" ? pie.Value : 0), Coins);
+			Assert.Equal(cash + (pie.Type == "CA" ? pie.Value : 0), Cash);
+			if (spin == 1)
+				break;
+
+			// No free spin left: the button buys a premium spin from the "Wheel" store.
+			Assert.False(PlayerAccount.Instance.spinConfigurations.Free.CanSpin);
+			cash = Cash;
+			Send("wheelOfFortune PushClicked false");
+			StepUntil(() => Program.Show().Contains("PREMIUM SPIN") && !Program.Show().Contains("GET A"));
+			Assert.Equal(cash - 5, Cash);
+			Assert.True(PlayerAccount.Instance.SpinGetSpinnable().Premium);
+		}
+	}
+
+	[Fact]
+	public void PlayedGamesUnlockTheirRewardAndTheRewardsButtonSaysSo()
+	{
+		Play();
+		Send("MenuButtonGameModeQuickGame OnClicked");
+		StepUntil(() => Top("MenuQuickGame"));
+		int coins = Coins;
+		for (int game = 0; game < 3; game++)
+		{
+			Send("MenuQuickGame OnLevelClicked SkatePark");
+			StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Top("MenuPrepare"));
+			Send("MenuPrepare OnSkipClicked");
+			Send("MenuPrepare StartClicked");
+			StepUntil(() => Global.global.hud.IsSummaryOpen(), 130);
+			Assert.Equal(game == 2, Item("reward_games_played").unlocked);
+			Send("HUD OnSummaryContinueClicked");
+			StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Top("MenuQuickGame"));
+		}
+		StepUntil(() => Coins == coins + 300);
+		Assert.Equal("3 / 10 games played", Items.Instance.GetUnlockTextForItem(Item("skateboard_reward")));
+
+		Send("MenuQuickGame OnBackClicked");
+		StepUntil(() => Top("MenuGameMode"));
+		Assert.Contains("YOU EARNED A NEW REWARD", Program.Show());
+	}
+
+	[Fact]
+	public void NotificationsWaitForTheTutorialAndShopThenActAndStayReadAfterARestart()
+	{
+		Play();
+		EngineLoop.Step(1f);
+		Assert.True(Top("MenuGameMode"));
+
+		Items.Instance.AccountForReward(RewardConditionType.TutorialStarted);
+		Send("MenuButtonGameModeReward OnClicked");
+		StepUntil(() => Top("MenuShop"));
+		Send("MenuShop OnBackClicked");
+		StepUntil(() => Top("MenuNotificationPopup"));
+		Assert.Contains("labelAction: COLLECT 250", Program.Show());
+
+		int coins = Coins;
+		Send("MenuNotificationPopup OnActionClicked");
+		StepUntil(() => Coins == coins + 250 && Program.Show().Contains("labelAction: WATCH 100"));
+		Send("MenuNotificationPopup OnActionClicked");
+		StepUntil(() => Coins == coins + 350 && Program.Show().Contains("labelAction: BUY 300"));
+		// The next notification takes the popup while the purchase is on its way.
+		Send("MenuNotificationPopup OnActionClicked");
+		StepUntil(() => Top("DialogItemPurchased(Clone)"));
+		Assert.Contains("labelHeader: Extra Time", Program.Show());
+		Assert.Equal(coins + 50, Coins);
+
+		Stop();
+		Boot();
+		Send("MenuMain OnPlayClicked");
+		StepUntil(() => Top("MenuNotificationPopup"));
+		Assert.Contains("labelHeader: SAVE YOUR PROGRESS", Program.Show());
+		Send("MenuNotificationPopup OnActionClicked");
+		StepUntil(() => Top("MenuLogin"));
+	}
+}
