@@ -17,7 +17,7 @@ public static class Program {
 
 	// The "Menu" scene: name | components | parent | "off" when it starts inactive.
 	// The menus start inactive: the menu manager shows them.
-	static readonly string[] MenuObjects = {
+	static readonly string[] MenuObjects = new[] {
 		"MenuManager|MenuManagerMainScene",
 		"EventSystem|EventSystem,Rewired.Integration.UnityUI.RewiredStandaloneInputModule",
 		"Background|Background",
@@ -54,7 +54,8 @@ public static class Program {
 		"inputRegisterEMail|InputField|panelRegister", "labelStatusRegister|Text|panelRegister",
 		"inputForgotPasswordEMail|InputField|panelForgotPassword", "labelStatusForgotPassword|Text|panelForgotPassword",
 		"MenuShop|MenuShop||off",
-		"prefabDialogItemPurchased|DialogItemPurchased|MenuShop|off",
+		"showPanelItems|GameEngineShopPanel|MenuShop",
+		"shopPanelCurrency|GameEngineShopPanel|MenuShop",
 		"MenuWheelFortune|MenuWheelFortune||off",
 		"wheelOfFortune|WheelOfFortune|MenuWheelFortune",
 		"MenuMoreGames|GameEngineMoreGamesMenu,AudioSource||off",
@@ -63,7 +64,8 @@ public static class Program {
 		"moreGamesEntry|GameEngineMoreGamesEntry|entriesList",
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
 		"MenuOptions|Menu||off",
-	};
+		"coinMoverCoins|CoinMover|wheelOfFortune", "coinMoverCash|CoinMover|wheelOfFortune",
+	}.Concat(Enumerable.Range(1, 12).Select(i => "pie" + i + "|WheelPie|wheelOfFortune")).ToArray();
 	// Object.field = objects by name (components of the field's type), @resource, or ~ (left empty).
 	static readonly string[] MenuLinks = {
 		"MenuManager.initialMenu=MenuMain",
@@ -100,7 +102,15 @@ public static class Program {
 		"MenuButtonGameModeEvents.gameModeDefinition=@GameModeOneVsOne",
 		"MenuButtonGameModeEvents.menuToOpen=MenuOnlineChallenges",
 		"MenuButtonGameModeReward.menuToOpen=MenuShop",
+		"MenuShop.prefabDialogItemPurchased=@DialogItemPurchased",
+		"showPanelItems.prefabNodeItem=@ShopItemPurchaseVirtual",
+		"shopPanelCurrency.prefabNodeItem=@ShopItemPurchaseVirtual",
 		"MenuButtonGameModeFreeCoins.menuToOpen=~",
+		"MenuGameMode.notificationsAllowed=Notification,Reward,Offer,Wheel,News,Challenge",
+		// The wheel's coins fly for the ten ticks of its count-up (one each 0.2 s), which stops them at the tenth.
+		"coinMoverCoins.interval=0.2", "coinMoverCash.interval=0.2",
+		"MenuNotificationPopup.prefabDialogItemPurchased=@DialogItemPurchased",
+		"wheelOfFortune.wheelPies=" + string.Join(",", Enumerable.Range(1, 12).Select(i => "pie" + i)),
 	};
 
 	// A level scene ("Level_..."): the same objects for every level.
@@ -218,6 +228,7 @@ public static class Program {
 			leftEmpty.Add(Tuple.Create(f, (object)comp, hold));
 			return hold;
 		}
+		if (t.IsEnum) return Enum.Parse(t, value);
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && !t.IsArray) return Convert.ChangeType(value, t);
 		Type et = t.IsArray ? t.GetElementType() : t;
 		object[] items = value.Split(',').Select(v => v.StartsWith("@") ? Resources.Load(v.Substring(1), et)
@@ -248,6 +259,8 @@ public static class Program {
 				if (w.Length < 3) { Console.WriteLine("usage: send OBJECT METHOD [ARG]"); return true; }
 				string[] ma = w[2].Split(new[] { ' ' }, 2);
 				GameObject go = GameObject.Find(w[1]);
+				// A name with spaces (a shop row such as "Tricks_Varial Flip"): the words are joined until an object is found.
+				for (string name = w[1]; go == null && ma.Length > 1; go = GameObject.Find(name)) { name += " " + ma[0]; ma = ma[1].Split(new[] { ' ' }, 2); }
 				if (go == null) Console.WriteLine("no active object " + w[1]);
 				else if (ma.Length > 1) go.SendMessage(ma[0], ma[1]);
 				else go.SendMessage(ma[0]);
