@@ -197,6 +197,8 @@ public class SocialJobTests : IDisposable
 		Boot();
 		Do("send MenuMain OnAudioClicked");
 		Assert.Contains("imageSoundOn: (hidden)", Program.Show());
+		// The restart: the menus leave the account's static events first, as in Dispose.
+		GameEngineMenuManager.globalMenuManager().ShowMenu();
 		EngineLoop.Reset();
 		Program.RegisterScenes();
 		Boot();
