@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,37 +10,30 @@ public class GameEngineFocusable : MonoBehaviour
 {
 	public void SetNavigationUp(Selectable next)
 	{
-		Selectable selectable = GetComponent<Selectable>();
-		Navigation navigation = selectable.navigation;
-		navigation.mode = Navigation.Mode.Explicit;
-		navigation.selectOnUp = next;
-		selectable.navigation = navigation;
+		SetNavigation(navigation => { navigation.selectOnUp = next; return navigation; });
 	}
 
 	public void SetNavigationDown(Selectable next)
 	{
-		Selectable selectable = GetComponent<Selectable>();
-		Navigation navigation = selectable.navigation;
-		navigation.mode = Navigation.Mode.Explicit;
-		navigation.selectOnDown = next;
-		selectable.navigation = navigation;
+		SetNavigation(navigation => { navigation.selectOnDown = next; return navigation; });
 	}
 
 	public void SetNavigationLeft(Selectable next)
 	{
-		Selectable selectable = GetComponent<Selectable>();
-		Navigation navigation = selectable.navigation;
-		navigation.mode = Navigation.Mode.Explicit;
-		navigation.selectOnLeft = next;
-		selectable.navigation = navigation;
+		SetNavigation(navigation => { navigation.selectOnLeft = next; return navigation; });
 	}
 
 	public void SetNavigationRight(Selectable next)
 	{
+		SetNavigation(navigation => { navigation.selectOnRight = next; return navigation; });
+	}
+
+	// Navigation is a struct: it is read, made explicit, changed and written back.
+	private void SetNavigation(Func<Navigation, Navigation> change)
+	{
 		Selectable selectable = GetComponent<Selectable>();
 		Navigation navigation = selectable.navigation;
 		navigation.mode = Navigation.Mode.Explicit;
-		navigation.selectOnRight = next;
-		selectable.navigation = navigation;
+		selectable.navigation = change(navigation);
 	}
 }
