@@ -34,17 +34,17 @@ public class Recorder : MonoBehaviour
 
     private static bool RecordsPosition(RecordObject o)
     {
-        return Has(o.recordFlags, RecordObject.RecordFlags.RecordPosition) || Has(o.recordFlags, RecordObject.RecordFlags.RecordTransform);
+        return Has(o.recordFlags, RecordObject.RecordFlags.RecordPosition);
     }
 
     private static bool RecordsRotation(RecordObject o)
     {
-        return Has(o.recordFlags, RecordObject.RecordFlags.RecordRotation) || Has(o.recordFlags, RecordObject.RecordFlags.RecordTransform);
+        return Has(o.recordFlags, RecordObject.RecordFlags.RecordRotation);
     }
 
     private static bool RecordsActiveState(RecordObject o)
     {
-        return Has(o.recordFlags, RecordObject.RecordFlags.RecordEnabled) || Has(o.recordFlags, RecordObject.RecordFlags.ActiveState);
+        return Has(o.recordFlags, RecordObject.RecordFlags.RecordEnabled);
     }
 
     private static bool IsLocal(RecordObject o)
