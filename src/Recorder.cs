@@ -185,26 +185,11 @@ public class Recorder : MonoBehaviour
             if (o.transform == null)
                 continue;
 
-            bool local = IsLocal(o);
             if (RecordsActiveState(o))
             {
                 o.transform.gameObject.SetActive(o.active);
             }
-            if (RecordsPosition(o))
-            {
-                if (local)
-                    o.transform.localPosition = o.savedPosition;
-                else
-                    o.transform.position = o.savedPosition;
-                o.transform.localScale = o.savedScale;
-            }
-            if (RecordsRotation(o))
-            {
-                if (local)
-                    o.transform.localRotation = o.savedRotation;
-                else
-                    o.transform.rotation = o.savedRotation;
-            }
+            Place(o, o.savedPosition, o.savedRotation, o.savedScale);
             if (Has(o.recordFlags, RecordObject.RecordFlags.SavePhysics))
             {
                 Rigidbody rigidbody = o.transform.GetComponent<Rigidbody>();
@@ -220,6 +205,29 @@ public class Recorder : MonoBehaviour
     }
 
     /// <summary>
+    /// Sets what the object's flags record of its transform, as local or world values.
+    /// </summary>
+    private static void Place(RecordObject o, Vector3 position, Quaternion rotation, Vector3 scale)
+    {
+        bool local = IsLocal(o);
+        if (RecordsPosition(o))
+        {
+            if (local)
+                o.transform.localPosition = position;
+            else
+                o.transform.position = position;
+            o.transform.localScale = scale;
+        }
+        if (RecordsRotation(o))
+        {
+            if (local)
+                o.transform.localRotation = rotation;
+            else
+                o.transform.rotation = rotation;
+        }
+    }
+
+    /// <summary>
     /// Shows a recorded frame: every object as it was then, the clock, and its sounds.
     /// </summary>
     private void PlayFrame(int frame)
@@ -230,26 +238,11 @@ public class Recorder : MonoBehaviour
             if (o.transform == null)
                 continue;
 
-            bool local = IsLocal(o);
             if (RecordsActiveState(o))
             {
                 o.transform.gameObject.SetActive(activeStates[o][slot]);
             }
-            if (RecordsPosition(o))
-            {
-                if (local)
-                    o.transform.localPosition = o.position[slot];
-                else
-                    o.transform.position = o.position[slot];
-                o.transform.localScale = o.scale[slot];
-            }
-            if (RecordsRotation(o))
-            {
-                if (local)
-                    o.transform.localRotation = o.rotation[slot];
-                else
-                    o.transform.rotation = o.rotation[slot];
-            }
+            Place(o, o.position[slot], o.rotation[slot], o.scale[slot]);
             if (o.spriteRendererActive != null && o.spriteRenderer != null)
             {
                 o.spriteRenderer.enabled = o.spriteRendererActive[slot];
