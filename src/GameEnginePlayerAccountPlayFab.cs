@@ -69,13 +69,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.AndroidDeviceId = DeviceID();
         request.CreateAccount = true;
 
-        PlayFabClientAPI.LoginWithAndroidDeviceID(request, delegate(LoginResult result)
-        {
-            OnLoginSuccess(result, _result, _error);
-        }, delegate(PlayFabError error)
-        {
-            OnLoginError(error, _error);
-        });
+        PlayFabClientAPI.LoginWithAndroidDeviceID(request, OnLogin(_result, _error), OnLoginFailed(_error));
     }
 
     public void LoginWithZendatorID(string userName, string password, Action<LoginResult> _result, Action<PlayFabError> _error)
@@ -87,13 +81,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.Username = userName;
         request.Password = password;
 
-        PlayFabClientAPI.LoginWithPlayFab(request, delegate(LoginResult result)
-        {
-            OnLoginSuccess(result, _result, _error);
-        }, delegate(PlayFabError error)
-        {
-            OnLoginError(error, _error);
-        });
+        PlayFabClientAPI.LoginWithPlayFab(request, OnLogin(_result, _error), OnLoginFailed(_error));
     }
 
     public void LoginWithFacebook(string accessToken, bool createAccount, Action<LoginResult> _result, Action<PlayFabError> _error)
@@ -105,13 +93,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.AccessToken = accessToken;
         request.CreateAccount = createAccount;
 
-        PlayFabClientAPI.LoginWithFacebook(request, delegate(LoginResult result)
-        {
-            OnLoginSuccess(result, _result, _error);
-        }, delegate(PlayFabError error)
-        {
-            OnLoginError(error, _error);
-        });
+        PlayFabClientAPI.LoginWithFacebook(request, OnLogin(_result, _error), OnLoginFailed(_error));
     }
 
     /// <summary>
@@ -125,13 +107,23 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.TitleId = PlayFabSettings.TitleId;
         request.CreateAccount = createAccount;
 
-        PlayFabClientAPI.LoginWithGoogleAccount(request, delegate(LoginResult result)
+        PlayFabClientAPI.LoginWithGoogleAccount(request, OnLogin(_result, _error), OnLoginFailed(_error));
+    }
+
+    Action<LoginResult> OnLogin(Action<LoginResult> _result, Action<PlayFabError> _error)
+    {
+        return delegate(LoginResult result)
         {
             OnLoginSuccess(result, _result, _error);
-        }, delegate(PlayFabError error)
+        };
+    }
+
+    Action<PlayFabError> OnLoginFailed(Action<PlayFabError> _error)
+    {
+        return delegate(PlayFabError error)
         {
             OnLoginError(error, _error);
-        });
+        };
     }
 
     /// <summary>
