@@ -18,9 +18,9 @@ public static class Program {
 	// The "Menu" scene: name | components | parent | "off" when it starts inactive, "own" when its
 	// references are children of its own (as a prefab holds them), not scene objects of the same name.
 	// The menus start inactive: the menu manager shows them.
-	static readonly string[] MenuObjects = {
+	static readonly string[] MenuObjects = new[] {
 		"MenuManager|MenuManagerMainScene",
-		"EventSystem|EventSystem",
+		"EventSystem|EventSystem,Rewired.Integration.UnityUI.RewiredStandaloneInputModule",
 		"Background|Background",
 		"MenuHeader|MenuHeader",
 		"MenuMain|MenuMain||off",
@@ -39,20 +39,36 @@ public static class Program {
 		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
 		"previewOwn|PlayerMatchPreviewNode|MenuMatchResult|own", "previewOther|PlayerMatchPreviewNode|MenuMatchResult|own",
 		"MenuLeaderboard|MenuLeaderboard||off",
+		"buttonTournamentDaily|Button,Image,GameEngineFocusable|MenuLeaderboard",
+		"buttonTournamentWeekly|Button,Image,GameEngineFocusable|MenuLeaderboard",
+		"buttonTournamentLeague|Button,Image,GameEngineFocusable|MenuLeaderboard",
+		"leaderboardBack|Button,GameEngineFocusable|MenuLeaderboard",
 		"MenuFriends|MenuFriends||off",
 		"buttonBack|Button,GameEngineFocusable|MenuFriends",
 		"buttonAdd|Button,GameEngineFocusable|MenuFriends",
+		"panelAddFriend|RectTransform|MenuFriends",
+		"inputUsername|InputField|panelAddFriend", "buttonBackAddFriendPanel|Button|panelAddFriend",
 		"MenuNotificationPopup|MenuNotificationPopup||off",
 		"MenuChallengeRequest|MenuChallengeRequest||off",
 		"MenuLogin|MenuLoginZendator||off",
+		"panelLogin|RectTransform|MenuLogin", "panelRegister|RectTransform|MenuLogin", "panelForgotPassword|RectTransform|MenuLogin",
+		"inputLoginUserName|InputField|panelLogin", "inputLoginPassword|InputField|panelLogin", "labelStatusLogin|Text|panelLogin",
+		"inputRegisterUserName|InputField|panelRegister", "inputRegisterPassword|InputField|panelRegister",
+		"inputRegisterEMail|InputField|panelRegister", "labelStatusRegister|Text|panelRegister",
+		"inputForgotPasswordEMail|InputField|panelForgotPassword", "labelStatusForgotPassword|Text|panelForgotPassword",
 		"MenuShop|MenuShop||off",
-		"prefabDialogItemPurchased|DialogItemPurchased|MenuShop|off",
+		"showPanelItems|GameEngineShopPanel|MenuShop",
+		"shopPanelCurrency|GameEngineShopPanel|MenuShop",
 		"MenuWheelFortune|MenuWheelFortune||off",
 		"wheelOfFortune|WheelOfFortune|MenuWheelFortune",
-		"MenuMoreGames|GameEngineMoreGamesMenu||off",
+		"MenuMoreGames|GameEngineMoreGamesMenu,AudioSource||off",
+		"moreGamesScroll|ScrollRect,GameEngineSnapScrollView|MenuMoreGames",
+		"entriesList|RectTransform,GridLayoutGroup|moreGamesScroll",
+		"moreGamesEntry|GameEngineMoreGamesEntry|entriesList",
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
 		"MenuOptions|Menu||off",
-	};
+		"coinMoverCoins|CoinMover|wheelOfFortune", "coinMoverCash|CoinMover|wheelOfFortune",
+	}.Concat(Enumerable.Range(1, 12).Select(i => "pie" + i + "|WheelPie|wheelOfFortune")).ToArray();
 	// Object.field = objects by name (components of the field's type), @resource, * (a blank art placeholder), or ~ (left empty).
 	static readonly string[] MenuLinks = {
 		"MenuManager.initialMenu=MenuMain",
@@ -62,9 +78,16 @@ public static class Program {
 		"MenuManager.caller=~",
 		"wheelOfFortune.menuWheel=MenuWheelFortune",
 		"MenuFriends.menuLogin=MenuLogin",
+		"MenuFriends.initialSelectedGameObject=buttonBack",
+		"MenuLeaderboard.initialSelectedGameObject=leaderboardBack",
 		"MenuManager.menuLoginZendator=MenuLogin",
 		"MenuFriends.menuProfilePopup=MenuPlayerProfilePopup",
 		"MenuLeaderboard.menuProfilePopup=MenuPlayerProfilePopup",
+		"MenuLeaderboard.prefabLeaderboardEntry=@LeaderboardEntry",
+		"MenuLeaderboard.buttonBack=leaderboardBack",
+		"MenuMoreGames.scrollRect=moreGamesScroll", "moreGamesScroll.content=entriesList", "MenuMoreGames.gridLayoutGroup=entriesList",
+		"MenuMoreGames.prefabGameEngineMoreGames=@GameEngineMoreGames", "MenuMoreGames.sourceEntry=moreGamesEntry",
+		"MenuFriends.prefabFriendEntry=@FriendEntry",
 		"MenuMatchResult.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuItems=MenuShop",
@@ -84,7 +107,15 @@ public static class Program {
 		"MenuButtonGameModeEvents.gameModeDefinition=@GameModeOneVsOne",
 		"MenuButtonGameModeEvents.menuToOpen=MenuOnlineChallenges",
 		"MenuButtonGameModeReward.menuToOpen=MenuShop",
+		"MenuShop.prefabDialogItemPurchased=@DialogItemPurchased",
+		"showPanelItems.prefabNodeItem=@ShopItemPurchaseVirtual",
+		"shopPanelCurrency.prefabNodeItem=@ShopItemPurchaseVirtual",
 		"MenuButtonGameModeFreeCoins.menuToOpen=~",
+		"MenuGameMode.notificationsAllowed=Notification,Reward,Offer,Wheel,News,Challenge",
+		// The wheel's coins fly for the ten ticks of its count-up (one each 0.2 s), which stops them at the tenth.
+		"coinMoverCoins.interval=0.2", "coinMoverCash.interval=0.2",
+		"MenuNotificationPopup.prefabDialogItemPurchased=@DialogItemPurchased",
+		"wheelOfFortune.wheelPies=" + string.Join(",", Enumerable.Range(1, 12).Select(i => "pie" + i)),
 	};
 
 	// A level scene ("Level_..."): the same objects for every level.
@@ -175,6 +206,8 @@ public static class Program {
 				Type t = TypeNamed(type);
 				if (t == null) { UnityEngine.Debug.LogError("host: no component type " + type); continue; }
 				if (go.GetComponent(t) == null) go.AddComponent(t);
+				// A menu selects nothing on opening unless a link names its first selection.
+				if (typeof(GameEngineMenu).IsAssignableFrom(t)) SceneWiring.LeaveNone(go.GetComponent(t), "initialSelectedGameObject");
 			}
 			if (c[3] == "off") go.SetActive(false);
 			if (!made.ContainsKey(c[0])) made[c[0]] = go;
@@ -218,6 +251,7 @@ public static class Program {
 			leftEmpty.Add(Tuple.Create(f, (object)comp, hold));
 			return hold;
 		}
+		if (t.IsEnum) return Enum.Parse(t, value);
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) && !t.IsArray) return Convert.ChangeType(value, t);
 		Type et = t.IsArray ? t.GetElementType() : t;
 		object[] items = value.Split(',').Select(v => v == "*" ? Activator.CreateInstance(et) : v.StartsWith("@") ? Resources.Load(v.Substring(1), et)
@@ -248,6 +282,8 @@ public static class Program {
 				if (w.Length < 3) { Console.WriteLine("usage: send OBJECT METHOD [ARG]"); return true; }
 				string[] ma = w[2].Split(new[] { ' ' }, 2);
 				GameObject go = GameObject.Find(w[1]);
+				// A name with spaces (a shop row such as "Tricks_Varial Flip"): the words are joined until an object is found.
+				for (string name = w[1]; go == null && ma.Length > 1; go = GameObject.Find(name)) { name += " " + ma[0]; ma = ma[1].Split(new[] { ' ' }, 2); }
 				if (go == null) Console.WriteLine("no active object " + w[1]);
 				else if (ma.Length > 1) go.SendMessage(ma[0], ma[1]);
 				else go.SendMessage(ma[0]);
@@ -289,9 +325,11 @@ public static class Program {
 			if (t != null) open.AddRange(UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().Where(c => c.transform.parent == null));
 		}
 		sb.AppendLine("scene " + SceneManager.GetActiveScene().name + (open.Count == 0 ? ": no menu open" : ""));
+		GameObject selected = UnityEngine.EventSystems.EventSystem.current == null ? null : UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 		foreach (Component c in open) {
 			if (c == null || !c.gameObject.activeInHierarchy) continue;
 			sb.AppendLine("[" + c.name + "]" + (c is GameEngineMenu m && m.IsSpinnerActive() ? " (spinner)" : ""));
+			if (selected != null && selected.activeInHierarchy && selected.transform.IsChildOf(c.transform)) sb.AppendLine("  (selected " + selected.name + ")");
 			Texts(c.transform, c.transform, sb);
 		}
 		return sb.ToString();
@@ -301,6 +339,7 @@ public static class Program {
 		foreach (Component c in t.GetComponents<Component>()) {
 			string s = c is UnityEngine.UI.Text x ? x.text : c is TMPro.TMP_Text y ? y.text : null;
 			if (!string.IsNullOrEmpty(s) && ((Behaviour)c).enabled) sb.AppendLine("  " + t.name + ": " + s.Replace("\n", " / "));
+			else if (c is UnityEngine.UI.Image image && !image.enabled) sb.AppendLine("  " + t.name + ": (hidden)");
 		}
 		foreach (Transform ch in t) Texts(ch, root, sb);
 	}
