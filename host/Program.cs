@@ -34,6 +34,7 @@ public static class Program {
 		"MenuButtonGameModeFreeCoins|MenuButtonGameModeFreeCoins,Button,CanvasGroup|MenuGameMode",
 		"MenuQuickGame|MenuQuickGame||off",
 		"MenuOnlineChallenges|MenuOnlineChallenges||off",
+		"focusableHeaderFriends|Button,GameEngineFocusable|MenuOnlineChallenges", "focusableManageFriends|Button,GameEngineFocusable|MenuOnlineChallenges",
 		"MenuMatch|MenuMatch||off",
 		"MenuMatchResult|MenuMatchResult||off",
 		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
@@ -91,6 +92,9 @@ public static class Program {
 		"MenuMatchResult.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuItems=MenuShop",
+		"MenuOnlineChallenges.prefabFriendEntry=@FriendEntry",
+		// A challenge popup may open over the events (MenuChallengeRequest.OnAcceptClicked hands it to this menu when it is the current one).
+		"MenuOnlineChallenges.notificationsAllowed=Challenge",
 		"MenuMatch.menuGameModeSelect=MenuGameMode",
 		"MenuMatch.searchPics=*",
 		"previewOwn.labelWinner.text=WINNER", "previewOther.labelWinner.text=WINNER",
@@ -289,6 +293,14 @@ public static class Program {
 				else go.SendMessage(ma[0]);
 				return true;
 			}
+			case "click": {
+				// A tap on a Button (a list row's button that no menu method stands for): its onClick.
+				GameObject go = w.Length > 1 ? GameObject.Find(w[1]) : null;
+				var button = go == null ? null : go.GetComponent<UnityEngine.UI.Button>();
+				if (button == null) Console.WriteLine("no button " + (w.Length > 1 ? w[1] : "?"));
+				else button.onClick.Invoke();
+				return true;
+			}
 			case "text": {
 				GameObject go = w.Length > 1 ? GameObject.Find(w[1]) : null;
 				var field = go == null ? null : go.GetComponent<UnityEngine.UI.InputField>();
@@ -309,7 +321,7 @@ public static class Program {
 			case "show": Console.Write(Show()); return true;
 			case "quit": Application.Quit(); return false;
 		}
-		Console.WriteLine("unknown command: " + w[0] + " (send, text, axis, button, wait, show, quit)");
+		Console.WriteLine("unknown command: " + w[0] + " (send, click, text, axis, button, wait, show, quit)");
 		return true;
 	}
 

@@ -178,7 +178,8 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
         dictionary.Add("Message", message);
         dictionary.Add("Payload", payload);
         
-        if (sendProfileImage)
+        // Without a picture (no social login) the message goes without one, as its receiver allows
+        if (sendProfileImage && GameEngineSingleton<PlayerAccount>.Instance.userProfile.userProfilePicture != null)
         {
             dictionary.Add("SenderPlayerImage", GameEngineMisc.TextureToString(GameEngineSingleton<PlayerAccount>.Instance.userProfile.userProfilePicture.texture, TextureFormat.RGB24, true, 30000));
         }
