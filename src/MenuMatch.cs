@@ -150,6 +150,8 @@ public class MenuMatch : Menu {
             }
         }
 
+        // The balance a returned fee shows when the opponent leaves before EnableCountdown takes it again.
+        initialCoins = GameEngineSingleton<PlayerAccount>.Instance.userProfile.coins;
         coins = GameEngineSingleton<PlayerProfile>.Instance.selectedEventDefinition.fee;
         // The pot holds both entry fees, and each stake drains over three seconds (see Update).
         maximumPotSize = coins * 2;
