@@ -269,9 +269,7 @@ public class GameSynchronizer : Photon.PunBehaviour,INetworkManagerListener,IGam
 		}
 		networkManager.PauseMessageQueue();
 		networkManager.LeaveRoom();
-
-        // As the single-player exits do: a game left from the pause menu would keep time stopped in the menus.
-        Time.timeScale = 1f;
+        
         SceneManager.LoadScene("Menu");
     }
 

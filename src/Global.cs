@@ -42,12 +42,14 @@ public class Global : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops the game's clock (Game.IsPause reads the time scale).
+    /// Stops the game's clock (Game.IsPause reads the time scale); a match goes on for the
+    /// opponent, so its clock keeps running (MenuPause's restart notes a pause "may" stop time).
     /// </summary>
     public void Pause()
     {
         isPaused = true;
-        Time.timeScale = 0f;
+        if (!GameEngineSingleton<NetworkManager>.Instance.IsMultiPlayer(false))
+            Time.timeScale = 0f;
     }
 
     public void Resume()
