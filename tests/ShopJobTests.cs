@@ -6,38 +6,11 @@ using Xunit;
 
 // The shop, the free coins and offers, the wheel, the rewards for playing and the notifications, as
 // the host's "Menu" scene runs them: the buttons' messages and the screen the host shows.
-public class ShopJobTests : IDisposable
+public class ShopJobTests : HostTest
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
-
 	public ShopJobTests()
 	{
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 		Boot();
-	}
-
-	public void Dispose()
-	{
-		Stop();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-	}
-
-	static void Stop()
-	{
-		if (GameEngineMenuManager.globalMenuManager() != null)
-			GameEngineMenuManager.globalMenuManager().ShowMenu();
-		if (NetworkManager.Instance.IsConnected())
-			NetworkManager.Instance.Disconnect();
-		EngineLoop.Reset();
-	}
-
-	static void Boot()
-	{
-		EngineLoop.Reset();
-		Program.RegisterScenes();
-		SceneManager.LoadScene("Menu");
-		StepUntil(() => Top("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn() && !Manager.CurrentMenu.IsSpinnerActive());
 	}
 
 	static GameEngineMenuManager Manager { get { return GameEngineMenuManager.globalMenuManager(); } }
@@ -45,41 +18,22 @@ public class ShopJobTests : IDisposable
 	static int Cash { get { return PlayerAccount.Instance.userProfile.cash; } }
 	static GameEngineItemDefinition Item(string id) { return Items.Instance.GetItemDefinitionByID(id); }
 
-	static bool Top(string menu)
-	{
-		return Manager != null && Manager.CurrentMenu != null && Manager.CurrentMenu.name == menu && Manager.CurrentMenu.IsOpen;
-	}
-
-	static void StepUntil(Func<bool> done, float seconds = 10)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++)
-			EngineLoop.Step(Program.Frame);
-		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
-	}
-
-	static void Send(string line)
-	{
-		float wait;
-		Program.Command("send " + line, out wait);
-		EngineLoop.Step(Program.Frame);
-	}
-
 	static void Play()
 	{
 		Send("MenuMain OnPlayClicked");
-		StepUntil(() => Top("MenuGameMode"));
+		StepUntil(() => Open("MenuGameMode"));
 	}
 
 	[Fact]
 	public void TheShopSellsForCoinsAndARealMoneyPackFailsUnpaid()
 	{
 		Send("MenuHeader OnShopClicked");
-		StepUntil(() => Top("MenuShop") && Program.Show().Contains("labelName: VARIAL FLIP") && Item("reward_rewards_menu").unlocked);
+		StepUntil(() => Open("MenuShop") && Program.Show().Contains("labelName: VARIAL FLIP") && Item("reward_rewards_menu").unlocked);
 		Assert.Contains("labelLockedText: Rank 2", Program.Show());
 
 		int coins = Coins;
 		Send("Tricks_Varial Flip OnPurchaseVirtualCurrencyClicked");
-		StepUntil(() => Top("DialogItemPurchased(Clone)"));
+		StepUntil(() => Open("DialogItemPurchased(Clone)"));
 		Assert.Equal(coins - 500, Coins);
 		Assert.True(Item("trick_05").unlocked);
 		string screen = Program.Show();
@@ -97,7 +51,7 @@ public class ShopJobTests : IDisposable
 		Send("Coins_1,000 Coins OnPurchaseRealCurrencyClicked");
 		StepUntil(() => !Manager.CurrentMenu.IsSpinnerActive());
 		EngineLoop.Step(1f);
-		Assert.True(Top("MenuShop"));
+		Assert.True(Open("MenuShop"));
 		Assert.Equal(coins, Coins);
 		Assert.False(Item("coins_small").unlocked);
 	}
@@ -111,7 +65,7 @@ public class ShopJobTests : IDisposable
 		StepUntil(() => Coins == coins + 50 && Program.Show().Contains("labelCoins: " + Coins.ToString("N0")));
 
 		Send("MenuHeader OnShopClicked");
-		StepUntil(() => Top("MenuShop") && Item("reward_rewards_menu").unlocked && Coins == coins + 150);
+		StepUntil(() => Open("MenuShop") && Item("reward_rewards_menu").unlocked && Coins == coins + 150);
 		Send("MenuShop OnCoinsClicked");
 		StepUntil(() => Program.Show().Contains("LIKE US ON FACEBOOK"));
 		Send("Offers_Like us on Facebook OnFacebookLikeClicked");
@@ -130,7 +84,7 @@ public class ShopJobTests : IDisposable
 	{
 		var menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
 		menuManager.ShowMenu(menuManager.menuWheel);
-		StepUntil(() => Top("MenuWheelFortune") && Program.Show().Contains("FREE SPIN"));
+		StepUntil(() => Open("MenuWheelFortune") && Program.Show().Contains("FREE SPIN"));
 
 		for (int spin = 0; spin < 2; spin++)
 		{
@@ -159,24 +113,24 @@ public class ShopJobTests : IDisposable
 	{
 		Play();
 		Send("MenuButtonGameModeQuickGame OnClicked");
-		StepUntil(() => Top("MenuQuickGame"));
+		StepUntil(() => Open("MenuQuickGame"));
 		int coins = Coins;
 		for (int game = 0; game < 3; game++)
 		{
 			Send("MenuQuickGame OnLevelClicked SkatePark");
-			StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Top("MenuPrepare"));
+			StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare"));
 			Send("MenuPrepare OnSkipClicked");
 			Send("MenuPrepare StartClicked");
 			StepUntil(() => Global.global.hud.IsSummaryOpen(), 130);
 			Assert.Equal(game == 2, Item("reward_games_played").unlocked);
 			Send("HUD OnSummaryContinueClicked");
-			StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Top("MenuQuickGame"));
+			StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuQuickGame"));
 		}
 		StepUntil(() => Coins == coins + 300);
 		Assert.Equal("3 / 10 games played", Items.Instance.GetUnlockTextForItem(Item("skateboard_reward")));
 
 		Send("MenuQuickGame OnBackClicked");
-		StepUntil(() => Top("MenuGameMode"));
+		StepUntil(() => Open("MenuGameMode"));
 		Assert.Contains("YOU EARNED A NEW REWARD", Program.Show());
 	}
 
@@ -185,13 +139,13 @@ public class ShopJobTests : IDisposable
 	{
 		Play();
 		EngineLoop.Step(1f);
-		Assert.True(Top("MenuGameMode"));
+		Assert.True(Open("MenuGameMode"));
 
 		Items.Instance.AccountForReward(RewardConditionType.TutorialStarted);
 		Send("MenuButtonGameModeReward OnClicked");
-		StepUntil(() => Top("MenuShop"));
+		StepUntil(() => Open("MenuShop"));
 		Send("MenuShop OnBackClicked");
-		StepUntil(() => Top("MenuNotificationPopup"));
+		StepUntil(() => Open("MenuNotificationPopup"));
 		Assert.Contains("labelAction: COLLECT 250", Program.Show());
 
 		int coins = Coins;
@@ -201,16 +155,16 @@ public class ShopJobTests : IDisposable
 		StepUntil(() => Coins == coins + 350 && Program.Show().Contains("labelAction: BUY 300"));
 		// The next notification takes the popup while the purchase is on its way.
 		Send("MenuNotificationPopup OnActionClicked");
-		StepUntil(() => Top("DialogItemPurchased(Clone)"));
+		StepUntil(() => Open("DialogItemPurchased(Clone)"));
 		Assert.Contains("labelHeader: Extra Time", Program.Show());
 		Assert.Equal(coins + 50, Coins);
 
 		Stop();
 		Boot();
 		Send("MenuMain OnPlayClicked");
-		StepUntil(() => Top("MenuNotificationPopup"));
+		StepUntil(() => Open("MenuNotificationPopup"));
 		Assert.Contains("labelHeader: SAVE YOUR PROGRESS", Program.Show());
 		Send("MenuNotificationPopup OnActionClicked");
-		StepUntil(() => Top("MenuLogin"));
+		StepUntil(() => Open("MenuLogin"));
 	}
 }

@@ -7,29 +7,8 @@ using Xunit;
 
 // The social and settings menus as the host runs them: leaderboard, friends, profile, login,
 // options, more games, quit, the version gate and controller navigation.
-public class SocialJobTests : IDisposable
+public class SocialJobTests : HostTest
 {
-	readonly string dataPath;
-
-	public SocialJobTests()
-	{
-		dataPath = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		EngineLoop.Reset();
-		Program.RegisterScenes();
-	}
-
-	public void Dispose()
-	{
-		if (GameEngineMenuManager.globalMenuManager() != null)
-			GameEngineMenuManager.globalMenuManager().ShowMenu();
-		if (NetworkManager.Instance.IsConnected())
-			NetworkManager.Instance.Disconnect();
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-	}
-
 	// Another player, Rider, with tournament scores of the current day and week; with a device id,
 	// this start logs in as a player who already has Rider as a friend.
 	void Seed(string deviceId = null)
@@ -43,31 +22,11 @@ public class SocialJobTests : IDisposable
 			File.WriteAllText(Path.Combine(dataPath, "GameEngineStorage.json"), "{\"PlayFab_DeviceID\":\"" + deviceId + "\"}");
 	}
 
-	static void StepUntil(Func<bool> done, float seconds = 10)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++)
-			EngineLoop.Step(Program.Frame);
-		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
-	}
-
-	static void Do(string line)
-	{
-		float wait;
-		Program.Command(line, out wait);
-		EngineLoop.Step(Program.Frame);
-	}
-
 	static GameEngineMenu Top { get { return GameEngineMenuManager.globalMenuManager().CurrentMenu; } }
 
 	static bool Ready(string menu)
 	{
 		return Top != null && Top.name == menu && Top.IsOpen && !Top.IsSpinnerActive();
-	}
-
-	static void Boot()
-	{
-		SceneManager.LoadScene("Menu");
-		StepUntil(() => Ready("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn());
 	}
 
 	static void Press(string action)
@@ -198,9 +157,7 @@ public class SocialJobTests : IDisposable
 		Do("send MenuMain OnAudioClicked");
 		Assert.Contains("imageSoundOn: (hidden)", Program.Show());
 		// The restart: the menus leave the account's static events first, as in Dispose.
-		GameEngineMenuManager.globalMenuManager().ShowMenu();
-		EngineLoop.Reset();
-		Program.RegisterScenes();
+		Stop();
 		Boot();
 		Assert.Contains("imageSoundOn: (hidden)", Program.Show());
 

@@ -6,65 +6,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The start as the host runs it: its scene builders, the buttons' messages and the screen it shows.
-public class StartTests : IDisposable
+public class StartTests : HostTest
 {
-	readonly string dataPath;
-
-	public StartTests()
-	{
-		dataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		EngineLoop.Reset();
-		Program.RegisterScenes();
-	}
-
-	public void Dispose()
-	{
-		// The menus leave the account's static events as they do when closed; Reset sends no
-		// messages.
-		if (GameEngineMenuManager.globalMenuManager() != null)
-			GameEngineMenuManager.globalMenuManager().ShowMenu();
-		// Photon's client is static: it ends disconnected for the next test.
-		if (NetworkManager.Instance.IsConnected())
-		{
-			NetworkManager.Instance.Disconnect();
-			for (int i = 0; i < 300 && NetworkManager.Instance.IsConnected(); i++)
-			{
-				EngineLoop.Step(Program.Frame);
-				System.Threading.Thread.Sleep(2);
-			}
-		}
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-	}
-
-	static void StepUntil(Func<bool> done, float seconds = 10)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++)
-			EngineLoop.Step(Program.Frame);
-		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
-	}
-
-	static void Send(string line)
-	{
-		float wait;
-		Program.Command("send " + line, out wait);
-		EngineLoop.Step(Program.Frame);
-	}
-
-	static bool Open(string menu)
-	{
-		GameEngineMenuManager manager = GameEngineMenuManager.globalMenuManager();
-		return manager != null && manager.CurrentMenu != null && manager.CurrentMenu.name == menu && manager.CurrentMenu.IsOpen;
-	}
-
-	static void Boot()
-	{
-		SceneManager.LoadScene("Menu");
-		StepUntil(() => Open("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn() && !GameEngineMenuManager.globalMenuManager().CurrentMenu.IsSpinnerActive());
-	}
-
 	static void StartTutorial()
 	{
 		Boot();

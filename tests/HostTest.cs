@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The game as the host starts it, in a fresh data folder: its scene builders, the typed commands and the screen it shows.
+public abstract class HostTest : IDisposable
+{
+	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+
+	protected HostTest()
+	{
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		EngineLoop.Reset();
+		Program.RegisterScenes();
+	}
+
+	public void Dispose()
+	{
+		Stop();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+	}
+
+	// The menus leave the account's static events as they do when closed (Reset sends no messages);
+	// Photon's client is static: it ends disconnected for the next start.
+	protected static void Stop()
+	{
+		if (GameEngineMenuManager.globalMenuManager() != null)
+			GameEngineMenuManager.globalMenuManager().ShowMenu();
+		if (NetworkManager.Instance.IsConnected())
+		{
+			NetworkManager.Instance.Disconnect();
+			for (int i = 0; i < 300 && NetworkManager.Instance.IsConnected(); i++)
+			{
+				EngineLoop.Step(Program.Frame);
+				Thread.Sleep(2);
+			}
+		}
+		EngineLoop.Reset();
+	}
+
+	// Loads "Menu" and waits for the main menu with the guest logged in.
+	protected static void Boot()
+	{
+		SceneManager.LoadScene("Menu");
+		StepUntil(() => Open("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn() && !GameEngineMenuManager.globalMenuManager().CurrentMenu.IsSpinnerActive());
+	}
+
+	protected static void StepUntil(Func<bool> done, float seconds = 10)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++)
+			EngineLoop.Step(Program.Frame);
+		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
+	}
+
+	// A typed command, then one frame.
+	protected static void Do(string line)
+	{
+		float wait;
+		Program.Command(line, out wait);
+		EngineLoop.Step(Program.Frame);
+	}
+
+	protected static void Send(string line)
+	{
+		Do("send " + line);
+	}
+
+	// The top menu is this one and open.
+	protected static bool Open(string menu)
+	{
+		GameEngineMenuManager manager = GameEngineMenuManager.globalMenuManager();
+		return manager != null && manager.CurrentMenu != null && manager.CurrentMenu.name == menu && manager.CurrentMenu.IsOpen;
+	}
+}
