@@ -89,7 +89,7 @@ public class OnlineMatchTests
 			new Thread(() => { while (running) { foreach (Side s in new[] { a, b }) if (s.sent - s.acked < 3) { s.Send(wait); s.Send("send clock tick"); s.sent++; } Thread.Sleep((int)(Tick * 1000)); } }) { IsBackground = true }.Start();
 			try {
 				foreach (Side s in new[] { a, b }) {
-					s.Expect("logged in", deadline);
+					s.Expect("PushService: registered", deadline);	// logged in and connected to the relay
 					s.Send("send MenuMain OnPlayClicked");
 					s.Send("send MenuButtonGameModeOnline OnClicked");
 					s.Send("send MenuOnlineChallenges OnNextClicked");	// past the welcome panel to the events
