@@ -49,9 +49,11 @@ public abstract class HostTest : IDisposable
 		StepUntil(() => Open("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn() && !GameEngineMenuManager.globalMenuManager().CurrentMenu.IsSpinnerActive());
 	}
 
+	// Gives up once both that much game time and that much wall time (for the relay's threads) have passed.
 	protected static void StepUntil(Func<bool> done, float seconds = 10)
 	{
-		for (int i = 0; i < seconds * 60 && !done(); i++)
+		DateTime end = DateTime.Now.AddSeconds(seconds);
+		for (int i = 0; (i < seconds * 60 || DateTime.Now < end) && !done(); i++)
 			EngineLoop.Step(Program.Frame);
 		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
 	}
