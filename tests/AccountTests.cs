@@ -4,24 +4,8 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-public class AccountTests : IDisposable
+public class AccountTests : EngineTest
 {
-	readonly string dataPath;
-
-	public AccountTests()
-	{
-		dataPath = Path.Combine(Path.GetTempPath(), "account-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		EngineLoop.Reset();
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-	}
-
 	static PlayerAccount Account { get { return PlayerAccount.Instance; } }
 
 	static void StepUntil(Func<bool> done)

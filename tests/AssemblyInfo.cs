@@ -9,10 +9,14 @@ static class TestRelay {
 	// A relay of the tests' own (started in this process on first use), so no running game meets them.
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void Init() {
+		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + FreePort());
+	}
+
+	internal static int FreePort() {
 		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		listener.Stop();
-		Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + port);
+		return port;
 	}
 }

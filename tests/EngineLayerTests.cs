@@ -4,18 +4,12 @@ using Services;
 using UnityEngine;
 using Xunit;
 
-public class EngineLayerTests : IDisposable
+public class EngineLayerTests : EngineTest
 {
-    public EngineLayerTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid()));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
+    public override void Dispose()
     {
         AppStore.testApprovesPurchases = false;
-        EngineLoop.Reset();
+        base.Dispose();
     }
 
     [Fact]

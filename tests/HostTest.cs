@@ -6,27 +6,29 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The game as the host starts it, in a fresh data folder: its scene builders, the typed commands and the screen it shows.
-public abstract class HostTest : IDisposable
+public abstract class HostTest : EngineTest
 {
-	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
-
 	protected HostTest()
 	{
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		EngineLoop.Reset();
 		Program.RegisterScenes();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Stop();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		Leave();
+		base.Dispose();
+	}
+
+	// Ends the game, as its process would, before a new start on the same data.
+	protected static void Stop()
+	{
+		Leave();
+		EngineLoop.Reset();
 	}
 
 	// The menus leave the account's static events as they do when closed (Reset sends no messages);
 	// Photon's client is static: it ends disconnected for the next start.
-	protected static void Stop()
+	static void Leave()
 	{
 		if (GameEngineMenuManager.globalMenuManager() != null)
 			GameEngineMenuManager.globalMenuManager().ShowMenu();
@@ -39,7 +41,6 @@ public abstract class HostTest : IDisposable
 				Thread.Sleep(2);
 			}
 		}
-		EngineLoop.Reset();
 	}
 
 	// Loads "Menu" and waits for the main menu with the guest logged in.

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class MenuFrameworkTests : IDisposable
+public class MenuFrameworkTests : EngineTest
 {
     class TestMenu : GameEngineMenu
     {
@@ -27,17 +27,7 @@ public class MenuFrameworkTests : IDisposable
 
     public MenuFrameworkTests()
     {
-        string dataPath = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dataPath);
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-        EngineLoop.Reset();
         manager = new GameObject("MenuManager").AddComponent<MenuManager>();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
     }
 
     static void StepUntil(Func<bool> done)

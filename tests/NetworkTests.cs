@@ -9,20 +9,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class NetworkTests : IDisposable
+public class NetworkTests : EngineTest
 {
-	readonly string dataPath;
 	Probe probe;
 
-	public NetworkTests()
-	{
-		dataPath = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		EngineLoop.Reset();
-	}
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		// Photon's client is static: it ends disconnected, not halfway, for the next test
 		if (probe != null && NetworkManager.Instance.IsConnected())
@@ -30,8 +21,7 @@ public class NetworkTests : IDisposable
 			NetworkManager.Instance.Disconnect();
 			StepUntil(() => probe.disconnected);
 		}
-		EngineLoop.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		base.Dispose();
 	}
 
 	static void StepUntil(Func<bool> done)

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -58,15 +56,6 @@ public class OnlineMatchTests
 		}
 	}
 
-	static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
 	// Shows the screen and returns it once its line matching last has come.
 	static string Show(Side side, string last, DateTime deadline)
 	{
@@ -78,7 +67,7 @@ public class OnlineMatchTests
 	public void TwoProcessesPlayARandomMatchAndBothResultScreensShowTheSameWinner()
 	{
 		string root = Path.Combine(Path.GetTempPath(), "online-match-" + Guid.NewGuid().ToString("N"));
-		string server = "127.0.0.1:" + FreePort();
+		string server = "127.0.0.1:" + TestRelay.FreePort();
 		DateTime deadline = DateTime.Now.AddSeconds(100);
 		using (Side a = new Side(Path.Combine(root, "a"), server))
 		using (Side b = new Side(Path.Combine(root, "b"), server)) {
