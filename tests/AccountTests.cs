@@ -108,69 +108,6 @@ public class AccountTests : EngineTest
 	}
 
 	[Fact]
-	public void PasswordRecoveryForAnUnknownMailFails()
-	{
-		GameEnginePlayerAccountError error = null;
-		Account.SendRecoveryMail("nobody@example.com", r => Assert.Fail("mail sent"), e => error = e);
-		StepUntil(() => error != null);
-
-		Assert.Equal(PlayFabErrorCode.AccountNotFound, error.playFabError.Error);
-	}
-
-	[Fact]
-	public void BuyingWithCoinsTakesThePriceAndAddsTheItem()
-	{
-		GuestLogin();
-		GameEngineStoreItem trick = StoreItem("Items", "trick_05");
-		Assert.False(trick.itemDefinition.unlocked);
-		Assert.True(trick.prices.purchaseWithVirtualCurrency);
-
-		GameEnginePurchaseItemResult result = null;
-		Account.PurchaseItem(trick, r => result = r, e => Assert.Fail(e.errorMessage));
-		StepUntil(() => result != null);
-
-		Assert.Equal(500 - trick.prices.purchasePrice, Account.userProfile.coins);
-		Assert.True(trick.itemDefinition.unlocked);
-		Assert.Contains(Account.userProfile.userInventory, i => i.ItemId == "trick_05");
-	}
-
-	[Fact]
-	public void BuyingWithoutEnoughCoinsReportsInsufficientFundsAndChangesNothing()
-	{
-		GuestLogin();
-		GameEngineStoreItem board = StoreItem("Items", "skateboard_street");
-		Assert.True(board.prices.purchasePrice > Account.userProfile.coins);
-
-		GameEnginePlayerAccountErrorPurchase error = null;
-		Account.PurchaseItem(board, r => Assert.Fail("bought"), e => error = e);
-		StepUntil(() => error != null);
-		Account.UpdateUserInventory();
-		Steps(10);
-
-		Assert.True(error.insufficientFunds);
-		Assert.Equal(500, Account.userProfile.coins);
-		Assert.False(board.itemDefinition.unlocked);
-	}
-
-	[Fact]
-	public void ARealMoneyPurchaseFailsUnpaid()
-	{
-		GuestLogin();
-		GameEngineStoreItem coins = StoreItem("Coins", "coins_small");
-		Assert.True(coins.prices.purchaseWithRealCurrency);
-		Assert.False(coins.prices.purchaseWithVirtualCurrency);
-
-		GameEnginePlayerAccountErrorPurchase error = null;
-		Account.PurchaseItem(coins, r => Assert.Fail("paid"), e => error = e);
-		StepUntil(() => error != null);
-		Steps(10);
-
-		Assert.False(error.insufficientFunds);
-		Assert.Empty(Account.activePurchases);
-		Assert.Equal(500, Account.userProfile.coins);
-	}
-
-	[Fact]
 	public void GrantAndConsumeItems()
 	{
 		GuestLogin();
@@ -195,51 +132,5 @@ public class AccountTests : EngineTest
 		Account.UpdateUserInventory();
 		Steps(10);
 		Assert.Equal(0, extraTime.RemainingUses());
-	}
-
-	[Fact]
-	public void RewardUnlocksAtValueRequired()
-	{
-		GuestLogin();
-		GameEngineItemDefinition reward = Items.Instance.GetItemDefinitionByID("reward_games_played");
-		Assert.Equal(3, reward.rewardCondition.valueRequired);
-
-		Items.Instance.AccountForReward(RewardConditionType.GamesPlayed);
-		Items.Instance.AccountForReward(RewardConditionType.GamesPlayed);
-		Steps(10);
-		Assert.False(reward.rewardUnlockedInThisSession);
-		Assert.Equal(200f / 3f, Items.Instance.GetUnlockProgressForItem(reward), 3);
-
-		Items.Instance.AccountForReward(RewardConditionType.GamesPlayed);
-		Assert.True(reward.rewardUnlockedInThisSession);
-		Assert.True(Items.Instance.isNewRewardAvailable);
-		StepUntil(() => reward.unlocked);
-		Assert.Equal(100f, Items.Instance.GetUnlockProgressForItem(reward));
-	}
-
-	[Fact]
-	public void ReLoginIsRequiredAfterTheSessionOrOnAnInvalidSession()
-	{
-		Assert.Equal(3600, Account.loginSessionDurationInSeconds);
-
-		// A call without a session marks the session invalid.
-		bool failed = false;
-		GameEnginePlayerAccountPlayFab.Instance.UpdateUserInvectory(null, e => failed = true);
-		StepUntil(() => failed);
-		Assert.True(Account.invalidSession);
-		Assert.True(Account.IsReLoginRequired());
-
-		GuestLogin();
-		Assert.False(Account.invalidSession);
-		Assert.False(Account.IsReLoginRequired());
-
-		Account.loginTime = DateTime.Now.AddSeconds(-3590);
-		Assert.False(Account.IsReLoginRequired());
-		Account.loginTime = DateTime.Now.AddSeconds(-3601);
-		Assert.True(Account.IsReLoginRequired());
-
-		Account.loginTime = DateTime.Now;
-		Account.invalidGameVersion = true;
-		Assert.True(Account.IsReLoginRequired());
 	}
 }

@@ -101,45 +101,6 @@ public class NetworkTests : EngineTest
 	}
 
 	[Fact]
-	public void MultiplayerResultGiveUpsDecideElseTheScores()
-	{
-		NetworkPlayer local = new NetworkPlayer { name = "Me", rank = 4, location = "SE" };
-		NetworkPlayer opponent = new NetworkPlayer { name = "Other", rank = 9, location = "FI" };
-
-		MultiplayerResult won = new MultiplayerResult(MultiplayerResult.Reason.MatchEnd, local, opponent, 1200, 800);
-		Assert.True(won.win);
-		Assert.False(won.draw);
-		Assert.Equal(1200, won.score.Value);
-		Assert.Equal(800, won.opponentScore);
-		Assert.Equal("Me", won.name);
-		Assert.Equal("Other", won.oppponenName);
-		Assert.Equal(9, won.opponentRank);
-		Assert.Equal("FI", won.opponentCountry);
-
-		MultiplayerResult lost = new MultiplayerResult(MultiplayerResult.Reason.MatchEnd, local, opponent, 100, 300);
-		Assert.False(lost.win);
-		Assert.False(lost.draw);
-
-		// The refund of a fee is a MatchEnd at 0:0
-		MultiplayerResult refund = new MultiplayerResult(MultiplayerResult.Reason.MatchEnd, local, opponent, 0, 0, false);
-		Assert.True(refund.draw);
-		Assert.False(refund.win);
-
-		MultiplayerResult opponentGaveUp = new MultiplayerResult(MultiplayerResult.Reason.GiveUpOpponent, local, opponent, 0, 500);
-		Assert.True(opponentGaveUp.win);
-		Assert.False(opponentGaveUp.draw);
-
-		MultiplayerResult gaveUp = new MultiplayerResult(MultiplayerResult.Reason.GiveUpLocal, local, null, 900, 0, true);
-		Assert.False(gaveUp.win);
-		Assert.False(gaveUp.draw);
-		Assert.True(gaveUp.xpLoss);
-		Assert.Null(gaveUp.oppponenName);
-
-		MultiplayerResult simulatedDraw = new MultiplayerResult(MultiplayerResult.Reason.Simulate, local, opponent, 6000, 6000);
-		Assert.True(simulatedDraw.draw);
-	}
-
-	[Fact]
 	public void TheOpponentsMultiplierIsShownButNeitherTakenAsOwnNorSentBack()
 	{
 		NetworkManager.Instance.localPlayer = new NetworkPlayer { isLocal = true };

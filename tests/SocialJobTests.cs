@@ -122,7 +122,7 @@ public class SocialJobTests : HostTest
 	}
 
 	[Fact]
-	public void LoginScreenRegistersAndLogsInAndShowsItsErrors()
+	public void LoginScreenRegistersMailsARecoveryLogsInAndShowsItsErrors()
 	{
 		Boot();
 		Do("send MenuHeader OnFriendsClicked");
@@ -139,6 +139,13 @@ public class SocialJobTests : HostTest
 		Do("text inputRegisterEMail sk@example.com");
 		Do("send MenuLogin OnRegister");
 		StepUntil(() => Ready("MenuLogin") && GameObject.Find("inputLoginUserName") != null);
+
+		// The recovery mail goes to the registered address; a second later the panel is back at the login.
+		Do("send MenuLogin OnShowForgotPasswordPaneFl");
+		Do("text inputForgotPasswordEMail sk@example.com");
+		Do("send MenuLogin OnSend");
+		StepUntil(() => Program.Show().Contains("labelStatusForgotPassword: Recovery mail sent"));
+		StepUntil(() => GameObject.Find("inputLoginUserName") != null);
 
 		Do("text inputLoginUserName skater1");
 		Do("text inputLoginPassword wrong");
