@@ -83,8 +83,16 @@ public class SocialJobTests : HostTest
 		// Rider is not connected to the chat: offline, so the row offers an invite.
 		Assert.Contains("labelChallenge: INVITE", Program.Show());
 
-		Do("send MenuFriends OnInviteFacebookFriends");
+		// The invite asks Facebook with the game's link; the answer (cancelled, on the next frame) leaves the list as it was.
+		string screen = Program.Show();
+		StringWriter printed = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(printed);
+		try { Do("send MenuFriends OnInviteFacebookFriends"); }
+		finally { Console.SetOut(stdout); }
+		Assert.Contains("FB: app invite https://example.com/skate/invite: cancelled", printed.ToString());
 		Assert.True(Ready("MenuFriends"));
+		Assert.Equal(screen, Program.Show());
 	}
 
 	[Fact]
