@@ -83,8 +83,16 @@ public class SocialJobTests : HostTest
 		// Rider is not connected to the chat: offline, so the row offers an invite.
 		Assert.Contains("labelChallenge: INVITE", Program.Show());
 
-		Do("send MenuFriends OnInviteFacebookFriends");
+		// The invite asks Facebook with the game's link; the answer (cancelled, on the next frame) leaves the list as it was.
+		string screen = Program.Show();
+		StringWriter printed = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(printed);
+		try { Do("send MenuFriends OnInviteFacebookFriends"); }
+		finally { Console.SetOut(stdout); }
+		Assert.Contains("FB: app invite https://example.com/skate/invite: cancelled", printed.ToString());
 		Assert.True(Ready("MenuFriends"));
+		Assert.Equal(screen, Program.Show());
 	}
 
 	[Fact]
@@ -122,7 +130,7 @@ public class SocialJobTests : HostTest
 	}
 
 	[Fact]
-	public void LoginScreenRegistersAndLogsInAndShowsItsErrors()
+	public void LoginScreenRegistersMailsARecoveryLogsInAndShowsItsErrors()
 	{
 		Boot();
 		Do("send MenuHeader OnFriendsClicked");
@@ -139,6 +147,13 @@ public class SocialJobTests : HostTest
 		Do("text inputRegisterEMail sk@example.com");
 		Do("send MenuLogin OnRegister");
 		StepUntil(() => Ready("MenuLogin") && GameObject.Find("inputLoginUserName") != null);
+
+		// The recovery mail goes to the registered address; a second later the panel is back at the login.
+		Do("send MenuLogin OnShowForgotPasswordPaneFl");
+		Do("text inputForgotPasswordEMail sk@example.com");
+		Do("send MenuLogin OnSend");
+		StepUntil(() => Program.Show().Contains("labelStatusForgotPassword: Recovery mail sent"));
+		StepUntil(() => GameObject.Find("inputLoginUserName") != null);
 
 		Do("text inputLoginUserName skater1");
 		Do("text inputLoginPassword wrong");
