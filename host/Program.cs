@@ -35,6 +35,10 @@ public static class Program {
 		"MenuQuickGame|MenuQuickGame||off",
 		"MenuOnlineChallenges|MenuOnlineChallenges||off",
 		"focusableHeaderFriends|Button,GameEngineFocusable|MenuOnlineChallenges", "focusableManageFriends|Button,GameEngineFocusable|MenuOnlineChallenges",
+		// The friend rows go in the panel the menu hides and shows; the row templates are kept switched off, under an inactive holder.
+		"panelFriends|RectTransform|MenuOnlineChallenges", "scrollRectFriends|ScrollRect,GameEngineScrollView|panelFriends",
+		"rowTemplates|RectTransform|MenuOnlineChallenges|off",
+		"prefabGameModeNode|PanelGameModeNode|rowTemplates", "prefabEventNode|PanelEventNode|rowTemplates",
 		"MenuMatch|MenuMatch||off",
 		"MenuMatchResult|MenuMatchResult||off",
 		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
@@ -93,6 +97,7 @@ public static class Program {
 		"MenuOnlineChallenges.menuGameModeSelect=MenuGameMode",
 		"MenuOnlineChallenges.menuItems=MenuShop",
 		"MenuOnlineChallenges.prefabFriendEntry=@FriendEntry",
+		"MenuOnlineChallenges.scrollViewFriends=scrollRectFriends",
 		// A challenge popup may open over the events (MenuChallengeRequest.OnAcceptClicked hands it to this menu when it is the current one).
 		"MenuOnlineChallenges.notificationsAllowed=Challenge",
 		"MenuMatch.menuGameModeSelect=MenuGameMode",
@@ -131,6 +136,7 @@ public static class Program {
 		"Game|Game,AudioListener",
 		"MainCamera|Camera,CameraMove",
 		"HUD|HUD",
+		"buttonChatTemplate|Button|HUD", "labelChatLine|Text|buttonChatTemplate",
 		"playerInfoLocal|PlayerInfo|HUD|own", "playerInfoOpponent|PlayerInfo|HUD|own",
 		"Joypad|Joypad",
 		"Messages|Messages",

@@ -82,11 +82,12 @@ public class HUD : MonoBehaviour
     }
 
     /// <summary>
-    /// The prepare menu (intro, skater and board choice, start) opens the level.
+    /// The prepare menu (intro, skater and board choice, start) opens the level; both scores show from the start.
     /// </summary>
     public void ShowStartMenu()
     {
         ScoreChanged();
+        labelOpponentScore.text = OpponentScore();
         Global.global.menuManager.ShowMenu(menuPrepare);
     }
 
@@ -225,7 +226,7 @@ public class HUD : MonoBehaviour
             }
             chatButtons[i].name = "Chat" + i;
             chatButtons[i].gameObject.SetActive(true);
-            Text label = chatButtons[i].GetComponentInChildren<Text>();
+            Text label = chatButtons[i].GetComponentInChildren<Text>(true);
             if (label != null)
                 label.text = chats[i].text;
         }
@@ -292,7 +293,7 @@ public class HUD : MonoBehaviour
                 labelSummaryResult.text = "DRAW";
             else
                 labelSummaryResult.text = result.win ? "YOU WIN" : "YOU LOSE";
-            labelSummaryOpponentScore.text = networkManager.opponentPlayer != null ? networkManager.opponentPlayer.score.Value.ToString() : "0";
+            labelSummaryOpponentScore.text = OpponentScore();
             labelSummaryOpponentScore.gameObject.SetActive(true);
             Invoke("OnSummaryContinueClicked", multiplayerSummaryTime);
         }
@@ -304,6 +305,12 @@ public class HUD : MonoBehaviour
                 Invoke("OnSummaryContinueClicked", multiplayerSummaryTime);
         }
         panelSummary.SetActive(true);
+    }
+
+    private static string OpponentScore()
+    {
+        NetworkPlayer opponent = GameEngineSingleton<NetworkManager>.Instance.opponentPlayer;
+        return opponent != null ? opponent.score.Value.ToString() : "0";
     }
 
     public bool IsSummaryOpen()
