@@ -110,6 +110,28 @@ public class SocialJobTests : HostTest
 	}
 
 	[Fact]
+	public void TheFriendRowsLeaveWithTheirPanelAndAnEventsRowStartsItsSearch()
+	{
+		Seed("test-device");
+		Boot();
+		StepUntil(() => NetworkManager.Instance.IsConnectedAndReady());
+		Send("MenuMain OnPlayClicked");
+		Send("MenuButtonGameModeOnline OnClicked");
+		StepUntil(() => Ready("MenuOnlineChallenges"));
+		Send("MenuOnlineChallenges OnNextClicked");
+		Send("MenuOnlineChallenges OnPlayWithFriendClicked");
+		StepUntil(() => Ready("MenuOnlineChallenges") && Program.Show().Contains("labelName: Rider"));
+
+		// With the friends shown, Next is Back to the events.
+		Send("MenuOnlineChallenges OnNextClicked");
+		Assert.DoesNotContain("labelName: Rider", Program.Show());
+		StepUntil(() => Program.Show().Contains("buttonLabelNext: PLAY"));
+		Do("click buttonEventNode");
+		StepUntil(() => Ready("MenuMatch"));
+		Assert.Contains("labelHeaderSmall: LOOKING FOR OPPONENTS", Program.Show());
+	}
+
+	[Fact]
 	public void OwnProfileShowsRankAndCoins()
 	{
 		Boot();

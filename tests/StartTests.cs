@@ -51,6 +51,22 @@ public class StartTests : HostTest
 	}
 
 	[Fact]
+	public void TheTauntPanelsButtonsShowTheChatLines()
+	{
+		// A training run: the tutorial has no taunts.
+		Boot();
+		Send("MenuMain OnPlayClicked");
+		Send("MenuButtonGameModeQuickGame OnClicked");
+		Send("MenuQuickGame OnLevelClicked SkatePark");
+		StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare"));
+		Send("MenuPrepare OnSkipClicked");
+		Send("MenuPrepare StartClicked");
+		StepUntil(() => Global.global.hud.buttonTaunt.interactable);
+		Send("HUD OnTauntClicked");
+		Assert.Contains("labelChatLine: Good luck!", Program.Show());
+	}
+
+	[Fact]
 	public void PauseThenQuitReturnsToTheMenu()
 	{
 		StartTutorial();
