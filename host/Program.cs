@@ -21,11 +21,13 @@ public static class Program {
 	static readonly string[] MenuObjects = new[] {
 		"MenuManager|MenuManagerMainScene",
 		"EventSystem|EventSystem,Rewired.Integration.UnityUI.RewiredStandaloneInputModule",
-		"Background|Background",
+		"Background|Background", "backgroundBlurred|RectTransform|Background",
 		"MenuHeader|MenuHeader",
-		"MenuMain|MenuMain||off",
-		"prefabDialog|Dialog|MenuMain|off",
-		"MenuGameMode|MenuGameMode||off",
+		// A VerticalLayoutGroup or HorizontalLayoutGroup makes its children a column or a row, which the controller walks.
+		"MenuMain|MenuMain,VerticalLayoutGroup||off",
+		"prefabDialog|Dialog,HorizontalLayoutGroup|MenuMain|off", "panelButtonLeft|Button|prefabDialog", "panelButtonRight|Button|prefabDialog",
+		"buttonPlay|Button|MenuMain", "buttonMoreGames|Button|MenuMain", "buttonAudio|Button|MenuMain", "buttonQuit|Button|MenuMain",
+		"MenuGameMode|MenuGameMode,HorizontalLayoutGroup||off",
 		"MenuButtonGameModeTutorial|MenuButtonGameModeTutorial,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeQuickGame|MenuButtonGameModeQuickGame,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeOnline|MenuButtonGameModeOnline,Button,CanvasGroup|MenuGameMode",
@@ -33,6 +35,7 @@ public static class Program {
 		"MenuButtonGameModeReward|MenuButtonGameModeReward,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeFreeCoins|MenuButtonGameModeFreeCoins,Button,CanvasGroup|MenuGameMode",
 		"MenuQuickGame|MenuQuickGame||off",
+		"contentLevels|RectTransform,HorizontalLayoutGroup|MenuQuickGame", "prefabLevelNode|PanelLevelNode,Button|MenuQuickGame",
 		"MenuOnlineChallenges|MenuOnlineChallenges||off",
 		"focusableHeaderFriends|Button,GameEngineFocusable|MenuOnlineChallenges", "focusableManageFriends|Button,GameEngineFocusable|MenuOnlineChallenges",
 		"MenuMatch|MenuMatch||off",
@@ -40,16 +43,19 @@ public static class Program {
 		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
 		"previewOwn|PlayerMatchPreviewNode|MenuMatchResult|own", "previewOther|PlayerMatchPreviewNode|MenuMatchResult|own",
 		"MenuLeaderboard|MenuLeaderboard||off",
-		"buttonTournamentDaily|Button,Image,GameEngineFocusable|MenuLeaderboard",
-		"buttonTournamentWeekly|Button,Image,GameEngineFocusable|MenuLeaderboard",
-		"buttonTournamentLeague|Button,Image,GameEngineFocusable|MenuLeaderboard",
-		"leaderboardBack|Button,GameEngineFocusable|MenuLeaderboard",
+		"leaderboardTabs|RectTransform,HorizontalLayoutGroup|MenuLeaderboard",
+		"leaderboardBack|Button,GameEngineFocusable|leaderboardTabs",
+		"buttonTournamentDaily|Button,Image,GameEngineFocusable|leaderboardTabs",
+		"buttonTournamentWeekly|Button,Image,GameEngineFocusable|leaderboardTabs",
+		"buttonTournamentLeague|Button,Image,GameEngineFocusable|leaderboardTabs",
+		"leaderboardScroll|ScrollRect|MenuLeaderboard", "leaderboardList|RectTransform,VerticalLayoutGroup|leaderboardScroll",
 		"MenuFriends|MenuFriends||off",
 		"buttonBack|Button,GameEngineFocusable|MenuFriends",
+		"friendsScroll|ScrollRect|MenuFriends", "friendsList|RectTransform,VerticalLayoutGroup|friendsScroll",
 		"buttonAdd|Button,GameEngineFocusable|MenuFriends",
 		"panelAddFriend|RectTransform|MenuFriends",
 		"inputUsername|InputField|panelAddFriend", "buttonBackAddFriendPanel|Button|panelAddFriend",
-		"MenuNotificationPopup|MenuNotificationPopup||off",
+		"MenuNotificationPopup|MenuNotificationPopup||off", "notificationAction|Button|MenuNotificationPopup",
 		"MenuChallengeRequest|MenuChallengeRequest||off",
 		"MenuLogin|MenuLoginZendator||off",
 		"panelLogin|RectTransform|MenuLogin", "panelRegister|RectTransform|MenuLogin", "panelForgotPassword|RectTransform|MenuLogin",
@@ -57,7 +63,8 @@ public static class Program {
 		"inputRegisterUserName|InputField|panelRegister", "inputRegisterPassword|InputField|panelRegister",
 		"inputRegisterEMail|InputField|panelRegister", "labelStatusRegister|Text|panelRegister",
 		"inputForgotPasswordEMail|InputField|panelForgotPassword", "labelStatusForgotPassword|Text|panelForgotPassword",
-		"MenuShop|MenuShop||off",
+		"MenuShop|MenuShop,VerticalLayoutGroup||off",
+		"shopTabs|RectTransform,HorizontalLayoutGroup|MenuShop", "shopItems|Button|shopTabs", "shopCoins|Button|shopTabs", "shopCash|Button|shopTabs",
 		"showPanelItems|GameEngineShopPanel|MenuShop",
 		"shopPanelCurrency|GameEngineShopPanel|MenuShop",
 		"MenuWheelFortune|MenuWheelFortune||off",
@@ -67,16 +74,33 @@ public static class Program {
 		"entriesList|RectTransform,GridLayoutGroup|moreGamesScroll",
 		"moreGamesEntry|GameEngineMoreGamesEntry|entriesList",
 		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
-		"MenuOptions|Menu||off",
 		"coinMoverCoins|CoinMover|wheelOfFortune", "coinMoverCash|CoinMover|wheelOfFortune",
 	}.Concat(Enumerable.Range(1, 12).Select(i => "pie" + i + "|WheelPie|wheelOfFortune")).ToArray();
-	// Object.field = objects by name (components of the field's type), @resource, * (a blank art placeholder), or ~ (left empty).
+	// Object.field = objects by name (components of the field's type), @resource, * (a blank art placeholder), or ~ (left empty);
+	// Button.onClick = Object.Method: the click the scene holds for that button (kept by a copy of it).
 	static readonly string[] MenuLinks = {
 		"MenuManager.initialMenu=MenuMain",
 		"MenuManager.menuItems=MenuShop",
 		"MenuManager.menuWheel=MenuWheelFortune",
 		"MenuManager.menuPlayerProfile=MenuPlayerProfilePopup",
 		"MenuManager.caller=~",
+		"MenuManager.menuOptions=~",
+		"Background.background=backgroundBlurred",
+		// The first selection of each menu and the clicks of the scene's buttons.
+		"MenuMain.initialSelectedGameObject=buttonPlay",
+		"buttonPlay.onClick=MenuMain.OnPlayClicked", "buttonMoreGames.onClick=MenuMain.OnMoreGamesClicked",
+		"buttonAudio.onClick=MenuMain.OnAudioClicked", "buttonQuit.onClick=MenuMain.OnAskQuit",
+		"panelButtonLeft.onClick=prefabDialog.OnLeftButtonClicked", "panelButtonRight.onClick=prefabDialog.OnRightButtonClicked",
+		"MenuGameMode.initialSelectedGameObject=MenuButtonGameModeTutorial",
+		"MenuNotificationPopup.initialSelectedGameObject=notificationAction", "notificationAction.onClick=MenuNotificationPopup.OnActionClicked",
+		"MenuShop.initialSelectedGameObject=shopItems",
+		"shopItems.onClick=MenuShop.OnItemsClicked", "shopCoins.onClick=MenuShop.OnCoinsClicked", "shopCash.onClick=MenuShop.OnCashClicked",
+		"buttonBack.onClick=MenuFriends.OnBackClicked", "buttonAdd.onClick=MenuFriends.OnAddNewFriend",
+		"buttonBackAddFriendPanel.onClick=MenuFriends.OnAddNewFriendClose",
+		"leaderboardBack.onClick=MenuLeaderboard.OnBackClicked", "buttonTournamentDaily.onClick=MenuLeaderboard.OnDailyTournamentClicked",
+		"buttonTournamentWeekly.onClick=MenuLeaderboard.OnWeeklyTournamentClicked", "buttonTournamentLeague.onClick=MenuLeaderboard.OnLeagueTournamentClicked",
+		"MenuFriends.scrollRect=friendsScroll", "friendsScroll.content=friendsList",
+		"MenuLeaderboard.scrollRect=leaderboardScroll", "leaderboardScroll.content=leaderboardList",
 		"wheelOfFortune.menuWheel=MenuWheelFortune",
 		"MenuFriends.menuLogin=MenuLogin",
 		"MenuFriends.initialSelectedGameObject=buttonBack",
@@ -101,6 +125,9 @@ public static class Program {
 		"MenuMain.backToMenus=MenuGameMode,MenuQuickGame,MenuMatchResult",
 		"MenuQuickGame.menuItems=MenuShop",
 		"MenuGameMode.menuButtonGameModes=MenuButtonGameModeTutorial,MenuButtonGameModeQuickGame,MenuButtonGameModeOnline,MenuButtonGameModeEvents,MenuButtonGameModeReward,MenuButtonGameModeFreeCoins",
+		// A locked mode is dimmed and takes no press.
+		"MenuButtonGameModeTutorial.disableIfLocked=true", "MenuButtonGameModeQuickGame.disableIfLocked=true", "MenuButtonGameModeOnline.disableIfLocked=true",
+		"MenuButtonGameModeEvents.disableIfLocked=true", "MenuButtonGameModeReward.disableIfLocked=true", "MenuButtonGameModeFreeCoins.disableIfLocked=true",
 		"MenuButtonGameModeTutorial.gameModeDefinition=@GameModeTutorial",
 		"MenuButtonGameModeTutorial.levelDefinitionTutorial=@LevelTutorial",
 		"MenuButtonGameModeTutorial.menuToOpen=~",
@@ -156,6 +183,8 @@ public static class Program {
 	};
 	static readonly string[] LevelLinks = {
 		"MenuManager.initialMenu=~",
+		// A level holds no header: its menus' header stays empty.
+		"MenuPause.menuHeader=~", "MenuPrepare.menuHeader=~", "DialogTutor.menuHeader=~",
 		"Game.mainCamera=MainCamera",
 		"Line1.labelText=Text1", "Line2.labelText=Text2", "Line3.labelText=Text3", "Line4.labelText=Text4",
 		"Game.prefabPlayer=@PlayerSkater",
@@ -220,6 +249,11 @@ public static class Program {
 		foreach (string link in links) {
 			int eq = link.IndexOf('='), dot = link.LastIndexOf('.', eq);
 			string obj = link.Substring(0, dot), field = link.Substring(dot + 1, eq - dot - 1), value = link.Substring(eq + 1);
+			if (field == "onClick") {
+				int m = value.LastIndexOf('.');
+				made[obj].GetComponent<UnityEngine.UI.Button>().onClick.persistentCalls.Add(new UnityEngine.Events.UnityEvent.PersistentCall { target = made[value.Substring(0, m)], methodName = value.Substring(m + 1) });
+				continue;
+			}
 			foreach (Component comp in made[obj].GetComponents<Component>()) {
 				FieldInfo f = comp.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) { f.SetValue(comp, Value(comp, f, value, made)); break; }
@@ -294,10 +328,11 @@ public static class Program {
 				return true;
 			}
 			case "click": {
-				// A tap on a Button (a list row's button that no menu method stands for): its onClick.
+				// A tap on a Button (a list row's button that no menu method stands for): its onClick, unless it takes no input.
 				GameObject go = w.Length > 1 ? GameObject.Find(w[1]) : null;
 				var button = go == null ? null : go.GetComponent<UnityEngine.UI.Button>();
 				if (button == null) Console.WriteLine("no button " + (w.Length > 1 ? w[1] : "?"));
+				else if (!button.IsInteractable()) Console.WriteLine("button " + w[1] + " is not interactable");
 				else button.onClick.Invoke();
 				return true;
 			}
@@ -341,7 +376,9 @@ public static class Program {
 		foreach (Component c in open) {
 			if (c == null || !c.gameObject.activeInHierarchy) continue;
 			sb.AppendLine("[" + c.name + "]" + (c is GameEngineMenu m && m.IsSpinnerActive() ? " (spinner)" : ""));
-			if (selected != null && selected.activeInHierarchy && selected.transform.IsChildOf(c.transform)) sb.AppendLine("  (selected " + selected.name + ")");
+			// The selection, with its parent's name when that is not the menu (a list row's button: "row/button").
+			Transform sel = selected != null && selected.activeInHierarchy && selected.transform.IsChildOf(c.transform) ? selected.transform : null;
+			if (sel != null) sb.AppendLine("  (selected " + (sel == c.transform || sel.parent == c.transform ? "" : sel.parent.name + "/") + sel.name + ")");
 			Texts(c.transform, c.transform, sb);
 		}
 		return sb.ToString();
@@ -352,6 +389,7 @@ public static class Program {
 			string s = c is UnityEngine.UI.Text x ? x.text : c is TMPro.TMP_Text y ? y.text : null;
 			if (!string.IsNullOrEmpty(s) && ((Behaviour)c).enabled) sb.AppendLine("  " + t.name + ": " + s.Replace("\n", " / "));
 			else if (c is UnityEngine.UI.Image image && !image.enabled) sb.AppendLine("  " + t.name + ": (hidden)");
+			else if (c is CanvasGroup group && t != root && !group.interactable) sb.AppendLine("  " + t.name + ": (not interactable)");
 		}
 		foreach (Transform ch in t) Texts(ch, root, sb);
 	}

@@ -92,7 +92,7 @@ public class GameEngineMenuManager : MonoBehaviour
 	/// </summary>
 	public void ShowMenu()
 	{
-		RememberPrevious();
+		RememberPrevious(null);
 		CloseAll();
 	}
 
@@ -113,7 +113,7 @@ public class GameEngineMenuManager : MonoBehaviour
 	/// </summary>
 	public void ShowMenu(GameEngineMenu menu, Action onOpen, Action onOpened, Action onClose, Action onClosed)
 	{
-		RememberPrevious();
+		RememberPrevious(menu);
 		CloseAll();
 		Open(menu, onOpen, onOpened, onClose, onClosed);
 	}
@@ -173,9 +173,11 @@ public class GameEngineMenuManager : MonoBehaviour
 		}
 	}
 
-	private void RememberPrevious()
+	// Showing the menu that is already shown keeps the one before it, so BackMenu never returns to
+	// the menu it leaves.
+	private void RememberPrevious(GameEngineMenu next)
 	{
-		if (stack.Count > 0)
+		if (stack.Count > 0 && stack[0] != next)
 		{
 			previousMenu = stack[0];
 		}

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Top bar of the menus: coins, cash, name, rank and avatar of the player, and the buttons to the
-/// leaderboard, friends, profile, options, shop and main menu. It can fade out and in.
+/// leaderboard, friends, profile, shop and main menu. It can fade out and in.
 /// </summary>
 public class MenuHeader : MonoBehaviour
 {
@@ -140,12 +140,6 @@ public class MenuHeader : MonoBehaviour
             popup.playerID = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID;
         }
         menuManager.PushMenu(menuManager.menuPlayerProfile);
-    }
-
-    public void OnOptionsClicked()
-    {
-        GameEngineSingleton<GameEngineAudio>.Instance.Click();
-        menuManager.ShowMenu(menuManager.menuOptions);
     }
 
     public void OnShopClicked()

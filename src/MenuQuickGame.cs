@@ -1,8 +1,9 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The training (quick game) menu opened by MenuButtonGameModeQuickGame: one PanelLevelNode a
-/// free-ride level, locked below the level's rank. A level starts through PlayerAccount.StartFreeRide,
+/// free-ride level, whose Button starts it, locked below the level's rank. A level starts through PlayerAccount.StartFreeRide,
 /// which takes its fee; offline the training is free.
 /// </summary>
 public class MenuQuickGame : Menu
@@ -36,6 +37,8 @@ public class MenuQuickGame : Menu
         {
             rank = GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.GetRankInfo(GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp).rank;
         }
+        // The first level's node is the controller's first selection.
+        initialSelectedGameObject = null;
         foreach (LevelDefinition level in GameEngineSingleton<PlayerProfile>.Instance.levelDefinitions)
         {
             if (!level.isFreeRideLevel || level.disabled)
@@ -47,6 +50,11 @@ public class MenuQuickGame : Menu
             node.gameObject.SetActive(true);
             node.levelDefinition = level;
             node.isLocked = rank < level.lockRankFreeRide;
+            node.GetComponent<Button>().onClick.AddListener(() => OnLevelClicked(level.levelName));
+            if (initialSelectedGameObject == null)
+            {
+                initialSelectedGameObject = node.gameObject;
+            }
         }
     }
 

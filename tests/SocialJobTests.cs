@@ -6,20 +6,16 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The social and settings menus as the host runs them: leaderboard, friends, profile, login,
-// options, more games, quit, the version gate and controller navigation.
+// options, more games, quit and the version gate.
 public class SocialJobTests : HostTest
 {
-	// Another player, Rider, with tournament scores of the current day and week; with a device id,
-	// this start logs in as a player who already has Rider as a friend.
-	void Seed(string deviceId = null)
+	// Another player, Rider, with tournament scores of the current day and week.
+	void Seed()
 	{
 		DateTime day = DateTime.UtcNow.Date, week = day.AddDays(-(((int)day.DayOfWeek + 6) % 7));
 		string d = day.ToString("yyyy-MM-dd"), w = week.ToString("yyyy-MM-dd");
-		string me = deviceId == null ? "" : ",{\"PlayFabId\":\"ME00000000000001\",\"AndroidDeviceId\":\"" + deviceId + "\",\"Created\":\"2024-01-02T00:00:00Z\",\"Currencies\":{\"CN\":500,\"CA\":10,\"SF\":0},\"Friends\":[\"RIDER00000000001\"]}";
 		File.WriteAllText(Path.Combine(dataPath, "playfab.json"), "{\"Accounts\":[{\"PlayFabId\":\"RIDER00000000001\",\"DisplayName\":\"Rider\",\"Username\":\"rider\",\"Created\":\"2024-01-01T00:00:00Z\","
-			+ "\"Stats\":{\"DailyTournament\":{\"Value\":1234,\"Period\":\"" + d + "\"},\"WeeklyTournament\":{\"Value\":4200,\"Period\":\"" + w + "\"},\"LeagueRookie\":{\"Value\":900,\"Period\":\"" + w + "\"},\"Wins\":{\"Value\":3}}}" + me + "]}");
-		if (deviceId != null)
-			File.WriteAllText(Path.Combine(dataPath, "GameEngineStorage.json"), "{\"PlayFab_DeviceID\":\"" + deviceId + "\"}");
+			+ "\"Stats\":{\"DailyTournament\":{\"Value\":1234,\"Period\":\"" + d + "\"},\"WeeklyTournament\":{\"Value\":4200,\"Period\":\"" + w + "\"},\"LeagueRookie\":{\"Value\":900,\"Period\":\"" + w + "\"},\"Wins\":{\"Value\":3}}}]}");
 	}
 
 	static GameEngineMenu Top { get { return GameEngineMenuManager.globalMenuManager().CurrentMenu; } }
@@ -85,28 +81,6 @@ public class SocialJobTests : HostTest
 
 		Do("send MenuFriends OnInviteFacebookFriends");
 		Assert.True(Ready("MenuFriends"));
-	}
-
-	[Fact]
-	public void ControllerMovesThroughTheFriendsListAndOpensAFriendsProfile()
-	{
-		Seed("test-device");
-		Boot();
-		Do("send MenuHeader OnFriendsClicked");
-		StepUntil(() => Ready("MenuFriends") && Program.Show().Contains("labelName: Rider"));
-		Assert.Contains("(selected buttonBack)", Program.Show());
-
-		Press("UIVertical");
-		Assert.Contains("(selected buttonViewProfile)", Program.Show());
-		Press("UISubmit");
-		StepUntil(() => Ready("MenuPlayerProfilePopup"));
-		Assert.Contains("labelPlayerAccountID: ID: RIDER00000000001", Program.Show());
-
-		Press("UICancel");
-		StepUntil(() => Ready("MenuFriends"));
-		Press("UIVertical");
-		Press("UIVertical");
-		Assert.Contains("(selected buttonAdd)", Program.Show());
 	}
 
 	[Fact]

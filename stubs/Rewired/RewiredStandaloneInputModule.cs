@@ -1,4 +1,4 @@
-// Stand-in for Rewired's UI input module (the EventSystem's controller input): not Rewired's code. A press of a UI axis moves the selection to its explicit neighbour; the submit button clicks it.
+// Stand-in for Rewired's UI input module (the EventSystem's controller input): not Rewired's code. A press of a UI axis moves the selection to its neighbour (Selectable.FindSelectableOn*); the submit button clicks it.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

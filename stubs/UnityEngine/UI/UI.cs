@@ -1,6 +1,8 @@
-// Stand-in for Unity's UI (Graphic, Text, Image, Selectable, Navigation, Button, InputField, ScrollRect, GridLayoutGroup): not Unity's code.
+// Stand-in for Unity's UI (Graphic, Text, Image, Selectable, Navigation, Button, InputField, ScrollRect, the layout groups): not Unity's code.
 // Nothing is laid out or drawn; every part keeps the values the code sets and reads back.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -35,11 +37,29 @@ namespace UnityEngine.UI {
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 		/// <summary>Selects this object in the current EventSystem.</summary>
 		public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
-		/// <summary>Only explicit navigation names neighbours: there is no layout to search.</summary>
-		public Selectable FindSelectableOnUp() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnUp : null; }
-		public Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnDown : null; }
-		public Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnLeft : null; }
-		public Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnRight : null; }
+		/// <summary>Explicit navigation names the neighbour. Automatic (or vertical/horizontal) navigation has no layout to measure, so it
+		/// takes the next item, in that direction, of the nearest enclosing list laid out on that axis (a VerticalLayoutGroup for up and
+		/// down, a HorizontalLayoutGroup for left and right): the item's active, interactable Selectable at the same place, else its first one.</summary>
+		public Selectable FindSelectableOnUp() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnUp : Listed(Navigation.Mode.Vertical, -1); }
+		public Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnDown : Listed(Navigation.Mode.Vertical, 1); }
+		public Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnLeft : Listed(Navigation.Mode.Horizontal, -1); }
+		public Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Explicit ? navigation.selectOnRight : Listed(Navigation.Mode.Horizontal, 1); }
+		Selectable Listed(Navigation.Mode axis, int step) {
+			if ((navigation.mode & axis) == 0) return null;
+			Type list = axis == Navigation.Mode.Vertical ? typeof(VerticalLayoutGroup) : typeof(HorizontalLayoutGroup);
+			var place = new List<int>();
+			for (Transform item = transform; item.parent != null; place.Insert(0, item.GetSiblingIndex()), item = item.parent) {
+				if (item.parent.GetComponent(list) == null) continue;
+				for (int i = item.GetSiblingIndex() + step; i >= 0 && i < item.parent.childCount; i += step) {
+					Transform next = item.parent.GetChild(i), same = next;
+					foreach (int k in place) same = same != null && k < same.childCount ? same.GetChild(k) : null;
+					Selectable found = new[] { same == null ? null : same.GetComponent<Selectable>() }.Concat(next.GetComponentsInChildren<Selectable>())
+						.FirstOrDefault(s => s != null && s.IsActive() && s.IsInteractable());
+					if (found != null) return found;
+				}
+			}
+			return null;
+		}
 		/// <summary>Interactable, and no enabled CanvasGroup above it (or on it) forbids interaction.</summary>
 		public bool IsInteractable() {
 			for (Transform t = transform; t != null; t = t.parent) {
@@ -69,6 +89,10 @@ namespace UnityEngine.UI {
 		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
 		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
 	}
+
+	// A list laid out in a column or in a row: what automatic navigation follows (nothing is laid out).
+	public class VerticalLayoutGroup : UIBehaviour { }
+	public class HorizontalLayoutGroup : UIBehaviour { }
 
 	public class GridLayoutGroup : UIBehaviour {
 		public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
