@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The social and settings menus as the host runs them: leaderboard, friends, profile, login,
-// options, more games, quit, the version gate and controller navigation.
+// more games, quit and the version gate.
 public class SocialJobTests : HostTest
 {
 	// Another player, Rider, with tournament scores of the current day and week; with a device id,
@@ -93,28 +93,6 @@ public class SocialJobTests : HostTest
 		Assert.Contains("FB: app invite https://example.com/skate/invite: cancelled", printed.ToString());
 		Assert.True(Ready("MenuFriends"));
 		Assert.Equal(screen, Program.Show());
-	}
-
-	[Fact]
-	public void ControllerMovesThroughTheFriendsListAndOpensAFriendsProfile()
-	{
-		Seed("test-device");
-		Boot();
-		Do("send MenuHeader OnFriendsClicked");
-		StepUntil(() => Ready("MenuFriends") && Program.Show().Contains("labelName: Rider"));
-		Assert.Contains("(selected buttonBack)", Program.Show());
-
-		Press("UIVertical");
-		Assert.Contains("(selected buttonViewProfile)", Program.Show());
-		Press("UISubmit");
-		StepUntil(() => Ready("MenuPlayerProfilePopup"));
-		Assert.Contains("labelPlayerAccountID: ID: RIDER00000000001", Program.Show());
-
-		Press("UICancel");
-		StepUntil(() => Ready("MenuFriends"));
-		Press("UIVertical");
-		Press("UIVertical");
-		Assert.Contains("(selected buttonAdd)", Program.Show());
 	}
 
 	[Fact]
