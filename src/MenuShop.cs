@@ -35,9 +35,6 @@ public class MenuShop : Menu
             panel.onInsufficientFunds = OnInsufficientFunds;
             panel.onItemsChanged = OnItemsChanged;
         }
-        // The stores arrive with the title data after login, so they are picked on each open.
-        showPanelItems.SelectStore("Items");
-        showPanelItems.Rebuild();
         ShowTab();
 
         GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool("HasVisitedRewardsMenu", true);
@@ -65,15 +62,15 @@ public class MenuShop : Menu
         }
     }
 
+    // The shown panel is rebuilt once it is switched on, so its new rows run Awake; the stores
+    // arrive with the title data after login, so they are picked on each show.
     private void ShowTab()
     {
         showPanelItems.gameObject.SetActive(currency == null);
         shopPanelCurrency.gameObject.SetActive(currency != null);
-        if (currency != null)
-        {
-            shopPanelCurrency.SelectStore(currency == "CA" ? "Cash" : "Coins");
-            shopPanelCurrency.Rebuild();
-        }
+        GameEngineShopPanel panel = currency == null ? showPanelItems : shopPanelCurrency;
+        panel.SelectStore(currency == null ? "Items" : currency == "CA" ? "Cash" : "Coins");
+        panel.Rebuild();
     }
 
     public void PurchaseItem(GameEngineShopPanel panel, GameEngineStoreItem storeItem)
