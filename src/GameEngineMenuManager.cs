@@ -132,7 +132,9 @@ public class GameEngineMenuManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closes the top menu. The menu below is CurrentMenu at once and then hears OnMenuPoped.
+	/// Closes the top menu. The menu below is CurrentMenu at once; it hears OnMenuPoped on the next
+	/// frame, if it is then still on top, so what the caller does after the pop (open another menu,
+	/// mark the popup's notification) is done before the menu below acts on it.
 	/// </summary>
 	public void PopMenu(bool immediate = false)
 	{
@@ -148,6 +150,15 @@ public class GameEngineMenuManager : MonoBehaviour
 			top.canvasGroup.interactable = true;
 		}
 		Close(popped);
+		if (top != null)
+		{
+			StartCoroutine(PopedNextFrame(top, popped));
+		}
+	}
+
+	private IEnumerator PopedNextFrame(GameEngineMenu top, GameEngineMenu popped)
+	{
+		yield return null;
 		if (top != null && top == CurrentMenu)
 		{
 			top.OnMenuPoped(popped);

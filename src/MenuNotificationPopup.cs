@@ -246,8 +246,8 @@ public class MenuNotificationPopup : Menu {
         // This local variable hides the field. The MenuManagerMainScene type is needed to reach
         // menuItems and the login menu.
         MenuManagerMainScene menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
-        // The popup may show the next notification as soon as it is popped below, before the
-        // purchase or video callbacks run, so the action keeps to the notification it was shown.
+        // Once popped, the popup may show the next notification before a purchase's result comes,
+        // so the action keeps to the notification it was shown.
         GameEnginePlayerAccountNotification notification = this.notification;
         
         // Analytics are recorded only when both a reward currency and an analytics name are set.

@@ -85,6 +85,7 @@ public class MenuFrameworkTests : EngineTest
         Assert.Same(a, manager.CurrentMenu);
         Assert.False(b.IsOpen);
         Assert.False(b.gameObject.activeSelf);
+        Step();
         Assert.Equal(new[] { "Poped:B" }, a.log);
         Assert.Equal(new[] { "Closing:False", "Close", "Closed" }, b.log.GetRange(3, 3));
         Assert.True(a.IsInteractable());
