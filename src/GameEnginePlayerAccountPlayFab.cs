@@ -138,6 +138,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 
         UpdateAccountInfo(GameEngineSingleton<PlayerAccount>.Instance.userProfile, delegate(GetPlayerCombinedInfoResult infoResult)
         {
+            GameEngineSingleton<Items>.Instance.SyncItems();
             PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), delegate(GetTitleDataResult titleDataResult)
             {
                 PlayerAccount playerAccount = GameEngineSingleton<PlayerAccount>.Instance;

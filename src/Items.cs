@@ -52,6 +52,36 @@ public class Items : GameEngineItems<Items>
         }
     }
 
+    /// <summary>
+    /// The count of a reward that ShouldSyncItem is kept with the account, under the item's id.
+    /// </summary>
+    public override void AccountForReward(RewardConditionType type, string optionalKey = null)
+    {
+        base.AccountForReward(type, optionalKey);
+
+        foreach (GameEngineItemDefinition item in items)
+        {
+            if (item.rewardCondition.rewardConditionType == type && item.ShouldSyncItem())
+                GameEngineSingleton<PlayerAccount>.Instance.UpdatePlayerData(item.itemID, item.rewardCondition.valueCurrent.ToString());
+        }
+    }
+
+    /// <summary>
+    /// At login: each such reward takes back the count kept with the account.
+    /// </summary>
+    public void SyncItems()
+    {
+        foreach (GameEngineItemDefinition item in items)
+        {
+            int value;
+            if (item.ShouldSyncItem())
+            {
+                int.TryParse(GameEngineSingleton<PlayerAccount>.Instance.GetPlayerData(item.itemID), out value);
+                item.Sync(value);
+            }
+        }
+    }
+
     public void RebuildMinMax()
     {
         PlayerProfile playerProfile = GameEngineSingleton<PlayerProfile>.Instance;
