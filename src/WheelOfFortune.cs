@@ -539,13 +539,13 @@ public class WheelOfFortune : MonoBehaviour
 	{
 		invokeSteps++;
 
-		// Ten ticks of 0.2 s, each adding a tenth of the win. Integer division loses the
-		// remainder, so a win of 25 shows +20 over the ticks.
+		// Ten ticks of 0.2 s, each showing its share of the win so far; the tenth shows the
+		// whole win.
 		if (invokeSteps <= 10) 
 		{
 			if (winCoins > 0) 
 			{
-				currentCoins += winCoins / 10;
+				currentCoins = initialCoins + winCoins * invokeSteps / 10;
 				if (currentCoins > initialCoins + winCoins) 
 				{
 					currentCoins = initialCoins + winCoins;
@@ -557,7 +557,7 @@ public class WheelOfFortune : MonoBehaviour
 			
 			if (winCash > 0) 
 			{
-				currentCash += winCash / 10;
+				currentCash = initialCash + winCash * invokeSteps / 10;
 				if (currentCash > initialCash + winCash) 
 				{
 					currentCash = initialCash + winCash;
