@@ -206,7 +206,6 @@ namespace PlayFab {
 		}
 
 		public static LoginResult LoginWithDevice(string deviceId, string customId, bool create, GetPlayerCombinedInfoRequestParams info) {
-			sessionPlayFabId = null;
 			if (string.IsNullOrEmpty(deviceId) && string.IsNullOrEmpty(customId)) throw Fail(PlayFabErrorCode.InvalidParams, "A device id is required");
 			Account account = deviceId != null ? state.Accounts.Find(a => a.AndroidDeviceId == deviceId) : state.Accounts.Find(a => a.CustomId == customId);
 			if (account == null && !create) throw Fail(PlayFabErrorCode.AccountNotFound, "User not found");
@@ -220,7 +219,6 @@ namespace PlayFab {
 		}
 
 		public static LoginResult LoginWithPassword(string username, string email, string password, GetPlayerCombinedInfoRequestParams info) {
-			sessionPlayFabId = null;
 			if (string.IsNullOrEmpty(username ?? email) || string.IsNullOrEmpty(password)) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
 			Account account = state.Accounts.Find(a => username != null ? Same(a.Username, username) : Same(a.Email, email));
 			if (account == null) throw Fail(PlayFabErrorCode.AccountNotFound, "User not found");
@@ -230,7 +228,6 @@ namespace PlayFab {
 
 		public static LoginResult LoginWithToken(PlayFabErrorCode code, string service) {
 			// No token of an outside sign-in service can be checked here, so none is accepted.
-			sessionPlayFabId = null;
 			throw Fail(code, "The " + service + " sign-in could not be verified");
 		}
 
@@ -430,6 +427,9 @@ namespace PlayFab {
 			AddCurrency(account, request.VirtualCurrency, -(int)price);
 			List<ItemInstance> granted = new List<ItemInstance>();
 			Grant(account, item, granted, null, request.VirtualCurrency, price);
+			// A pack of currencies alone is unpacked when bought: no instance is kept, so it can be bought again.
+			if (item.Bundle != null && item.Bundle.BundledVirtualCurrencies != null && (item.Bundle.BundledItems == null || item.Bundle.BundledItems.Count == 0))
+				account.Inventory.RemoveAll(i => i.ItemId == item.ItemId);
 			return new PurchaseItemResult { Items = granted };
 		}
 
