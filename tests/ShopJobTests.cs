@@ -8,11 +8,6 @@ using Xunit;
 // the host's "Menu" scene runs them: the buttons' messages and the screen the host shows.
 public class ShopJobTests : HostTest
 {
-	public ShopJobTests()
-	{
-		Boot();
-	}
-
 	static GameEngineMenuManager Manager { get { return GameEngineMenuManager.globalMenuManager(); } }
 	static int Coins { get { return PlayerAccount.Instance.userProfile.coins; } }
 	static int Cash { get { return PlayerAccount.Instance.userProfile.cash; } }
@@ -24,9 +19,46 @@ public class ShopJobTests : HostTest
 		StepUntil(() => Open("MenuGameMode"));
 	}
 
+	// A new player's way to the notifications: the tutorial started and left from the pause menu,
+	// then the shop seen from the rewards button; the way back leads to the game modes.
+	static void TutorialAndShop()
+	{
+		Send("MenuButtonGameModeTutorial OnClicked");
+		StepUntil(() => SceneManager.GetActiveScene().name == "Level_Tutorial" && Open("MenuPrepare"));
+		Send("MenuPrepare OnSkipClicked");
+		StepUntil(() => Open("DialogTutor"));
+		Send("DialogTutor OnRightButtonClicked");
+		Send("HUD OnPauseClicked");
+		StepUntil(() => Open("MenuPause"));
+		Send("MenuPause OnBackToMenuClicked");
+		StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuGameMode"));
+		Send("MenuButtonGameModeReward OnClicked");
+		StepUntil(() => Open("MenuShop"));
+		Send("MenuShop OnBackClicked");
+	}
+
+	// Training runs on the skate park, each until the clock runs out, back to the quick game menu.
+	static void TrainingRuns(int runs)
+	{
+		Play();
+		Send("MenuButtonGameModeQuickGame OnClicked");
+		StepUntil(() => Open("MenuQuickGame"));
+		for (int run = 0; run < runs; run++)
+		{
+			Send("MenuQuickGame OnLevelClicked SkatePark");
+			StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare"));
+			Send("MenuPrepare OnSkipClicked");
+			Send("MenuPrepare StartClicked");
+			StepUntil(() => Global.global.hud.IsSummaryOpen(), 130);
+			Send("HUD OnSummaryContinueClicked");
+			StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuQuickGame"));
+		}
+	}
+
 	[Fact]
 	public void TheShopSellsForCoinsAndARealMoneyPackFailsUnpaid()
 	{
+		Boot();
 		Send("MenuHeader OnShopClicked");
 		StepUntil(() => Open("MenuShop") && Program.Show().Contains("labelName: VARIAL FLIP") && Item("reward_rewards_menu").unlocked);
 		Assert.Contains("labelLockedText: Rank 2", Program.Show());
@@ -46,19 +78,34 @@ public class ShopJobTests : HostTest
 		StepUntil(() => Program.Show().Contains("Insufficient cash"));
 		Assert.Contains("labelName: 20 CASH", Program.Show());
 
+		// The ten cash buy a pack of coins, which stays on offer.
 		coins = Coins;
 		Send("MenuShop OnCoinsClicked");
+		Send("Coins_1,500 Coins OnPurchaseVirtualCurrencyClicked");
+		StepUntil(() => Open("DialogItemPurchased(Clone)"));
+		Assert.Equal(coins + 1500, Coins);
+		Send("DialogItemPurchased(Clone) OnActionClicked");
+		Assert.Contains("labelName: 1,500 COINS\n  labelPurchaseVirtualPrice: 10", Program.Show());
+
+		coins = Coins;
 		Send("Coins_1,000 Coins OnPurchaseRealCurrencyClicked");
 		StepUntil(() => !Manager.CurrentMenu.IsSpinnerActive());
 		EngineLoop.Step(1f);
 		Assert.True(Open("MenuShop"));
 		Assert.Equal(coins, Coins);
 		Assert.False(Item("coins_small").unlocked);
+
+		// Left on the coins tab, the shop opens again on its items.
+		Send("MenuShop OnBackClicked");
+		StepUntil(() => Open("MenuMain"));
+		Send("MenuHeader OnShopClicked");
+		StepUntil(() => Open("MenuShop") && Program.Show().Contains("labelName: VARIAL FLIP"));
 	}
 
 	[Fact]
 	public void FreeCoinsAndOffersAreGrantedAndTheCounterMoves()
 	{
+		Boot();
 		Play();
 		int coins = Coins;
 		Send("MenuButtonGameModeFreeCoins OnClicked");
@@ -82,9 +129,22 @@ public class ShopJobTests : HostTest
 	[Fact]
 	public void TheWheelPaysTheFreeSpinThenSellsAndPaysAPremiumOne()
 	{
-		var menuManager = GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>();
-		menuManager.ShowMenu(menuManager.menuWheel);
-		StepUntil(() => Open("MenuWheelFortune") && Program.Show().Contains("FREE SPIN"));
+		// A player for whom the title has picked the free spin's win: its twelfth pie, 125 coins.
+		File.WriteAllText(Path.Combine(dataPath, "playfab.json"), "{\"Accounts\":[{\"PlayFabId\":\"ME00000000000001\",\"AndroidDeviceId\":\"wheel\","
+			+ "\"Currencies\":{\"CN\":500,\"CA\":10,\"SF\":1},\"SpinTargets\":{\"Free\":11}}]}");
+		File.WriteAllText(Path.Combine(dataPath, "GameEngineStorage.json"), "{\"PlayFab_DeviceID\":\"wheel\"}");
+		Boot();
+
+		// Once every notification is seen, the game modes show the wheel.
+		Play();
+		TutorialAndShop();
+		while (!Open("MenuWheelFortune"))
+		{
+			StepUntil(() => Open("MenuNotificationPopup") || Open("MenuWheelFortune"));
+			if (Open("MenuNotificationPopup"))
+				Send("MenuNotificationPopup OnBackClicked");
+		}
+		StepUntil(() => Program.Show().Contains("FREE SPIN"));
 
 		for (int spin = 0; spin < 2; spin++)
 		{
@@ -95,6 +155,8 @@ public class ShopJobTests : HostTest
 			StepUntil(() => Program.Show().Contains("GET A PREMIUM SPIN"), 30);
 			Assert.Equal(coins + (pie.Type == "CN" ? pie.Value : 0), Coins);
 			Assert.Equal(cash + (pie.Type == "CA" ? pie.Value : 0), Cash);
+			Assert.Contains("labelCoins: " + Coins.ToString("N0"), Program.Show());
+			Assert.Contains("labelCash: " + Cash.ToString("N0"), Program.Show());
 			if (spin == 1)
 				break;
 
@@ -109,24 +171,18 @@ public class ShopJobTests : HostTest
 	}
 
 	[Fact]
-	public void PlayedGamesUnlockTheirRewardAndTheRewardsButtonSaysSo()
+	public void PlayedGamesUnlockTheirRewardAcrossARestartAndTheRewardsButtonSaysSo()
 	{
-		Play();
-		Send("MenuButtonGameModeQuickGame OnClicked");
-		StepUntil(() => Open("MenuQuickGame"));
+		Boot();
 		int coins = Coins;
-		for (int game = 0; game < 3; game++)
-		{
-			Send("MenuQuickGame OnLevelClicked SkatePark");
-			StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare"));
-			Send("MenuPrepare OnSkipClicked");
-			Send("MenuPrepare StartClicked");
-			StepUntil(() => Global.global.hud.IsSummaryOpen(), 130);
-			Assert.Equal(game == 2, Item("reward_games_played").unlocked);
-			Send("HUD OnSummaryContinueClicked");
-			StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuQuickGame"));
-		}
-		StepUntil(() => Coins == coins + 300);
+		TrainingRuns(2);
+		Assert.False(Item("reward_games_played").unlocked);
+
+		// The count is kept with the account: after a restart the third game unlocks the reward.
+		Stop();
+		Boot();
+		TrainingRuns(1);
+		StepUntil(() => Item("reward_games_played").unlocked && Coins == coins + 300);
 		Assert.Equal("3 / 10 games played", Items.Instance.GetUnlockTextForItem(Item("skateboard_reward")));
 
 		Send("MenuQuickGame OnBackClicked");
@@ -137,14 +193,12 @@ public class ShopJobTests : HostTest
 	[Fact]
 	public void NotificationsWaitForTheTutorialAndShopThenActAndStayReadAfterARestart()
 	{
+		Boot();
 		Play();
 		EngineLoop.Step(1f);
 		Assert.True(Open("MenuGameMode"));
 
-		Items.Instance.AccountForReward(RewardConditionType.TutorialStarted);
-		Send("MenuButtonGameModeReward OnClicked");
-		StepUntil(() => Open("MenuShop"));
-		Send("MenuShop OnBackClicked");
+		TutorialAndShop();
 		StepUntil(() => Open("MenuNotificationPopup"));
 		Assert.Contains("labelAction: COLLECT 250", Program.Show());
 
@@ -164,7 +218,15 @@ public class ShopJobTests : HostTest
 		Send("MenuMain OnPlayClicked");
 		StepUntil(() => Open("MenuNotificationPopup"));
 		Assert.Contains("labelHeader: SAVE YOUR PROGRESS", Program.Show());
+		Send("MenuNotificationPopup OnBackClicked");
+		StepUntil(() => Program.Show().Contains("labelHeader: OUR WEBSITE"));
+		Send("MenuNotificationPopup OnBackClicked");
+		StepUntil(() => Program.Show().Contains("labelHeader: CASH PACKS"));
+		// A store action: the next notification waits for the way back from the shop.
 		Send("MenuNotificationPopup OnActionClicked");
-		StepUntil(() => Open("MenuLogin"));
+		StepUntil(() => Open("MenuShop") && Program.Show().Contains("labelName: 20 CASH"));
+		Send("MenuShop OnBackClicked");
+		StepUntil(() => Open("MenuNotificationPopup"));
+		Assert.Contains("labelHeader: COIN PACKS", Program.Show());
 	}
 }

@@ -144,6 +144,9 @@ public class SocialJobTests : HostTest
 		Do("text inputLoginPassword wrong");
 		Do("send MenuLogin OnLogin");
 		StepUntil(() => Ready("MenuLogin") && Program.Show().Contains("labelStatusLogin: Invalid username or password"));
+		// The failed login leaves the live session as it was.
+		EngineLoop.Step(1f);
+		Assert.False(PlayerAccount.Instance.invalidSession);
 		Do("text inputLoginPassword secret1");
 		Do("send MenuLogin OnLogin");
 		StepUntil(() => Ready("MenuFriends"));
