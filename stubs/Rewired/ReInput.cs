@@ -17,6 +17,9 @@ namespace Rewired {
 		static readonly Player player = new Player();
 		static bool joystickConnected;
 
+		// A reset engine (a new start) holds no input.
+		static ReInput() { EngineLoop.Resetting += () => actions.Clear(); }
+
 		public static bool isReady { get { return true; } }
 		public static PlayerHelper players { get; } = new PlayerHelper();
 		public static ControllerHelper controllers { get; } = new ControllerHelper();
