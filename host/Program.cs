@@ -135,12 +135,12 @@ public static class Program {
 		"Joypad|Joypad",
 		"Messages|Messages",
 		"GameSynchronizer|GameSynchronizer,PhotonView",
-		"StartPositionPlayer1|StartPosition",
-		"StartPositionPlayer2|StartPosition",
+		"StartPositionPlayer1|StartPosition|||0,1,0",
+		"StartPositionPlayer2|StartPosition|||0,1,0",
 		"SpawnPoints|",
 		"SpawnPointController|SpawnPointController|SpawnPoints",
-		"SpawnPoint1|SpawnPoint|SpawnPointController",
-		"SpawnPoint2|SpawnPoint|SpawnPointController",
+		"SpawnPoint1|SpawnPoint|SpawnPointController||70,1.1,0", "SpawnPoint2|SpawnPoint|SpawnPointController||-70,1.1,0",
+		"SpawnPoint3|SpawnPoint|SpawnPointController||0,1.1,70", "SpawnPoint4|SpawnPoint|SpawnPointController||0,1.1,-70",
 		"MenuPause|MenuPause||off",
 		"MenuPrepare|MenuPrepare||off",
 		"DialogTutor|DialogTutor||off",
@@ -153,6 +153,19 @@ public static class Program {
 		"TutorFinger|Image,Animator",
 		"TutorStickman|Animator",
 		"CameraRotate (Lookat)|", "CameraRotate (1)|Camera", "CameraRotate (2)|Camera",
+		// The geometry, blank boxes: name (also the physic material's) | ... | position | size. The start is on the
+		// ground's top at (0, 1, 0) (at the origin it would read as "reset in place"), heading +x; ahead lies the rail,
+		// to the left (+z) the multiplier; the fall-off triggers ring the ground's edge.
+		"Ground|MeshCollider|||0,0.5,0|160,1,160",
+		"Rail|MeshCollider|||48,1.2,1|16,0.4,0.2",
+		"Multiplier|Multiplier,MeshCollider||trigger|0,2,16|3,2,3",
+		"FallOffCube|MeshCollider||trigger|90,1,0|20,40,200", "FallOffCube|MeshCollider||trigger|-90,1,0|20,40,200",
+		"FallOffCube|MeshCollider||trigger|0,1,90|200,40,20", "FallOffCube|MeshCollider||trigger|0,1,-90|200,40,20",
+		// The tutorial's lessons: ride to 2; ollie at 2, on to 3; ollie at 2, a trick, landed before 3; grind; pass 2 and 3.
+		"TutorialTrigger2|MeshCollider|Step1|trigger|12,2,0|2,4,10",
+		"TutorialTrigger2|MeshCollider|Step2|trigger|8,2,0|4,4,10", "TutorialTrigger3|MeshCollider|Step2|trigger|20,2,0|2,4,10",
+		"TutorialTrigger2|MeshCollider|Step3|trigger|8,2,0|4,4,10", "TutorialTrigger3|MeshCollider|Step3|trigger|36,2,0|4,4,10",
+		"TutorialTrigger2|MeshCollider|Step5|trigger|10,2,0|2,4,10", "TutorialTrigger3|MeshCollider|Step5|trigger|20,2,0|2,4,10",
 	};
 	static readonly string[] LevelLinks = {
 		"MenuManager.initialMenu=~",
@@ -162,12 +175,8 @@ public static class Program {
 		"Game.skater=~", "Game.skateboard=~", "Game.localPlayerSkater=~", "Game.opponentPlayerSkater=~",
 		"StartPositionPlayer2.secondPlayer=true",
 		"GameSynchronizer.networkManager=~",
-	};
-
-	// Prefab references that stay empty until the game sets them (the wiring gave them new children).
-	static readonly string[] PrefabEmpty = {
-		"PlayerSkater:Skateboard.game", "PlayerSkater:Skateboard.gameSynchronizer", "PlayerSkater:Skateboard.attachedRail",
-		"PlayerSkater:Skateboard.lastAttachedRail", "PlayerSkater:Skateboard.lastTouchedRamp", "PlayerSkater:Stick.trickDef",
+		// OnSkipClicked chooses the prepare menu's panels.
+		"MenuPrepare.panelLocalPlayer=~", "MenuPrepare.panelOpponentPlayer=~",
 	};
 
 	static readonly List<Tuple<FieldInfo, object, object>> leftEmpty = new List<Tuple<FieldInfo, object, object>>();
@@ -177,7 +186,7 @@ public static class Program {
 	public static void RegisterScenes() {
 		EngineLoop.RegisterScene("Menu", () => Build(MenuObjects, MenuLinks));
 		foreach (string level in new[] { "Level_Tutorial", "Level_SkatePark", "Level_Harbour" })
-			EngineLoop.RegisterScene(level, () => Build(LevelObjects, LevelLinks));
+			EngineLoop.RegisterScene(level, () => { Build(LevelObjects, LevelLinks); new GameObject("EditorMarkRails").AddComponent<EditorMarkRails>().CreateMarkers(); });
 		SceneManager.sceneLoaded -= ClearLeftEmpty;
 		SceneManager.sceneLoaded += ClearLeftEmpty;
 	}
@@ -191,19 +200,9 @@ public static class Program {
 	}
 
 	static void Build(string[] objects, string[] links) {
-		foreach (string entry in PrefabEmpty) {
-			string[] p = entry.Split(':', '.');
-			var prefab = Resources.Load(p[0], typeof(GameObject)) as GameObject;
-			Component comp = prefab == null ? null : prefab.GetComponentInChildren(TypeNamed(p[1]), true);
-			FieldInfo f = comp == null ? null : comp.GetType().GetField(p[2]);
-			if (f == null || f.GetValue(comp) == null) continue;
-			if (f.GetValue(comp) is Component wired && wired.transform.parent != null && wired.name == p[2]) UnityEngine.Object.DestroyImmediate(wired.gameObject);
-			else if (f.GetValue(comp) is GameObject wiredGo && wiredGo.name == p[2]) UnityEngine.Object.DestroyImmediate(wiredGo);
-			f.SetValue(comp, null);
-		}
 		var made = new Dictionary<string, GameObject>();
 		foreach (string row in objects) {
-			string[] c = (row + "|||").Split('|');
+			string[] c = (row + "|||||").Split('|');
 			var go = new GameObject(c[0]);
 			if (c[2] != "") go.transform.SetParent(made[c[2]].transform, false);
 			foreach (string type in c[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
@@ -212,6 +211,13 @@ public static class Program {
 				if (go.GetComponent(t) == null) go.AddComponent(t);
 				// A menu selects nothing on opening unless a link names its first selection.
 				if (typeof(GameEngineMenu).IsAssignableFrom(t)) SceneWiring.LeaveNone(go.GetComponent(t), "initialSelectedGameObject");
+			}
+			if (c[4] != "") go.transform.position = Vec(c[4]);
+			if (c[5] != "") {
+				var box = go.GetComponent<MeshCollider>();
+				box.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vec(c[5])) };
+				box.sharedMaterial = new PhysicMaterial(c[0]);
+				box.isTrigger = c[3] == "trigger";
 			}
 			if (c[3] == "off") go.SetActive(false);
 			if (!made.ContainsKey(c[0])) made[c[0]] = go;
@@ -227,6 +233,11 @@ public static class Program {
 				if (text != null && text.PropertyType == typeof(string)) { text.SetValue(comp, value); break; }
 			}
 		}
+	}
+
+	static Vector3 Vec(string xyz) {
+		float[] v = xyz.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		return new Vector3(v[0], v[1], v[2]);
 	}
 
 	// A node's component references become children of its own, named NODE.FIELD (a plain field name

@@ -71,7 +71,10 @@ public class HUD : MonoBehaviour
     {
         Game game = Global.global.game;
         if (game != null)
+        {
             labelTime.text = FormatTime((int)Mathf.Ceil(game.time));
+            labelScore.text = game.score.Value.ToString();
+        }
     }
 
     private static string FormatTime(int seconds)
