@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class LevelTests {
-	public LevelTests() {
-		EngineLoop.Reset();
-	}
-
+public class LevelTests : EngineTest {
 	static T Make<T>(string name, Vector3 position, Transform parent = null) where T : Component {
 		GameObject go = new GameObject(name);
 		if (parent != null) go.transform.SetParent(parent);
@@ -244,41 +241,26 @@ public class LevelTests {
 	}
 
 	[Fact]
-	public void ACollectedMultiplierRaisesOnlyTheNextTricksPoints() {
-		new GameObject("Global").AddComponent<Global>();
-		Make<Multiplier>("Far", new Vector3(9, 0, 0));
-		Multiplier near = Make<Multiplier>("Near", new Vector3(-9, 0, 0));
-		Game game = new GameObject("Game").AddComponent<Game>();
-		Assert.Equal(0, near.index);
-		game.messages = MakeMessages();
-		game.audioSourceScore = game.gameObject.AddComponent<AudioSource>();
-		Game.recorder = Make<Recorder>("Recorder", Vector3.zero);
-		// As Game.Start sets it.
-		typeof(Game).GetField("pp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(game, PlayerProfile.Instance);
-
-		game.ActivateMultiplier(near);
-		game.GrindTextUpdate(100);
-		game.TrickTextAllTricksEnd();
-		Assert.Equal(200, game.GetActiveMessagePoints());
-
-		game.SetMessagesNull();
-		game.GrindTextUpdate(100);
-		game.TrickTextAllTricksEnd();
-		Assert.Equal(100, game.GetActiveMessagePoints());
-	}
-
-	[Fact]
-	public void EditorSpawnPointsHidesItsAreaAndReplacesOldPointsWithNoneOverNothing() {
+	public void EditorSpawnPointsHidesItsAreaAndRingsItWithPointsOnTheGroundButNoneOverNothing() {
+		// An area across the edge of the host's level's ground (x 80, top 1).
+		Program.RegisterScenes();
+		SceneManager.LoadScene("Level_SkatePark");
 		GameObject area = new GameObject("SpawnArea");
+		area.transform.position = new Vector3(80, 1, 0);
 		MeshRenderer renderer = area.AddComponent<MeshRenderer>();
-		area.AddComponent<MeshFilter>().sharedMesh = Box(new Vector3(10, 1, 10));
+		area.AddComponent<MeshFilter>().sharedMesh = Box(new Vector3(3, 1, 3));
 		EditorSpawnPoints tool = area.AddComponent<EditorSpawnPoints>();
 		Assert.False(renderer.enabled);
-		Make<SpawnPoint>("SpawnPoint (Generated)", Vector3.one, area.transform);
+		SpawnPoint old = Make<SpawnPoint>("SpawnPoint (Generated)", new Vector3(90, 1, 0), area.transform);
 
-		// The stand-in has no ground for its rays to hit, so no new point is made.
 		tool.CreateSpawnPoints();
-		EngineLoop.Step(1f / 60f);
-		Assert.Empty(Object.FindObjectsOfType<SpawnPoint>());
+		Assert.True(old == null);
+		SpawnPoint[] points = area.GetComponentsInChildren<SpawnPoint>();
+		// Every 1.5 along the edges, on the ground's side only (two corners twice).
+		Assert.Equal(7, points.Length);
+		foreach (SpawnPoint point in points) {
+			Assert.Equal(1.1f, point.transform.position.y, 4);
+			Assert.True(point.transform.position.x <= 80);
+		}
 	}
 }

@@ -1,252 +1,252 @@
-using System;
-using System.IO;
-using System.Reflection;
-using Rewired;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The skaters the wiring makes for the game's empty player fields are not players: gone before
-// the game starts.
-public class RiderTestCleanup : MonoBehaviour {
-	void Awake() {
-		Game game = Global.global.game;
-		foreach (string field in new[] { "localPlayerSkater", "opponentPlayerSkater" }) {
-			Transform wired = game.transform.Find(field);
-			if (wired != null) DestroyImmediate(wired.gameObject);
-		}
-		game.localPlayerSkater = null;
-		game.opponentPlayerSkater = null;
-	}
-}
+// The rider in the host's SkatePark, a free ride, driven by the controller commands (`axis`, `button`).
+// The level's start is at the origin heading +x on a flat ground; ahead lies the rail, beside the start
+// on +z the multiplier, and the fall-off ring around the ground's edge.
+public class RiderTests : HostTest
+{
+	static Game Game { get { return Global.global.game; } }
+	static Stick Rider { get { return Game.skater; } }
+	static Skateboard Board { get { return Game.skateboard; } }
+	static PlayerProfile Profile { get { return GameEngineSingleton<PlayerProfile>.Instance; } }
 
-// The rider in a level built as a scene would hold it (Global, Recorder, Game with its HUD,
-// joypad and camera, the synchronizer, a start position, a spawn point; the wiring gives the
-// rest), in a free ride. Without level geometry the board is in the air unless a test sets its
-// floor contact; the rider is driven by the right stick and the ollie button.
-public class RiderTests : IDisposable {
-	const float frame = 1f / 60f;
-	readonly string dataPath;
-	Game game;
-	Joypad joypad;
-
-	public RiderTests() {
-		dataPath = Path.Combine(Path.GetTempPath(), "rider-tests-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-		EngineLoop.Reset();
-		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
+	// The training run on SkatePark as its buttons open it, until the rider stands on the ground.
+	static void OpenSkatePark()
+	{
+		Boot();
+		Send("MenuMain OnPlayClicked");
+		StepUntil(() => Open("MenuGameMode"));
+		Send("MenuButtonGameModeQuickGame OnClicked");
+		StepUntil(() => Open("MenuQuickGame"));
+		Send("MenuQuickGame OnLevelClicked SkatePark");
+		StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare"));
 	}
 
-	public void Dispose() {
-		EndLevel();
-		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	static void StartRun()
+	{
+		OpenSkatePark();
+		Send("MenuPrepare OnSkipClicked");
+		Send("MenuPrepare StartClicked");
+		StepUntil(() => Rider != null && Rider.isSkating && Board.floorCollide > 0);
 	}
 
-	// Leaves the level as the pause menu does: the game's static handlers go with it.
-	void EndLevel() {
-		if (game != null) {
-			game.RemoveDelegates();
-			game.hud.UnregisterCallbacks();
-			game = null;
-		}
-		EngineLoop.Reset();
+	static void Step(float seconds)
+	{
+		for (float t = 0; t < seconds; t += Program.Frame) EngineLoop.Step(Program.Frame);
 	}
 
-	static void BuildLevel() {
-		GameObject template = Resources.Load<GameObject>("RiderTestSkater");
-		// Prefab references that stay empty until the game sets them.
-		Skateboard board = template.GetComponent<Skateboard>();
-		foreach (string field in new[] { "attachedRail", "lastAttachedRail", "lastTouchedRamp", "game", "gameSynchronizer", "photonView" }) {
-			Transform wired = template.transform.Find(field);
-			if (wired != null) UnityEngine.Object.DestroyImmediate(wired.gameObject);
-			typeof(Skateboard).GetField(field).SetValue(board, null);
-		}
-
-		new GameObject("Global").AddComponent<Global>();
-		new GameObject("Recorder").AddComponent<Recorder>();
-		Game g = new GameObject("game").AddComponent<Game>();
-		g.prefabPlayer = template.GetComponent<PlayerSkater>();
-		g.skater = template.GetComponent<PlayerSkater>().skater;
-		g.skateboard = board;
-		new GameObject("hud").AddComponent<HUD>();
-		new GameObject("joypad").AddComponent<Joypad>();
-		GameObject camera = new GameObject("mainCamera");
-		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraMove>();
-		new GameObject("menuManager").AddComponent<MenuManager>();
-		GameObject sync = new GameObject("gameSynchronizer");
-		sync.AddComponent<PhotonView>();
-		sync.AddComponent<GameSynchronizer>();
-		GameObject spawnPoints = new GameObject("SpawnPoints");
-		GameObject controller = new GameObject("SpawnPointController");
-		controller.transform.SetParent(spawnPoints.transform);
-		controller.AddComponent<SpawnPointController>();
-		GameObject spawn = new GameObject("SpawnPoint");
-		spawn.transform.SetParent(controller.transform);
-		spawn.transform.position = new Vector3(0, 1, 5);
-		spawn.AddComponent<SpawnPoint>();
-		new GameObject("StartPosition").AddComponent<StartPosition>();
-		new GameObject("Cleanup").AddComponent<RiderTestCleanup>();
+	// Presses the ollie button that long, lets go and waits until the board is in the air.
+	static void Ollie(float press)
+	{
+		Do("button Ollie 1");
+		Step(press);
+		Do("button Ollie 0");
+		StepUntil(() => Board.inAir);
 	}
 
-	// Loads the level, closes the prepare menu and runs until the rider is on his board.
-	void StartRun() {
-		// The match layer lives on; the level's synchronizer finds it by its field's name.
-		GameEngineSingleton<NetworkManager>.Instance.gameObject.name = "networkManager";
-		// A free ride, as its game-mode button selects it.
-		Profile.selectedGameModeDefinition = ScriptableObject.CreateInstance<GameModeDefinition>();
-		Profile.selectedGameModeDefinition.gameMode = GameMode.FreeRide;
-		SceneManager.LoadScene("Level_RiderTest");
-		EngineLoop.Step(frame);
-		game = Global.global.game;
-		joypad = game.joypad;
+	// Holds the right stick until the trick it picks shows its points, then lets go.
+	static void Trick(string axis, int value)
+	{
+		Do("axis " + axis + " " + value);
+		StepUntil(() => Rider.trick != 0 && Game.GetActiveMessagePoints() > 0 && Line(Rider.trickDef.trickName.ToUpper() + " ") != null);
+		Do("axis " + axis + " 0");
+		StepUntil(() => Rider.trick == 0);
+	}
+
+	static void Land()
+	{
+		StepUntil(() => Rider.land != 0 || Rider.faint != 0);
+	}
+
+	// The trick lines the level shows.
+	static Message Line(string text)
+	{
+		return Object.FindObjectsOfType<Message>().FirstOrDefault(m => m.label.text.StartsWith(text));
+	}
+
+	[Fact]
+	public void TheLeftStickPushesTheRiderUpToTopSpeedAndSteersHim()
+	{
+		StartRun();
+		Do("axis MoveHorizontal 1");
+		StepUntil(() => Board.currentSpeed > Board.maxSpeed * 0.9f);
+		Assert.True(Board.rigid.velocity.x > Board.maxSpeed * 0.9f);
+		Assert.True(Board.currentSpeed < Board.maxSpeed * 1.1f);
+
+		// Up on the stick turns him to +z.
+		Do("axis MoveHorizontal 0");
+		Do("axis MoveVertical 1");
+		StepUntil(() => Board.rigid.velocity.z > Board.currentSpeed * 0.99f);
+		Assert.True(Board.currentSpeed > Board.maxSpeed * 0.8f);
+		Assert.True(Rider.isSkating);
+	}
+
+	[Fact]
+	public void AShortOllieJumpsLowerThanALongOneAndBothLand()
+	{
+		StartRun();
+		float low = 0, high = 0;
+		Ollie(0.1f);
+		StepUntil(() => { low = Mathf.Max(low, Board.transform.position.y); return Rider.land != 0; });
+		Assert.Equal(1, Rider.land);
+		Assert.True(Rider.isSkating);
+
+		Step(0.5f);
+		Ollie(0.4f);
+		StepUntil(() => { high = Mathf.Max(high, Board.transform.position.y); return Rider.land != 0; });
+		Assert.True(low > 1f);
+		Assert.True(high > low + 1f);
+		Assert.True(Rider.isSkating);
+	}
+
+	[Fact]
+	public void TwoTricksInOneJumpScoreTheirPointsTimesTheComboWithTheVariationBonus()
+	{
+		StartRun();
+		Ollie(0.4f);
+		Trick("TrickVertical", 1);
+		Trick("TrickHorizontal", -1);
+		Message combo = Line("COMBO  2 x");
+		Assert.NotNull(combo);
+		int points = combo.points;
+		Assert.Equal(0, Game.score.Value);
+
+		Land();
+		// Two tricks: combo 2, and two different ones: a bonus of a fifth.
+		int score = points * 2 + (int)(points * 2 * 0.2f);
+		Assert.Equal(score, Game.score.Value);
+		Assert.True(Rider.isSkating);
 		Step(0.1f);
-		Global.global.menuManager.PopMenu(true);
-		Global.global.playersReady = true;
-		game.SkipIntro();
-		Step(0.2f);
-		Assert.True(game.skater.isSkating);
-	}
-
-	void Step(float seconds) {
-		for (float t = 0; t < seconds; t += frame) EngineLoop.Step(frame);
-	}
-
-	Stick Rider { get { return game.skater; } }
-	Skateboard Board { get { return game.skateboard; } }
-	PlayerProfile Profile { get { return GameEngineSingleton<PlayerProfile>.Instance; } }
-
-	[Fact]
-	public void RightStickPicksTheTrickOfItsDirection() {
-		StartRun();
-		// Without level geometry the board is in the air.
-		Assert.True(Board.inAir);
-		joypad.joyR = new Vector2(0, 1);
-		Step(0.05f);
-		Assert.Same(Profile.trickUp, Rider.trickDef);
-		Assert.NotEqual(0, Rider.trick);
+		Assert.Contains("labelScore: " + score, Program.Show());
 	}
 
 	[Fact]
-	public void TwoStepsPickTheComboAndALockedTrickFallsToItsNearerNeighbour() {
+	public void AnOllieBesideTheRailGrindsItAndTheGrindScoresOnLanding()
+	{
 		StartRun();
+		Do("axis MoveHorizontal 1");
+		StepUntil(() => Board.transform.position.x > 37);
+		Ollie(0.1f);
+		StepUntil(() => Board.isGrinding && Board.railCollide > 0);
+		Assert.NotNull(Line("GRIND"));
+		Assert.Equal(0, Game.score.Value);
+
+		StepUntil(() => !Board.isGrinding);
+		Land();
+		Assert.True(Rider.isSkating);
+		Assert.True(Game.score.Value > 300);
+	}
+
+	[Fact]
+	public void TheMultiplierDoublesOnlyTheNextTrick()
+	{
+		StartRun();
+		Do("axis MoveVertical 1");
+		StepUntil(() => Line("NEXT TRICK   x2") != null);
+		Assert.False(Object.FindObjectOfType<Multiplier>().IsAvailable());
+
+		Ollie(0.1f);
+		Trick("TrickVertical", 1);
+		int points = Game.GetActiveMessagePoints();
+		Land();
+		Assert.Equal(points * 2, Game.score.Value);
+
+		Step(0.5f);
+		Ollie(0.1f);
+		Trick("TrickVertical", 1);
+		points = Game.GetActiveMessagePoints();
+		int before = Game.score.Value;
+		Land();
+		Assert.Equal(before + points, Game.score.Value);
+	}
+
+	[Fact]
+	public void RidingOffTheGroundPutsTheRiderBackAtTheNearestSpawnPoint()
+	{
+		StartRun();
+		Do("axis MoveVertical -1");
+		StepUntil(() => Board.fallOffCubeTrigger > 0);
+		Do("axis MoveVertical 0");
+		StepUntil(() => Board.fallOffCubeTrigger == 0 && Board.floorCollide > 0);
+		Assert.True((Board.transform.position - new Vector3(0, 1, -70)).magnitude < 0.5f);
+		Assert.True(Rider.isSkating);
+	}
+
+	[Fact]
+	public void LandingWithTheTrickStillHeldFaintsAndTheRiderIsPutBackOnHisBoard()
+	{
+		StartRun();
+		Ollie(0.1f);
+		Do("axis TrickVertical 1");
+		StepUntil(() => Rider.faint != 0);
+		Assert.False(Rider.isSkating);
+		Assert.True(Board.floorCollide > 0);
+		Assert.Equal(0, Game.score.Value);
+
+		Do("axis TrickVertical 0");
+		StepUntil(() => Rider.isSkating);
+		Assert.Equal(0, Rider.faint);
+		Assert.Equal(0, Rider.trick);
+	}
+
+	[Fact]
+	public void TwoStepsPickTheComboAndALockedTrickFallsToItsNearerNeighbour()
+	{
+		StartRun();
+		Ollie(0.4f);
 		// UpRight is locked: the stick a little nearer Right than Up takes Right's trick.
 		Assert.False(Profile.trickUpRight.unlocked);
-		joypad.joyR = new Vector2(0.8f, 0.6f);
-		Step(0.05f);
+		Do("axis TrickHorizontal 0.8");
+		Do("axis TrickVertical 0.6");
+		StepUntil(() => Rider.trick != 0);
 		Assert.Same(Profile.trickRight, Rider.trickDef);
-		joypad.joyR = Vector2.zero;
-		Step(0.05f);
-		Assert.Equal(0, Rider.trick);
+		Do("axis TrickHorizontal 0");
+		Do("axis TrickVertical 0");
+		StepUntil(() => Rider.trick == 0);
 
 		// Up, then UpLeft: the combo trick once it is owned.
 		GameEngineItemDefinition.ItemType type = Profile.trickUpThenUpLeft.itemType;
 		Profile.trickUpThenUpLeft.itemType = GameEngineItemDefinition.ItemType.AlwaysUnlocked;
-		try {
-			joypad.joyR = new Vector2(0, 1);
-			Step(0.03f);
+		try
+		{
+			Do("axis TrickVertical 1");
+			StepUntil(() => Rider.trick != 0);
 			Assert.Same(Profile.trickUp, Rider.trickDef);
-			joypad.joyR = new Vector2(-0.7071f, 0.7071f);
-			Step(0.05f);
-			Assert.Same(Profile.trickUpThenUpLeft, Rider.trickDef);
+			Do("axis TrickHorizontal -0.7071");
+			Do("axis TrickVertical 0.7071");
+			StepUntil(() => Rider.trickDef == Profile.trickUpThenUpLeft);
 		}
-		finally {
+		finally
+		{
 			Profile.trickUpThenUpLeft.itemType = type;
 		}
 	}
 
-	// In a new run, presses the ollie button for the given time on the ground from rest; the
-	// board's rise after the release.
-	float Ollie(float pressTime, out int ollieWhilePressed) {
-		EndLevel();
-		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
-		StartRun();
-		Board.floorCollide = 1;
-		Step(0.1f);
-		ReInput.SetButton("Ollie", true);
-		Step(pressTime);
-		ollieWhilePressed = Rider.ollie;
-		Board.rigid.velocity = Vector3.zero;
-		ReInput.SetButton("Ollie", false);
-		Step(0.04f);
-		Assert.Equal(2, Rider.ollie);
-		return Board.rigid.velocity.y;
-	}
-
 	[Fact]
-	public void TheOllieButtonJumpsLowOnAShortPressAndFullOnALongOne() {
-		int crouched;
-		float low = Ollie(0.1f, out crouched);
-		Assert.Equal(1, crouched);
-		Assert.True(joypad.buttonPressTime < 0.2f);
-		float full = Ollie(0.5f, out crouched);
-		Assert.Equal(1, crouched);
-		Assert.True(joypad.buttonPressTime > 0.2f);
-		Assert.True(low > 0);
-		Assert.True(full > low);
-	}
-
-	[Fact]
-	public void ALandedComboScoresItsPointsTimesTheComboWithTheVariationBonus() {
-		StartRun();
-		joypad.joyR = new Vector2(0, 1);
-		Step(0.6f);
-		joypad.joyR = Vector2.zero;
-		Step(0.05f);
-		joypad.joyR = new Vector2(-1, 0);
-		Step(0.6f);
-		joypad.joyR = Vector2.zero;
-		Step(0.05f);
-		int points = ((Message)typeof(Game).GetField("currentMessage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).points;
-		Assert.True(points > 0);
-		Assert.Equal(0, game.score.Value);
-
-		Board.rigid.velocity = Vector3.zero;
-		Board.floorCollide = 1;
-		Step(0.05f);
-		// Two tricks: combo 2, and two different tricks: a bonus of a fifth.
-		Assert.True(Rider.isSkating);
-		Assert.Equal(points * 2 + (int)(points * 2 * 0.2f), game.score.Value);
-	}
-
-	[Fact]
-	public void LandingWithTheTrickStillHeldFaintsAndTheRiderIsPutBackOnHisBoard() {
-		StartRun();
-		joypad.joyR = new Vector2(0, 1);
-		Step(0.4f);
-		Board.rigid.velocity = Vector3.zero;
-		Board.floorCollide = 1;
-		Step(0.05f);
-		Assert.NotEqual(0, Rider.faint);
-		Assert.False(Rider.isSkating);
-		Assert.Equal(0, game.score.Value);
-
-		joypad.joyR = Vector2.zero;
-		Step(2.7f);
-		Assert.Equal(0, Rider.faint);
-		Assert.True(Rider.isSkating);
-		Assert.Equal(0, Rider.trick);
-	}
-
-	[Fact]
-	public void TheChosenCharacterIsStoredAndTheNextRunsRiderTakesIt() {
-		StartRun();
+	public void TheSkaterChosenBeforeTheIntroIsSkippedIsStoredAndTheNextRunsRiderTakesIt()
+	{
 		CharacterDefinition second = Profile.characterDefinitions[1];
 		GameEngineItemDefinition.ItemType type = second.itemType;
 		second.itemType = GameEngineItemDefinition.ItemType.AlwaysUnlocked;
-		try {
-			game.localPlayerSkater.SwitchToNextAnimatedCharacter();
+		try
+		{
+			OpenSkatePark();
+			Send("MenuPrepare OnNextSkaterClicked");
 			Assert.Equal(1, Rider.skaterIndex);
-			Assert.Same(second, Rider.GetCharacterDefinition(-1));
-			Step(0.05f);
+			Send("MenuPrepare OnSkipClicked");
+			// Alone, one panel: the player's.
+			Assert.Equal("  labelSkater: " + second.itemName, Assert.Single(Program.Show().Split('\n'), line => line.Contains("labelSkater:")));
 		}
-		finally {
+		finally
+		{
 			second.itemType = type;
 		}
 
-		EndLevel();
-		EngineLoop.RegisterScene("Level_RiderTest", BuildLevel);
-		StartRun();
+		Stop();
+		OpenSkatePark();
 		Assert.Equal(1, Rider.skaterIndex);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -34,18 +33,53 @@ public class StartTests : HostTest
 		Assert.DoesNotContain("(spinner)", screen);
 	}
 
+	static Skateboard Board { get { return Global.global.game.skateboard; } }
+
+	// The lesson's dialog shows its title over a score set back to 0; it is closed with the stick let go,
+	// then the rider goes on to the right (+x), where the lessons' trigger volumes lie.
+	static void Lesson(string title)
+	{
+		StepUntil(() => Open("DialogTutor") && Program.Show().Contains("labelTitle: " + title), 20);
+		Assert.Contains("labelScore: 0", Program.Show());
+		Do("axis MoveHorizontal 0");
+		Send("DialogTutor OnRightButtonClicked");
+		StepUntil(() => GameEngineMenuManager.globalMenuManager().CurrentMenu == null);
+		Do("axis MoveHorizontal 1");
+	}
+
+	// Holds the ollie button from one place to the next.
+	static void Ollie(float from, float to)
+	{
+		StepUntil(() => Board.transform.position.x > from);
+		Do("button Ollie 1");
+		StepUntil(() => Board.transform.position.x > to);
+		Do("button Ollie 0");
+	}
+
 	[Fact]
-	public void TheTutorialStartsAndItsRunEndsInTheSummary()
+	public void TheTutorialsLessonsPassOnTheirTriggersAndItsFreeRideEndsInTheSummary()
 	{
 		StartTutorial();
 		Assert.True(Global.global.game.isTutor);
 
-		// The five lessons pass on the level's trigger volumes, which the stand-in has no physics
-		// for: the rider is put at the last one, the free ride with its clock.
-		typeof(Game).GetField("tutorStep", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Global.global.game, 6);
+		// Ride through the traffic hats; ollie over the first trigger; there, a trick in the air (the
+		// lesson's trick, Up) landed before the last; grind the rail; pass the halfpipe's two triggers.
+		Do("axis MoveHorizontal 1");
+		Lesson("HOW TO OLLIE");
+		Ollie(6, 7.5f);
+		Lesson("HOW TO DO TRICKS");
+		Ollie(6, 7.5f);
+		StepUntil(() => Board.inAir);
+		Do("axis TrickVertical 1");
+		StepUntil(() => Global.global.game.GetActiveMessagePoints() > 0);
+		Do("axis TrickVertical 0");
+		Lesson("GRINDING");
+		Ollie(37, 38);
+		Lesson("HALFPIPE");
+		Lesson("FREERIDE");
+
 		StepUntil(() => Global.global.hud.IsSummaryOpen(), 65);
 		Assert.Contains("labelSummaryResult: TIME UP", Program.Show());
-
 		Send("HUD OnSummaryContinueClicked");
 		StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuGameMode"));
 	}
