@@ -63,16 +63,16 @@ public class StartTests : HostTest
 		Assert.True(Global.global.game.isTutor);
 
 		// Ride through the traffic hats; ollie over the first trigger; there, a trick in the air (the
-		// lesson's trick, Up) landed before the last; grind the rail; pass the halfpipe's two triggers.
+		// lesson's trick, an Indy: the stick to the left) landed before the last; grind the rail; pass the halfpipe's two triggers.
 		Do("axis MoveHorizontal 1");
 		Lesson("HOW TO OLLIE");
 		Ollie(6, 7.5f);
 		Lesson("HOW TO DO TRICKS");
 		Ollie(6, 7.5f);
 		StepUntil(() => Board.inAir);
-		Do("axis TrickVertical 1");
+		Do("axis TrickHorizontal -1");
 		StepUntil(() => Global.global.game.GetActiveMessagePoints() > 0);
-		Do("axis TrickVertical 0");
+		Do("axis TrickHorizontal 0");
 		Lesson("GRINDING");
 		Ollie(37, 38);
 		Lesson("HALFPIPE");
