@@ -186,10 +186,13 @@ public static class Program {
 		"TutorFinger|Image,Animator",
 		"TutorStickman|Animator",
 		"CameraRotate (Lookat)|", "CameraRotate (1)|Camera", "CameraRotate (2)|Camera",
-		// The geometry, blank boxes: name (also the physic material's) | ... | position | size. The start is on the
-		// ground's top at (0, 1, 0) (at the origin it would read as "reset in place"), heading +x; ahead lies the rail,
-		// to the left (+z) the multiplier; the fall-off triggers ring the ground's edge.
+		// The geometry, blank boxes: name (also the physic material's, unless given) | ... | position | size [| physic material].
+		// The start is on the ground's top at (0, 1, 0) (at the origin it would read as "reset in place"), heading +x; ahead
+		// lies the rail, to the left (+z) the multiplier, to the right (-z) and behind the ramps (set in the ground, their tops level
+		// with it, ridden as ground; EditorDomination gives each its DominationData and trigger); the fall-off triggers ring the ground's edge.
 		"Ground|MeshCollider|||0,0.5,0|160,1,160",
+		"Ramp1|MeshRenderer,MeshFilter,MeshCollider|||0,0.7,-22|12,0.6,20|Ground", "Ramp2|MeshRenderer,MeshFilter,MeshCollider|||-22,0.7,0|20,0.6,12|Ground",
+		"DominationMaterialReplace|DominationMaterialReplace",
 		"Rail|MeshCollider|||48,1.2,1|16,0.4,0.2",
 		"Multiplier|Multiplier,MeshCollider||trigger|0,2,16|3,2,3",
 		"FallOffCube|MeshCollider||trigger|90,1,0|20,40,200", "FallOffCube|MeshCollider||trigger|-90,1,0|20,40,200",
@@ -221,7 +224,13 @@ public static class Program {
 	public static void RegisterScenes() {
 		EngineLoop.RegisterScene("Menu", () => Build(MenuObjects, MenuLinks));
 		foreach (string level in new[] { "Level_Tutorial", "Level_SkatePark", "Level_Harbour" })
-			EngineLoop.RegisterScene(level, () => { Build(LevelObjects, LevelLinks); new GameObject("EditorMarkRails").AddComponent<EditorMarkRails>().CreateMarkers(); });
+			EngineLoop.RegisterScene(level, () => {
+				Build(LevelObjects, LevelLinks);
+				new GameObject("EditorMarkRails").AddComponent<EditorMarkRails>().CreateMarkers();
+				var domination = new GameObject("EditorDomination").AddComponent<EditorDomination>();
+				domination.material = new PhysicMaterial("DominationTrigger");
+				domination.CreateDominationTriggers();
+			});
 		SceneManager.sceneLoaded -= ClearLeftEmpty;
 		SceneManager.sceneLoaded += ClearLeftEmpty;
 	}
@@ -237,7 +246,7 @@ public static class Program {
 	static void Build(string[] objects, string[] links) {
 		var made = new Dictionary<string, GameObject>();
 		foreach (string row in objects) {
-			string[] c = (row + "|||||").Split('|');
+			string[] c = (row + "||||||").Split('|');
 			var go = new GameObject(c[0]);
 			if (c[2] != "") go.transform.SetParent(made[c[2]].transform, false);
 			foreach (string type in c[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) {
@@ -251,8 +260,9 @@ public static class Program {
 			if (c[5] != "") {
 				var box = go.GetComponent<MeshCollider>();
 				box.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vec(c[5])) };
-				box.sharedMaterial = new PhysicMaterial(c[0]);
+				box.sharedMaterial = new PhysicMaterial(c[6] != "" ? c[6] : c[0]);
 				box.isTrigger = c[3] == "trigger";
+				if (go.GetComponent<MeshFilter>() != null) go.GetComponent<MeshFilter>().sharedMesh = box.sharedMesh;
 			}
 			if (c[3] == "off") go.SetActive(false);
 			if (!made.ContainsKey(c[0])) made[c[0]] = go;
@@ -397,6 +407,16 @@ public static class Program {
 			Transform sel = selected != null && selected.activeInHierarchy && selected.transform.IsChildOf(c.transform) ? selected.transform : null;
 			if (sel != null) sb.AppendLine("  (selected " + (sel == c.transform || sel.parent == c.transform ? "" : sel.parent.name + "/") + sel.name + ")");
 			Texts(c.transform, c.transform, sb);
+		}
+		// A domination match's ramps show their owner's colour (the player's blue, the opponent's red) once taken.
+		Game game = UnityEngine.Object.FindObjectOfType<Game>();
+		if (game != null && game.isDomination) {
+			sb.AppendLine("[Ramps]");
+			foreach (DominationData ramp in UnityEngine.Object.FindObjectsOfType<DominationData>().OrderBy(r => r.name)) {
+				Material m = ramp.GetComponent<MeshRenderer>().sharedMaterial;
+				Color32 c = m == null ? default(Color32) : m.color;
+				sb.AppendLine("  " + ramp.name + ": " + (m == null ? "not taken" : c.r + "," + c.g + "," + c.b));
+			}
 		}
 		return sb.ToString();
 	}
