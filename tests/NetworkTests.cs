@@ -1,12 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class NetworkTests : EngineTest
@@ -98,54 +94,5 @@ public class NetworkTests : EngineTest
 		Assert.NotNull(NetworkManager.Instance.localPlayer);
 		Assert.Equal(PlayerAccount.Instance.userProfile.userPlayerAccountID, NetworkManager.Instance.localPlayer.playFabId);
 		Assert.False(NetworkManager.Instance.IsMultiPlayer());
-	}
-
-	[Fact]
-	public void TheOpponentsMultiplierIsShownButNeitherTakenAsOwnNorSentBack()
-	{
-		NetworkManager.Instance.localPlayer = new NetworkPlayer { isLocal = true };
-		NetworkManager.Instance.opponentPlayer = new NetworkPlayer { isOpponent = true };
-		Assert.True(NetworkManager.Instance.IsMultiPlayer());
-
-		Multiplier pickup = new GameObject("Multiplier").AddComponent<Multiplier>();
-		GameObject messageObject = new GameObject("Message");
-		messageObject.SetActive(false);
-		Message template = messageObject.AddComponent<Message>();
-		template.label = messageObject.AddComponent<Text>();
-		Messages messages = new GameObject("Messages").AddComponent<Messages>();
-		messages.prefabMessage = template;
-
-		// The level's parts joined by hand (an inactive object: no Game.Awake)
-		GameObject level = new GameObject("Game");
-		level.SetActive(false);
-		Game game = level.AddComponent<Game>();
-		level.AddComponent<PhotonView>();
-		GameSynchronizer synchronizer = level.AddComponent<GameSynchronizer>();
-		game.messages = messages;
-		game.gameSynchronizer = synchronizer;
-		synchronizer.networkManager = NetworkManager.Instance;
-		game.audioClipScoreEffect1 = new AudioClip();
-		FieldInfo multipliers = typeof(Game).GetField("multipliers", BindingFlags.NonPublic | BindingFlags.Instance);
-		((List<Multiplier>)multipliers.GetValue(game)).Add(pickup);
-		Global global = new GameObject("Global").AddComponent<Global>();
-		global.game = game;
-		global.gameSynchronizer = synchronizer;
-
-		// A multiplier sent back would be an OnMultiplier RPC, refused here outside a room
-		StringWriter errors = new StringWriter();
-		TextWriter standardError = Console.Error;
-		Console.SetError(errors);
-		try
-		{
-			synchronizer.OnMultiplier(0, new PhotonMessageInfo());
-		}
-		finally
-		{
-			Console.SetError(standardError);
-		}
-
-		Assert.False(pickup.IsAvailable());
-		Assert.Equal(1, (int)typeof(Game).GetField("multiplier", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game));
-		Assert.DoesNotContain("OnMultiplier", errors.ToString());
 	}
 }

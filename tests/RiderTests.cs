@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -161,6 +162,38 @@ public class RiderTests : HostTest
 		int before = Game.score.Value;
 		Land();
 		Assert.Equal(before + points, Game.score.Value);
+	}
+
+	[Fact]
+	public void TheOpponentsMultiplierIsShownButNeitherTakenAsOwnNorSentBack()
+	{
+		StartRun();
+		// In a match the relay hands the opponent's pickup to the level's GameSynchronizer (its OnMultiplier RPC).
+		NetworkManager.Instance.localPlayer = new NetworkPlayer { isLocal = true };
+		NetworkManager.Instance.opponentPlayer = new NetworkPlayer { isOpponent = true };
+		StringWriter errors = new StringWriter();
+		TextWriter standardError = System.Console.Error;
+		System.Console.SetError(errors);
+		try
+		{
+			GameObject.Find("GameSynchronizer").GetComponent<GameSynchronizer>().OnMultiplier(0, new PhotonMessageInfo());
+		}
+		finally
+		{
+			System.Console.SetError(standardError);
+			NetworkManager.Instance.localPlayer = NetworkManager.Instance.opponentPlayer = null;
+		}
+		// A multiplier sent back would be an OnMultiplier RPC, refused here outside a room.
+		Assert.DoesNotContain("OnMultiplier", errors.ToString());
+		Assert.False(Object.FindObjectOfType<Multiplier>().IsAvailable());
+		Assert.NotNull(Line("NEXT TRICK   x2"));
+
+		// The rider's own next trick is not doubled.
+		Ollie(0.1f);
+		Trick("TrickVertical", 1);
+		int points = Game.GetActiveMessagePoints();
+		Land();
+		Assert.Equal(points, Game.score.Value);
 	}
 
 	[Fact]
