@@ -220,7 +220,7 @@ public static class Program {
 	static readonly List<Tuple<FieldInfo, object, object>> leftEmpty = new List<Tuple<FieldInfo, object, object>>();
 	static readonly List<GameObject> holders = new List<GameObject>();
 
-	/// <summary>Registers the builders of "Menu" and of the level scenes the data names.</summary>
+	/// <summary>Registers the builders of "Menu" and of the three level scenes (the levels of the data), all built alike.</summary>
 	public static void RegisterScenes() {
 		EngineLoop.RegisterScene("Menu", () => Build(MenuObjects, MenuLinks));
 		foreach (string level in new[] { "Level_Tutorial", "Level_SkatePark", "Level_Harbour" })
