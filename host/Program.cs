@@ -22,66 +22,69 @@ public static class Program {
 		"MenuManager|MenuManagerMainScene",
 		"EventSystem|EventSystem,Rewired.Integration.UnityUI.RewiredStandaloneInputModule",
 		"Background|Background", "backgroundBlurred|RectTransform|Background",
-		"MenuHeader|MenuHeader",
+		// The canvas holds the header above every menu: up from a menu's top button reaches the header's buttons, down from them the open menu.
+		"Canvas|VerticalLayoutGroup",
+		"MenuHeader|MenuHeader,HorizontalLayoutGroup|Canvas",
+		"buttonShop|Button|MenuHeader", "buttonFriends|Button|MenuHeader", "buttonLeaderboards|Button|MenuHeader", "buttonProfile|Button|MenuHeader", "buttonHome|Button|MenuHeader",
 		// A VerticalLayoutGroup or HorizontalLayoutGroup makes its children a column or a row, which the controller walks.
-		"MenuMain|MenuMain,VerticalLayoutGroup||off",
-		"prefabDialog|Dialog,HorizontalLayoutGroup|MenuMain|off", "panelButtonLeft|Button|prefabDialog", "panelButtonRight|Button|prefabDialog",
+		"MenuMain|MenuMain,VerticalLayoutGroup|Canvas|off",
 		"buttonPlay|Button|MenuMain", "buttonMoreGames|Button|MenuMain", "buttonAudio|Button|MenuMain", "buttonQuit|Button|MenuMain",
-		"MenuGameMode|MenuGameMode,HorizontalLayoutGroup||off",
+		"prefabDialog|Dialog,HorizontalLayoutGroup|MenuMain|off", "panelButtonLeft|Button|prefabDialog", "panelButtonRight|Button|prefabDialog",
+		"MenuGameMode|MenuGameMode,HorizontalLayoutGroup|Canvas|off",
 		"MenuButtonGameModeTutorial|MenuButtonGameModeTutorial,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeQuickGame|MenuButtonGameModeQuickGame,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeOnline|MenuButtonGameModeOnline,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeEvents|MenuButtonGameModeEvents,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeReward|MenuButtonGameModeReward,Button,CanvasGroup|MenuGameMode",
 		"MenuButtonGameModeFreeCoins|MenuButtonGameModeFreeCoins,Button,CanvasGroup|MenuGameMode",
-		"MenuQuickGame|MenuQuickGame||off",
+		"MenuQuickGame|MenuQuickGame|Canvas|off",
 		"contentLevels|RectTransform,HorizontalLayoutGroup|MenuQuickGame", "prefabLevelNode|PanelLevelNode,Button|MenuQuickGame",
-		"MenuOnlineChallenges|MenuOnlineChallenges||off",
+		"MenuOnlineChallenges|MenuOnlineChallenges|Canvas|off", "buttonNext|Button|MenuOnlineChallenges",
 		"focusableHeaderFriends|Button,GameEngineFocusable|MenuOnlineChallenges", "focusableManageFriends|Button,GameEngineFocusable|MenuOnlineChallenges",
 		// The friend rows go in the panel the menu hides and shows; the row templates are kept switched off, under an inactive holder.
 		"panelFriends|RectTransform|MenuOnlineChallenges", "scrollRectFriends|ScrollRect,GameEngineScrollView|panelFriends",
 		"rowTemplates|RectTransform|MenuOnlineChallenges|off",
 		"prefabGameModeNode|PanelGameModeNode|rowTemplates", "prefabEventNode|PanelEventNode|rowTemplates",
-		"MenuMatch|MenuMatch||off",
-		"MenuMatchResult|MenuMatchResult||off",
+		"MenuMatch|MenuMatch|Canvas|off",
+		"MenuMatchResult|MenuMatchResult|Canvas|off",
 		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
 		"previewOwn|PlayerMatchPreviewNode|MenuMatchResult|own", "previewOther|PlayerMatchPreviewNode|MenuMatchResult|own",
-		"MenuLeaderboard|MenuLeaderboard||off",
+		"MenuLeaderboard|MenuLeaderboard|Canvas|off",
 		"leaderboardTabs|RectTransform,HorizontalLayoutGroup|MenuLeaderboard",
 		"leaderboardBack|Button,GameEngineFocusable|leaderboardTabs",
 		"buttonTournamentDaily|Button,Image,GameEngineFocusable|leaderboardTabs",
 		"buttonTournamentWeekly|Button,Image,GameEngineFocusable|leaderboardTabs",
 		"buttonTournamentLeague|Button,Image,GameEngineFocusable|leaderboardTabs",
 		"leaderboardScroll|ScrollRect|MenuLeaderboard", "leaderboardList|RectTransform,VerticalLayoutGroup|leaderboardScroll",
-		"MenuFriends|MenuFriends||off",
+		"MenuFriends|MenuFriends|Canvas|off",
 		"buttonBack|Button,GameEngineFocusable|MenuFriends",
 		"friendsScroll|ScrollRect|MenuFriends", "friendsList|RectTransform,VerticalLayoutGroup|friendsScroll",
 		"buttonAdd|Button,GameEngineFocusable|MenuFriends",
-		"panelAddFriend|RectTransform|MenuFriends",
-		"inputUsername|InputField|panelAddFriend", "buttonBackAddFriendPanel|Button|panelAddFriend",
-		"MenuNotificationPopup|MenuNotificationPopup||off", "notificationAction|Button|MenuNotificationPopup",
-		"MenuChallengeRequest|MenuChallengeRequest||off",
-		"MenuLogin|MenuLoginZendator||off",
+		"panelAddFriend|RectTransform,VerticalLayoutGroup|MenuFriends",
+		"inputUsername|InputField|panelAddFriend", "buttonBackAddFriendPanel|Button|panelAddFriend", "buttonAddFriendSearch|Button|panelAddFriend",
+		"MenuNotificationPopup|MenuNotificationPopup|Canvas|off", "notificationAction|Button|MenuNotificationPopup",
+		"MenuChallengeRequest|MenuChallengeRequest|Canvas|off",
+		"MenuLogin|MenuLoginZendator|Canvas|off",
 		"panelLogin|RectTransform|MenuLogin", "panelRegister|RectTransform|MenuLogin", "panelForgotPassword|RectTransform|MenuLogin",
 		"inputLoginUserName|InputField|panelLogin", "inputLoginPassword|InputField|panelLogin", "labelStatusLogin|Text|panelLogin",
 		"inputRegisterUserName|InputField|panelRegister", "inputRegisterPassword|InputField|panelRegister",
 		"inputRegisterEMail|InputField|panelRegister", "labelStatusRegister|Text|panelRegister",
 		"inputForgotPasswordEMail|InputField|panelForgotPassword", "labelStatusForgotPassword|Text|panelForgotPassword",
-		"MenuShop|MenuShop,VerticalLayoutGroup||off",
+		"MenuShop|MenuShop,VerticalLayoutGroup|Canvas|off",
 		"shopTabs|RectTransform,HorizontalLayoutGroup|MenuShop", "shopItems|Button|shopTabs", "shopCoins|Button|shopTabs", "shopCash|Button|shopTabs",
 		"showPanelItems|GameEngineShopPanel|MenuShop",
 		"shopPanelCurrency|GameEngineShopPanel|MenuShop",
-		"MenuWheelFortune|MenuWheelFortune||off",
-		"wheelOfFortune|WheelOfFortune|MenuWheelFortune",
-		"MenuMoreGames|GameEngineMoreGamesMenu,AudioSource||off",
+		"MenuWheelFortune|MenuWheelFortune|Canvas|off",
+		"wheelOfFortune|WheelOfFortune|MenuWheelFortune", "buttonSpin|Button|wheelOfFortune", "wheelBack|Button|MenuWheelFortune",
+		"MenuMoreGames|GameEngineMoreGamesMenu,AudioSource|Canvas|off",
 		"moreGamesScroll|ScrollRect,GameEngineSnapScrollView|MenuMoreGames",
 		"entriesList|RectTransform,GridLayoutGroup|moreGamesScroll",
 		"moreGamesEntry|GameEngineMoreGamesEntry|entriesList",
-		"MenuPlayerProfilePopup|MenuPlayerProfilePopup||off",
+		"MenuPlayerProfilePopup|MenuPlayerProfilePopup|Canvas|off",
 		"coinMoverCoins|CoinMover|wheelOfFortune", "coinMoverCash|CoinMover|wheelOfFortune",
 	}.Concat(Enumerable.Range(1, 12).Select(i => "pie" + i + "|WheelPie|wheelOfFortune")).ToArray();
 	// Object.field = objects by name (components of the field's type), @resource, * (a blank art placeholder), or ~ (left empty);
-	// Button.onClick = Object.Method: the click the scene holds for that button (kept by a copy of it).
+	// Button.onClick = Object.Method [argument]: the click the scene holds for that button (kept by a copy of it).
 	static readonly string[] MenuLinks = {
 		"MenuManager.initialMenu=MenuMain",
 		"MenuManager.menuItems=MenuShop",
@@ -98,9 +101,14 @@ public static class Program {
 		"MenuGameMode.initialSelectedGameObject=MenuButtonGameModeTutorial",
 		"MenuNotificationPopup.initialSelectedGameObject=notificationAction", "notificationAction.onClick=MenuNotificationPopup.OnActionClicked",
 		"MenuShop.initialSelectedGameObject=shopItems",
+		"buttonShop.onClick=MenuHeader.OnShopClicked", "buttonFriends.onClick=MenuHeader.OnFriendsClicked", "buttonLeaderboards.onClick=MenuHeader.OnLeaderboardClicked",
+		"buttonProfile.onClick=MenuHeader.OnProfileClicked", "buttonHome.onClick=MenuHeader.OnHomeClicked",
+		"buttonNext.onClick=MenuOnlineChallenges.OnNextClicked",
+		"MenuWheelFortune.initialSelectedGameObject=buttonSpin", "buttonSpin.onClick=wheelOfFortune.PushClicked false",
+		"MenuWheelFortune.buttonBack=wheelBack", "wheelBack.onClick=MenuWheelFortune.OnBackClicked",
 		"shopItems.onClick=MenuShop.OnItemsClicked", "shopCoins.onClick=MenuShop.OnCoinsClicked", "shopCash.onClick=MenuShop.OnCashClicked",
 		"buttonBack.onClick=MenuFriends.OnBackClicked", "buttonAdd.onClick=MenuFriends.OnAddNewFriend",
-		"buttonBackAddFriendPanel.onClick=MenuFriends.OnAddNewFriendClose",
+		"buttonBackAddFriendPanel.onClick=MenuFriends.OnAddNewFriendClose", "buttonAddFriendSearch.onClick=MenuFriends.OnAddNewFriendSearch",
 		"leaderboardBack.onClick=MenuLeaderboard.OnBackClicked", "buttonTournamentDaily.onClick=MenuLeaderboard.OnDailyTournamentClicked",
 		"buttonTournamentWeekly.onClick=MenuLeaderboard.OnWeeklyTournamentClicked", "buttonTournamentLeague.onClick=MenuLeaderboard.OnLeagueTournamentClicked",
 		"MenuFriends.scrollRect=friendsScroll", "friendsScroll.content=friendsList",
@@ -154,15 +162,18 @@ public static class Program {
 		"wheelOfFortune.wheelPies=" + string.Join(",", Enumerable.Range(1, 12).Select(i => "pie" + i)),
 	};
 
+	// The skater and board buttons of a player's panel, with the prepare menu's method each calls.
+	static readonly string[] PanelButtons = { "buttonSkaterPrev=OnPrevSkaterClicked", "buttonSkaterNext=OnNextSkaterClicked", "buttonBoardPrev=OnPrevBoardClicked", "buttonBoardNext=OnNextBoardClicked" };
 	// A level scene ("Level_..."): the same objects for every level.
-	static readonly string[] LevelObjects = {
+	static readonly string[] LevelObjects = new[] {
 		"MenuManager|MenuManager",
-		"EventSystem|EventSystem",
+		"EventSystem|EventSystem,Rewired.Integration.UnityUI.RewiredStandaloneInputModule",
 		"Global|Global",
 		"Recorder|Recorder",
 		"Game|Game,AudioListener",
 		"MainCamera|Camera,CameraMove",
 		"HUD|HUD",
+		"panelSummary||HUD", "buttonSummaryContinue|Button|panelSummary",
 		"buttonChatTemplate|Button|HUD", "labelChatLine|Text|buttonChatTemplate",
 		"playerInfoLocal|PlayerInfo|HUD|own", "playerInfoOpponent|PlayerInfo|HUD|own",
 		"Joypad|Joypad",
@@ -174,9 +185,15 @@ public static class Program {
 		"SpawnPointController|SpawnPointController|SpawnPoints",
 		"SpawnPoint1|SpawnPoint|SpawnPointController||70,1.1,0", "SpawnPoint2|SpawnPoint|SpawnPointController||-70,1.1,0",
 		"SpawnPoint3|SpawnPoint|SpawnPointController||0,1.1,70", "SpawnPoint4|SpawnPoint|SpawnPointController||0,1.1,-70",
-		"MenuPause|MenuPause||off",
-		"MenuPrepare|MenuPrepare||off",
-		"DialogTutor|DialogTutor||off",
+		// The level's menus: a column of buttons (the prepare menu's skip and start, then each player's row of skater and board
+		// buttons), a dialog's two buttons in a row.
+		"MenuPause|MenuPause,VerticalLayoutGroup||off",
+		"buttonResume|Button|MenuPause", "buttonRestart|Button|MenuPause", "buttonBack|Button|MenuPause",
+		"MenuPrepare|MenuPrepare,VerticalLayoutGroup||off",
+		"buttonSkip|Button|MenuPrepare", "buttonStart|Button|MenuPrepare",
+		"panelConfigureLeft|PanelConfigure,HorizontalLayoutGroup|MenuPrepare", "panelConfigureRight|PanelConfigure,HorizontalLayoutGroup|MenuPrepare",
+		"DialogTutor|DialogTutor,HorizontalLayoutGroup||off",
+		"panelButtonLeft|Button|DialogTutor", "panelButtonRight|Button|DialogTutor",
 		"contentRect||DialogTutor",
 		"Line1|TutorialText|contentRect", "Line2|TutorialText|contentRect", "Line3|TutorialText|contentRect", "Line4|TutorialText|contentRect",
 		"Text1|Text|Line1", "Text2|Text|Line2", "Text3|Text|Line3", "Text4|Text|Line4",
@@ -202,8 +219,8 @@ public static class Program {
 		"TutorialTrigger2|MeshCollider|Step2|trigger|8,2,0|4,4,10", "TutorialTrigger3|MeshCollider|Step2|trigger|20,2,0|2,4,10",
 		"TutorialTrigger2|MeshCollider|Step3|trigger|8,2,0|4,4,10", "TutorialTrigger3|MeshCollider|Step3|trigger|36,2,0|4,4,10",
 		"TutorialTrigger2|MeshCollider|Step5|trigger|10,2,0|2,4,10", "TutorialTrigger3|MeshCollider|Step5|trigger|20,2,0|2,4,10",
-	};
-	static readonly string[] LevelLinks = {
+	}.Concat(from side in new[] { "Left", "Right" } from button in PanelButtons select button.Split('=')[0] + "|Button|panelConfigure" + side).ToArray();
+	static readonly string[] LevelLinks = new[] {
 		"MenuManager.initialMenu=~",
 		// A level holds no header: its menus' header stays empty.
 		"MenuPause.menuHeader=~", "MenuPrepare.menuHeader=~", "DialogTutor.menuHeader=~",
@@ -215,7 +232,13 @@ public static class Program {
 		"GameSynchronizer.networkManager=~",
 		// OnSkipClicked chooses the prepare menu's panels.
 		"MenuPrepare.panelLocalPlayer=~", "MenuPrepare.panelOpponentPlayer=~",
-	};
+		"MenuPrepare.initialSelectedGameObject=buttonSkip", "buttonSkip.onClick=MenuPrepare.OnSkipClicked", "buttonStart.onClick=MenuPrepare.StartClicked",
+		"MenuPause.initialSelectedGameObject=buttonResume", "buttonResume.onClick=MenuPause.OnResumeClicked",
+		"buttonRestart.onClick=MenuPause.OnRestartClicked", "buttonBack.onClick=MenuPause.OnBackToMenuClicked",
+		"DialogTutor.initialSelectedGameObject=panelButtonRight",
+		"panelButtonLeft.onClick=DialogTutor.OnLeftButtonClicked", "panelButtonRight.onClick=DialogTutor.OnRightButtonClicked",
+	}.Concat(from side in new[] { "Left", "Right" } from button in PanelButtons
+		select "panelConfigure" + side + "/" + button.Replace("=", ".onClick=MenuPrepare.")).ToArray();
 
 	static readonly List<Tuple<FieldInfo, object, object>> leftEmpty = new List<Tuple<FieldInfo, object, object>>();
 	static readonly List<GameObject> holders = new List<GameObject>();
@@ -266,14 +289,17 @@ public static class Program {
 			}
 			if (c[3] == "off") go.SetActive(false);
 			if (!made.ContainsKey(c[0])) made[c[0]] = go;
+			// A name that comes again under another parent is linked as PARENT/NAME.
+			if (c[2] != "") made[c[2] + "/" + c[0]] = go;
 			if (c[3] == "own") Own(go, c[0], made, 0);
 		}
 		foreach (string link in links) {
 			int eq = link.IndexOf('='), dot = link.LastIndexOf('.', eq);
 			string obj = link.Substring(0, dot), field = link.Substring(dot + 1, eq - dot - 1), value = link.Substring(eq + 1);
 			if (field == "onClick") {
-				int m = value.LastIndexOf('.');
-				made[obj].GetComponent<UnityEngine.UI.Button>().onClick.persistentCalls.Add(new UnityEngine.Events.UnityEvent.PersistentCall { target = made[value.Substring(0, m)], methodName = value.Substring(m + 1) });
+				string[] call = value.Split(' ');
+				int m = call[0].LastIndexOf('.');
+				made[obj].GetComponent<UnityEngine.UI.Button>().onClick.persistentCalls.Add(new UnityEngine.Events.UnityEvent.PersistentCall { target = made[call[0].Substring(0, m)], methodName = call[0].Substring(m + 1), argument = call.Length > 1 ? call[1] : null });
 				continue;
 			}
 			foreach (Component comp in made[obj].GetComponents<Component>()) {
@@ -396,7 +422,7 @@ public static class Program {
 		if (manager != null && stack != null) open.AddRange(((IEnumerable)stack.GetValue(manager)).Cast<Component>());
 		foreach (string overlay in new[] { "MenuHeader", "HUD" }) {
 			Type t = TypeNamed(overlay);
-			if (t != null) open.AddRange(UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().Where(c => c.transform.parent == null));
+			if (t != null) open.AddRange(UnityEngine.Object.FindObjectsOfType(t).Cast<Component>());
 		}
 		sb.AppendLine("scene " + SceneManager.GetActiveScene().name + (open.Count == 0 ? ": no menu open" : ""));
 		GameObject selected = UnityEngine.EventSystems.EventSystem.current == null ? null : UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;

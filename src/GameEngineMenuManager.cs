@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// Keeps the stack of open menus. ShowMenu replaces the stack, PushMenu opens a menu on top of the
@@ -28,6 +29,9 @@ public class GameEngineMenuManager : MonoBehaviour
 
 	// The menu shown before the last ShowMenu, for BackMenu.
 	private GameEngineMenu previousMenu;
+
+	// The menu the last ShowMenu opened (none after ShowMenu()): a menu above it is a pushed one.
+	private GameEngineMenu shownMenu;
 
 	public static GameEngineMenuManager globalMenuManager()
 	{
@@ -72,6 +76,7 @@ public class GameEngineMenuManager : MonoBehaviour
 		{
 			return;
 		}
+		KeepSelection(menu);
 		if (!Input.GetKeyDown(KeyCode.Escape) && !GameEngineInput.Instance.GetButtonDown("UICancel"))
 		{
 			return;
@@ -93,6 +98,7 @@ public class GameEngineMenuManager : MonoBehaviour
 	public void ShowMenu()
 	{
 		RememberPrevious(null);
+		shownMenu = null;
 		CloseAll();
 	}
 
@@ -114,6 +120,7 @@ public class GameEngineMenuManager : MonoBehaviour
 	public void ShowMenu(GameEngineMenu menu, Action onOpen, Action onOpened, Action onClose, Action onClosed)
 	{
 		RememberPrevious(menu);
+		shownMenu = menu;
 		CloseAll();
 		Open(menu, onOpen, onOpened, onClose, onClosed);
 	}
@@ -174,7 +181,7 @@ public class GameEngineMenuManager : MonoBehaviour
 	/// </summary>
 	public void BackMenu()
 	{
-		if (stack.Count > 1)
+		if (CurrentMenu != shownMenu)
 		{
 			PopMenu();
 		}
@@ -283,6 +290,28 @@ public class GameEngineMenuManager : MonoBehaviour
 		if (onClosed != null)
 		{
 			onClosed();
+		}
+	}
+
+	// A selection that its menu has hidden (skip giving way to start, a tab giving way to another)
+	// passes to the menu's next active button after it, in the menu's order.
+	private void KeepSelection(GameEngineMenu menu)
+	{
+		GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
+		if (selected == null || selected.activeInHierarchy || !selected.transform.IsChildOf(menu.transform))
+		{
+			return;
+		}
+		Selectable[] selectables = menu.GetComponentsInChildren<Selectable>(true);
+		int from = Array.IndexOf(selectables, selected.GetComponent<Selectable>());
+		for (int i = 1; i < selectables.Length; i++)
+		{
+			Selectable next = selectables[(from + i + selectables.Length) % selectables.Length];
+			if (next.IsActive() && next.IsInteractable())
+			{
+				Select(next.gameObject);
+				return;
+			}
 		}
 	}
 

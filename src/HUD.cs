@@ -32,6 +32,7 @@ public class HUD : MonoBehaviour
     public Text labelSummaryResult;
     public Text labelSummaryScore;
     public Text labelSummaryOpponentScore;
+    public Button buttonSummaryContinue;
 
     public MenuPrepare menuPrepare;
     public MenuPause menuPause;
@@ -57,6 +58,7 @@ public class HUD : MonoBehaviour
     {
         buttonPause.onClick.AddListener(OnPauseClicked);
         buttonTaunt.onClick.AddListener(OnTauntClicked);
+        buttonSummaryContinue.onClick.AddListener(OnSummaryContinueClicked);
 
         playerInfoLocal.speechBubble.Hide();
         playerInfoOpponent.speechBubble.Hide();
@@ -304,6 +306,7 @@ public class HUD : MonoBehaviour
         {
             labelSummaryResult.text = "TIME UP";
             labelSummaryOpponentScore.gameObject.SetActive(false);
+            GameEngineSingleton<GameEngineInput>.Instance.Select(buttonSummaryContinue.gameObject);
             if (GameEngineSingleton<PlayerProfile>.Instance.autoPlay)
                 Invoke("OnSummaryContinueClicked", multiplayerSummaryTime);
         }
@@ -355,6 +358,7 @@ public class HUD : MonoBehaviour
         CancelInvoke();
         buttonPause.onClick.RemoveAllListeners();
         buttonTaunt.onClick.RemoveAllListeners();
+        buttonSummaryContinue.onClick.RemoveAllListeners();
         foreach (Button button in chatButtons)
             button.onClick.RemoveAllListeners();
     }

@@ -85,6 +85,9 @@ public class MenuShop : Menu
     {
         showPanelItems.UpdateItems();
         shopPanelCurrency.UpdateItems();
+        // The bought row shows other buttons now: the rows' neighbours are set anew.
+        showPanelItems.RebuildNavigation();
+        shopPanelCurrency.RebuildNavigation();
         if (menuHeader != null)
         {
             menuHeader.UpdateHeader();

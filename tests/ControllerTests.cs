@@ -22,13 +22,23 @@ public class ControllerTests : HostTest
 		Do("button " + button + " 0");
 	}
 
-	static bool Selected(string name)
+	[Fact]
+	public void MainMenuHeaderShopGameModesAndATrainingRunByController()
 	{
-		return Program.Show().Contains("(selected " + name + ")");
+		CharacterDefinition second = GameEngineSingleton<PlayerProfile>.Instance.characterDefinitions[1];
+		GameEngineItemDefinition.ItemType type = second.itemType;
+		second.itemType = GameEngineItemDefinition.ItemType.AlwaysUnlocked;
+		try
+		{
+			MainMenuToATrainingRun();
+		}
+		finally
+		{
+			second.itemType = type;
+		}
 	}
 
-	[Fact]
-	public void MainMenuShopGameModesAndATrainingLevelByController()
+	void MainMenuToATrainingRun()
 	{
 		Boot();
 		StepUntil(() => Selected("buttonPlay"));
@@ -59,13 +69,44 @@ public class ControllerTests : HostTest
 		// Shown again, the main menu switches to its normal backdrop, which stays.
 		Assert.NotNull(GameObject.Find("Background"));
 
-		// A visit to the shop unlocks training. Its tabs, down to the first row and back up.
-		Send("MenuHeader OnShopClicked");
+		// The header above the main menu: up from its top button, along its row and back down.
+		StepUntil(() => Selected("buttonPlay"));
+		Move("UIVertical", 1);
+		Assert.True(Selected("buttonShop"));
+		Move("UIHorizontal", 1);
+		Assert.True(Selected("buttonFriends"));
+		Move("UIHorizontal", -1);
+		Move("UIVertical", -1);
+		Assert.True(Selected("buttonPlay"));
+
+		// A visit to the shop, from the header, unlocks training. Its tabs, down to the first row and back up.
+		Move("UIVertical", 1);
+		Press("UISubmit");
 		StepUntil(() => Open("MenuShop") && Selected("shopTabs/shopItems") && Program.Show().Contains("STREET BOARD"));
 		Move("UIVertical", -1);
 		Assert.True(Selected("Skateboards_Street Board/buttonPurchaseVirtual"));
 		Move("UIVertical", 1);
 		Assert.True(Selected("shopTabs/shopItems"));
+		// Too little cash for the gold board (the third row): the cash tab opens with its first pack selected.
+		for (int i = 0; i < 3; i++)
+			Move("UIVertical", -1);
+		Press("UISubmit");
+		StepUntil(() => Program.Show().Contains("labelMessage: Insufficient cash") && Selected("Cash_20 Cash/buttonPurchaseReal"));
+		Press("UICancel");
+		StepUntil(() => Open("MenuMain"));
+		// The varial flip (the seventh row) bought: its row shows no buy button, and the way down passes it.
+		Move("UIVertical", 1);
+		Press("UISubmit");
+		StepUntil(() => Open("MenuShop") && Selected("shopTabs/shopItems") && Program.Show().Contains("STREET BOARD"));
+		for (int i = 0; i < 7; i++)
+			Move("UIVertical", -1);
+		Press("UISubmit");
+		StepUntil(() => Open("DialogItemPurchased(Clone)") && Selected("buttonAction"));
+		Press("UISubmit");
+		StepUntil(() => Open("MenuShop") && Selected("shopTabs/shopItems"));
+		for (int i = 0; i < 8; i++)
+			Move("UIVertical", -1);
+		Assert.True(Selected("Tricks_Hardflip/buttonPurchaseVirtual"));
 		Press("UICancel");
 		StepUntil(() => Open("MenuMain"));
 
@@ -83,9 +124,53 @@ public class ControllerTests : HostTest
 		Press("UISubmit");
 		StepUntil(() => Open("MenuQuickGame") && Selected("contentLevels/LevelSkatePark"));
 		Press("UISubmit");
-		StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare"));
+		StepUntil(() => SceneManager.GetActiveScene().name == "Level_SkatePark" && Open("MenuPrepare") && Selected("buttonSkip"));
 		// A level holds no header: its menus show no coins.
 		Assert.DoesNotContain("labelCoins", Program.Show());
+
+		// Skip gives way to start; below it the player's skater and board buttons: the next skater, then start.
+		Press("UISubmit");
+		StepUntil(() => Selected("buttonStart"));
+		Move("UIVertical", -1);
+		Move("UIHorizontal", 1);
+		Assert.True(Selected("panelConfigureLeft/buttonSkaterNext"));
+		Press("UISubmit");
+		Assert.Equal(1, Global.global.game.skater.skaterIndex);
+		Move("UIVertical", 1);
+		Press("UISubmit");
+		StepUntil(() => GameEngineMenuManager.globalMenuManager().CurrentMenu == null && Global.global.playersReady);
+
+		// A trick landed scores.
+		Do("button Ollie 1");
+		for (int i = 0; i < 24; i++)
+			EngineLoop.Step(Program.Frame);
+		Do("button Ollie 0");
+		StepUntil(() => Global.global.game.skateboard.inAir);
+		Do("axis TrickVertical 1");
+		StepUntil(() => Global.global.game.GetActiveMessagePoints() > 0);
+		Do("axis TrickVertical 0");
+		StepUntil(() => Global.global.game.score.Value > 0);
+
+		// The pause menu: resume, walked to and pressed; back leaves it for the run, not for the prepare menu.
+		Send("HUD OnPauseClicked");
+		StepUntil(() => Open("MenuPause") && Selected("buttonResume"));
+		Move("UIVertical", -1);
+		Assert.True(Selected("buttonRestart"));
+		Move("UIVertical", 1);
+		Press("UISubmit");
+		StepUntil(() => GameEngineMenuManager.globalMenuManager().CurrentMenu == null);
+		Send("HUD OnPauseClicked");
+		StepUntil(() => Open("MenuPause"));
+		Press("UICancel");
+		float time = Global.global.game.time;
+		StepUntil(() => Global.global.game.time < time - 1);
+		Assert.Null(GameEngineMenuManager.globalMenuManager().CurrentMenu);
+
+		// Time up: the summary's continue is selected and goes back to the training levels.
+		StepUntil(() => Program.Show().Contains("labelSummaryResult: TIME UP"), 130);
+		Assert.True(Selected("panelSummary/buttonSummaryContinue"));
+		Press("UISubmit");
+		StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuQuickGame"));
 	}
 
 	[Fact]
@@ -96,7 +181,10 @@ public class ControllerTests : HostTest
 			+ "\"Currencies\":{\"CN\":500,\"CA\":10,\"SF\":0},\"Friends\":[\"RIDER00000000001\",\"RIDER00000000002\",\"RIDER00000000003\"]}]}");
 		File.WriteAllText(Path.Combine(dataPath, "GameEngineStorage.json"), "{\"PlayFab_DeviceID\":\"pad\"}");
 		Boot();
-		Send("MenuHeader OnFriendsClicked");
+		StepUntil(() => Selected("buttonPlay"));
+		Move("UIVertical", 1);
+		Move("UIHorizontal", 1);
+		Press("UISubmit");
 		StepUntil(() => Open("MenuFriends") && Selected("buttonBack") && Program.Show().Contains("labelName: Rider3"));
 
 		Move("UIVertical", -1);
@@ -113,6 +201,15 @@ public class ControllerTests : HostTest
 		for (int i = 0; i < 4; i++)
 			Move("UIVertical", -1);
 		Assert.True(Selected("buttonAdd"));
+		// The add panel opens on its back button; below it the search.
+		Press("UISubmit");
+		StepUntil(() => Selected("panelAddFriend/buttonBackAddFriendPanel"));
+		Do("text inputUsername Nobody");
+		Move("UIVertical", -1);
+		Assert.True(Selected("panelAddFriend/buttonAddFriendSearch"));
+		Press("UISubmit");
+		StepUntil(() => Program.Show().Contains("labelMessage: User not found."));
+		Press("UICancel");
 
 		// The header's Friends pressed on Friends: back still leads where the player came from.
 		Send("MenuHeader OnFriendsClicked");

@@ -72,6 +72,12 @@ public abstract class HostTest : EngineTest
 		Do("send " + line);
 	}
 
+	// The screen shows this object selected ("ROW/BUTTON" for a list row's).
+	protected static bool Selected(string name)
+	{
+		return Program.Show().Contains("(selected " + name + ")");
+	}
+
 	// The top menu is this one and open.
 	protected static bool Open(string menu)
 	{

@@ -129,7 +129,9 @@ public class OnlineMatchTests
 				a.Send("send MenuOnlineChallenges OnNextClicked");
 				Thread.Sleep(1000);
 				Show(a, "LOOKING FOR OPPONENTS", deadline);
-				b.Send("send MenuOnlineChallenges OnNextClicked");
+				// b presses the selected PLAY with the controller.
+				b.Send("button UISubmit 1");
+				b.Send("button UISubmit 0");
 				foreach (Side s in new[] { a, b }) {
 					s.Expect("Scene reload", deadline);	// the level
 					s.Send("send MenuPrepare OnSkipClicked");

@@ -144,14 +144,16 @@ public class ShopJobTests : HostTest
 			if (Open("MenuNotificationPopup"))
 				Send("MenuNotificationPopup OnBackClicked");
 		}
-		StepUntil(() => Program.Show().Contains("FREE SPIN"));
+		// The spin button is selected: the controller's submit spins, as a tap does.
+		StepUntil(() => Program.Show().Contains("FREE SPIN") && Selected("wheelOfFortune/buttonSpin"));
 
 		for (int spin = 0; spin < 2; spin++)
 		{
 			PlayerAccountSpinConfiguration config = PlayerAccount.Instance.SpinGetSpinnable();
 			PlayerAccountSpinConfigurationPie pie = config.Pies[config.Target];
 			int coins = Coins, cash = Cash;
-			Send("wheelOfFortune PushClicked false");
+			Do("button UISubmit 1");
+			Do("button UISubmit 0");
 			StepUntil(() => Program.Show().Contains("GET A PREMIUM SPIN"), 30);
 			Assert.Equal(coins + (pie.Type == "CN" ? pie.Value : 0), Coins);
 			Assert.Equal(cash + (pie.Type == "CA" ? pie.Value : 0), Cash);
@@ -163,7 +165,8 @@ public class ShopJobTests : HostTest
 			// No free spin left: the button buys a premium spin from the "Wheel" store.
 			Assert.False(PlayerAccount.Instance.spinConfigurations.Free.CanSpin);
 			cash = Cash;
-			Send("wheelOfFortune PushClicked false");
+			Do("button UISubmit 1");
+			Do("button UISubmit 0");
 			StepUntil(() => Program.Show().Contains("PREMIUM SPIN") && !Program.Show().Contains("GET A"));
 			Assert.Equal(cash - 5, Cash);
 			Assert.True(PlayerAccount.Instance.SpinGetSpinnable().Premium);

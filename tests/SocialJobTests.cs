@@ -79,7 +79,8 @@ public class SocialJobTests : HostTest
 
 		Do("text inputUsername rider");
 		Do("send MenuFriends OnAddNewFriendSearch");
-		StepUntil(() => Program.Show().Contains("labelName: Rider"));
+		// The closed panel's selection passes to the menu's back button.
+		StepUntil(() => Program.Show().Contains("labelName: Rider") && Selected("buttonBack"));
 		// Rider is not connected to the chat: offline, so the row offers an invite.
 		Assert.Contains("labelChallenge: INVITE", Program.Show());
 
