@@ -133,8 +133,10 @@ public class GameEngineMenuManager : MonoBehaviour
 
 	/// <summary>
 	/// Closes the top menu. The menu below is CurrentMenu at once; it hears OnMenuPoped on the next
-	/// frame, if it is then still on top, so what the caller does after the pop (open another menu,
-	/// mark the popup's notification) is done before the menu below acts on it.
+	/// frame, so what the caller does after the pop (open another menu, mark the popup's
+	/// notification) is done before the menu below acts on it. A menu pushed over it meanwhile (a
+	/// popup's action opening the login screen) holds the call until that one is popped; a menu
+	/// closed meanwhile does not hear it.
 	/// </summary>
 	public void PopMenu(bool immediate = false)
 	{
@@ -158,8 +160,13 @@ public class GameEngineMenuManager : MonoBehaviour
 
 	private IEnumerator PopedNextFrame(GameEngineMenu top, GameEngineMenu popped)
 	{
-		yield return null;
-		if (top != null && top == CurrentMenu)
+		int request = top.openRequest;
+		do
+		{
+			yield return null;
+		}
+		while (top != null && top != CurrentMenu && top.openRequest == request && stack.Contains(top));
+		if (top != null && top == CurrentMenu && top.openRequest == request)
 		{
 			top.OnMenuPoped(popped);
 			if (top.IsOpen && top == CurrentMenu)

@@ -81,7 +81,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.Username = userName;
         request.Password = password;
 
-        PlayFabClientAPI.LoginWithPlayFab(request, OnLogin(_result, _error), OnLoginFailed(_error));
+        PlayFabClientAPI.LoginWithPlayFab(request, LinkDeviceID(OnLogin(_result, _error)), OnLoginFailed(_error));
     }
 
     public void LoginWithFacebook(string accessToken, bool createAccount, Action<LoginResult> _result, Action<PlayFabError> _error)
@@ -93,7 +93,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.AccessToken = accessToken;
         request.CreateAccount = createAccount;
 
-        PlayFabClientAPI.LoginWithFacebook(request, OnLogin(_result, _error), OnLoginFailed(_error));
+        PlayFabClientAPI.LoginWithFacebook(request, LinkDeviceID(OnLogin(_result, _error)), OnLoginFailed(_error));
     }
 
     /// <summary>
@@ -107,7 +107,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         request.TitleId = PlayFabSettings.TitleId;
         request.CreateAccount = createAccount;
 
-        PlayFabClientAPI.LoginWithGoogleAccount(request, OnLogin(_result, _error), OnLoginFailed(_error));
+        PlayFabClientAPI.LoginWithGoogleAccount(request, LinkDeviceID(OnLogin(_result, _error)), OnLoginFailed(_error));
     }
 
     Action<LoginResult> OnLogin(Action<LoginResult> _result, Action<PlayFabError> _error)
@@ -115,6 +115,30 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         return delegate(LoginResult result)
         {
             OnLoginSuccess(result, _result, _error);
+        };
+    }
+
+    /// <summary>
+    /// A login to another account (username, Facebook, Google) links this device to it, taken from
+    /// the guest it was linked to, so the device's next login finds that account; LogOut unlinks it.
+    /// The login goes on whether the link succeeds or not.
+    /// </summary>
+    Action<LoginResult> LinkDeviceID(Action<LoginResult> _result)
+    {
+        return delegate(LoginResult loginResult)
+        {
+            LinkAndroidDeviceIDRequest request = new LinkAndroidDeviceIDRequest();
+            request.AndroidDeviceId = DeviceID();
+            request.ForceLink = true;
+
+            PlayFabClientAPI.LinkAndroidDeviceID(request, delegate(LinkAndroidDeviceIDResult result)
+            {
+                _result(loginResult);
+            }, delegate(PlayFabError error)
+            {
+                HandleError(error);
+                _result(loginResult);
+            });
         };
     }
 

@@ -218,7 +218,10 @@ public class ShopJobTests : HostTest
 		Send("MenuMain OnPlayClicked");
 		StepUntil(() => Open("MenuNotificationPopup"));
 		Assert.Contains("labelHeader: SAVE YOUR PROGRESS", Program.Show());
-		Send("MenuNotificationPopup OnBackClicked");
+		// A login action: the next notification follows once the login screen is left.
+		Send("MenuNotificationPopup OnActionClicked");
+		StepUntil(() => Open("MenuLogin"));
+		Send("MenuLogin OnBackClicked");
 		StepUntil(() => Program.Show().Contains("labelHeader: OUR WEBSITE"));
 		Send("MenuNotificationPopup OnBackClicked");
 		StepUntil(() => Program.Show().Contains("labelHeader: CASH PACKS"));

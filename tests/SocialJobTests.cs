@@ -155,6 +155,17 @@ public class SocialJobTests : HostTest
 		StepUntil(() => Program.Show().Contains("labelStatusForgotPassword: Recovery mail sent"));
 		StepUntil(() => GameObject.Find("inputLoginUserName") != null);
 
+		// A second device, sharing nothing but the account: its own guest logs in as skater1.
+		Stop();
+		string device2 = dataPath + "-2";
+		Directory.CreateDirectory(device2);
+		File.Copy(Path.Combine(dataPath, "playfab.json"), Path.Combine(device2, "playfab.json"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", device2);
+		Boot();
+		Do("send MenuHeader OnFriendsClicked");
+		StepUntil(() => Ready("MenuFriends"));
+		Do("send MenuFriends OnConnectFacebook");
+		StepUntil(() => Ready("MenuLogin"));
 		Do("text inputLoginUserName skater1");
 		Do("text inputLoginPassword wrong");
 		Do("send MenuLogin OnLogin");
@@ -166,6 +177,15 @@ public class SocialJobTests : HostTest
 		Do("send MenuLogin OnLogin");
 		StepUntil(() => Ready("MenuFriends"));
 		Assert.Equal("skater1", PlayerAccount.Instance.userProfile.userDisplayName);
+
+		// The device stays on skater1 when the main menu logs in again and after a restart.
+		string account = PlayerAccount.Instance.userProfile.userPlayerAccountID;
+		Do("send MenuFriends OnBackClicked");
+		StepUntil(() => Ready("MenuMain") && PlayerAccount.Instance.IsUserLoggedIn());
+		Assert.Equal(account, PlayerAccount.Instance.userProfile.userPlayerAccountID);
+		Stop();
+		Boot();
+		Assert.Equal(account, PlayerAccount.Instance.userProfile.userPlayerAccountID);
 	}
 
 	[Fact]

@@ -127,7 +127,7 @@ namespace PlayFab {
 		}
 
 		static void Save() {
-			Directory.CreateDirectory(Path.GetDirectoryName(statePath));
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(statePath)));
 			File.WriteAllText(statePath, JsonConvert.SerializeObject(state, Formatting.Indented));
 		}
 
@@ -260,6 +260,16 @@ namespace PlayFab {
 			if (account.AndroidDeviceId == null || (deviceId != null && deviceId != account.AndroidDeviceId)) throw Fail(PlayFabErrorCode.InvalidParams, "The device is not linked to this account");
 			account.AndroidDeviceId = null;
 			return new UnlinkAndroidDeviceIDResult();
+		}
+
+		// An account holds one device id; a forced link takes the device from the account it was linked to.
+		public static LinkAndroidDeviceIDResult LinkDevice(string deviceId, bool force) {
+			Account account = Current();
+			Account other = state.Accounts.Find(a => a.AndroidDeviceId == deviceId && a != account);
+			if (other != null && !force) throw Fail(PlayFabErrorCode.InvalidParams, "The device is linked to another account");
+			if (other != null) other.AndroidDeviceId = null;
+			account.AndroidDeviceId = deviceId;
+			return new LinkAndroidDeviceIDResult();
 		}
 
 		public static EmptyResponse UpdateAvatarUrl(string url) {
