@@ -186,6 +186,12 @@ public class SocialJobTests : HostTest
 		Stop();
 		Boot();
 		Assert.Equal(account, PlayerAccount.Instance.userProfile.userPlayerAccountID);
+		// The first device, which registered skater1, keeps it beside the second.
+		Stop();
+		File.Copy(Path.Combine(device2, "playfab.json"), Path.Combine(dataPath, "playfab.json"), true);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		Boot();
+		Assert.Equal(account, PlayerAccount.Instance.userProfile.userPlayerAccountID);
 	}
 
 	[Fact]

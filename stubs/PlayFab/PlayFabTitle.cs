@@ -36,7 +36,10 @@ namespace PlayFab {
 	class Stat { public int Value; public string Period = ""; }
 
 	class Account {
-		public string PlayFabId, DisplayName, Username, Email, Salt, PasswordHash, AndroidDeviceId, CustomId, AvatarUrl;
+		public string PlayFabId, DisplayName, Username, Email, Salt, PasswordHash, CustomId, AvatarUrl;
+		// The devices linked to the account (a saved state may name its one device as "AndroidDeviceId").
+		public List<string> AndroidDeviceIds = new List<string>();
+		[JsonProperty] string AndroidDeviceId { set { AndroidDeviceIds.Add(value); } }
 		public bool Banned;
 		public DateTime Created;
 		public DateTime? LastLogin;
@@ -207,12 +210,12 @@ namespace PlayFab {
 
 		public static LoginResult LoginWithDevice(string deviceId, string customId, bool create, GetPlayerCombinedInfoRequestParams info) {
 			if (string.IsNullOrEmpty(deviceId) && string.IsNullOrEmpty(customId)) throw Fail(PlayFabErrorCode.InvalidParams, "A device id is required");
-			Account account = deviceId != null ? state.Accounts.Find(a => a.AndroidDeviceId == deviceId) : state.Accounts.Find(a => a.CustomId == customId);
+			Account account = deviceId != null ? state.Accounts.Find(a => a.AndroidDeviceIds.Contains(deviceId)) : state.Accounts.Find(a => a.CustomId == customId);
 			if (account == null && !create) throw Fail(PlayFabErrorCode.AccountNotFound, "User not found");
 			bool created = account == null;
 			if (created) {
 				account = NewAccount();
-				account.AndroidDeviceId = deviceId;
+				if (deviceId != null) account.AndroidDeviceIds.Add(deviceId);
 				account.CustomId = customId;
 			}
 			return Login(account, created, info);
@@ -257,18 +260,17 @@ namespace PlayFab {
 
 		public static UnlinkAndroidDeviceIDResult UnlinkDevice(string deviceId) {
 			Account account = Current();
-			if (account.AndroidDeviceId == null || (deviceId != null && deviceId != account.AndroidDeviceId)) throw Fail(PlayFabErrorCode.InvalidParams, "The device is not linked to this account");
-			account.AndroidDeviceId = null;
+			if (!account.AndroidDeviceIds.Remove(deviceId ?? account.AndroidDeviceIds.LastOrDefault() ?? "")) throw Fail(PlayFabErrorCode.InvalidParams, "The device is not linked to this account");
 			return new UnlinkAndroidDeviceIDResult();
 		}
 
-		// An account holds one device id; a forced link takes the device from the account it was linked to.
+		// A forced link takes the device from the account it was linked to; the account keeps its other devices.
 		public static LinkAndroidDeviceIDResult LinkDevice(string deviceId, bool force) {
 			Account account = Current();
-			Account other = state.Accounts.Find(a => a.AndroidDeviceId == deviceId && a != account);
+			Account other = state.Accounts.Find(a => a.AndroidDeviceIds.Contains(deviceId) && a != account);
 			if (other != null && !force) throw Fail(PlayFabErrorCode.InvalidParams, "The device is linked to another account");
-			if (other != null) other.AndroidDeviceId = null;
-			account.AndroidDeviceId = deviceId;
+			if (other != null) other.AndroidDeviceIds.Remove(deviceId);
+			if (!account.AndroidDeviceIds.Contains(deviceId)) account.AndroidDeviceIds.Add(deviceId);
 			return new LinkAndroidDeviceIDResult();
 		}
 
@@ -283,7 +285,7 @@ namespace PlayFab {
 				PlayFabId = a.PlayFabId, Username = a.Username, Created = a.Created,
 				TitleInfo = new UserTitleInfo { DisplayName = a.DisplayName, AvatarUrl = a.AvatarUrl, Created = a.Created, FirstLogin = a.Created, LastLogin = a.LastLogin, isBanned = a.Banned },
 				PrivateInfo = self ? new UserPrivateAccountInfo { Email = a.Email } : null,
-				AndroidDeviceInfo = self && a.AndroidDeviceId != null ? new UserAndroidDeviceInfo { AndroidDeviceId = a.AndroidDeviceId } : null,
+				AndroidDeviceInfo = self && a.AndroidDeviceIds.Count > 0 ? new UserAndroidDeviceInfo { AndroidDeviceId = a.AndroidDeviceIds[0] } : null,
 				CustomIdInfo = self && a.CustomId != null ? new UserCustomIdInfo { CustomId = a.CustomId } : null,
 			};
 		}
