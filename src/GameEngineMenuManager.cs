@@ -311,7 +311,7 @@ public class GameEngineMenuManager : MonoBehaviour
 		}
 		Selectable[] selectables = menu.GetComponentsInChildren<Selectable>(true);
 		int from = Array.IndexOf(selectables, selected.GetComponent<Selectable>());
-		for (int i = 1; i < selectables.Length; i++)
+		for (int i = 1; i <= selectables.Length; i++)
 		{
 			Selectable next = selectables[(from + i + selectables.Length) % selectables.Length];
 			if (next.IsActive() && next.IsInteractable())
