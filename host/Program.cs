@@ -42,6 +42,8 @@ public static class Program {
 		"panelFriends|RectTransform|MenuOnlineChallenges", "scrollRectFriends|ScrollRect,GameEngineScrollView|panelFriends",
 		"rowTemplates|RectTransform|MenuOnlineChallenges|off",
 		"prefabGameModeNode|PanelGameModeNode|rowTemplates", "prefabEventNode|PanelEventNode|rowTemplates",
+		// The event's rank label sits in the panel that a locked event shows (the level nodes' panelLocked is not this one).
+		"prefabEventNode.panelLocked|RectTransform|prefabEventNode", "labelRankLocked|Text|prefabEventNode.panelLocked",
 		"MenuMatch|MenuMatch||off",
 		"MenuMatchResult|MenuMatchResult||off",
 		"playerPreviewNodeOwn1vs1|PlayerMatchPreviewNode|MenuMatch|own", "playerPreviewNodeOther1vs1|PlayerMatchPreviewNode|MenuMatch|own",
@@ -122,6 +124,7 @@ public static class Program {
 		"MenuOnlineChallenges.menuItems=MenuShop",
 		"MenuOnlineChallenges.prefabFriendEntry=@FriendEntry",
 		"MenuOnlineChallenges.scrollViewFriends=scrollRectFriends",
+		"prefabEventNode.panelLocked=prefabEventNode.panelLocked",
 		// A challenge popup may open over the events (MenuChallengeRequest.OnAcceptClicked hands it to this menu when it is the current one).
 		"MenuOnlineChallenges.notificationsAllowed=Challenge",
 		"MenuMatch.menuGameModeSelect=MenuGameMode",
@@ -172,8 +175,8 @@ public static class Program {
 		"StartPositionPlayer2|StartPosition|||0,1,0",
 		"SpawnPoints|",
 		"SpawnPointController|SpawnPointController|SpawnPoints",
-		"SpawnPoint1|SpawnPoint|SpawnPointController||70,1.1,0", "SpawnPoint2|SpawnPoint|SpawnPointController||-70,1.1,0",
-		"SpawnPoint3|SpawnPoint|SpawnPointController||0,1.1,70", "SpawnPoint4|SpawnPoint|SpawnPointController||0,1.1,-70",
+		// The level designer's area, 70 from the start each way: EditorSpawnPoints rings it with spawn points on the ground.
+		"SpawnArea|MeshRenderer,MeshFilter,EditorSpawnPoints|SpawnPointController||0,1,0|140,1,140",
 		"MenuPause|MenuPause||off",
 		"MenuPrepare|MenuPrepare||off",
 		"DialogTutor|DialogTutor||off",
@@ -193,7 +196,9 @@ public static class Program {
 		"Ground|MeshCollider|||0,0.5,0|160,1,160",
 		"Ramp1|MeshRenderer,MeshFilter,MeshCollider|||0,0.7,-22|12,0.6,20|Ground", "Ramp2|MeshRenderer,MeshFilter,MeshCollider|||-22,0.7,0|20,0.6,12|Ground",
 		"DominationMaterialReplace|DominationMaterialReplace",
-		"Rail|MeshCollider|||48,1.2,1|16,0.4,0.2",
+		// The board is a point: the rail is as wide as RailController counts a board over it (overDistance, 0.3 either side of its
+		// line), so a board locked onto it lands on its top.
+		"Rail|MeshCollider|||48,1.2,1|16,0.4,0.6",
 		"Multiplier|Multiplier,MeshCollider||trigger|0,2,16|3,2,3",
 		"FallOffCube|MeshCollider||trigger|90,1,0|20,40,200", "FallOffCube|MeshCollider||trigger|-90,1,0|20,40,200",
 		"FallOffCube|MeshCollider||trigger|0,1,90|200,40,20", "FallOffCube|MeshCollider||trigger|0,1,-90|200,40,20",
@@ -227,6 +232,7 @@ public static class Program {
 			EngineLoop.RegisterScene(level, () => {
 				Build(LevelObjects, LevelLinks);
 				new GameObject("EditorMarkRails").AddComponent<EditorMarkRails>().CreateMarkers();
+				UnityEngine.Object.FindObjectOfType<EditorSpawnPoints>().CreateSpawnPoints();
 				var domination = new GameObject("EditorDomination").AddComponent<EditorDomination>();
 				domination.material = new PhysicMaterial("DominationTrigger");
 				domination.CreateDominationTriggers();
@@ -257,7 +263,9 @@ public static class Program {
 				if (typeof(GameEngineMenu).IsAssignableFrom(t)) SceneWiring.LeaveNone(go.GetComponent(t), "initialSelectedGameObject");
 			}
 			if (c[4] != "") go.transform.position = Vec(c[4]);
-			if (c[5] != "") {
+			// A size without a collider is the mesh alone (an area that marks a place).
+			if (c[5] != "" && go.GetComponent<MeshCollider>() == null) go.GetComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vec(c[5])) };
+			else if (c[5] != "") {
 				var box = go.GetComponent<MeshCollider>();
 				box.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vec(c[5])) };
 				box.sharedMaterial = new PhysicMaterial(c[6] != "" ? c[6] : c[0]);

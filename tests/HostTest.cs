@@ -59,6 +59,11 @@ public abstract class HostTest : EngineTest
 		Assert.True(done(), "timed out; the screen:\n" + Program.Show());
 	}
 
+	protected static void Step(float seconds)
+	{
+		for (float t = 0; t < seconds; t += Program.Frame) EngineLoop.Step(Program.Frame);
+	}
+
 	// A typed command, then one frame.
 	protected static void Do(string line)
 	{

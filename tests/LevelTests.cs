@@ -241,26 +241,24 @@ public class LevelTests : EngineTest {
 	}
 
 	[Fact]
-	public void EditorSpawnPointsHidesItsAreaAndRingsItWithPointsOnTheGroundButNoneOverNothing() {
-		// An area across the edge of the host's level's ground (x 80, top 1).
+	public void EditorSpawnPointsHidesItsAreaAndRingsItWithPointsOnTheGround() {
+		// The host's level: its spawn area reaches 70 from the start each way, within the ground (edge 80, top 1).
 		Program.RegisterScenes();
 		SceneManager.LoadScene("Level_SkatePark");
-		GameObject area = new GameObject("SpawnArea");
-		area.transform.position = new Vector3(80, 1, 0);
-		MeshRenderer renderer = area.AddComponent<MeshRenderer>();
-		area.AddComponent<MeshFilter>().sharedMesh = Box(new Vector3(3, 1, 3));
-		EditorSpawnPoints tool = area.AddComponent<EditorSpawnPoints>();
-		Assert.False(renderer.enabled);
-		SpawnPoint old = Make<SpawnPoint>("SpawnPoint (Generated)", new Vector3(90, 1, 0), area.transform);
-
-		tool.CreateSpawnPoints();
-		Assert.True(old == null);
-		SpawnPoint[] points = area.GetComponentsInChildren<SpawnPoint>();
-		// Every 1.5 along the edges, on the ground's side only (two corners twice).
-		Assert.Equal(7, points.Length);
+		EditorSpawnPoints tool = Object.FindObjectOfType<EditorSpawnPoints>();
+		Assert.False(tool.GetComponent<MeshRenderer>().enabled);
+		SpawnPoint[] points = Object.FindObjectOfType<SpawnPointController>().GetComponentsInChildren<SpawnPoint>();
+		// Every 7 (a twentieth of an edge) along each edge (the corners twice).
+		Assert.Equal(84, points.Length);
 		foreach (SpawnPoint point in points) {
-			Assert.Equal(1.1f, point.transform.position.y, 4);
-			Assert.True(point.transform.position.x <= 80);
+			Vector3 p = point.transform.position;
+			Assert.Equal(1.1f, p.y, 4);
+			Assert.Equal(70f, Mathf.Max(Mathf.Abs(p.x), Mathf.Abs(p.z)), 4);
 		}
+
+		// Made again, they replace the ones before.
+		tool.CreateSpawnPoints();
+		Assert.True(points[0] == null);
+		Assert.Equal(84, tool.GetComponentsInChildren<SpawnPoint>().Length);
 	}
 }

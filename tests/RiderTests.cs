@@ -34,11 +34,6 @@ public class RiderTests : HostTest
 		StepUntil(() => Rider != null && Rider.isSkating && Board.floorCollide > 0);
 	}
 
-	static void Step(float seconds)
-	{
-		for (float t = 0; t < seconds; t += Program.Frame) EngineLoop.Step(Program.Frame);
-	}
-
 	// Presses the ollie button that long, lets go and waits until the board is in the air.
 	static void Ollie(float press)
 	{

@@ -74,7 +74,11 @@ public class StartTests : HostTest
 		StepUntil(() => Global.global.game.GetActiveMessagePoints() > 0);
 		Do("axis TrickHorizontal 0");
 		Lesson("GRINDING");
-		Ollie(37, 38);
+		// A short ollie a while after CONTINUE, as a player times it, lands beside the rail and grinds it.
+		Step(3.2f);
+		Do("button Ollie 1");
+		Step(0.1f);
+		Do("button Ollie 0");
 		Lesson("HALFPIPE");
 		Lesson("FREERIDE");
 
