@@ -39,8 +39,14 @@ public static class Program {
 		"MenuButtonGameModeFreeCoins|MenuButtonGameModeFreeCoins,Button,CanvasGroup|MenuGameMode",
 		"MenuQuickGame|MenuQuickGame|Canvas|off",
 		"contentLevels|RectTransform,HorizontalLayoutGroup|MenuQuickGame", "prefabLevelNode|PanelLevelNode,Button|MenuQuickGame",
-		"MenuOnlineChallenges|MenuOnlineChallenges|Canvas|off", "buttonNext|Button|MenuOnlineChallenges",
-		"focusableHeaderFriends|Button,GameEngineFocusable|MenuOnlineChallenges", "focusableManageFriends|Button,GameEngineFocusable|MenuOnlineChallenges",
+		"MenuOnlineChallenges|MenuOnlineChallenges|Canvas|off",
+		// The events page's buttons are a column: the previous and next event (in the panel the menu hides on the welcome page and
+		// with the friends), PLAY, then the friends' buttons. The events' own rows stay out of it.
+		"panelPlay|RectTransform,VerticalLayoutGroup|MenuOnlineChallenges",
+		"panelEventSelect|RectTransform,HorizontalLayoutGroup|panelPlay", "buttonPreviousEvent|Button|panelEventSelect", "buttonNextEvent|Button|panelEventSelect",
+		"buttonNext|Button|panelPlay",
+		"focusableHeaderFriends|Button,GameEngineFocusable|panelPlay", "focusableManageFriends|Button,GameEngineFocusable|panelPlay",
+		"scrollViewEvents|GameEngineSnapScrollView|MenuOnlineChallenges",
 		// The friend rows go in the panel the menu hides and shows; the row templates are kept switched off, under an inactive holder.
 		"panelFriends|RectTransform|MenuOnlineChallenges", "scrollRectFriends|ScrollRect,GameEngineScrollView|panelFriends",
 		"rowTemplates|RectTransform|MenuOnlineChallenges|off",
@@ -106,6 +112,7 @@ public static class Program {
 		"buttonShop.onClick=MenuHeader.OnShopClicked", "buttonFriends.onClick=MenuHeader.OnFriendsClicked", "buttonLeaderboards.onClick=MenuHeader.OnLeaderboardClicked",
 		"buttonProfile.onClick=MenuHeader.OnProfileClicked", "buttonHome.onClick=MenuHeader.OnHomeClicked",
 		"buttonNext.onClick=MenuOnlineChallenges.OnNextClicked",
+		"buttonPreviousEvent.onClick=scrollViewEvents.Previous", "buttonNextEvent.onClick=scrollViewEvents.Next",
 		"MenuWheelFortune.initialSelectedGameObject=buttonSpin", "buttonSpin.onClick=wheelOfFortune.PushClicked false",
 		"MenuWheelFortune.buttonBack=wheelBack", "wheelBack.onClick=MenuWheelFortune.OnBackClicked",
 		"shopItems.onClick=MenuShop.OnItemsClicked", "shopCoins.onClick=MenuShop.OnCoinsClicked", "shopCash.onClick=MenuShop.OnCashClicked",

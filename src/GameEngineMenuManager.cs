@@ -27,8 +27,8 @@ public class GameEngineMenuManager : MonoBehaviour
 
 	private readonly List<GameEngineMenu> stack = new List<GameEngineMenu>();
 
-	// The menu shown before the last ShowMenu, for BackMenu.
-	private GameEngineMenu previousMenu;
+	// The menus shown before the current one, the last shown last, for BackMenu.
+	private readonly List<GameEngineMenu> history = new List<GameEngineMenu>();
 
 	// The menu the last ShowMenu opened (none after ShowMenu()): a menu above it is a pushed one.
 	private GameEngineMenu shownMenu;
@@ -192,19 +192,25 @@ public class GameEngineMenuManager : MonoBehaviour
 		{
 			PopMenu();
 		}
-		else if (previousMenu != null)
+		else if (history.Count > 0)
 		{
-			ShowMenu(previousMenu);
+			ShowMenu(history[history.Count - 1]);
 		}
 	}
 
-	// Showing the menu that is already shown keeps the one before it, so BackMenu never returns to
-	// the menu it leaves.
+	// Showing the menu that is already shown keeps the history as it is. A menu shown again leaves
+	// the history as it was before that menu was first left, so BackMenu goes back through the menus
+	// in the order they were shown and never returns to the menu it leaves.
 	private void RememberPrevious(GameEngineMenu next)
 	{
 		if (stack.Count > 0 && stack[0] != next)
 		{
-			previousMenu = stack[0];
+			history.Add(stack[0]);
+		}
+		int shown = next == null ? -1 : history.IndexOf(next);
+		if (shown >= 0)
+		{
+			history.RemoveRange(shown, history.Count - shown);
 		}
 	}
 

@@ -211,10 +211,48 @@ public class ControllerTests : HostTest
 		StepUntil(() => Program.Show().Contains("labelMessage: User not found."));
 		Press("UICancel");
 
-		// The header's Friends pressed on Friends: back still leads where the player came from.
+		// The header's Friends pressed on Friends, then its Shop: back leads through the menus shown, to the main menu.
 		Send("MenuHeader OnFriendsClicked");
+		StepUntil(() => Open("MenuFriends") && !GameEngineMenuManager.globalMenuManager().CurrentMenu.IsSpinnerActive());
+		Send("MenuHeader OnShopClicked");
+		StepUntil(() => Open("MenuShop"));
+		Press("UICancel");
 		StepUntil(() => Open("MenuFriends") && !GameEngineMenuManager.globalMenuManager().CurrentMenu.IsSpinnerActive());
 		Press("UICancel");
 		StepUntil(() => Open("MenuMain"));
+	}
+
+	[Fact]
+	public void OnASecondVisitToTheEventsTheThirdEventIsPickedAndItsSearchStarted()
+	{
+		Boot();
+		StepUntil(() => NetworkManager.Instance.IsConnectedAndReady());
+		Send("MenuMain OnPlayClicked");
+		Send("MenuButtonGameModeOnline OnClicked");
+		StepUntil(() => Open("MenuOnlineChallenges") && Program.Show().Contains("buttonLabelNext: CONTINUE"));
+		Press("UISubmit");
+		StepUntil(() => Program.Show().Contains("buttonLabelNext: PLAY"));
+		Press("UISubmit");
+		StepUntil(() => Open("MenuMatch"));
+		Press("UICancel");
+		StepUntil(() => Open("MenuOnlineChallenges"));
+		Press("UICancel");
+		StepUntil(() => Open("MenuGameMode"));
+
+		// Opened again, the events select nothing while their lobby is joined: down reaches the event buttons, two nexts the
+		// third event, and down from them its PLAY.
+		Send("MenuButtonGameModeOnline OnClicked");
+		StepUntil(() => Open("MenuOnlineChallenges"));
+		Move("UIVertical", -1);
+		Assert.True(Selected("panelEventSelect/buttonPreviousEvent"));
+		Move("UIHorizontal", 1);
+		Press("UISubmit");
+		Press("UISubmit");
+		StepUntil(() => Program.Show().Contains("buttonLabelNext: PLAY"));
+		Move("UIVertical", -1);
+		Assert.True(Selected("panelPlay/buttonNext"));
+		Press("UISubmit");
+		StepUntil(() => Open("MenuMatch") && Program.Show().Contains("LOOKING FOR OPPONENTS"));
+		Assert.Equal("event_park_domination", PlayerProfile.Instance.selectedEventDefinition.eventID);
 	}
 }

@@ -188,10 +188,12 @@ namespace UnityEngine {
 
 		public static GameObject Find(string name) {
 			if (name == null) return null;
+			// A path starts at any object of its first name; one that starts with '/' at a root object.
 			if (name.Contains("/")) {
+				bool rooted = name.StartsWith("/");
 				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
 				foreach (GameObject g in CoreLife.live.ToArray())
-					if (!g.destroyed && g.tr.parent == null && g.name == parts[0] && g.activeInHierarchy) {
+					if (!g.destroyed && (!rooted || g.tr.parent == null) && g.name == parts[0] && g.activeInHierarchy) {
 						Transform t = g.tr.Find(parts[1]);
 						if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 					}
