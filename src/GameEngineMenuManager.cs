@@ -69,8 +69,8 @@ public class GameEngineMenuManager : MonoBehaviour
 
 	void Update()
 	{
-		// The back key acts as the top menu's back button; a menu without one is left through
-		// BackMenu.
+		// The back key acts as the top menu's back button, and does nothing while the menu hides
+		// its Back (buttonBack); a menu without one is left through BackMenu.
 		GameEngineMenu menu = CurrentMenu;
 		if (menu == null || !menu.IsInteractable())
 		{
@@ -78,6 +78,12 @@ public class GameEngineMenuManager : MonoBehaviour
 		}
 		KeepSelection(menu);
 		if (!Input.GetKeyDown(KeyCode.Escape) && !GameEngineInput.Instance.GetButtonDown("UICancel"))
+		{
+			return;
+		}
+		FieldInfo backButton = menu.GetType().GetField("buttonBack");
+		Button back = backButton == null ? null : backButton.GetValue(menu) as Button;
+		if (back != null && !back.gameObject.activeInHierarchy)
 		{
 			return;
 		}
@@ -131,6 +137,11 @@ public class GameEngineMenuManager : MonoBehaviour
 	/// </summary>
 	public void PushMenu(GameEngineMenu menu, Action onOpen = null, Action onOpened = null, Action onClose = null, Action onClosed = null)
 	{
+		// A menu already on the stack is not opened a second time.
+		if (stack.Contains(menu))
+		{
+			return;
+		}
 		if (CurrentMenu != null)
 		{
 			CurrentMenu.canvasGroup.interactable = false;
@@ -307,16 +318,17 @@ public class GameEngineMenuManager : MonoBehaviour
 	}
 
 	// A selection that its menu has hidden (skip giving way to start, a tab giving way to another)
-	// passes to the menu's next active button after it, in the menu's order.
+	// passes to the menu's next active button after it, in the menu's order; none, or one hidden
+	// elsewhere (a button of the menu left), passes to the menu's first active button.
 	private void KeepSelection(GameEngineMenu menu)
 	{
 		GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
-		if (selected == null || selected.activeInHierarchy || !selected.transform.IsChildOf(menu.transform))
+		if (EventSystem.current == null || selected != null && selected.activeInHierarchy)
 		{
 			return;
 		}
 		Selectable[] selectables = menu.GetComponentsInChildren<Selectable>(true);
-		int from = Array.IndexOf(selectables, selected.GetComponent<Selectable>());
+		int from = selected == null ? -1 : Array.IndexOf(selectables, selected.GetComponent<Selectable>());
 		for (int i = 1; i <= selectables.Length; i++)
 		{
 			Selectable next = selectables[(from + i + selectables.Length) % selectables.Length];

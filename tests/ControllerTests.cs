@@ -223,7 +223,7 @@ public class ControllerTests : HostTest
 	}
 
 	[Fact]
-	public void OnASecondVisitToTheEventsTheThirdEventIsPickedAndItsSearchStarted()
+	public void TheEventsFriendsButtonOpensManageFriendsAndBackOnTheEventsTheThirdEventIsPickedAndItsSearchStarted()
 	{
 		Boot();
 		StepUntil(() => NetworkManager.Instance.IsConnectedAndReady());
@@ -232,19 +232,19 @@ public class ControllerTests : HostTest
 		StepUntil(() => Open("MenuOnlineChallenges") && Program.Show().Contains("buttonLabelNext: CONTINUE"));
 		Press("UISubmit");
 		StepUntil(() => Program.Show().Contains("buttonLabelNext: PLAY"));
-		Press("UISubmit");
-		StepUntil(() => Open("MenuMatch"));
-		Press("UICancel");
-		StepUntil(() => Open("MenuOnlineChallenges"));
-		Press("UICancel");
-		StepUntil(() => Open("MenuGameMode"));
-
-		// Opened again, the events select nothing while their lobby is joined: down reaches the event buttons, two nexts the
-		// third event, and down from them its PLAY.
-		Send("MenuButtonGameModeOnline OnClicked");
-		StepUntil(() => Open("MenuOnlineChallenges"));
+		// Below PLAY the friends button; the friends panel takes the event buttons' place, with Manage Friends below its header.
 		Move("UIVertical", -1);
-		Assert.True(Selected("panelEventSelect/buttonPreviousEvent"));
+		Assert.True(Selected("panelPlay/buttonNextFriends"));
+		Press("UISubmit");
+		StepUntil(() => Program.Show().Contains("buttonLabelNext: BACK") && Selected("panelFriends/focusableHeaderFriends"));
+		Move("UIVertical", -1);
+		Press("UISubmit");
+		StepUntil(() => Open("MenuFriends"));
+		Press("UICancel");
+
+		// Back on the events, which select nothing themselves while their lobby is joined, the selection passes to the event
+		// buttons: a next, two presses for the third event, and down from them its PLAY.
+		StepUntil(() => Open("MenuOnlineChallenges") && Selected("panelEventSelect/buttonPreviousEvent"));
 		Move("UIHorizontal", 1);
 		Press("UISubmit");
 		Press("UISubmit");

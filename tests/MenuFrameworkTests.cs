@@ -8,6 +8,13 @@ public class MenuFrameworkTests : EngineTest
 {
     class TestMenu : GameEngineMenu { }
 
+    class MenuWithBack : GameEngineMenu
+    {
+        public UnityEngine.UI.Button buttonBack;
+        public int backs;
+        public void OnBackClicked() { backs++; }
+    }
+
     readonly GameEngineMenuManager manager;
 
     public MenuFrameworkTests()
@@ -85,5 +92,43 @@ public class MenuFrameworkTests : EngineTest
         gate.OnBackClicked();
         Assert.Equal(1, clicks);
         Assert.Same(gate, manager.CurrentMenu);
+    }
+
+    [Fact]
+    public void AMenuOnTheStackIsNotPushedAgainAndTheBackKeyWaitsWhileTheMenuHidesItsBack()
+    {
+        TestMenu below = NewMenu("Below");
+        manager.ShowMenu(below);
+        Step();
+        TestMenu popup = NewMenu("Popup");
+        manager.PushMenu(popup);
+        Step();
+        manager.PushMenu(popup);
+        Step();
+        manager.PopMenu();
+        Assert.Same(below, manager.CurrentMenu);
+
+        GameObject go = new GameObject("Result");
+        go.SetActive(false);
+        MenuWithBack result = go.AddComponent<MenuWithBack>();
+        result.buttonBack = new GameObject("buttonBack").AddComponent<UnityEngine.UI.Button>();
+        result.buttonBack.transform.SetParent(go.transform, false);
+        result.buttonBack.gameObject.SetActive(false);
+        manager.ShowMenu(result);
+        Step();
+        Step();
+        PressBack();
+        Assert.Equal(0, result.backs);
+        result.buttonBack.gameObject.SetActive(true);
+        PressBack();
+        Assert.Equal(1, result.backs);
+    }
+
+    static void PressBack()
+    {
+        Rewired.ReInput.SetButton("UICancel", true);
+        Step();
+        Rewired.ReInput.SetButton("UICancel", false);
+        Step();
     }
 }
