@@ -17,13 +17,13 @@ public class CharacterDefinition : ItemDefinition {
 
 	/// <summary>
 	/// Catalogue custom data overrides the inspector values, and a missing key keeps the asset
-	/// value. Values must be strings that float.Parse accepts, or it throws.
+	/// value. Values must be dot-decimal strings, read alike in every culture, or it throws.
 	/// </summary>
 	public override void OnCatalogItemReceived(CatalogItem catalogItem)
 	{
 		base.OnCatalogItemReceived (catalogItem);
-		if ((itemCustomStoreData != null) && (itemCustomStoreData.ContainsKey ("factorAcceleration"))) factorAcceleration = float.Parse ((string)(itemCustomStoreData ["factorAcceleration"]));
-		if ((itemCustomStoreData != null) && (itemCustomStoreData.ContainsKey ("factorOllieJumpHeight"))) factorOllieJumpHeight = float.Parse ((string)(itemCustomStoreData ["factorOllieJumpHeight"]));
+		if ((itemCustomStoreData != null) && (itemCustomStoreData.ContainsKey ("factorAcceleration"))) factorAcceleration = float.Parse ((string)(itemCustomStoreData ["factorAcceleration"]), System.Globalization.CultureInfo.InvariantCulture);
+		if ((itemCustomStoreData != null) && (itemCustomStoreData.ContainsKey ("factorOllieJumpHeight"))) factorOllieJumpHeight = float.Parse ((string)(itemCustomStoreData ["factorOllieJumpHeight"]), System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 

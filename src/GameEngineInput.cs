@@ -73,6 +73,9 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput>
             playersCount = Rewired.ReInput.players.playerCount;
             players = new Rewired.Player[playersCount];
 
+            // A scene load initializes again; the handlers stay subscribed once.
+            Rewired.ReInput.ControllerConnectedEvent -= OnControllerConnected;
+            Rewired.ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
             Rewired.ReInput.ControllerConnectedEvent += OnControllerConnected;
             Rewired.ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
 
@@ -398,7 +401,7 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput>
             bool isSupported = GameEngine.buildConfiguration.mouseSupported;
 
 #if UNITY_EDITOR
-            if (GameEngine.buildConfiguration.mouseSupported && forceMouseMapEnabledInEditor)
+            if (GameEngine.buildConfiguration.mouseSupported && !forceMouseMapEnabledInEditor)
                 isSupported = false;
 #endif
 

@@ -38,7 +38,7 @@ public class GameEngineInterstitialCanvas : MonoBehaviour
             null != GameEngineMenuManager.globalMenuManager().CurrentMenu &&
             null != GameEngineMenuManager.globalMenuManager().CurrentMenu.GetComponent<CanvasGroup>())
         {
-            GameEngineMenuManager.globalMenuManager().CurrentMenu.GetComponent<CanvasGroup>().interactable = true;
+            GameEngineMenuManager.globalMenuManager().CurrentMenu.GetComponent<CanvasGroup>().interactable = wasInteractable;
         }
 
         // Volume goes back to 1, not to the level it had before Awake set it to 0.

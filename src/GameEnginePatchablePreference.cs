@@ -29,11 +29,11 @@ public class GameEngineSerializablePatchableInt
 
 	public int value{
 		get {
-			// Subscribes on first read only; until a plist exists the getter returns 0, not
-			// defaultValue, because OnPatchDownloaded returns before assigning.
+			// Subscribes on first read only; until a plist exists the getter returns defaultValue.
 			if(!initialized)
 			{
 				initialized = true;
+				_value = defaultValue;
 				GameEnginePatch.patchDownloadedDelegate += new GameEnginePatch.PatchDownloadedDelegate(OnPatchDownloaded);
 				OnPatchDownloaded();
 			}
@@ -44,7 +44,7 @@ public class GameEngineSerializablePatchableInt
 
 /// <summary>
 /// Same as the int variant, parsed with Convert.ToBoolean; before any plist is loaded the value
-/// reads false whatever defaultValue is.
+/// reads defaultValue.
 /// </summary>
 [System.Serializable]
 public class GameEngineSerializablePatchableBool
@@ -72,6 +72,7 @@ public class GameEngineSerializablePatchableBool
 			if(!initialized)
 			{
 				initialized = true;
+				_value = defaultValue;
 				GameEnginePatch.patchDownloadedDelegate += new GameEnginePatch.PatchDownloadedDelegate(OnPatchDownloaded);
 				OnPatchDownloaded();
 			}

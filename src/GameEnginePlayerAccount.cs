@@ -255,6 +255,9 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
 
         HandleError(error);
 
+        if (_error.Error == PlayFabErrorCode.InvalidSessionTicket)
+            this.invalidSession = true;
+
         return error;
     }
 
@@ -399,6 +402,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
                 sprite = Sprite.Create(profileTexture, new Rect(0, 0, profileTexture.width, profileTexture.height), new Vector2());
             }
         }
+        www.Dispose();
 
         if (_result != null)
         {

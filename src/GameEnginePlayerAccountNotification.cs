@@ -278,6 +278,7 @@ public class GameEnginePlayerAccountNotification
         {
             texture = www.texture;
         }
+        www.Dispose();
     }
 
     /// <summary>

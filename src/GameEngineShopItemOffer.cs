@@ -101,8 +101,8 @@ public class GameEngineShopItemOffer : GameEngineShopItem
 			buttonGrantable.gameObject.SetActive(true);
 
 			UpdateRechargeGrantable();
-			// Refreshes the countdown twice a second; InvokeRepeating is not cancelled here, so
-			// each extra call to this method adds another repeat.
+			// Refreshes the countdown twice a second; a repeat from an earlier call is cancelled first.
+			CancelInvoke("UpdateRechargeTime");
 			InvokeRepeating("UpdateRechargeTime", 0.5f, 0.5f);
 		}
 		
@@ -226,9 +226,9 @@ public class GameEngineShopItemOffer : GameEngineShopItem
 		else
 		{
 			TimeSpan span = TimeSpan.FromSeconds(availableInSeconds);
-			// Shows hours, minutes and seconds only, so spans of a day or more wrap: 90061 seconds
-			// (1 day 1:01:01) displays as 01:01:01.
-			labelGrantable.text = "NEXT IN\n" + span.Hours.ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
+			// Shows hours, minutes and seconds, a day or more as its hours: 90061 seconds
+			// (1 day 1:01:01) displays as 25:01:01.
+			labelGrantable.text = "NEXT IN\n" + ((int)span.TotalHours).ToString("00") + ":" + span.Minutes.ToString("00") + ":" + span.Seconds.ToString("00");
 		}
 	}
 

@@ -246,9 +246,8 @@ public class GameEngineShopItemPurchaseVirtual : GameEngineShopItem
 							if(itemDefinition.active)
 							{
 								itemDefinition.active = false;
-								// Passes this row's storeItem, not the deactivated item, so the
-								// panel is told about the item that was switched on.
-								panelItems.UpdateItemActiveState(storeItem);
+								// The deactivated item's row shows it off.
+								panelItems.UpdateItemActiveState(storeItem.store.GetStoreItem(itemDefinition.itemID));
 							}
 							else
 							{

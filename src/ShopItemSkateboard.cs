@@ -22,8 +22,8 @@ public class ShopItemSkateboard : ShopItemPurchaseVirtual
 
 		UpdateLayout ();
 
-		// The own button is only ever switched on here, never off, so a reused tile keeps it
-		// shown.
+		// Shown for an owned board only, so a reused tile hides it again.
+		buttonOwn.gameObject.SetActive(false);
 		if (storeItem.itemDefinition.unlocked) 
 		{
 			buttonOwn.gameObject.SetActive(true);

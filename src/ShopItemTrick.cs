@@ -23,6 +23,7 @@ public class ShopItemTrick : ShopItemPurchaseVirtual
 
 		UpdateLayout ();
 
+		buttonOwn.gameObject.SetActive(false);
 		if(storeItem.itemDefinition.unlocked)
 		{
 			buttonOwn.gameObject.SetActive(true);

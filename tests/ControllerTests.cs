@@ -171,6 +171,15 @@ public class ControllerTests : HostTest
 		Assert.True(Selected("panelSummary/buttonSummaryContinue"));
 		Press("UISubmit");
 		StepUntil(() => SceneManager.GetActiveScene().name == "Menu" && Open("MenuQuickGame"));
+
+		// After the scenes' loads a joystick plugged in is announced once.
+		int connected = 0;
+		System.Action count = () => connected++;
+		GameEngineInput.onControllerConnected += count;
+		Rewired.ReInput.SetJoystickConnected(true);
+		GameEngineInput.onControllerConnected -= count;
+		Rewired.ReInput.SetJoystickConnected(false);
+		Assert.Equal(1, connected);
 	}
 
 	[Fact]

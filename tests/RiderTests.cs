@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -66,7 +67,19 @@ public class RiderTests : HostTest
 	[Fact]
 	public void TheLeftStickPushesTheRiderUpToTopSpeedAndSteersHim()
 	{
-		StartRun();
+		// The catalogue's factors ("1.0") read alike where a comma is the decimal separator.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			StartRun();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(13f, Board.maxSpeed);
+		Assert.Equal(24f, Board.pushPower);
 		Do("axis MoveHorizontal 1");
 		StepUntil(() => Board.currentSpeed > Board.maxSpeed * 0.9f);
 		Assert.True(Board.rigid.velocity.x > Board.maxSpeed * 0.9f);

@@ -17,8 +17,8 @@ namespace Rewired {
 		static readonly Player player = new Player();
 		static bool joystickConnected;
 
-		// A reset engine (a new start) holds no input.
-		static ReInput() { EngineLoop.Resetting += () => actions.Clear(); }
+		// A reset engine (a new start) holds no input and no one listening for a joystick.
+		static ReInput() { EngineLoop.Resetting += () => { actions.Clear(); ControllerConnectedEvent = null; ControllerDisconnectedEvent = null; }; }
 
 		public static bool isReady { get { return true; } }
 		public static PlayerHelper players { get; } = new PlayerHelper();
