@@ -255,7 +255,7 @@ public class Game : MonoBehaviour
         railControllers = FindObjectsOfType<RailController>();
         spawnPointController = FindObjectOfType<SpawnPointController>();
         // If the found controller has a controller parent, the parent is used.
-        if (spawnPointController.transform.parent.GetComponent<SpawnPointController>() != null)
+        if (spawnPointController.transform.parent != null && spawnPointController.transform.parent.GetComponent<SpawnPointController>() != null)
         {
             spawnPointController = spawnPointController.transform.parent.GetComponent<SpawnPointController>();
         }

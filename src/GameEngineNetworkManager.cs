@@ -79,6 +79,7 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
                 if (listener == null)
                 {
                     Debug.LogError("FATAL ERROR, GameEngineNetworkManager has NULL listener in list");
+                    continue;
                 }
                 listenersStr += listener.ToString() + " ";
             }
@@ -390,7 +391,11 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
     public virtual void OnPhotonPlayerConnected(PhotonPlayer photonPlayer)
     {
 		NetworkPlayer      player = AddPlayer(photonPlayer);
-		this.OnNetworkPlayerJoined(player);
+		// A player the room's list already added has been announced.
+		if (player != null)
+		{
+			this.OnNetworkPlayerJoined(player);
+		}
 	}
 
     public virtual void OnNetworkPlayerJoined(NetworkPlayer player)

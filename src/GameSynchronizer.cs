@@ -174,7 +174,7 @@ public class GameSynchronizer : Photon.PunBehaviour,INetworkManagerListener,IGam
 
         TryCreateResult();
 
-		if (!showedOpponentLeave)
+		if (!showedOpponentLeave && player == networkManager.opponentPlayer)
 		{
             if(!networkManager.localPlayer.hasFinished || !networkManager.opponentPlayer.hasFinished)
             {
@@ -346,7 +346,7 @@ public class GameSynchronizer : Photon.PunBehaviour,INetworkManagerListener,IGam
     /// </summary>
     public void RequestTurnChange()
     {
-        if (networkManager.IsMultiPlayer(false) && CanChangeTurn() && networkManager.localPlayer.hasTurn)
+        if (networkManager.IsMultiPlayer(false) && CanChangeTurn() && networkManager.localPlayer.hasTurn && allowChangeRequest)
         {
             allowChangeRequest = false;
             photonView.RPC("OnRequestTurnChange", PhotonTargets.AllViaServer);
@@ -390,8 +390,9 @@ public class GameSynchronizer : Photon.PunBehaviour,INetworkManagerListener,IGam
     {        
         OnChangeTurn();
 
+        // The turn change ends the request in flight, the master's own as well as the opponent's.
         NetworkPlayer sender=networkManager.GetPlayer(info.sender.ID);
-		if(sender!=null && sender.isOpponent)
+		if(sender!=null)
 		{
 			allowChangeRequest=true;
 		}

@@ -94,9 +94,9 @@ public class MenuButtonGameMode : MonoBehaviour
     {
         if (hideIfLocked == true)
         {
+            this.gameObject.SetActive(false);
             if (canvasGroup != null)
             {
-                this.gameObject.SetActive(false);
                 canvasGroup.alpha = 1.0f;
                 canvasGroup.interactable = true;
             }

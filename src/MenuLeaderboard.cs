@@ -149,7 +149,12 @@ public class MenuLeaderboard : Menu
 
 		this.UpdateTime ();
 		this.ShowSpinner ();
+		PlayerAccountTitleDataTournamentConfiguration requestedTournament = activeTournament;
 		GameEngineSingleton<PlayerAccount>.Instance.GetLeaderboardEntries (activeTournament.StatisticName, delegate(GameEnginePlayerAccountLeaderboardResults result) {
+			// The answer for a tab left before it came is dropped; the tab shown has its own.
+			if (requestedTournament != activeTournament) {
+				return;
+			}
 			this.HideSpinner ();
 			this.nextReset = result.nextReset;
 

@@ -88,7 +88,7 @@ public class MenuMain : Menu
 		PlayerProfile playerProfile = PlayerProfile.Instance;
 		// A named return menu left from the last game is opened instead of this one, then cleared
 		// whether or not it matched.
-		if  (playerProfile.returnToMenuAfterGame != string.Empty)
+		if  (!string.IsNullOrEmpty(playerProfile.returnToMenuAfterGame))
 		{
 			foreach (var backToMenu in backToMenus)
 			{

@@ -134,6 +134,7 @@ public class MenuMatchResult : Menu
         revengeStarted = false;
         requestedRevenge = false;
         opponentRequestedRevenge = false;
+        opponentLeftResult = false;
         finishedCoinAnimation = false;
         checkingFunds = false;
         finishingEvent = false;
@@ -142,6 +143,7 @@ public class MenuMatchResult : Menu
         cachedBackMenu = null;
 
         timeSinceCoinAnimation = 0f;
+        coins = 0f;
 
         revengeValueable = false;
 

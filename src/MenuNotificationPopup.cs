@@ -120,6 +120,7 @@ public class MenuNotificationPopup : Menu {
             // sprite also replaces the store item's sprite.
             if( notification.ShowOriginalPrice && notification.StoreItemOriginal != null ) {
                 panelActionDesc.gameObject.SetActive(true);
+                labelActionDesc.gameObject.SetActive(true);
                 labelActionDesc.text = notification.StoreItemOriginal.prices.purchasePrice.ToString("N0");
                 if (notification.StoreItemOriginal.prices.purchaseCurrencyID == "CN") {
                     imageActionDescCoins.gameObject.SetActive(true);

@@ -256,7 +256,11 @@ public class MenuOnlineChallenges : Menu
                     {
                         if (selectedEventNode.eventDefinition.joinedLobby)
                         {
-                            OnNextClicked();
+                            // An event locked for this player is not started.
+                            if (!selectedEventNode.isLocked)
+                            {
+                                OnNextClicked();
+                            }
                         }
                         else
                         {
@@ -810,11 +814,6 @@ public class MenuOnlineChallenges : Menu
 
         ShowSpinner();
 
-        // Unlike win and draw, lose unsubscribes before the fee request, so a failed request
-        // leaves the menu without these listeners.
-        PlayerAccount.onReLoginRequired -= OnReLoginRequired;
-        GameEngineSingleton<NetworkManager>.Instance.RemoveListener(this);
-
         GameEngineSingleton<PlayerAccount>.Instance.StartEvent(GameEngineSingleton<PlayerProfile>.Instance.selectedEventDefinition, OnReadyToStartSimulateLose, OnInsufficientCoins, OnError);
     }
 
@@ -829,6 +828,10 @@ public class MenuOnlineChallenges : Menu
         MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, currentElo, eloDelta, false);
 
         GameEngineSingleton<PlayerProfile>.Instance.multiplayerResult = multiplayerResult;
+
+        // As for win and draw, the listeners go only once the fee is paid.
+        PlayerAccount.onReLoginRequired -= OnReLoginRequired;
+        GameEngineSingleton<NetworkManager>.Instance.RemoveListener(this);
 
         SceneManager.LoadScene(SceneManagerHelper.ActiveSceneName);
     }
@@ -881,8 +884,9 @@ public class MenuOnlineChallenges : Menu
                 Invoke("OnNextClicked", UnityEngine.Random.Range(1f, 2f));
             }
 
-            // A pending challenge for this event starts the match as soon as its lobby is joined.
-            if (challengeRequest != null && selectedEvent.eventID == (string)(challengeRequest.data["EventID"]))
+            // A pending challenge for this event starts the match as soon as its lobby is joined,
+            // unless the event is locked for this player.
+            if (challengeRequest != null && selectedEvent.eventID == (string)(challengeRequest.data["EventID"]) && !selectedEventNode.isLocked)
             {
                 OnNextClicked();
             }

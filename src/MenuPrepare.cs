@@ -303,13 +303,14 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
               if(!started)
                 labelButtonStart.text = "START (" + (int)(this.timeBeforeStart + 0.5f) + ")";
             }
-            else
+            else if(!started)
             {
-              // On expiry the intro skip is sent and the player is marked ready even if
+              // On expiry the intro skip is sent and the player is marked ready, once, if
               // StartClicked never ran.
               this.gameSynchronizer.SendSkipIntro();
               labelButtonStart.text = "STARTING";
               this.gameSynchronizer.PlayerReady();
+              started = true;
             }
           }
           // Heartbeats go every 2 s, and only once the opponent skater exists.

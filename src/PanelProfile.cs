@@ -97,8 +97,9 @@ public class PanelProfile : global::UnityEngine.MonoBehaviour
 		labelWonTournaments.text = string.Empty + profile.wonTournaments;
 		global::GameEnginePlayerAccount<global::PlayerAccount>.GetAvatarFromURL(profile.userAccountInfo.TitleInfo.AvatarUrl, delegate(global::UnityEngine.Sprite result)
 		{
-			// A failed download keeps the sprite already set from the profile.
-			if (result != null)
+			// A failed download keeps the sprite already set from the profile, and a download for a
+			// profile no longer shown is dropped.
+			if (result != null && currentProfile == profile)
 			{
 				imageProfilePicture.sprite = result;
 			}

@@ -96,15 +96,16 @@ public abstract class GameEngineSingletonPhoton<T> : Photon.MonoBehaviour where 
                         if (hasPrefab) {
                             // If there's a Prefab attribute, instantiate Singleton from the the prefab
                             String prefabName = GetPrefabAttributeName(type);
-                            // A missing prefab is swallowed here, which leads to a new empty
-                            // GameObject; a prefab that loads but lacks T gets T added.
+                            // A missing prefab is logged and leads to a new empty GameObject; a
+                            // prefab that loads but lacks T gets T added.
                             try {
                                 if (prefabName != String.Empty) {
                                     go = (GameObject) Instantiate(Resources.Load(prefabName, typeof(GameObject)), Vector3.zero, Quaternion.identity);   
                                 } else {
                                     go = (GameObject) Instantiate(Resources.Load(typeName, typeof(GameObject)), Vector3.zero, Quaternion.identity);
                                 }
-                            } catch (Exception) {
+                            } catch (Exception e) {
+                                Debug.LogError("GameEngineSingletonPhoton: prefab of " + type + " not instantiated: " + e.Message);
                             }
                         }
                         if (go == null) {

@@ -94,5 +94,9 @@ public class NetworkTests : EngineTest
 		Assert.NotNull(NetworkManager.Instance.localPlayer);
 		Assert.Equal(PlayerAccount.Instance.userProfile.userPlayerAccountID, NetworkManager.Instance.localPlayer.playFabId);
 		Assert.False(NetworkManager.Instance.IsMultiPlayer());
+
+		// A connect event for a player the room's list already holds adds no one.
+		NetworkManager.Instance.OnPhotonPlayerConnected(PhotonNetwork.player);
+		Assert.Equal(1, NetworkManager.Instance.CountPlayers());
 	}
 }

@@ -22,12 +22,13 @@ public class OnlineMatchTests
 		public string last;	// the line Expect matched last
 		int read;
 
-		public Side(string dataPath, string server)
+		public Side(string dataPath, string server, string state = null)
 		{
 			var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
 			{ RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
 			info.Environment["GAME_DATA_PATH"] = dataPath;
 			info.Environment["PHOTON_SERVER"] = server;
+			if (state != null) info.Environment["PLAYFAB_STATE"] = state;
 			process = Process.Start(info);
 			// Read on threads of their own: the thread pool may be short of threads after the other tests.
 			foreach (StreamReader reader in new[] { process.StandardOutput, process.StandardError })
@@ -97,6 +98,14 @@ public class OnlineMatchTests
 		return new[] { "button Ollie 1", "wait 0.4", "button Ollie 0", "wait 0.3", "axis TrickVertical 1", "wait " + hold, "axis TrickVertical 0", "wait 3" };
 	}
 
+	// The clock: both processes step their frames at the same pace, so neither outruns the other's messages.
+	// A tick is a wait and a message to no one, whose answer tells that the wait is done: a lagging side gets no more.
+	static void StartClock(Side a, Side b, Func<bool> running)
+	{
+		string wait = "wait " + (Tick * Speed).ToString(System.Globalization.CultureInfo.InvariantCulture);
+		new Thread(() => { while (running()) { foreach (Side s in new[] { a, b }) if (s.sent - s.acked < 3) { s.Send(wait); s.Send("send clock tick"); s.sent++; } Thread.Sleep((int)(Tick * 1000)); } }) { IsBackground = true }.Start();
+	}
+
 	// Both sides open the online events, go eventPage pages on, a opens a room of that event and b's search finds it; both
 	// skip the intro and start, play plays the turns, and the result screen on each side is returned once both turns are over.
 	static Dictionary<string, string> PlayMatch(int eventPage, string eventName, Action<Side, Side, DateTime> play)
@@ -108,10 +117,7 @@ public class OnlineMatchTests
 		using (Side a = new Side(Path.Combine(root, "a"), server))
 		using (Side b = new Side(Path.Combine(root, "b"), server)) {
 			bool running = true;
-			// The clock: both processes step their frames at the same pace, so neither outruns the other's messages.
-			// A tick is a wait and a message to no one, whose answer tells that the wait is done: a lagging side gets no more.
-			string wait = "wait " + (Tick * Speed).ToString(System.Globalization.CultureInfo.InvariantCulture);
-			new Thread(() => { while (running) { foreach (Side s in new[] { a, b }) if (s.sent - s.acked < 3) { s.Send(wait); s.Send("send clock tick"); s.sent++; } Thread.Sleep((int)(Tick * 1000)); } }) { IsBackground = true }.Start();
+			StartClock(a, b, () => running);
 			try {
 				foreach (Side s in new[] { a, b }) {
 					s.Expect("PushService: registered", deadline);	// logged in and connected to the relay
@@ -206,5 +212,51 @@ public class OnlineMatchTests
 		Assert.Equal("0", Row(result["a"], "previewOther", "labelScore"));
 		Assert.Equal("WINNER", Row(result["a"], "previewOwn", "labelWinner"));
 		BothResultScreensAgree(result);
+	}
+
+	[Fact]
+	public void AFriendsChallengeAcceptedOnAnEventLockedForThePlayerIsNotStarted()
+	{
+		// Friends SkaterA, of rank 8, and SkaterB, of rank 0, on one title; each device logs in as its own.
+		string root = Path.Combine(Path.GetTempPath(), "online-match-" + Guid.NewGuid().ToString("N")), state = Path.Combine(root, "playfab.json");
+		string server = "127.0.0.1:" + TestRelay.FreePort();
+		string[] accounts = new[] { "A", "B" }.Select(n => "{\"PlayFabId\":\"SKATER" + n + "\",\"AndroidDeviceId\":\"dev" + n + "\",\"DisplayName\":\"Skater" + n
+			+ "\",\"Created\":\"2024-01-01T00:00:00Z\",\"Currencies\":{\"CN\":500,\"CA\":10,\"SF\":0},\"Friends\":[\"SKATER" + (n == "A" ? "B" : "A") + "\"],\"Stats\":{\"XP\":{\"Value\":" + (n == "A" ? 5000 : 0) + "}}}").ToArray();
+		foreach (string n in new[] { "A", "B" }) {
+			Directory.CreateDirectory(Path.Combine(root, n));
+			File.WriteAllText(Path.Combine(root, n, "GameEngineStorage.json"), "{\"PlayFab_DeviceID\":\"dev" + n + "\"}");
+		}
+		File.WriteAllText(state, "{\"Accounts\":[" + string.Join(",", accounts) + "]}");
+		DateTime deadline = DateTime.Now.AddSeconds(300);
+		using (Side a = new Side(Path.Combine(root, "A"), server, state))
+		using (Side b = new Side(Path.Combine(root, "B"), server, state)) {
+			bool running = true;
+			StartClock(a, b, () => running);
+			try {
+				foreach (Side s in new[] { a, b }) s.Expect("PushService: registered", deadline);
+				// b plays the tutorial and sees the shop, so a challenge can be shown once its notifications are closed.
+				b.Send("send MenuMain OnPlayClicked\nwait 1\nsend MenuButtonGameModeTutorial OnClicked\nwait 2\nsend MenuPrepare OnSkipClicked\nwait 1\nsend DialogTutor OnRightButtonClicked\nwait 1"
+					+ "\nsend HUD OnPauseClicked\nwait 1\nsend MenuPause OnBackToMenuClicked\nwait 3\nsend MenuButtonGameModeReward OnClicked\nwait 2\nsend MenuShop OnBackClicked\nwait 2"
+					+ string.Concat(Enumerable.Repeat("\nsend MenuNotificationPopup OnBackClicked\nwait 2", 10)));
+				// a waits in the Harbour's lobby (the second event, from rank 3) and challenges b from its friends.
+				a.Send("send MenuMain OnPlayClicked\nsend MenuButtonGameModeOnline OnClicked\nwait 2\nsend MenuOnlineChallenges OnNextClicked\nwait 2\nsend scrollViewEvents Next");
+				ShowUntil(a, "buttonLabelNext: PLAY", deadline);
+				a.Send("send MenuOnlineChallenges OnPlayWithFriendClicked");
+				ShowUntil(a, "labelChallenge: CHALLENGE", deadline);
+				a.Send("click buttonChallenge");
+				ShowUntil(b, "labelEvent: Harbour Battle", deadline);
+				b.Send("send MenuChallengeRequest OnAcceptClicked");
+				// b joins the event's lobby and stays on it, locked.
+				ShowUntil(b, "labelPlayers: 2 players", deadline);
+				Thread.Sleep(3000);
+				b.Send("show\nsend end mark");
+				string screen = b.Expect("no active object end", deadline);
+				Assert.StartsWith("scene Menu", screen);
+				Assert.Contains("buttonLabelNext: LOCKED", screen);
+			} finally {
+				running = false;
+			}
+		}
+		try { Directory.Delete(root, true); } catch (IOException) { }
 	}
 }

@@ -48,8 +48,13 @@ public class SocialJobTests : HostTest
 
 		Do("send MenuLeaderboard OnWeeklyTournamentClicked");
 		StepUntil(() => Program.Show().Contains("labelScore: 4,200"));
+		// Weekly and daily pressed in one frame: the weekly answer, come after the switch, adds no rows.
+		float wait;
+		Program.Command("send MenuLeaderboard OnWeeklyTournamentClicked", out wait);
 		Do("send MenuLeaderboard OnDailyTournamentClicked");
 		StepUntil(() => Program.Show().Contains("labelScore: 1,234"));
+		Step(1);
+		Assert.DoesNotContain("labelScore: 4,200", Program.Show());
 		Assert.Contains("#1 will earn 1000", Program.Show());
 		// The countdown is refreshed every half second; the daily one is under a day.
 		StepUntil(() => Program.Show().Contains("labelResetTime: Resets in "));
