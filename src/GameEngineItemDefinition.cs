@@ -336,9 +336,9 @@ public class GameEngineItemDefinition : ScriptableObject
         if (null != catalogItem.Bundle && null != catalogItem.Bundle.BundledItems)
         {
             // Bundled ids with no matching definition in Items are left out of bundledItems.
-            foreach (String s in catalogItem.Bundle.BundledItems)
+            foreach (String bundledItemId in catalogItem.Bundle.BundledItems)
             {
-                GameEngineItemDefinition existingItem = GameEngineSingleton<Items>.Instance.GetItemDefinitionByID(s);
+                GameEngineItemDefinition existingItem = GameEngineSingleton<Items>.Instance.GetItemDefinitionByID(bundledItemId);
 
                 if (null != existingItem)
                 {
@@ -428,9 +428,9 @@ public class GameEngineItemDefinition : ScriptableObject
             }
             if (GameEngineSingleton<PlayerAccount>.Instance.userProfile.userVirtualCurrencyRechargeTimes.ContainsKey(catalogPrices.purchaseCurrencyID))
             {
-                System.DateTime rechargeVc2Time = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userVirtualCurrencyRechargeTimes[catalogPrices.purchaseCurrencyID].RechargeTime;
+                System.DateTime rechargeTime = GameEngineSingleton<PlayerAccount>.Instance.userProfile.userVirtualCurrencyRechargeTimes[catalogPrices.purchaseCurrencyID].RechargeTime;
                 System.DateTime utcNow = System.DateTime.UtcNow;
-                int secondsUntilRecharge = (int)(rechargeVc2Time - utcNow).TotalSeconds;
+                int secondsUntilRecharge = (int)(rechargeTime - utcNow).TotalSeconds;
                 // Clamped at 0 once the recharge time is past, e.g. 30 seconds ago gives 0, not
                 // -30.
                 return Math.Max(secondsUntilRecharge, 0);

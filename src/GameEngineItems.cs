@@ -58,8 +58,7 @@ public class GameEngineItems<T> : GameEngineSingleton<T> where T : GameEngineSin
                 // Each call counts one event; an item unlocks when valueCurrent reaches
                 // valueRequired, e.g. 3 of 3.
                 rewardItem.rewardCondition.valueCurrent += 1;
-                int valueCurrent = rewardItem.rewardCondition.valueCurrent;
-                if (valueCurrent >= rewardItem.rewardCondition.valueRequired)
+                if (rewardItem.rewardCondition.valueCurrent >= rewardItem.rewardCondition.valueRequired)
                 {
                     RewardUnlocked(rewardItem);
                 }

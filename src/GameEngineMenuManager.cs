@@ -81,8 +81,8 @@ public class GameEngineMenuManager : MonoBehaviour
 		{
 			return;
 		}
-		FieldInfo backButton = menu.GetType().GetField("buttonBack");
-		Button back = backButton == null ? null : backButton.GetValue(menu) as Button;
+		FieldInfo buttonBackField = menu.GetType().GetField("buttonBack");
+		Button back = buttonBackField == null ? null : buttonBackField.GetValue(menu) as Button;
 		if (back != null && !back.gameObject.activeInHierarchy)
 		{
 			return;

@@ -65,7 +65,7 @@ public class GameEngineMoreGamesMenu : Menu
 	public void OnScreenPropertiesChanged()
 	{
 		// Set layout based on landscape or portrait
-		RectTransform contentRectTransform = scrollRect.GetComponent<RectTransform>();
+		RectTransform scrollRectTransform = scrollRect.GetComponent<RectTransform>();
 
 		// A square screen (width equal to height) falls to the portrait layout.
 		if (Screen.width > Screen.height)
@@ -77,7 +77,7 @@ public class GameEngineMoreGamesMenu : Menu
 			gridLayoutGroup.constraintCount = 2;
 			// Landscape shows two rows of three cells and scrolls sideways; a 1200x600 view gives
 			// cells of 400x300.
-			gridLayoutGroup.cellSize = new Vector2(contentRectTransform.rect.size.x / 3, contentRectTransform.rect.size.y / 2);
+			gridLayoutGroup.cellSize = new Vector2(scrollRectTransform.rect.size.x / 3, scrollRectTransform.rect.size.y / 2);
 			gridLayoutGroup.spacing = new Vector2(0, 0);
 			gridLayoutGroup.startAxis = GridLayoutGroup.Axis.Vertical;
 		}
@@ -89,7 +89,7 @@ public class GameEngineMoreGamesMenu : Menu
 			gridLayoutGroup.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
 			gridLayoutGroup.constraintCount = 2;
 			// Portrait shows two columns of three rows; a 600x1200 view gives cells of 300x400.
-			gridLayoutGroup.cellSize = new Vector2(contentRectTransform.rect.size.x / 2, contentRectTransform.rect.size.y / 3);
+			gridLayoutGroup.cellSize = new Vector2(scrollRectTransform.rect.size.x / 2, scrollRectTransform.rect.size.y / 3);
 			gridLayoutGroup.spacing = new Vector2(0, 0);
 			gridLayoutGroup.startAxis = GridLayoutGroup.Axis.Horizontal;
 		}

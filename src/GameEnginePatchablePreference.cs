@@ -20,10 +20,10 @@ public class GameEngineSerializablePatchableInt
 		// Reset to the default first so a later patch that drops the path reverts the value
 		// instead of keeping the old one.
 		_value = defaultValue;
-		object theValue = GameEngineSingleton<GameEnginePatch>.Instance.plist.GetValueForPath(patchString);
-		if(theValue!=null)
+		object patchValue = GameEngineSingleton<GameEnginePatch>.Instance.plist.GetValueForPath(patchString);
+		if(patchValue!=null)
 		{
-			_value = System.Convert.ToInt32(theValue);
+			_value = System.Convert.ToInt32(patchValue);
 		}
 	}
 
@@ -60,10 +60,10 @@ public class GameEngineSerializablePatchableBool
 		if(GameEngineSingleton<GameEnginePatch>.Instance.plist == null) return;
 
 		_value = defaultValue;
-		object theValue = GameEngineSingleton<GameEnginePatch>.Instance.plist.GetValueForPath(patchString);
-		if(theValue!=null)
+		object patchValue = GameEngineSingleton<GameEnginePatch>.Instance.plist.GetValueForPath(patchString);
+		if(patchValue!=null)
 		{
-			_value = System.Convert.ToBoolean(theValue);
+			_value = System.Convert.ToBoolean(patchValue);
 		}
 	}
 	

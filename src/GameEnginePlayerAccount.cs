@@ -224,16 +224,12 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
 
     public virtual GameEnginePlayerAccountError FormatError(PlayFabError _error)
     {
-        GameEnginePlayerAccountError instance = new GameEnginePlayerAccountError();
-
-        return FormatError(instance, _error);
+        return FormatError(new GameEnginePlayerAccountError(), _error);
     }
 
     public virtual GameEnginePlayerAccountError FormatError(string errorMessage)
     {
-        GameEnginePlayerAccountError instance = new GameEnginePlayerAccountError();
-
-        return FormatError(instance, errorMessage);
+        return FormatError(new GameEnginePlayerAccountError(), errorMessage);
     }
 
     /// <summary>
@@ -468,7 +464,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             arguments = new Dictionary<string, object>();
 
         arguments.Add("Platform", "Android");
-        arguments.Add("GameVersion", GameEngine.buildConfiguration.gameVersion.ToString());
+        arguments.Add("GameVersion", GameEngine.buildConfiguration.gameVersion);
         arguments.Add("IsGuest", GameEngineSingleton<PlayerAccount>.Instance.IsGuest());
         arguments.Add("IsFacebook", GameEngineSingleton<PlayerAccount>.Instance.userProfile.IsFacebookAccount());
         return arguments;
@@ -528,7 +524,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             if (result.Error != null)
             {
                 GameEnginePlayerAccountErrorExecuteCloudScript error = new GameEnginePlayerAccountErrorExecuteCloudScript();
-                error.errorMessage = "Script Execution Error, " + result.Error.Error + " , " + result.Error.Message; ;
+                error.errorMessage = "Script Execution Error, " + result.Error.Error + " , " + result.Error.Message;
                 error.playFabError = new PlayFabError();
                 // Every script-level failure is reported with the ScriptNotFound code, whatever
                 // the real cause was.
@@ -962,8 +958,8 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
         {
             if (_result != null)
             {
-                GameEnginePlayerAccountFriendsListResults _leaderboardResult = new GameEnginePlayerAccountFriendsListResults();
-                _leaderboardResult.entries = new List<GameEnginePlayerAccountFriendsListEntry>();
+                GameEnginePlayerAccountFriendsListResults _friendsListResult = new GameEnginePlayerAccountFriendsListResults();
+                _friendsListResult.entries = new List<GameEnginePlayerAccountFriendsListEntry>();
 
                 foreach (FriendInfo entry in result.Friends)
                 {
@@ -973,7 +969,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
                     _entry.userDisplayName = entry.TitleDisplayName;
                     if (string.IsNullOrEmpty(_entry.userDisplayName) == true)
                         _entry.userDisplayName = "Guest_" + _entry.playerID;
-                    _leaderboardResult.entries.Add(_entry);
+                    _friendsListResult.entries.Add(_entry);
 
                     if (string.IsNullOrEmpty(_entry.facebookID) == false)
                     {
@@ -981,7 +977,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
                     }
                 }
 
-                _result(_leaderboardResult);
+                _result(_friendsListResult);
             }
         }, delegate(PlayFabError error)
         {
@@ -1483,9 +1479,9 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
         return null;
     }
 
-    public void UpdateNotifications(string notificatinosJSON)
+    public void UpdateNotifications(string notificationsJSON)
     {
-        List<GameEnginePlayerAccountNotification> notifications = PlayFab.Json.JsonWrapper.DeserializeObject<List<GameEnginePlayerAccountNotification>>(notificatinosJSON);
+        List<GameEnginePlayerAccountNotification> notifications = PlayFab.Json.JsonWrapper.DeserializeObject<List<GameEnginePlayerAccountNotification>>(notificationsJSON);
 
         foreach (GameEnginePlayerAccountNotification notification in notifications)
         {
@@ -1602,8 +1598,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
             // currency missing from the profile stays pending.
             foreach (KeyValuePair<string, int> currencyBalance in profile.userVirtualCurrency)
             {
-                string currency = currencyBalance.Key; ;
-                int balance = currencyBalance.Value;
+                string currency = currencyBalance.Key;
 
                 int offlineUsage = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("OfflineAccount_CurrencyUsage_" + currency, 0);
 

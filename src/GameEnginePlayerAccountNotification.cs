@@ -124,10 +124,10 @@ public class GameEnginePlayerAccountNotification
         if (string.IsNullOrEmpty(GameVersionMin) == false)
         {
             // An invalid version string makes the Version constructor throw.
-            Version v1 = new Version(GameVersionMin);
-            Version v2 = new Version(GameEngine.buildConfiguration.gameVersion);
+            Version minVersion = new Version(GameVersionMin);
+            Version gameVersion = new Version(GameEngine.buildConfiguration.gameVersion);
             // Hidden when the game is older than GameVersionMin; both bounds are inclusive.
-            if (v2.CompareTo(v1) < 0)
+            if (gameVersion.CompareTo(minVersion) < 0)
             {
                 return false;
             }
@@ -135,9 +135,9 @@ public class GameEnginePlayerAccountNotification
 
         if (string.IsNullOrEmpty(GameVersionMax) == false)
         {
-            Version v1 = new Version(GameVersionMax);
-            Version v2 = new Version(GameEngine.buildConfiguration.gameVersion);
-            if (v1.CompareTo(v2) < 0)
+            Version maxVersion = new Version(GameVersionMax);
+            Version gameVersion = new Version(GameEngine.buildConfiguration.gameVersion);
+            if (maxVersion.CompareTo(gameVersion) < 0)
             {
                 return false;
             }

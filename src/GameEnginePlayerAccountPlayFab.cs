@@ -178,9 +178,9 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
                 if (_result != null)
                     _result(loginResult);
 
-                GameEnginePlayerAccountLoginResult instance = new GameEnginePlayerAccountLoginResult();
-                instance.newPlayerAccount = loginResult.NewlyCreated;
-                playerAccount.OnPlayerLogin(instance);
+                GameEnginePlayerAccountLoginResult accountLoginResult = new GameEnginePlayerAccountLoginResult();
+                accountLoginResult.newPlayerAccount = loginResult.NewlyCreated;
+                playerAccount.OnPlayerLogin(accountLoginResult);
             }, delegate(PlayFabError error)
             {
                 this.loggedIn = false;

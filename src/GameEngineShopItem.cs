@@ -178,12 +178,12 @@ public class GameEngineShopItem : MonoBehaviour
 			
 			// Returns the first active button in actionButtons order, which may be
 			// buttonForFocusNavigation itself.
-			foreach(Button button2 in actionButtons)
+			foreach(Button actionButton in actionButtons)
 			{
-				if(button2.gameObject.activeSelf)
+				if(actionButton.gameObject.activeSelf)
 				{
 					found = true;
-					return button2;
+					return actionButton;
 				}
 			}
 		}

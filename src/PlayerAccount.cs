@@ -158,54 +158,54 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 	{
 		int xp = global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp;
 		int pot = 0;
-		int num = 0;
-		int num2 = 0;
+		int resultCode = 0;
+		int xpEarned = 0;
 		if (multiplayerResult.win)
 		{
-			num2 = eventDefinition.xpWin;
+			xpEarned = eventDefinition.xpWin;
 			pot = eventDefinition.prize;
-			num = 2;
+			resultCode = 2;
 		}
 		else if (multiplayerResult.draw)
 		{
-			num2 = eventDefinition.xpLose;
+			xpEarned = eventDefinition.xpLose;
 			pot = eventDefinition.fee;
-			num = 1;
+			resultCode = 1;
 		}
 		else
 		{
-			num2 = eventDefinition.xpLose;
+			xpEarned = eventDefinition.xpLose;
 			pot = 0;
-			num = 0;
+			resultCode = 0;
 		}
 		bool rankedUp = false;
 		// The rank change is judged on XP before zeroing for XPLoss, so RankedUp and Rank reflect
 		// the gain that would have been earned.
 		global::RankInfo rankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
-		global::RankInfo rankInfo2 = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp + num2);
-		if (rankInfo.rank != rankInfo2.rank)
+		global::RankInfo newRankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp + xpEarned);
+		if (rankInfo.rank != newRankInfo.rank)
 		{
 			rankedUp = true;
 		}
 		// When XPLoss is set, the server receives 0 XP but the flag still travels with it.
 		if (multiplayerResult.xpLoss)
 		{
-			num2 = 0;
+			xpEarned = 0;
 		}
 		ExecuteCloudScript("FinishedEvent", new global::System.Collections.Generic.Dictionary<string, object>
 		{
-			{ "XP", num2 },
-			{ "Result", num },
+			{ "XP", xpEarned },
+			{ "Result", resultCode },
 			{ "Event", eventDefinition.eventID },
 			{ "Score", multiplayerResult.score.Value },
 			{ "Pot", pot },
 			{ "Currency", "CN" },
-			{ "Rank", rankInfo2.rank },
+			{ "Rank", newRankInfo.rank },
 			{ "LastRank", rankInfo.rank },
 			{ "LastXP", xp },
 			{ "RankedUp", rankedUp },
 			{ "LastLeague", rankInfo.league.name },
-			{ "League", rankInfo2.league.name },
+			{ "League", newRankInfo.league.name },
 			{ "XPLoss", multiplayerResult.xpLoss }
 		}, delegate
 		{
@@ -219,8 +219,8 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 			}
 			// The league is read again after the server call, so the achievement matches the
 			// updated XP.
-			global::RankInfo rankInfo3 = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
-			global::GameEngineSingleton<global::GameEngineGameCenter>.Instance.UnlockAchievement(rankInfo3.league.achievementIndex);
+			global::RankInfo currentRankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
+			global::GameEngineSingleton<global::GameEngineGameCenter>.Instance.UnlockAchievement(currentRankInfo.league.achievementIndex);
 			if (_result != null)
 			{
 				_result();

@@ -15,8 +15,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			global::RankInfo rankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(xp);
-			return rankInfo.rank;
+			return global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(xp).rank;
 		}
 	}
 

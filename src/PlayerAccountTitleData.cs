@@ -21,17 +21,17 @@ public class PlayerAccountTitleData : GameEnginePlayerAccountTitleData
 		// skipped silently.
 		if (Events != null)
 		{
-			foreach (global::System.Collections.Generic.KeyValuePair<string, global::PlayerAccountTitleDataEvent> @event in Events)
+			foreach (global::System.Collections.Generic.KeyValuePair<string, global::PlayerAccountTitleDataEvent> eventEntry in Events)
 			{
-				global::EventDefinition onlineEventDefinitionWithID = global::GameEngineSingleton<global::PlayerProfile>.Instance.GetOnlineEventDefinitionWithID(@event.Key);
-				if (onlineEventDefinitionWithID != null)
+				global::EventDefinition eventDefinition = global::GameEngineSingleton<global::PlayerProfile>.Instance.GetOnlineEventDefinitionWithID(eventEntry.Key);
+				if (eventDefinition != null)
 				{
-					onlineEventDefinitionWithID.prize = @event.Value.prize;
-					onlineEventDefinitionWithID.fee = @event.Value.fee;
-					onlineEventDefinitionWithID.xpWin = @event.Value.xpWin;
-					onlineEventDefinitionWithID.xpLose = @event.Value.xpLose;
-					onlineEventDefinitionWithID.lockRank = @event.Value.rank;
-					onlineEventDefinitionWithID.disabled = @event.Value.disabled;
+					eventDefinition.prize = eventEntry.Value.prize;
+					eventDefinition.fee = eventEntry.Value.fee;
+					eventDefinition.xpWin = eventEntry.Value.xpWin;
+					eventDefinition.xpLose = eventEntry.Value.xpLose;
+					eventDefinition.lockRank = eventEntry.Value.rank;
+					eventDefinition.disabled = eventEntry.Value.disabled;
 				}
 			}
 		}
@@ -39,12 +39,12 @@ public class PlayerAccountTitleData : GameEnginePlayerAccountTitleData
 		{
 			foreach (global::System.Collections.Generic.KeyValuePair<string, global::PlayerAccountTitleDataLevel> level in Levels)
 			{
-				global::LevelDefinition levelDefinitionByName = global::GameEngineSingleton<global::PlayerProfile>.Instance.GetLevelDefinitionByName(level.Key);
-				if (levelDefinitionByName != null)
+				global::LevelDefinition levelDefinition = global::GameEngineSingleton<global::PlayerProfile>.Instance.GetLevelDefinitionByName(level.Key);
+				if (levelDefinition != null)
 				{
-					levelDefinitionByName.lockRankFreeRide = level.Value.rank;
-					levelDefinitionByName.disabled = level.Value.disabled;
-					levelDefinitionByName.fee = level.Value.fee;
+					levelDefinition.lockRankFreeRide = level.Value.rank;
+					levelDefinition.disabled = level.Value.disabled;
+					levelDefinition.fee = level.Value.fee;
 				}
 			}
 		}

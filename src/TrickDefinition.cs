@@ -17,8 +17,7 @@ public class TrickDefinition : ItemDefinition {
 
 		get
 		{
-			int score = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt(name+"Count",0);
-			return score;
+			return GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt(name+"Count",0);
 		}
 		set{ GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt(name+"Count",value);}
 	}

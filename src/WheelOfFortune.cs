@@ -236,9 +236,7 @@ public class WheelOfFortune : MonoBehaviour
 			}
 		}
 
-		float angle = GameEngineMath.AngleFromToD(stick.transform.position, objectMinDistance.transform.position);
-
-		return angle;
+		return GameEngineMath.AngleFromToD(stick.transform.position, objectMinDistance.transform.position);
 	}
 
 	/// <summary>
@@ -489,12 +487,12 @@ public class WheelOfFortune : MonoBehaviour
 		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("RewardSpin", new Dictionary<string, object> {{ "Reward", true } , { "Premium", spinConfiguration.Premium }}, (GameEnginePlayerAccountExecuteCloudScriptResult result, Dictionary<string, object> resultArguments) => {
 			if(winCoins > 0)
 			{
-				GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Spin:WonCoins", (float)winCoins);
+				GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Spin:WonCoins", winCoins);
 				GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Spin:WonCoins:" + winCoins);
 			}
 			if(winCash > 0)
 			{
-				GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Spin:WonCash", (float)winCash);
+				GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Spin:WonCash", winCash);
 				GameEngineSingleton<GameEngineAnalytics>.Instance.DesignEvent("Spin:WonCash:" + winCash);
 			}
 
