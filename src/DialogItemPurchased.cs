@@ -44,19 +44,18 @@ public class DialogItemPurchased : Menu {
 			imageBundleCash.gameObject.SetActive (false);
 
 
-			GameEngineStoreItem storeItemTmp = storeItem;
 			// When a bundle holds both CA and CN, only CA is shown. A bundle holding neither shows
 			// the panel with no figure or icon.
-			if ((storeItemTmp.itemDefinition.bundledVirtualCurrencies != null) && (storeItemTmp.itemDefinition.bundledVirtualCurrencies.Count > 0)) 
+			if ((storeItem.itemDefinition.bundledVirtualCurrencies != null) && (storeItem.itemDefinition.bundledVirtualCurrencies.Count > 0)) 
 			{
 				panelBundle.gameObject.SetActive (true);
-				if (storeItemTmp.itemDefinition.bundledVirtualCurrencies.ContainsKey ("CA")) {
+				if (storeItem.itemDefinition.bundledVirtualCurrencies.ContainsKey ("CA")) {
 					// N0 adds group separators and drops decimals, so 12500 shows as "12,500" in
 					// an English culture.
-					labelBundle.text = storeItemTmp.itemDefinition.bundledVirtualCurrencies ["CA"].ToString ("N0");
+					labelBundle.text = storeItem.itemDefinition.bundledVirtualCurrencies ["CA"].ToString ("N0");
 					imageBundleCash.gameObject.SetActive (true);
-				} else if (storeItemTmp.itemDefinition.bundledVirtualCurrencies.ContainsKey ("CN")) {
-					labelBundle.text = storeItemTmp.itemDefinition.bundledVirtualCurrencies ["CN"].ToString ("N0");
+				} else if (storeItem.itemDefinition.bundledVirtualCurrencies.ContainsKey ("CN")) {
+					labelBundle.text = storeItem.itemDefinition.bundledVirtualCurrencies ["CN"].ToString ("N0");
 					imageBundleCoins.gameObject.SetActive (true);
 				}
 

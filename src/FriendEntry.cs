@@ -104,7 +104,7 @@ public class FriendEntry : MonoBehaviour
     {
         if (chatFriend != null)
         {
-            // Any status above zero counts as online; status 3 also counts as playing.
+            // Any status above zero counts as online; USER_STATUS.PLAYING also counts as playing.
             return (chatFriend.onlineStatus > 0);
         }
         return false;
@@ -114,7 +114,7 @@ public class FriendEntry : MonoBehaviour
     {
         if (chatFriend != null)
         {
-            return (chatFriend.onlineStatus == 3);
+            return (chatFriend.onlineStatus == USER_STATUS.PLAYING);
         }
         return false;
     }

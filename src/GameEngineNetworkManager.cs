@@ -173,19 +173,19 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
 
     public virtual void SendPrivateMessage(string userID, string message, object payload = null, bool sendProfileImage = false)
     {
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("SenderPlayerID", GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID);
-        dictionary.Add("SenderPlayerName", GameEngineSingleton<PlayerAccount>.Instance.userProfile.userDisplayName);
-        dictionary.Add("Message", message);
-        dictionary.Add("Payload", payload);
+        Dictionary<string, object> messageData = new Dictionary<string, object>();
+        messageData.Add("SenderPlayerID", GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID);
+        messageData.Add("SenderPlayerName", GameEngineSingleton<PlayerAccount>.Instance.userProfile.userDisplayName);
+        messageData.Add("Message", message);
+        messageData.Add("Payload", payload);
         
         // Without a picture (no social login) the message goes without one, as its receiver allows
         if (sendProfileImage && GameEngineSingleton<PlayerAccount>.Instance.userProfile.userProfilePicture != null)
         {
-            dictionary.Add("SenderPlayerImage", GameEngineMisc.TextureToString(GameEngineSingleton<PlayerAccount>.Instance.userProfile.userProfilePicture.texture, TextureFormat.RGB24, true, 30000));
+            messageData.Add("SenderPlayerImage", GameEngineMisc.TextureToString(GameEngineSingleton<PlayerAccount>.Instance.userProfile.userProfilePicture.texture, TextureFormat.RGB24, true, 30000));
         }
             
-        chatClient.SendPrivateMessage(userID, dictionary, false);
+        chatClient.SendPrivateMessage(userID, messageData, false);
     }
 
     public virtual GameEngineChatFriend AddChatFriend(string userID)
@@ -637,7 +637,7 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
         }
     }
 
-    public void AddChallengeRequest(Dictionary<string, object> dictionary, string sender, Dictionary<string, object> payload)
+    public void AddChallengeRequest(Dictionary<string, object> messageParams, string sender, Dictionary<string, object> payload)
     {
         // Sanity check, we don't accept our own challenger requests
         if (sender == GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID)
@@ -654,7 +654,7 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
             }
         }
 
-        if (dictionary == null || payload == null)
+        if (messageParams == null || payload == null)
         {
             return;
         }
@@ -662,8 +662,8 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
         object nameValue;
         object imageValue;
         object dataValue;
-        dictionary.TryGetValue("SenderPlayerName", out nameValue);
-        dictionary.TryGetValue("SenderPlayerImage", out imageValue);
+        messageParams.TryGetValue("SenderPlayerName", out nameValue);
+        messageParams.TryGetValue("SenderPlayerImage", out imageValue);
         payload.TryGetValue("ChallengeData", out dataValue);
 
         string senderName = nameValue as string;
@@ -701,7 +701,7 @@ public abstract class GameEngineNetworkManager<T> : GameEngineSingleton<T>, ICha
         // Send push notification if offline
         if (sendPushNotification)
         {
-            GameEngineSingleton<GameEnginePushNotification>.Instance.SendPushNotification(playerID, "" + GameEngineSingleton<PlayerAccount>.Instance.userProfile.userDisplayName + " wants to challenge you!");
+            GameEngineSingleton<GameEnginePushNotification>.Instance.SendPushNotification(playerID, GameEngineSingleton<PlayerAccount>.Instance.userProfile.userDisplayName + " wants to challenge you!");
         }
 
         return new GameEngineChallengeRequest

@@ -302,11 +302,11 @@ public class Menu : GameEngineMenu, INetworkManagerListener, IGameEngineNetworkM
 
             // Expects the request data to hold "EventID" and "Fee"; a missing key throws, and Fee
             // must be boxed as an int for the cast.
-            EventDefinition eventDev = GameEngineSingleton<PlayerProfile>.Instance.GetOnlineEventDefinitionWithID(challengeRequest.data["EventID"].ToString());
-            if (eventDev != null)
+            EventDefinition eventDefinition = GameEngineSingleton<PlayerProfile>.Instance.GetOnlineEventDefinitionWithID(challengeRequest.data["EventID"].ToString());
+            if (eventDefinition != null)
             {
-                menuManagerMainScene.menuChallengeRequest.imageEvent.sprite = eventDev.spriteLogo;
-                menuManagerMainScene.menuChallengeRequest.labelEvent.text = string.Empty + eventDev.eventName;
+                menuManagerMainScene.menuChallengeRequest.imageEvent.sprite = eventDefinition.spriteLogo;
+                menuManagerMainScene.menuChallengeRequest.labelEvent.text = string.Empty + eventDefinition.eventName;
             }
             else
             {
@@ -315,7 +315,7 @@ public class Menu : GameEngineMenu, INetworkManagerListener, IGameEngineNetworkM
 
             // N0 adds group separators and no decimals, e.g. 12500 shows as "12,500" in an English
             // culture.
-            menuManagerMainScene.menuChallengeRequest.labelPrice.text = string.Empty + ((int)challengeRequest.data["Fee"]).ToString("N0");
+            menuManagerMainScene.menuChallengeRequest.labelPrice.text = ((int)challengeRequest.data["Fee"]).ToString("N0");
 
             menuManagerMainScene.menuChallengeRequest.imageProfile.sprite = challengeRequest.playerProfileImage;
             menuManagerMainScene.PushMenu(menuManagerMainScene.menuChallengeRequest);

@@ -148,7 +148,7 @@ public class MenuButtonGameMode : MonoBehaviour
     /// </summary>
     public void TryAutoplay()
     {
-        if (isEnabled == true && GameObjectExtensions.GetActive(this.gameObject) == true)
+        if (isEnabled == true && this.gameObject.GetActive() == true)
         {            
             OnClicked();
         }

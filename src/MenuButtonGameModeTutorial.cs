@@ -19,7 +19,7 @@ public class MenuButtonGameModeTutorial : MenuButtonGameMode
         playerProfile.selectedLevelDefinition = levelDefinitionTutorial;
 
         // Saves the current menu name so the game can return to it after the tutorial.
-        playerProfile.returnToMenuAfterGame = ((Object)menuManager.CurrentMenu).name;
+        playerProfile.returnToMenuAfterGame = menuManager.CurrentMenu.name;
 
         menuGameMode.OnStartTutorial(levelDefinitionTutorial.sceneName);
     }

@@ -69,8 +69,7 @@ public class MenuFriends : Menu
 			// can be shared across iterations, so every button could open the last friend's
 			// profile.
 			foreach (GameEnginePlayerAccountFriendsListEntry friendEntry in result.entries) {
-				FriendEntry entry = null;
-				entry = (Instantiate (prefabFriendEntry.gameObject, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<FriendEntry> ();
+				FriendEntry entry = Instantiate (prefabFriendEntry.gameObject, Vector3.zero, Quaternion.identity).GetComponent<FriendEntry> ();
 				entry.facebookID = friendEntry.facebookID;
 				entry.playerID = friendEntry.playerID;
 				entry.labelName.text = string.Empty + friendEntry.userDisplayName;

@@ -165,15 +165,14 @@ public class MenuLeaderboard : Menu
 				playerEntry.labelName.text = string.Empty + result.playerEntry.userDisplayName;
 				// "N0" puts in thousands separators with no decimals, so 1234567 becomes
 				// "1,234,567" under an English culture.
-				playerEntry.labelScore.text = string.Empty + result.playerEntry.value.ToString("N0");
+				playerEntry.labelScore.text = result.playerEntry.value.ToString("N0");
 				playerEntry.country = result.playerEntry.countryCode;
 				playerEntry.avatarURL = result.playerEntry.avatarURL;
 				playerEntry.UpdateProfile();
 			}
 
 			foreach (GameEnginePlayerAccountLeaderboardEntry leaderboardEntry in result.entries) {
-				LeaderboardEntry entry = null;
-				entry = (Instantiate (prefabLeaderboardEntry.gameObject, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<LeaderboardEntry> ();
+				LeaderboardEntry entry = Instantiate (prefabLeaderboardEntry.gameObject, Vector3.zero, Quaternion.identity).GetComponent<LeaderboardEntry> ();
 				entry.labelRank.text = string.Empty + leaderboardEntry.position;
 				entry.labelName.text = string.Empty + leaderboardEntry.userDisplayName;
 				entry.labelScore.text = leaderboardEntry.value.ToString ("N0");
@@ -232,9 +231,9 @@ public class MenuLeaderboard : Menu
 		// Under a day shows as "HH:MM:SS". Otherwise days come first, so 1 day 2 h 3 min 4 s reads
 		// "Resets in 1 days and 02:03:04". After the reset time passes, the parts turn negative.
 		if (remaining.Days == 0) {
-			labelResetTime.text = "Resets in " + remaining.Hours.ToString ("D2") + ":" + remaining.Minutes.ToString ("D2") + ":" + remaining.Seconds.ToString ("D2") + string.Empty;
+			labelResetTime.text = "Resets in " + remaining.Hours.ToString ("D2") + ":" + remaining.Minutes.ToString ("D2") + ":" + remaining.Seconds.ToString ("D2");
 		} else {
-			labelResetTime.text = "Resets in " + remaining.Days.ToString ("D1") + " days and " + remaining.Hours.ToString ("D2") + ":" + remaining.Minutes.ToString ("D2") + ":" + remaining.Seconds.ToString ("D2") + string.Empty;
+			labelResetTime.text = "Resets in " + remaining.Days.ToString ("D1") + " days and " + remaining.Hours.ToString ("D2") + ":" + remaining.Minutes.ToString ("D2") + ":" + remaining.Seconds.ToString ("D2");
 		}
 	}
 

@@ -125,8 +125,8 @@ public class MenuLoginZendator : Menu
 			(
 				inputLoginUserName.text,
 				inputLoginPassword.text, 
-				new Action<GameEnginePlayerAccountLoginResult> (OnLoginResult), 
-				new Action<GameEnginePlayerAccountError>(OnLoginError)
+				OnLoginResult, 
+				OnLoginError
 			);
 		ShowSpinner();
 	}
@@ -138,8 +138,8 @@ public class MenuLoginZendator : Menu
 				inputRegisterUserName.text,
 				inputRegisterPassword.text, 
 				inputRegisterEMail.text, 
-				new Action<GameEnginePlayerAccountAddZendatorIDResult> (OnAddZendatorIDResult), 
-				new Action<GameEnginePlayerAccountError>(OnLoginError)
+				OnAddZendatorIDResult, 
+				OnLoginError
 		);
 		ShowSpinner();
 	}
@@ -148,8 +148,8 @@ public class MenuLoginZendator : Menu
 	{
 		// No spinner is shown here, yet the result and error handlers still call HideSpinner.
 		PlayerAccount.Instance.SendRecoveryMail(inputForgotPasswordEMail.text,
-		                                        new Action<GameEnginePlayerAccountSendRecoveryMailResult>(OnSendRecoveryMailResult), 
-		                                        new Action<GameEnginePlayerAccountError>(OnLoginError));
+		                                        OnSendRecoveryMailResult, 
+		                                        OnLoginError);
 	}
 
 	public void OnCancel()
@@ -210,8 +210,8 @@ public class MenuLoginZendator : Menu
 		ShowSpinner();
 		PlayerAccount.Instance.LoginWithFacebook
 		(
-			new Action<GameEnginePlayerAccountLoginResult> (OnLoginResult), 
-			new Action<GameEnginePlayerAccountError>(OnLoginError)
+			OnLoginResult, 
+			OnLoginError
 		);
 	}
 
@@ -227,8 +227,8 @@ public class MenuLoginZendator : Menu
 				{
 						PlayerAccount.Instance.LoginWithGooglePlay
 						(
-							new Action<GameEnginePlayerAccountLoginResult> (OnLoginResult), 
-							new Action<GameEnginePlayerAccountError>(OnLoginError)
+							OnLoginResult, 
+							OnLoginError
 						);
 				},
 				delegate(string error) 
@@ -241,8 +241,8 @@ public class MenuLoginZendator : Menu
 		{
 			PlayerAccount.Instance.LoginWithGooglePlay
 			(
-				new Action<GameEnginePlayerAccountLoginResult> (OnLoginResult), 
-				new Action<GameEnginePlayerAccountError>(OnLoginError)
+				OnLoginResult, 
+				OnLoginError
 			);
 		}
 	}

@@ -308,10 +308,10 @@ public class MenuMain : Menu
 		NetworkManager.Instance.Disconnect();
 	}
 
-	public override void OnNetworkConnectFailed(DisconnectCause cuase)
+	public override void OnNetworkConnectFailed(DisconnectCause cause)
 	{
-		base.OnNetworkConnectFailed(cuase);
-		OnConnectionFailed(null, cuase);
+		base.OnNetworkConnectFailed(cause);
+		OnConnectionFailed(null, cause);
 	}
 
 	public override void OnNetworkConnectedMaster()
@@ -349,7 +349,7 @@ public class MenuMain : Menu
 		Dialog dialog = GameObject.Instantiate(prefabDialog.gameObject).GetComponent<Dialog>();
 		dialog.labelHeader.text = "NEW VERSION AVAILABLE";
 		dialog.labelButtonRight.text = "UPDATE";
-		dialog.labelTitle.text = "Please download the newest version from the store.\nAvailable version: " + requiredVersion + "\nThis version: " + GameEngine.buildConfiguration.gameVersion + "";
+		dialog.labelTitle.text = "Please download the newest version from the store.\nAvailable version: " + requiredVersion + "\nThis version: " + GameEngine.buildConfiguration.gameVersion;
 		dialog.labelText.text = string.Empty;
 		dialog.onRightButton = OnDownloadNewVersion;
 		dialog.initialSelectedGameObject = dialog.panelButtonRight;

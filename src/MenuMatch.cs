@@ -817,8 +817,7 @@ public class MenuMatch : Menu {
 
     public void ShowRandomPic() {
         int index = UnityEngine.Random.Range(0, searchPics.Length);
-        Sprite temp = searchPics[index];
-        playerPreviewNodeOther1vs1.imagePreview.sprite = temp;
+        playerPreviewNodeOther1vs1.imagePreview.sprite = searchPics[index];
 
         // The placeholder picture changes every 0.075 seconds, about 13 times a second, while
         // searching.

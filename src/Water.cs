@@ -32,7 +32,7 @@ public class Water : MonoBehaviour {
 		Vector3 position = collider.gameObject.transform.position;
 		// Moves the splash to the water surface under the entering object.
 		position.y = transform.position.y;
-		GameObject particleObj = Instantiate(prefabWaterEffect.gameObject, position, Quaternion.identity) as GameObject;
+		GameObject particleObj = Instantiate(prefabWaterEffect.gameObject, position, Quaternion.identity);
 		WaterParticle waterParticle = particleObj.GetComponent<WaterParticle>();
 		waterParticle.audioSplash.clip = waterAudioClip;
 		waterParticle.audioSplash.volume = Random.Range(volumeMin, volumeMax);
