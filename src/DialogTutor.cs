@@ -23,27 +23,27 @@ public class DialogTutor : Dialog
 
         int i = 0;
         // All children are hidden first, so children without a matching text stay hidden.
-        foreach (RectTransform contentRect in contentRect)
+        foreach (RectTransform child in contentRect)
         {
-            contentRect.gameObject.SetActive(false);
+            child.gameObject.SetActive(false);
         }
         float delta = 0;
-        foreach (RectTransform contentRect in contentRect)
+        foreach (RectTransform child in contentRect)
         {
             if (texts.Count > i)
             {
                 // Delay counts only the non-empty texts before this one, two seconds each; an
                 // empty text takes no time slot and shows no background.
-                contentRect.GetComponent<TutorialText>().fadeInDelay = delta * 2;
-                contentRect.GetComponent<TutorialText>().labelText.text = texts[i];
-                contentRect.gameObject.SetActive(true);
+                child.GetComponent<TutorialText>().fadeInDelay = delta * 2;
+                child.GetComponent<TutorialText>().labelText.text = texts[i];
+                child.gameObject.SetActive(true);
                 if (texts[i] == string.Empty)
                 {
-                    contentRect.GetComponent<TutorialText>().backgroundImage.gameObject.SetActive(false);
+                    child.GetComponent<TutorialText>().backgroundImage.gameObject.SetActive(false);
                 }
                 else
                 {
-                    contentRect.GetComponent<TutorialText>().backgroundImage.gameObject.SetActive(true);
+                    child.GetComponent<TutorialText>().backgroundImage.gameObject.SetActive(true);
                 }
                 if (!string.IsNullOrEmpty(texts[i]))
                 {

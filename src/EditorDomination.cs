@@ -43,16 +43,16 @@ public class EditorDomination : MonoBehaviour
                 domination.transform.localPosition = Vector3.zero;
                 domination.transform.localScale = Vector3.one;
                 domination.transform.localRotation = Quaternion.identity;
-                MeshCollider meshCollider2 = domination.AddComponent<MeshCollider>();
+                MeshCollider triggerCollider = domination.AddComponent<MeshCollider>();
                 // A trigger mesh collider must be convex; the inflated skin widens it by 0.1 so
                 // contact registers slightly before touching the mesh.
-                meshCollider2.convex = true;
-                meshCollider2.isTrigger = true;
-                meshCollider2.inflateMesh = true;
-                meshCollider2.skinWidth = 0.1f;
+                triggerCollider.convex = true;
+                triggerCollider.isTrigger = true;
+                triggerCollider.inflateMesh = true;
+                triggerCollider.skinWidth = 0.1f;
                 // Relies on a MeshFilter next to the renderer; without one this line throws.
-                meshCollider2.sharedMesh = meshRenderer.transform.GetComponent<MeshFilter>().sharedMesh;
-                meshCollider2.sharedMaterial = material;
+                triggerCollider.sharedMesh = meshRenderer.transform.GetComponent<MeshFilter>().sharedMesh;
+                triggerCollider.sharedMaterial = material;
             }
         }
     }

@@ -228,16 +228,13 @@ public class Game : MonoBehaviour
     {
         // The index is sent over the network in ActivateMultiplier, so both clients must sort the
         // same set of multipliers into the same order for an index to refer to the same pickup.
-        Multiplier[] mps = FindObjectsOfType<Multiplier>();        
-        multipliers.AddRange(mps);
+        multipliers.AddRange(FindObjectsOfType<Multiplier>());
 
-        IComparer<Multiplier> comparer = new MultiplierSorter(); 
-        multipliers.Sort(comparer);
+        multipliers.Sort(new MultiplierSorter());
 
         for (int i = 0; i < multipliers.Count; i++)
         {
-            Multiplier mp = multipliers[i];
-            mp.index = i;
+            multipliers[i].index = i;
         }
 
     }
@@ -460,11 +457,11 @@ public class Game : MonoBehaviour
                     {
                         // Renderers using the placeholder material switch to the domination
                         // material.
-                        Renderer[] r = (Renderer[])FindObjectsOfType(typeof(Renderer));
-                        foreach (Renderer res in r)
+                        Renderer[] renderers = (Renderer[])FindObjectsOfType(typeof(Renderer));
+                        foreach (Renderer sceneRenderer in renderers)
                         {
-                            if (res.sharedMaterial == dmr.materialDominationReplace)
-                                res.sharedMaterial = dmr.materialDomination;
+                            if (sceneRenderer.sharedMaterial == dmr.materialDominationReplace)
+                                sceneRenderer.sharedMaterial = dmr.materialDomination;
                         }
                     }
 
@@ -1149,8 +1146,8 @@ public class Game : MonoBehaviour
         }
 
         // character rotation
-        float joyLmag = joypad.joyL.magnitude;
-        if (joyLmag > 0.1f)
+        float stickMagnitude = joypad.joyL.magnitude;
+        if (stickMagnitude > 0.1f)
         {
             // The left stick angle snaps to the nearest axis within 20° on each side, so slightly
             // off-axis input rides straight.
@@ -1215,10 +1212,10 @@ public class Game : MonoBehaviour
         }
 
         // trickselect handling
-        joyLmag = joypad.joyR.magnitude;
+        stickMagnitude = joypad.joyR.magnitude;
         // The right stick counts only past its push threshold. Inside it, the sequence collapses
         // to Center, which ends tricks.
-        if (joyLmag > joypadPushOffsetR)
+        if (stickMagnitude > joypadPushOffsetR)
         {
             float joyRangle = -57.29578f * Mathf.Atan2(joypad.joyR.y, joypad.joyR.x);
             joyRangle -= 90.0f;
@@ -1234,8 +1231,7 @@ public class Game : MonoBehaviour
             // Down. A stick pushed right (1, 0) gives 0 - 90 + 22.5 = -67.5, which wraps to 292.5
             // and maps to 6, Right. The 22.5 offset centres each 45° sector on its enum direction,
             // so the enum order must stay Down, DownLeft … DownRight.
-            int jr = (int)(joyRangle / 45);
-            joyRdirection = (JoyDirection)jr;
+            joyRdirection = (JoyDirection)(int)(joyRangle / 45);
 
             if (skateboard.inAir)
             {
@@ -1327,9 +1323,7 @@ public class Game : MonoBehaviour
 
         if ((int)joyRdirection > 7)
         {
-            int joyRdirectionResult = (int)JoyDirection.Down;
-            joyRdirection = (JoyDirection)joyRdirectionResult;
-            return (JoyDirection)joyRdirectionResult;
+            return JoyDirection.Down;
         }
 
         return joyRdirection;
@@ -2016,9 +2010,9 @@ public class Game : MonoBehaviour
         }
 
         // 180 floor: +/-135 - 225 => *180 => 180
-        int roundound = ((rotationSinceJump + 45) / 180) * 180;
-        rotationUpdate = roundound;
-        trickRotation = roundound;
+        int roundedRotation = ((rotationSinceJump + 45) / 180) * 180;
+        rotationUpdate = roundedRotation;
+        trickRotation = roundedRotation;
         currentTrick = null;
         audioSourceScore.Stop();
     }
@@ -2046,14 +2040,14 @@ public class Game : MonoBehaviour
         trickSequence.Clear();
     }
 
-    public void TrickTextAllTricksEnd(int points = -66666666, int subPoints = -1)
+    public void TrickTextAllTricksEnd(int points = Message.kNoPoints, int subPoints = -1)
     {
         if (currentMessage != null)
         {
             if (comboCount > 1)
             {
                 currentMessage.SetText("COMBO");
-                if (points == -66666666)
+                if (points == Message.kNoPoints)
                 {
                     currentMessage.SetPoints(currentMessage.points * comboCount * multiplier);
                 }
@@ -2064,7 +2058,7 @@ public class Game : MonoBehaviour
             }
             else
             {
-                if (points == -66666666)
+                if (points == Message.kNoPoints)
                 {
                     currentMessage.SetPoints(currentMessage.points * multiplier);
                 }
@@ -2166,7 +2160,7 @@ public class Game : MonoBehaviour
         float bonusFactor = 0.1f + trickSequence.Count * 0.05f;
 
         bonusCount = trickSequence.Count - 1;
-        return (int)((float)score * bonusFactor);
+        return (int)(score * bonusFactor);
     }
 
     public void ResetMultiplier()
@@ -2217,11 +2211,11 @@ public class Game : MonoBehaviour
         railDuration = 0;
     }
 
-    public void GrindTextUpdate(int points = -66666666)
+    public void GrindTextUpdate(int points = Message.kNoPoints)
     {
         TrickDefinition td = pp.trickDefinitions[0];
         currentTrick = td;
-        if (points == -66666666)
+        if (points == Message.kNoPoints)
         {
             if (currentMessage == null)
             {
@@ -2279,21 +2273,21 @@ public class Game : MonoBehaviour
 
     public int GetActiveMessagePoints()
     {
-        Message currentOpponentMessage = currentSubMessage != null ? currentSubMessage : currentMessage;
-        if (currentOpponentMessage != null)
+        Message activeMessage = currentSubMessage != null ? currentSubMessage : currentMessage;
+        if (activeMessage != null)
         {
-            return currentOpponentMessage.points;
+            return activeMessage.points;
         }
         // -66666666 tells the caller there is no active message.
-        return -66666666;        
+        return Message.kNoPoints;
     }
 
     public void SetActiveMessagePoints(int points)
     {
-        Message currentOpponentMessage = currentSubMessage != null ? currentSubMessage : currentMessage;
-        if (currentOpponentMessage != null)
+        Message activeMessage = currentSubMessage != null ? currentSubMessage : currentMessage;
+        if (activeMessage != null)
         {
-            currentOpponentMessage.SetPoints(points);
+            activeMessage.SetPoints(points);
         }
     }
 
@@ -2311,14 +2305,14 @@ public class Game : MonoBehaviour
         // This uses the same 180° rounding as TrickTextSingleTrickEnd, with float maths truncated
         // by the int cast. For example, 250° gives (295/180 = 1.64) → 1 → 180. The two roundings
         // must stay the same, or rotation text and the rotation used for scoring drift apart.
-        int roundound = ((int)((rot3d + 45f) / 180f)) * 180;
+        int roundedRotation = ((int)((rot3d + 45f) / 180f)) * 180;
 
         // only show rotation when it's greater then 0
         string rotationDifferenceText = string.Empty;
         // Only the rotation gained since the last completed trick is shown. For example,
         // trickRotation 180 and 360 reached gives "180  ".
-        if (roundound > trickRotation)
-            rotationDifferenceText = Mathf.Abs(roundound - trickRotation).ToString() + "  ";
+        if (roundedRotation > trickRotation)
+            rotationDifferenceText = Mathf.Abs(roundedRotation - trickRotation).ToString() + "  ";
 
         rotationDifferenceText += td.trickName.ToUpper();
 
@@ -2326,18 +2320,18 @@ public class Game : MonoBehaviour
         // under 1 adds zero points.
         int points = (int)(td.pointsPerSecond * deltaTime * trickPointsMultiplier);
 
-        if (roundound > rotationUpdate && currentTrick != null && !currentTrick.ignoreRotationForScore)
+        if (roundedRotation > rotationUpdate && currentTrick != null && !currentTrick.ignoreRotationForScore)
         {
-            Message currentOpponentMessage = currentSubMessage != null ? currentSubMessage : currentMessage;
-            if (currentOpponentMessage != null)
+            Message activeMessage = currentSubMessage != null ? currentSubMessage : currentMessage;
+            if (activeMessage != null)
             {
                 // Each new 180° step reached within one trick raises the trick's point rate by
                 // half. For example, a 360 gives ×2.0 after both steps.
                 trickPointsMultiplier += 0.5f;
-                currentOpponentMessage.SetText(rotationDifferenceText);
+                activeMessage.SetText(rotationDifferenceText);
             }
 
-            rotationUpdate = roundound;
+            rotationUpdate = roundedRotation;
         }
 
         if (currentMessage == null)
@@ -2917,7 +2911,7 @@ public class Game : MonoBehaviour
         else
         {
             // -66666666 is used throughout as "no value given".
-            currentMultiplierMessage = messages.NewMultiplierMessage(text, -66666666);
+            currentMultiplierMessage = messages.NewMultiplierMessage(text, Message.kNoPoints);
         }
     }
 
@@ -3041,7 +3035,7 @@ public class Game : MonoBehaviour
             tutorStep = tutorStep + 1;
             AdjustSigns();
 
-            for (int i = 1; i <= 6; i++)
+            for (int i = 1; i <= tutorSteps; i++)
             {
                 tutorStepsGO[i] = GameObject.Find("Step" + i);                
                 bool isActive = (i == tutorStep);
@@ -3379,8 +3373,7 @@ public class Game : MonoBehaviour
         {
             // This is 1 at 60 fps. For example, at 30 fps it is 2, for per-frame values tuned for
             // 60 fps.
-            float result = deltaTime * 60;
-            return result;
+            return deltaTime * 60;
         }
     }
 
@@ -3388,9 +3381,7 @@ public class Game : MonoBehaviour
     {
         get
         {
-            float result = Time.deltaTime;
-
-            return result;
+            return Time.deltaTime;
         }
     }
 
@@ -3441,26 +3432,22 @@ public class Game : MonoBehaviour
 
     public float rnd(float min, float max)
     {
-        float result = UnityEngine.Random.Range(min, max);
-        return result;
+        return UnityEngine.Random.Range(min, max);
     }
 
     public int rnd(int min, int max)
     {
-        int result = UnityEngine.Random.Range(min, max);
-        return result;
+        return UnityEngine.Random.Range(min, max);
     }
 
     public float CCRANDOM_0_1()
     {
-        float result = UnityEngine.Random.Range(0f, 1f);
-        return result;
+        return UnityEngine.Random.Range(0f, 1f);
     }
 
     public float CCRANDOM_MINUS1_1()
     {
-        float result = UnityEngine.Random.Range(-1f, 1f);
-        return result;
+        return UnityEngine.Random.Range(-1f, 1f);
     }
 
     float CC_DEGREES_TO_RADIANS(float deg)
@@ -3474,8 +3461,6 @@ public class Game : MonoBehaviour
 
         int pos = 0;
         int lines = 0;
-
-        pos = 0;
 
         // Only newlines after index 0 are counted, and only one line is dropped per call. The log
         // therefore stays near 20 lines as long as each call adds one.
@@ -3565,8 +3550,7 @@ public class Game : MonoBehaviour
     {
         // This is the unsigned angle in degrees between the two points as seen from the skater, in
         // the x/z plane.
-        float result = Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z), new Vector2(point2x - stick.pos3d.x, point2y - stick.pos3d.z));
-        return result;
+        return Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z), new Vector2(point2x - stick.pos3d.x, point2y - stick.pos3d.z));
     }
 
     public static float angle(Stick stick, float x, float z)
