@@ -34,28 +34,28 @@ public class PlayerSkater : MonoBehaviour {
 			photonView = GetComponent<PhotonView>();
 			gameObject.name = "Skater_" + photonView.owner.NickName;
 			if (photonView.isMine) {
-				Global.@global.game.localPlayerSkater = this;
+				Global.global.game.localPlayerSkater = this;
 				networkPlayer = GameEngineSingleton<NetworkManager>.Instance.localPlayer;
 				networkPlayer.playerSkater = this;
 			}
 			else {
-				Global.@global.game.opponentPlayerSkater = this;
+				Global.global.game.opponentPlayerSkater = this;
 				networkPlayer = GameEngineSingleton<NetworkManager>.Instance.opponentPlayer;
 				networkPlayer.playerSkater = this;
 
 				// The opponent takes the start slot the local player doesn't: player 2 when the
 				// local player is master client, otherwise player 1.
 				if (GameEngineSingleton<NetworkManager>.Instance.localPlayer.photonPlayer.IsMasterClient) {
-					startPosition = Global.@global.game.startPositionPlayer2;
+					startPosition = Global.global.game.startPositionPlayer2;
 				}
 				else {
-					startPosition = Global.@global.game.startPositionPlayer1;
+					startPosition = Global.global.game.startPositionPlayer1;
 				}
 
 			}
 		}
 		else {
-			Global.@global.game.localPlayerSkater = this;
+			Global.global.game.localPlayerSkater = this;
 		}
 
 
@@ -65,56 +65,56 @@ public class PlayerSkater : MonoBehaviour {
 		if (invalid) {
 			return;
 		}
-		Global.@global.gameSynchronizer.OnPlayerInstantiated (photonView.ownerId);
+		Global.global.gameSynchronizer.OnPlayerInstantiated (photonView.ownerId);
 	}
 
 	public void SwitchToNextAnimatedCharacter() {
 		skater.SwitchToNextAnimatedCharacter ();
 		if (photonView != null) {
-			int animatedCharacter = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedAnimatedCharacter");
+			int animatedCharacterIndex = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedAnimatedCharacter");
 			// Character choice is buffered so players joining later still receive it; skateboard
 			// changes below are not buffered.
-			photonView.RPC ("OnSwitchedAnimatedCharacter", PhotonTargets.OthersBuffered, animatedCharacter);
+			photonView.RPC ("OnSwitchedAnimatedCharacter", PhotonTargets.OthersBuffered, animatedCharacterIndex);
 		}
 	}
 
 	public void SwitchToPrevAnimatedCharacter() {
 		skater.SwitchToPrevAnimatedCharacter ();
 		if (photonView != null) {
-			int animatedCharacter = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedAnimatedCharacter");
-			photonView.RPC ("OnSwitchedAnimatedCharacter", PhotonTargets.OthersBuffered, animatedCharacter);
+			int animatedCharacterIndex = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedAnimatedCharacter");
+			photonView.RPC ("OnSwitchedAnimatedCharacter", PhotonTargets.OthersBuffered, animatedCharacterIndex);
 		}
 	}
 
 	[PunRPC]
 	public void OnSwitchedAnimatedCharacter(int index, PhotonMessageInfo info) {
 		skater.SwitchToAnimatedCharacter (index);
-		if (Global.@global.hud.menuPrepare.IsOpen) {
-			Global.@global.hud.menuPrepare.UpdatePanelConfiguration ();
+		if (Global.global.hud.menuPrepare.IsOpen) {
+			Global.global.hud.menuPrepare.UpdatePanelConfiguration ();
 		}
 	}
 
 	public void SwitchToNextSkateboard () {
 		skateboard.SwitchToNextSkateboard ();
 		if (photonView != null) {
-			int skateboard = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedSkateboard");
-			photonView.RPC ("OnSwitchedSkateboard", PhotonTargets.Others, skateboard);
+			int skateboardIndex = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedSkateboard");
+			photonView.RPC ("OnSwitchedSkateboard", PhotonTargets.Others, skateboardIndex);
 		}
 	}
 
 	public void SwitchToPrevSkateboard () {
 		skateboard.SwitchToPrevSkateboard ();
 		if (photonView != null) {
-			int skateboard = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedSkateboard");
-			photonView.RPC ("OnSwitchedSkateboard", PhotonTargets.Others, skateboard);
+			int skateboardIndex = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt ("SelectedSkateboard");
+			photonView.RPC ("OnSwitchedSkateboard", PhotonTargets.Others, skateboardIndex);
 		}
 	}
 
 	[PunRPC]
 	public void OnSwitchedSkateboard(int index, PhotonMessageInfo info) {
 		skateboard.SwitchToSkateboard (index);
-		if (Global.@global.hud.menuPrepare.IsOpen) {
-			Global.@global.hud.menuPrepare.UpdatePanelConfiguration ();
+		if (Global.global.hud.menuPrepare.IsOpen) {
+			Global.global.hud.menuPrepare.UpdatePanelConfiguration ();
 		}
 	}
 
@@ -133,11 +133,11 @@ public class PlayerSkater : MonoBehaviour {
 		networkPlayer.hasTurn = turn;
 		if (photonView.isMine) {
 			if (turn) {
-				Global.@global.game.SetRoundStartTime ();
-				Global.@global.hud.ShowOpponentConnectionIssue (false);
+				Global.global.game.SetRoundStartTime ();
+				Global.global.hud.ShowOpponentConnectionIssue (false);
 			}
 			else if (previous) {
-				Global.@global.game.UpdateRoundOffsetTime ();
+				Global.global.game.UpdateRoundOffsetTime ();
 			}
 		}
 		if (!silent) {
@@ -150,8 +150,8 @@ public class PlayerSkater : MonoBehaviour {
 	void UpdateEnvironment () {
 
 		if (photonView.isMine) {
-			Global.@global.game.ApplyTurnToMultipliers (networkPlayer.hasTurn);
-			Global.@global.hud.isOpponentTurn = !networkPlayer.hasTurn;
+			Global.global.game.ApplyTurnToMultipliers (networkPlayer.hasTurn);
+			Global.global.hud.isOpponentTurn = !networkPlayer.hasTurn;
 		}
 
 		if (networkPlayer.hasTurn) {
@@ -195,7 +195,7 @@ public class PlayerSkater : MonoBehaviour {
 	/// The sentinel -66666666 means "no message points"; receivers skip the points update when they
 	/// see it.
 	/// </summary>
-	public void TrickDataCounterpart (int trick, int trickDefNr, bool boardToFeet, bool boardToHand, Vector3 boardRotation, int messagePoints = -66666666) {
+	public void TrickDataCounterpart (int trick, int trickDefNr, bool boardToFeet, bool boardToHand, Vector3 boardRotation, int messagePoints = Message.kNoPoints) {
 		photonView.RPC ("OnTrickData", PhotonTargets.Others, trick, trickDefNr, boardToFeet, boardToHand, boardRotation, messagePoints);
 	}
 
@@ -212,8 +212,8 @@ public class PlayerSkater : MonoBehaviour {
 		else {
 			skater.trickDef = GameEngineSingleton<PlayerProfile>.Instance.GetTrickDefinition (trickDefNr);
 		}
-		if (messagePoints != -66666666) {
-			Global.@global.game.SetActiveMessagePoints(messagePoints);
+		if (messagePoints != Message.kNoPoints) {
+			Global.global.game.SetActiveMessagePoints(messagePoints);
 		}
 	}
 

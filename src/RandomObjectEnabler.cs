@@ -11,7 +11,7 @@ public class RandomObjectEnabler : MonoBehaviour {
 	public int maxAmount;
 
 	void Awake () {
-		System.Collections.Generic.List<GameObject> lst = new System.Collections.Generic.List<GameObject> (gameObjects);
+		System.Collections.Generic.List<GameObject> remaining = new System.Collections.Generic.List<GameObject> (gameObjects);
 
 		// Random.Range with ints excludes the upper bound, hence the +1.
 		int numberToAdd = Random.Range (minAmount, maxAmount + 1);
@@ -22,11 +22,11 @@ public class RandomObjectEnabler : MonoBehaviour {
 
 		for (; numberToAdd > 0; numberToAdd--) {
 			// Stops early when maxAmount exceeds the number of objects.
-			if (lst.Count == 0) {
+			if (remaining.Count == 0) {
 				break;
 			}
-			GameObject go = lst [Random.Range (0, lst.Count)];
-			lst.Remove (go);
+			GameObject go = remaining [Random.Range (0, remaining.Count)];
+			remaining.Remove (go);
 
 			go.SetActive (true);
 		}

@@ -22,7 +22,7 @@ public class RecordObject
 		RecordDefaults = RecordPosition | RecordRotation	// record position & rotation by default
 	}
 
-	public RecordObject.RecordFlags recordFlags;
+	public RecordFlags recordFlags;
 
 	public Transform transform;
 	/// <summary>

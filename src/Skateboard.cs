@@ -83,10 +83,10 @@ public class Skateboard : MonoBehaviour
 		}
 	}
 
-	public void ApplyRideAudio(bool hover_)
+	public void ApplyRideAudio(bool hover)
 	{
 	// Once hover audio is set it stays set, because the flag is only ever OR-ed here.
-	this.isHover = (this.isHover || hover_);
+	this.isHover = (this.isHover || hover);
 		Global.global.game.audioSourceRide.clip = (this.isHover ? this.clipSkateHover : this.clipSkateStd);
 		Global.global.game.audioSourceRide.Play();
 	}
@@ -242,22 +242,22 @@ public class Skateboard : MonoBehaviour
 			this.currentSpeed = 0f;
 		}
 		RaycastHit raycastHit;
-		float num = 999f;
-		float num2 = 999f;
+		float heightDown = 999f;
+		float heightAlongBoard = 999f;
 		// Layer mask -257 is every layer except layer 8. Trigger colliders are ignored. 999 is the
 		// "no hit" distance, so height stays 999 when nothing is below.
 		if (Physics.Raycast(base.transform.position, Vector3.down, out raycastHit, 999f, -257, QueryTriggerInteraction.Ignore))
 		{
-			num = base.transform.position.y - raycastHit.point.y;
+			heightDown = base.transform.position.y - raycastHit.point.y;
 		}
 		if (Physics.Raycast(base.transform.position, -base.transform.up, out raycastHit, 999f, -257, QueryTriggerInteraction.Ignore))
 		{
-			num2 = (base.transform.position - raycastHit.point).magnitude;
+			heightAlongBoard = (base.transform.position - raycastHit.point).magnitude;
 		}
 		// Take the smaller of the straight-down distance and the distance along the board's own
 		// down axis. This keeps height small on steep ramps, where the vertical ray may travel
 		// far.
-		this.height = Mathf.Min(num, num2);
+		this.height = Mathf.Min(heightDown, heightAlongBoard);
 		this.inAirPrev = this.inAir;
 		// Hysteresis on the height check. Becoming airborne needs more than 0.3 clearance, but
 		// staying airborne only needs more than 0.1. Without it, inAir would flicker over small
@@ -316,57 +316,57 @@ public class Skateboard : MonoBehaviour
 
 	public SkateboardDefinition GetSkateboardDefinition(int index = -1)
 	{
-		PlayerProfile instance = GameEngineSingleton<PlayerProfile>.Instance;
+		PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
 		// The tutorial always uses the first board.
 		if (this.game.isTutor)
 		{
-			return instance.skateboardDefinitions[0];
+			return profile.skateboardDefinitions[0];
 		}
 		if (index == -1)
 		{
 			index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
 		}
-		return instance.skateboardDefinitions[index];
+		return profile.skateboardDefinitions[index];
 	}
 
 	public void SwitchToNextSkateboard()
 	{
-		PlayerProfile instance = GameEngineSingleton<PlayerProfile>.Instance;
+		PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
 		// Steps forward through the board list, wrapping around, until it reaches an unlocked one.
 		// If no board is unlocked this never ends. If only the current one is, it comes back to
 		// itself.
-		int num = (int)GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
-	bool value = true;
-		while (value)
+		int index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
+	bool locked = true;
+		while (locked)
 		{
-			num++;
-			if (num >= instance.skateboardDefinitions.Count)
+			index++;
+			if (index >= profile.skateboardDefinitions.Count)
 			{
-				num = 0;
+				index = 0;
 			}
-			value = !instance.skateboardDefinitions[num].unlocked;
+			locked = !profile.skateboardDefinitions[index].unlocked;
 		}
-		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt("SelectedSkateboard", num);
-		this.SwitchToSkateboard(num);
+		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt("SelectedSkateboard", index);
+		this.SwitchToSkateboard(index);
 	}
 
 	public void SwitchToPrevSkateboard()
 	{
 		// The same as SwitchToNextSkateboard, stepping backwards.
-		PlayerProfile instance = GameEngineSingleton<PlayerProfile>.Instance;
-		int num = (int)GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
-		bool value = true;
-		while (value)
+		PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
+		int index = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
+		bool locked = true;
+		while (locked)
 		{
-			num--;
-			if (num < 0)
+			index--;
+			if (index < 0)
 			{
-				num = instance.skateboardDefinitions.Count - 1;
+				index = profile.skateboardDefinitions.Count - 1;
 			}
-			value = !instance.skateboardDefinitions[num].unlocked;
+			locked = !profile.skateboardDefinitions[index].unlocked;
 		}
-		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt("SelectedSkateboard", num);
-		this.SwitchToSkateboard(num);
+		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt("SelectedSkateboard", index);
+		this.SwitchToSkateboard(index);
 	}
 
 	public void SwitchToSkateboard(int index)
@@ -394,19 +394,19 @@ public class Skateboard : MonoBehaviour
 		this.skateboardIndex = index;
 		if (this.skateboardIndex == -1)
 		{
-			this.skateboardIndex = (int)GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
+			this.skateboardIndex = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SelectedSkateboard", 0);
 		}
 		// The original index is passed, so -1 resolves inside GetSkateboardDefinition. In tutorial
 		// mode board 0 is always used regardless of skateboardIndex.
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.GetSkateboardDefinition(index).prefabSkateboard, this.mesh);
-		gameObject.layer = base.gameObject.layer;
-		MeshRenderer component = gameObject.GetComponent<MeshRenderer>();
-		if (component != null)
+		GameObject boardObject = UnityEngine.Object.Instantiate<GameObject>(this.GetSkateboardDefinition(index).prefabSkateboard, this.mesh);
+		boardObject.layer = base.gameObject.layer;
+		MeshRenderer meshRenderer = boardObject.GetComponent<MeshRenderer>();
+		if (meshRenderer != null)
 		{
-			component.receiveShadows = false;
+			meshRenderer.receiveShadows = false;
 		}
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
+		boardObject.transform.localPosition = Vector3.zero;
+		boardObject.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 	}
 
 	public void Sound()
@@ -415,8 +415,8 @@ public class Skateboard : MonoBehaviour
 		{
 			// Ride volume grows with speed. For example, speed 10 gives 0.3 + 0.25 = 0.55, and
 			// pitch 0.8 + 0.5 = 1.3. It is silent in the air or when nearly stopped.
-			float num = 0.3f + this.currentSpeed * 0.025f;
-			this.game.audioSourceRide.volume = ((this.inAir || this.currentSpeed < 0.05f) ? 0f : num);
+			float volume = 0.3f + this.currentSpeed * 0.025f;
+			this.game.audioSourceRide.volume = ((this.inAir || this.currentSpeed < 0.05f) ? 0f : volume);
 			this.game.audioSourceRide.pitch = 0.8f + this.currentSpeed * 0.05f;
 			// The grind sound and sparks play when touching only a rail above speed 3, or during
 			// the hard-landing window after touching down.
@@ -426,7 +426,7 @@ public class Skateboard : MonoBehaviour
 				{
 					this.game.audioSourceGrind.Play();
 				}
-				this.game.audioSourceGrind.volume = num;
+				this.game.audioSourceGrind.volume = volume;
 				this.game.audioSourceGrind.pitch = 0.8f + this.currentSpeed * 0.05f;
 				if (!this.railSparks.isPlaying)
 				{
@@ -454,7 +454,7 @@ public class Skateboard : MonoBehaviour
 			{
 				if (!this.isHover)
 				{
-					Game.PlayRecordableAudioClip(this.game.audioClipLand, base.transform.position, num * 1.5f);
+					Game.PlayRecordableAudioClip(this.game.audioClipLand, base.transform.position, volume * 1.5f);
 				}
 				if (this.rampUpCollide == 0)
 				{
@@ -473,10 +473,9 @@ public class Skateboard : MonoBehaviour
 	{
 		if (this.currentSpeed < this.maxSpeed)
 		{
-			Vector3 vector = base.transform.right;
 			// The push fades with speed. At rest the full force is applied, and at maxSpeed half
 			// of it.
-			this.rigid.AddForceAtPosition(vector * this.pushPower * this.pushFactor * multiplier * ((this.maxSpeed - this.currentSpeed * 0.5f) / this.maxSpeed), base.transform.position);
+			this.rigid.AddForceAtPosition(base.transform.right * this.pushPower * this.pushFactor * multiplier * ((this.maxSpeed - this.currentSpeed * 0.5f) / this.maxSpeed), base.transform.position);
 		}
 		this.timerSlowdown = 0f;
 	}
@@ -490,25 +489,25 @@ public class Skateboard : MonoBehaviour
 	{
 		if (this.currentSpeed < this.maxSpeed)
 		{
-			Vector3 vector = base.transform.right;
+			Vector3 forward = base.transform.right;
 			// Force is scaled with Time.timeScale between 0.5 and 1, presumably to make up for
 			// slow motion. The exact mapping lives in GameEngineMath.
-			float num = GameEngineMath.ScaleValueInvertedWithSource(Time.timeScale, 0.5f, 1f, 2f, 1f);
-			this.rigid.AddForceAtPosition(vector * this.pushPower * 0.2f * num, base.transform.position);
+			float timeScaleFactor = GameEngineMath.ScaleValueInvertedWithSource(Time.timeScale, 0.5f, 1f, 2f, 1f);
+			this.rigid.AddForceAtPosition(forward * this.pushPower * 0.2f * timeScaleFactor, base.transform.position);
 		}
 		this.timerSlowdown = 0f;
 	}
 
 	public void doOllie(bool lowOllie)
 	{
-		float num = lowOllie ? this.olliePowerLow : this.olliePower;
+		float power = lowOllie ? this.olliePowerLow : this.olliePower;
 		// A full ollie turns upward velocity into forward force, capped at the ollie power. Total
-		// force stays equal to num. For example, vy 4 gives 200 forward and 300 up out of 500.
-		float num2 = (!lowOllie) ? (this.rigid.velocity.y * 50f) : 0f;
-		num2 = Mathf.Clamp(num2, 0f, num);
-		float num3 = GameEngineMath.ScaleValueInvertedWithSource(Time.timeScale, 0.5f, 1f, 2f, 1f);
-		this.rigid.AddForceAtPosition(Vector3.up * (num - num2) * num3, base.transform.position);
-		this.rigid.AddForceAtPosition(base.transform.right * num2 * num3, base.transform.position);
+		// force stays equal to power. For example, vy 4 gives 200 forward and 300 up out of 500.
+		float forwardForce = (!lowOllie) ? (this.rigid.velocity.y * 50f) : 0f;
+		forwardForce = Mathf.Clamp(forwardForce, 0f, power);
+		float timeScaleFactor = GameEngineMath.ScaleValueInvertedWithSource(Time.timeScale, 0.5f, 1f, 2f, 1f);
+		this.rigid.AddForceAtPosition(Vector3.up * (power - forwardForce) * timeScaleFactor, base.transform.position);
+		this.rigid.AddForceAtPosition(base.transform.right * forwardForce * timeScaleFactor, base.transform.position);
 		this.timerOllie = 0f;
 	}
 
@@ -572,8 +571,8 @@ public class Skateboard : MonoBehaviour
 		this.rigid.angularVelocity = Vector3.zero;
 		Vector3 position = base.transform.position;
 		// The last flag tells the rail whether the board is already locked on (stage 2).
-		Vector3 position2 = this.attachedRail.NextPosition(base.transform.position, this.currentVelocity, this.currentSpeedXZ, this.railingStep > 1);
-		Vector3 vector = (position2 - position).normalized * this.currentSpeedXZ;
+		Vector3 nextPosition = this.attachedRail.NextPosition(base.transform.position, this.currentVelocity, this.currentSpeedXZ, this.railingStep > 1);
+		Vector3 railVelocity = (nextPosition - position).normalized * this.currentSpeedXZ;
 		if (this.railingStep == 1)
 		{
 			if (!this.attachedRail.isNearRail(base.transform.position, this.currentVelocity))
@@ -592,30 +591,30 @@ public class Skateboard : MonoBehaviour
 			}
 			else
 			{
-				float num = this.rigid.velocity.y;
+				float velocityY = this.rigid.velocity.y;
 				float railHeight = this.attachedRail.GetRailHeight(base.transform.position);
 				// Stops upward drift once the board is more than 0.1 above the rail.
-				if (base.transform.position.y > railHeight + 0.1f && num > 0f)
+				if (base.transform.position.y > railHeight + 0.1f && velocityY > 0f)
 				{
-					num = 0f;
+					velocityY = 0f;
 				}
 				if (this.attachedRail.horizontal)
 				{
 					// Speed along the rail axis is kept at magnitude 4 to 7.5, so the approach
 					// neither stalls nor overshoots.
-					if (Mathf.Abs(vector.z) < 4f)
+					if (Mathf.Abs(railVelocity.z) < 4f)
 					{
-						vector.z = ((vector.z >= 0f) ? 4f : -4f);
+						railVelocity.z = ((railVelocity.z >= 0f) ? 4f : -4f);
 					}
-					this.rigid.velocity = new Vector3(this.rigid.velocity.x, num, Mathf.Clamp(vector.z, -7.5f, 7.5f));
+					this.rigid.velocity = new Vector3(this.rigid.velocity.x, velocityY, Mathf.Clamp(railVelocity.z, -7.5f, 7.5f));
 				}
 				else
 				{
-					if (Mathf.Abs(vector.x) < 4f)
+					if (Mathf.Abs(railVelocity.x) < 4f)
 					{
-						vector.x = ((vector.x >= 0f) ? 4f : -4f);
+						railVelocity.x = ((railVelocity.x >= 0f) ? 4f : -4f);
 					}
-					this.rigid.velocity = new Vector3(Mathf.Clamp(vector.x, -7.5f, 7.5f), num, this.rigid.velocity.z);
+					this.rigid.velocity = new Vector3(Mathf.Clamp(railVelocity.x, -7.5f, 7.5f), velocityY, this.rigid.velocity.z);
 				}
 			}
 		}
@@ -629,22 +628,22 @@ public class Skateboard : MonoBehaviour
 			}
 			// Extra downward pull of 0.8 per frame when no rail collider is touched, which keeps
 			// the board pressed onto the rail.
-			float num2 = (this.railCollide != 0) ? 0f : -0.8f;
+			float pullDown = (this.railCollide != 0) ? 0f : -0.8f;
 			if (this.attachedRail.horizontal)
 			{
-				this.rigid.velocity = new Vector3(this.rigid.velocity.x, this.rigid.velocity.y + num2, vector.z * 0.1f);
+				this.rigid.velocity = new Vector3(this.rigid.velocity.x, this.rigid.velocity.y + pullDown, railVelocity.z * 0.1f);
 			}
 			else
 			{
-				this.rigid.velocity = new Vector3(vector.x * 0.1f, this.rigid.velocity.y + num2, this.rigid.velocity.z);
+				this.rigid.velocity = new Vector3(railVelocity.x * 0.1f, this.rigid.velocity.y + pullDown, this.rigid.velocity.z);
 			}
 			if (this.rigid.velocity.y >= -0.05f)
 			{
 				this.rigid.velocity = this.rigid.velocity * 0.99f;
 			}
 			// Heading follows the rail velocity, offset by 90 degrees to match stance.
-			float num3 = -57.29578f * Mathf.Atan2(this.rigid.velocity.z, this.rigid.velocity.x) + ((!this.skater.goofy) ? -90f : 90f);
-			this.rot3d += Mathf.DeltaAngle(this.rot3d, num3);
+			float railHeading = -57.29578f * Mathf.Atan2(this.rigid.velocity.z, this.rigid.velocity.x) + ((!this.skater.goofy) ? -90f : 90f);
+			this.rot3d += Mathf.DeltaAngle(this.rot3d, railHeading);
 		}
 	}
 
@@ -677,7 +676,7 @@ public class Skateboard : MonoBehaviour
 		if (!this.inAir && !this.inAirPrev && this.timerGrinding > -0.5f)
 		{
 			this.edgeHelp = false;
-			float num = this.currentSpeedXZ;
+			float speedXZ = this.currentSpeedXZ;
 			float y = this.rigid.velocity.y - 0.1f * Time.timeScale;
 			// Edge help: horizontal speed more than halved in one frame, on flat ground, not on a
 			// ramp, usually means the board caught a small ledge. It gets one retry at the
@@ -694,7 +693,7 @@ public class Skateboard : MonoBehaviour
 				{
 					this.edgeHelp = true;
 					this.edgeHelpTrys++;
-					num = this.lastSpeedXZ;
+					speedXZ = this.lastSpeedXZ;
 					y = 0.5f;
 				}
 			}
@@ -703,8 +702,8 @@ public class Skateboard : MonoBehaviour
 				this.edgeHelpTrys = 0;
 			}
 			// Heading to velocity: x = cos, z = -sin. For example, rot3dnow 90 gives velocity (0,
-			// y, -speed). 0.017453292 converts degrees to radians.
-			this.rigid.velocity = new Vector3(Mathf.Cos(this.rot3dnow * 0.017453292f) * num, y, -Mathf.Sin(this.rot3dnow * 0.017453292f) * num);
+			// y, -speed).
+			this.rigid.velocity = new Vector3(Mathf.Cos(this.rot3dnow * Mathf.Deg2Rad) * speedXZ, y, -Mathf.Sin(this.rot3dnow * Mathf.Deg2Rad) * speedXZ);
 			if (this.edgeHelp)
 			{
 				// Moves the body as if one 1/60 s step had passed from the last position, which
@@ -725,21 +724,21 @@ public class Skateboard : MonoBehaviour
 		{
 			// Pitch of the board folded into 0..180 degrees. Ramp assists only apply while the
 			// board is nearly level (under 30 degrees).
-			float num2 = Mathf.Abs(Mathf.DeltaAngle(0f, base.transform.rotation.eulerAngles.x));
-			if (this.rampUpCollide > 0 && this.currentSpeed > this.maxSpeed * 0.5f && this.rigid.velocity.y > 1f && num2 < 30f)
+			float pitch = Mathf.Abs(Mathf.DeltaAngle(0f, base.transform.rotation.eulerAngles.x));
+			if (this.rampUpCollide > 0 && this.currentSpeed > this.maxSpeed * 0.5f && this.rigid.velocity.y > 1f && pitch < 30f)
 			{
 				// Inside a stabilize zone (more than 5 overlaps), ramp-up lift is boosted tenfold.
-				float num3 = (this.stabalizeTrigger <= 5) ? 0f : (this.rampUpPower * 10f);
-				// Extra lift shrinks as speed nears maxSpeed. num4 is clamped to 0..rampUpPower,
+				float stabilizeBoost = (this.stabalizeTrigger <= 5) ? 0f : (this.rampUpPower * 10f);
+				// Extra lift shrinks as speed nears maxSpeed. liftReduction is clamped to 0..rampUpPower,
 				// so the applied force stays between 0 and rampUpPower plus the boost.
-				float num4 = (this.maxSpeed - this.currentSpeed) * 5f;
-				num4 = Mathf.Clamp(num4, 0f, this.rampUpPower);
+				float liftReduction = (this.maxSpeed - this.currentSpeed) * 5f;
+				liftReduction = Mathf.Clamp(liftReduction, 0f, this.rampUpPower);
 				if (Mathf.Abs(this.rigid.velocity.y) < this.maxSpeed && !this.game.exitRamp)
 				{
-					this.rigid.AddForceAtPosition(new Vector3(0f, this.rampUpPower - num4 + num3, 0f), base.transform.position);
+					this.rigid.AddForceAtPosition(new Vector3(0f, this.rampUpPower - liftReduction + stabilizeBoost, 0f), base.transform.position);
 				}
 			}
-			if (this.rampUpCollide > 0 && this.rigid.velocity.y < -1f && num2 < 30f && Mathf.Abs(this.rigid.velocity.y) < this.maxSpeed)
+			if (this.rampUpCollide > 0 && this.rigid.velocity.y < -1f && pitch < 30f && Mathf.Abs(this.rigid.velocity.y) < this.maxSpeed)
 			{
 				this.rigid.AddForceAtPosition(new Vector3(this.rigid.velocity.x * 2f, -this.rampUpPower, this.rigid.velocity.z * 2f), base.transform.position);
 			}
@@ -770,7 +769,7 @@ public class Skateboard : MonoBehaviour
 				}
 				else
 				{
-					Vector3 vector = base.transform.rotation.eulerAngles;
+					Vector3 eulerAngles = base.transform.rotation.eulerAngles;
 					// Ollie phases by time since the jump: up to 0.1 s guarantees at least 5
 					// upward speed, then nose-up torque until 0.2 s, with the allowed pitch limit
 					// widening from 20 to 50 degrees.
@@ -781,11 +780,11 @@ public class Skateboard : MonoBehaviour
 							this.rigid.velocity = new Vector3(this.rigid.velocity.x, 5f, this.rigid.velocity.z);
 						}
 					}
-					else if (this.inAir && this.timerOllie < 0.15f && vector.z < 20f)
+					else if (this.inAir && this.timerOllie < 0.15f && eulerAngles.z < 20f)
 					{
 						this.rigid.AddTorque(base.transform.forward * this.ollieTorque);
 					}
-					else if (this.inAir && this.timerOllie < 0.2f && vector.z < 50f)
+					else if (this.inAir && this.timerOllie < 0.2f && eulerAngles.z < 50f)
 					{
 						this.rigid.AddTorque(base.transform.forward * this.ollieTorque);
 					}
@@ -795,21 +794,21 @@ public class Skateboard : MonoBehaviour
 					// frame factor).
 					if (this.timerOllie > 0.3f && !this.doingBackflip)
 					{
-						if (vector.x > 180f)
+						if (eulerAngles.x > 180f)
 						{
-							vector.x -= 360f;
+							eulerAngles.x -= 360f;
 						}
-						if (vector.z > 180f)
+						if (eulerAngles.z > 180f)
 						{
-							vector.z -= 360f;
+							eulerAngles.z -= 360f;
 						}
-						vector.y = this.rot3dnow;
-						float num5 = 0.02f;
+						eulerAngles.y = this.rot3dnow;
+						float levelingRate = 0.02f;
 						if (this.height < 2.5f)
 						{
-							num5 = 0.1f;
+							levelingRate = 0.1f;
 						}
-						base.transform.rotation = Quaternion.Euler(Vector3.Lerp(vector, new Vector3(0f, vector.y, 0f), num5 * Game.deltaTimeFactor));
+						base.transform.rotation = Quaternion.Euler(Vector3.Lerp(eulerAngles, new Vector3(0f, eulerAngles.y, 0f), levelingRate * Game.deltaTimeFactor));
 					}
 					// Air-speed zones steer horizontal and vertical speed toward the zone's target
 					// during the first half second of the rising part of an ollie. This only
@@ -829,9 +828,9 @@ public class Skateboard : MonoBehaviour
 						else if (this.airSpeedComponent.targetVelocity.z > 0f && Mathf.Abs(this.rigid.velocity.z) > 8f && Mathf.Abs(this.rigid.velocity.x) < 4f)
 						{
 							float z = this.airSpeedComponent.targetVelocity.z;
-							float y2 = this.airSpeedComponent.targetVelocity.y;
-							float t2 = (Mathf.Abs(this.rigid.velocity.z) >= z) ? 0f : 0.2f;
-							this.rigid.velocity = new Vector3(this.rigid.velocity.x, Mathf.Lerp(this.rigid.velocity.y, y2, 0.2f), Mathf.Lerp(this.rigid.velocity.z, (this.rigid.velocity.z >= 0f) ? z : (-z), t2));
+							float y = this.airSpeedComponent.targetVelocity.y;
+							float t = (Mathf.Abs(this.rigid.velocity.z) >= z) ? 0f : 0.2f;
+							this.rigid.velocity = new Vector3(this.rigid.velocity.x, Mathf.Lerp(this.rigid.velocity.y, y, 0.2f), Mathf.Lerp(this.rigid.velocity.z, (this.rigid.velocity.z >= 0f) ? z : (-z), t));
 						}
 					}
 				}
@@ -867,7 +866,7 @@ public class Skateboard : MonoBehaviour
 				this.rot3dnow += 360f;
 			}
 		}
-		float num = Game.deltaTimeFactor;
+		float frameFactor = Game.deltaTimeFactor;
 		Vector3 eulerAngles = base.transform.rotation.eulerAngles;
 		if (this.inAir)
 		{
@@ -885,46 +884,46 @@ public class Skateboard : MonoBehaviour
 				this.inAirStartRot3d = this.rot3dnow;
 			}
 		}
-		float num2 = this.rot3dspeed;
+		float turnStep = this.rot3dspeed;
 		if (!this.inAir)
 		{
 			this.rot3dspeed = this.rot3dspeedGround;
 			// Ground turn rate drops only slightly with speed. For example, at currentSpeed equal
 			// to maxSpeed it is 0.9 times rot3dspeedGround. It is doubled on rails and halved
 			// during land state 2.
-			num2 = this.rot3dspeed * (this.maxSpeed - this.currentSpeed * 0.1f) / this.maxSpeed;
+			turnStep = this.rot3dspeed * (this.maxSpeed - this.currentSpeed * 0.1f) / this.maxSpeed;
 			if (this.isGrinding)
 			{
-				num2 *= 2f;
+				turnStep *= 2f;
 			}
 			else if (this.skater.land == 2)
 			{
-				num2 *= 0.5f;
+				turnStep *= 0.5f;
 			}
 		}
-		num2 *= num;
-		float num3 = this.rot3dnow;
-		if (Mathf.Abs(this.rot3dnow - this.rot3d) >= num2)
+		turnStep *= frameFactor;
+		float previousRot3dnow = this.rot3dnow;
+		if (Mathf.Abs(this.rot3dnow - this.rot3d) >= turnStep)
 		{
 			if (!this.doingBackflip)
 			{
-				this.rot3dnow += ((this.rot3dnow >= this.rot3d) ? (-num2) : num2);
+				this.rot3dnow += ((this.rot3dnow >= this.rot3d) ? (-turnStep) : turnStep);
 			}
 			// Lean builds up by one per frame factor while turning, clamped to plus or minus 20.
 			// Once turning ends it decays to 0. DrawSkidMarks reads it.
-			this.leanover += (((this.rot3dnow >= this.rot3d) ? 1f : -1f) * num);
+			this.leanover += (((this.rot3dnow >= this.rot3d) ? 1f : -1f) * frameFactor);
 			this.leanover = Mathf.Clamp(this.leanover, -20f, 20f);
 		}
 		else
 		{
 			this.rot3dnow = this.rot3d;
-			if (this.leanover < -num)
+			if (this.leanover < -frameFactor)
 			{
-				this.leanover += num;
+				this.leanover += frameFactor;
 			}
-			else if (this.leanover > num)
+			else if (this.leanover > frameFactor)
 			{
-				this.leanover -= num;
+				this.leanover -= frameFactor;
 			}
 			else
 			{
@@ -936,10 +935,10 @@ public class Skateboard : MonoBehaviour
 			this.rigid.maxAngularVelocity = 30f;
 			// In the air, rotate by how far rot3dnow actually moved this frame, limited to the
 			// step size.
-			base.transform.Rotate(Vector3.up, Mathf.Clamp(this.rot3dnow - num3, -num2, num2), Space.Self);
+			base.transform.Rotate(Vector3.up, Mathf.Clamp(this.rot3dnow - previousRot3dnow, -turnStep, turnStep), Space.Self);
 			if (this.doingBackflip)
 			{
-				base.transform.Rotate(Vector3.forward, num2, Space.Self);
+				base.transform.Rotate(Vector3.forward, turnStep, Space.Self);
 			}
 		}
 		else if (this.isGrinding)
@@ -963,7 +962,7 @@ public class Skateboard : MonoBehaviour
 		{
 			// On slopes the yaw step is limited to rot3dspeedGround regardless of the frame
 			// factor.
-			base.transform.Rotate(Vector3.up, Mathf.Clamp(this.rot3dnow - num3, -this.rot3dspeedGround, this.rot3dspeedGround), Space.Self);
+			base.transform.Rotate(Vector3.up, Mathf.Clamp(this.rot3dnow - previousRot3dnow, -this.rot3dspeedGround, this.rot3dspeedGround), Space.Self);
 		}
 		this.deck.localRotation = Quaternion.Euler(this.leanover, this.deck.localRotation.eulerAngles.y, this.deck.localRotation.eulerAngles.z);
 	}
@@ -976,23 +975,23 @@ public class Skateboard : MonoBehaviour
 
 	private void DrawSkidMarks()
 	{
-		bool flag = this.skater.land == 2 && this.timerHardLanding > 0f;
+		bool hardLanding = this.skater.land == 2 && this.timerHardLanding > 0f;
 		// Skid marks depend on which way the board leans. The rear-left mark appears for a slight
 		// lean one way or a hard lean the other. Hard landings in land state 2 mark both.
-		this.skidMarkRearLeft.shouldMark = ((this.hasFullGroundContact() && this.currentSpeed > 5f && (this.leanover < -2f || this.leanover > 15f)) || flag);
-		this.skidMarkRearRight.shouldMark = ((this.hasFullGroundContact() && this.currentSpeed > 5f && (this.leanover > 2f || this.leanover < -15f)) || flag);
+		this.skidMarkRearLeft.shouldMark = ((this.hasFullGroundContact() && this.currentSpeed > 5f && (this.leanover < -2f || this.leanover > 15f)) || hardLanding);
+		this.skidMarkRearRight.shouldMark = ((this.hasFullGroundContact() && this.currentSpeed > 5f && (this.leanover > 2f || this.leanover < -15f)) || hardLanding);
 	}
 
 	private void AnimHover()
 	{
-		float num = 0f;
+		float hoverOffset = 0f;
 		if (this.skater.trick == 0)
 		{
 			// Hover boards bob 0.05 up and down about once a second while no trick is running.
-			num = Mathf.Sin(Time.timeSinceLevelLoad * 6f) * 0.05f;
+			hoverOffset = Mathf.Sin(Time.timeSinceLevelLoad * 6f) * 0.05f;
 		}
-		this.mesh.localPosition = new Vector3(this.mesh.localPosition.x, num, this.mesh.localPosition.z);
-		this.deck.localPosition = new Vector3(this.deck.localPosition.x, num + 0.1f, this.deck.localPosition.z);
+		this.mesh.localPosition = new Vector3(this.mesh.localPosition.x, hoverOffset, this.mesh.localPosition.z);
+		this.deck.localPosition = new Vector3(this.deck.localPosition.x, hoverOffset + 0.1f, this.deck.localPosition.z);
 	}
 
 	public void SwitchGoofy()
@@ -1051,8 +1050,8 @@ public class Skateboard : MonoBehaviour
 			// rising nearly level. Otherwise it is zero, which disables the pull in Velocity.
 			if (this.stabalizeTrigger == 0)
 			{
-				float num = Mathf.Abs(Mathf.DeltaAngle(0f, base.transform.rotation.eulerAngles.x));
-				if (this.rigid.velocity.y > 0.1f && num < 30f)
+				float pitch = Mathf.Abs(Mathf.DeltaAngle(0f, base.transform.rotation.eulerAngles.x));
+				if (this.rigid.velocity.y > 0.1f && pitch < 30f)
 				{
 					this.stabalizeEntryPoint = base.transform.position;
 				}
@@ -1092,16 +1091,16 @@ public class Skateboard : MonoBehaviour
 		{
 			// The trigger index is the single digit right after the 15-character prefix
 			// "TutorialTrigger". It must be 0..4 to fit tutorTrigger.
-			int num2 = int.Parse(other.material.name.Substring(15, 1));
-			this.tutorTrigger[num2]++;
+			int triggerIndex = int.Parse(other.material.name.Substring(15, 1));
+			this.tutorTrigger[triggerIndex]++;
 		}
-		bool flag = this.skater.isSkating;
+		bool canCollect = this.skater.isSkating;
 		// Remote players never activate multipliers locally.
 		if (GameEngineSingleton<NetworkManager>.Instance.IsMultiPlayer(false) && this.gameSynchronizer.GetPlayerState(this.photonView) == PlayerState.MultiplayerRemote)
 		{
-			flag = false;
+			canCollect = false;
 		}
-		if (flag && other.material.name.StartsWith("Multiplier") && other.transform.GetComponent<Multiplier>() != null)
+		if (canCollect && other.material.name.StartsWith("Multiplier") && other.transform.GetComponent<Multiplier>() != null)
 		{
 			Multiplier multiplier = other.transform.GetComponent<Multiplier>();
 			this.game.ActivateMultiplier(multiplier, false);
@@ -1140,8 +1139,8 @@ public class Skateboard : MonoBehaviour
 		}
 		if (this.game.isTutor && other.material.name.StartsWith("TutorialTrigger"))
 		{
-			int num = int.Parse(other.material.name.Substring(15, 1));
-			this.tutorTrigger[num]--;
+			int triggerIndex = int.Parse(other.material.name.Substring(15, 1));
+			this.tutorTrigger[triggerIndex]--;
 		}
 		if (other.material.name.StartsWith("DominationTrigger"))
 		{

@@ -344,9 +344,6 @@ public class Stick : MonoBehaviour {
 		}
 	}
 
-	/// <summary>
-	/// The winner's hops; Game calls it every frame of the cheering, so each call keeps it going.
-	/// </summary>
 	// The animator lets go of the body while it is a ragdoll.
 	void SetRagdoll (bool on, Vector3 force) {
 		if (animator != null) {
@@ -363,6 +360,9 @@ public class Stick : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// The winner's hops; Game calls it every frame of the cheering, so each call keeps it going.
+	/// </summary>
 	public void doChearJump () {
 		if (animationState != AnimationState.CheerJump) {
 			SetAnimationState (AnimationState.CheerJump);
@@ -455,11 +455,11 @@ public class Stick : MonoBehaviour {
 
 	// Steps through the characters, wrapping around, to the next unlocked one and stores it.
 	void SwitchToStoredAnimatedCharacter (int step) {
-		PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
+		PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
 		int index = skaterIndex;
 		do {
-			index = (index + step + pp.characterDefinitions.Count) % pp.characterDefinitions.Count;
-		} while (!pp.characterDefinitions[index].unlocked && index != skaterIndex);
+			index = (index + step + profile.characterDefinitions.Count) % profile.characterDefinitions.Count;
+		} while (!profile.characterDefinitions[index].unlocked && index != skaterIndex);
 		GameEngineSingleton<GameEngineStorage>.Instance.plist.setInt ("SelectedAnimatedCharacter", index);
 		SwitchToAnimatedCharacter (index);
 	}
