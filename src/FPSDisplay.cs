@@ -13,7 +13,7 @@ public class FPSDisplay : MonoBehaviour
             Destroy(this);
             return;
         }
-        game = Global.@global.game;
+        game = Global.global.game;
     }
 
     void Update()

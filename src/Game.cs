@@ -1151,7 +1151,7 @@ public class Game : MonoBehaviour
         {
             // The left stick angle snaps to the nearest axis within 20° on each side, so slightly
             // off-axis input rides straight.
-            float newRot = -57.29578f * Mathf.Atan2(joypad.joyL.y, joypad.joyL.x);
+            float newRot = -Mathf.Rad2Deg * Mathf.Atan2(joypad.joyL.y, joypad.joyL.x);
 
             if (newRot > -20 && newRot < 20) newRot = 0;
             else if (newRot > 70 && newRot < 110) newRot = 90;
@@ -1217,7 +1217,7 @@ public class Game : MonoBehaviour
         // to Center, which ends tricks.
         if (stickMagnitude > joypadPushOffsetR)
         {
-            float joyRangle = -57.29578f * Mathf.Atan2(joypad.joyR.y, joypad.joyR.x);
+            float joyRangle = -Mathf.Rad2Deg * Mathf.Atan2(joypad.joyR.y, joypad.joyR.x);
             joyRangle -= 90.0f;
             joyRangle += 22.5f;
 
@@ -3557,7 +3557,7 @@ public class Game : MonoBehaviour
     {
         // The heading from the skater to the point is in degrees, with the same sign rule as the
         // stick angles.
-        return -57.29578f * Mathf.Atan2(z - stick.pos3d.z, x - stick.pos3d.x);
+        return -Mathf.Rad2Deg * Mathf.Atan2(z - stick.pos3d.z, x - stick.pos3d.x);
     }
 
     #region SCORE

@@ -557,7 +557,7 @@ public class Skateboard : MonoBehaviour
 			this.ResetRail();
 			// Rebuild the target heading from the post-rail velocity. This is the inverse of the
 			// cos/-sin mapping in Velocity.
-			this.rot3d = -57.29578f * Mathf.Atan2(this.rigid.velocity.z, this.rigid.velocity.x);
+			this.rot3d = -Mathf.Rad2Deg * Mathf.Atan2(this.rigid.velocity.z, this.rigid.velocity.x);
 			this.rot3dnow += Mathf.DeltaAngle(this.rot3dnow, base.transform.rotation.eulerAngles.y);
 		}
 	}
@@ -642,7 +642,7 @@ public class Skateboard : MonoBehaviour
 				this.rigid.velocity = this.rigid.velocity * 0.99f;
 			}
 			// Heading follows the rail velocity, offset by 90 degrees to match stance.
-			float railHeading = -57.29578f * Mathf.Atan2(this.rigid.velocity.z, this.rigid.velocity.x) + ((!this.skater.goofy) ? -90f : 90f);
+			float railHeading = -Mathf.Rad2Deg * Mathf.Atan2(this.rigid.velocity.z, this.rigid.velocity.x) + ((!this.skater.goofy) ? -90f : 90f);
 			this.rot3d += Mathf.DeltaAngle(this.rot3d, railHeading);
 		}
 	}
