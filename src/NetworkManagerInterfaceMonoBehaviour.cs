@@ -2,7 +2,7 @@
 /// Base class whose network and chat callbacks are all empty virtual methods, so a subclass
 /// overrides only the events it cares about and inherits no-ops for the rest.
 /// </summary>
-public class NetworkManagerInterfaceMonoBehaviour : global::UnityEngine.MonoBehaviour, INetworkManagerListener, IGameEngineNetworkManagerListener
+public class NetworkManagerInterfaceMonoBehaviour : UnityEngine.MonoBehaviour, INetworkManagerListener, IGameEngineNetworkManagerListener
 {
 	public virtual void OnNetworkConnected()
 	{
@@ -16,7 +16,7 @@ public class NetworkManagerInterfaceMonoBehaviour : global::UnityEngine.MonoBeha
 	{
 	}
 
-	public virtual void OnNetworkConnectFailed(global::DisconnectCause cause)
+	public virtual void OnNetworkConnectFailed(DisconnectCause cause)
 	{
 	}
 
@@ -40,11 +40,11 @@ public class NetworkManagerInterfaceMonoBehaviour : global::UnityEngine.MonoBeha
 	{
 	}
 
-	public virtual void OnNetworkPlayerJoined(global::NetworkPlayer player)
+	public virtual void OnNetworkPlayerJoined(NetworkPlayer player)
 	{
 	}
 
-	public virtual void OnNetworkPlayerDisconnected(global::NetworkPlayer player)
+	public virtual void OnNetworkPlayerDisconnected(NetworkPlayer player)
 	{
 	}
 
@@ -52,7 +52,7 @@ public class NetworkManagerInterfaceMonoBehaviour : global::UnityEngine.MonoBeha
 	{
 	}
 
-	public virtual void OnChatPrivateMessage(string sender, string message, global::System.Collections.Generic.Dictionary<string, object> messageData)
+	public virtual void OnChatPrivateMessage(string sender, string message, System.Collections.Generic.Dictionary<string, object> messageData)
 	{
 	}
 
@@ -60,7 +60,7 @@ public class NetworkManagerInterfaceMonoBehaviour : global::UnityEngine.MonoBeha
 	{
 	}
 
-	public virtual void OnChatOnlineStatusChanged(global::GameEngineChatFriend friend)
+	public virtual void OnChatOnlineStatusChanged(GameEngineChatFriend friend)
 	{
 	}
 

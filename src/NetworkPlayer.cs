@@ -3,7 +3,7 @@
 /// </summary>
 public class NetworkPlayer : GameEngineNetworkPlayer
 {
-	public global::PlayerSkater playerSkater;
+	public PlayerSkater playerSkater;
 
 	public bool hasTurn;
 
@@ -13,7 +13,7 @@ public class NetworkPlayer : GameEngineNetworkPlayer
 
 	public bool isOpponent;
 
-	public global::Stick stick;
+	public Stick stick;
 
 	public bool hasFinished;
 
@@ -27,14 +27,14 @@ public class NetworkPlayer : GameEngineNetworkPlayer
 
 	public bool skippedIntro;
 
-	public global::GameEngineValueSecure score;
+	public GameEngineValueSecure score;
 
 	/// <summary>
 	/// Starts at 1 until a real rank is assigned.
 	/// </summary>
 	public int rank = 1;
 
-	public global::UnityEngine.Sprite spriteProfilePicture;
+	public UnityEngine.Sprite spriteProfilePicture;
 
 	public string location;
 
@@ -43,6 +43,6 @@ public class NetworkPlayer : GameEngineNetworkPlayer
 	/// </summary>
 	public NetworkPlayer()
 	{
-		score = new global::GameEngineValueSecure();
+		score = new GameEngineValueSecure();
 	}
 }

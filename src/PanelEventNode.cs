@@ -1,42 +1,42 @@
-public class PanelEventNode : global::UnityEngine.MonoBehaviour
+public class PanelEventNode : UnityEngine.MonoBehaviour
 {
-	public global::UnityEngine.UI.Image imageLogo;
+	public UnityEngine.UI.Image imageLogo;
 
-	public global::UnityEngine.UI.Text labelEventName;
+	public UnityEngine.UI.Text labelEventName;
 
-	public global::UnityEngine.UI.Text labelLevelName;
+	public UnityEngine.UI.Text labelLevelName;
 
-	public global::UnityEngine.UI.Text labelPrize;
+	public UnityEngine.UI.Text labelPrize;
 
-	public global::UnityEngine.UI.Text labelFee;
+	public UnityEngine.UI.Text labelFee;
 
-	public global::UnityEngine.UI.Text labelPlayersOnline;
+	public UnityEngine.UI.Text labelPlayersOnline;
 
-	public global::UnityEngine.UI.Text labelXPWin;
+	public UnityEngine.UI.Text labelXPWin;
 
-	public global::UnityEngine.UI.Text labelXPLose;
+	public UnityEngine.UI.Text labelXPLose;
 
-	public global::UnityEngine.UI.Text labelPlayers;
+	public UnityEngine.UI.Text labelPlayers;
 
-	public global::UnityEngine.UI.Text labelRegion;
+	public UnityEngine.UI.Text labelRegion;
 
-	public global::UnityEngine.UI.Button buttonEventNode;
+	public UnityEngine.UI.Button buttonEventNode;
 
-	public global::UnityEngine.UI.Button buttonInfo;
+	public UnityEngine.UI.Button buttonInfo;
 
-	public global::UnityEngine.RectTransform panelLocked;
+	public UnityEngine.RectTransform panelLocked;
 
-	public global::UnityEngine.UI.Text labelRankLocked;
+	public UnityEngine.UI.Text labelRankLocked;
 
-	public global::UnityEngine.UI.Image imageGameModeCTR;
+	public UnityEngine.UI.Image imageGameModeCTR;
 
-	public global::UnityEngine.RectTransform panelInfoHighscore;
+	public UnityEngine.RectTransform panelInfoHighscore;
 
-	public global::UnityEngine.RectTransform panelInfoDomination;
+	public UnityEngine.RectTransform panelInfoDomination;
 
-	public global::GameModeDefinition gameModeDefinition;
+	public GameModeDefinition gameModeDefinition;
 
-	private global::EventDefinition eventDefinition_;
+	private EventDefinition eventDefinition_;
 
 	private bool isLocked_;
 
@@ -44,7 +44,7 @@ public class PanelEventNode : global::UnityEngine.MonoBehaviour
 	/// Setting this fills every label from the definition, so the definition must have its level
 	/// definition set.
 	/// </summary>
-	public global::EventDefinition eventDefinition
+	public EventDefinition eventDefinition
 	{
 		get
 		{
@@ -61,7 +61,7 @@ public class PanelEventNode : global::UnityEngine.MonoBehaviour
 			// The mode badge is hidden first, so reusing the node for a non-Domination event
 			// clears it.
 			imageGameModeCTR.gameObject.SetActive(false);
-			if (eventDefinition.eventGameMode == global::EventDefinition.EventGameMode.Domination)
+			if (eventDefinition.eventGameMode == EventDefinition.EventGameMode.Domination)
 			{
 				imageGameModeCTR.gameObject.SetActive(true);
 			}
@@ -74,7 +74,7 @@ public class PanelEventNode : global::UnityEngine.MonoBehaviour
 			labelPlayers.text = string.Empty;
 			// The player count label is shown only when title data enables it, and its text starts
 			// empty.
-			labelPlayers.gameObject.SetActive(global::GameEngineSingleton<global::PlayerAccount>.Instance.titleData.Network.ShowPlayerCount);
+			labelPlayers.gameObject.SetActive(GameEngineSingleton<PlayerAccount>.Instance.titleData.Network.ShowPlayerCount);
 			labelRankLocked.text = "Rank " + eventDefinition.lockRank;
 			// Both info panels close on every assignment, so a reused node never shows a stale
 			// panel.
@@ -115,7 +115,7 @@ public class PanelEventNode : global::UnityEngine.MonoBehaviour
 	/// </summary>
 	public void OnInfoClicked()
 	{
-		global::GameEngineSingleton<global::GameEngineAudio>.Instance.Click(false);
+		GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
 		if (panelInfoDomination.gameObject.activeSelf)
 		{
 			panelInfoDomination.gameObject.SetActive(false);
@@ -124,7 +124,7 @@ public class PanelEventNode : global::UnityEngine.MonoBehaviour
 		{
 			panelInfoHighscore.gameObject.SetActive(false);
 		}
-		else if (eventDefinition_.eventGameMode == global::EventDefinition.EventGameMode.Domination)
+		else if (eventDefinition_.eventGameMode == EventDefinition.EventGameMode.Domination)
 		{
 			panelInfoDomination.gameObject.SetActive(true);
 		}

@@ -1,28 +1,28 @@
-public class PanelLevelNode : global::UnityEngine.MonoBehaviour
+public class PanelLevelNode : UnityEngine.MonoBehaviour
 {
-	public global::UnityEngine.UI.Image imageLogo;
+	public UnityEngine.UI.Image imageLogo;
 
-	public global::UnityEngine.UI.Text labelLevelName;
+	public UnityEngine.UI.Text labelLevelName;
 
-	public global::UnityEngine.UI.Text labelLockRank;
+	public UnityEngine.UI.Text labelLockRank;
 
-	public global::UnityEngine.UI.Text labelFee;
+	public UnityEngine.UI.Text labelFee;
 
-	public global::UnityEngine.RectTransform panelLocked;
+	public UnityEngine.RectTransform panelLocked;
 
-	public global::System.Action onWatchVideoClicked;
+	public System.Action onWatchVideoClicked;
 
-	public global::UnityEngine.RectTransform panelFee;
+	public UnityEngine.RectTransform panelFee;
 
-	public global::GameModeDefinition gameMode;
+	public GameModeDefinition gameMode;
 
-	public global::EventDefinition eventDefinition;
+	public EventDefinition eventDefinition;
 
-	private global::LevelDefinition levelDefinition_;
+	private LevelDefinition levelDefinition_;
 
 	private bool isLocked_;
 
-	public global::LevelDefinition levelDefinition
+	public LevelDefinition levelDefinition
 	{
 		get
 		{
@@ -59,7 +59,7 @@ public class PanelLevelNode : global::UnityEngine.MonoBehaviour
 	{
 		get
 		{
-			if (!global::GameEngineSingleton<global::PlayerAccount>.Instance.IsUserLoggedIn())
+			if (!GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn())
 			{
 				return false;
 			}
@@ -69,7 +69,7 @@ public class PanelLevelNode : global::UnityEngine.MonoBehaviour
 		{
 			// The value is forced to false when logged out, so the stored flag and the panel both
 			// stay unlocked.
-			if (!global::GameEngineSingleton<global::PlayerAccount>.Instance.IsUserLoggedIn())
+			if (!GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn())
 			{
 				value = false;
 			}

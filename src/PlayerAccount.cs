@@ -1,31 +1,31 @@
-public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccount>
+public class PlayerAccount : GameEnginePlayerAccount<PlayerAccount>
 {
-	public global::PlayerAccountSpinConfigurations spinConfigurations;
+	public PlayerAccountSpinConfigurations spinConfigurations;
 
-	public static event global::System.Action onSpinWheelConfigurationReceived;
+	public static event System.Action onSpinWheelConfigurationReceived;
 
 	public override void Awake()
 	{
 		// The spin configuration is created before the base Awake runs, so it is never null during
 		// base startup.
-		spinConfigurations = new global::PlayerAccountSpinConfigurations();
+		spinConfigurations = new PlayerAccountSpinConfigurations();
 		base.Awake();
 	}
 
-	public override void OnPlayerLoggedIn(global::GameEnginePlayerAccountLoginResult loginResult)
+	public override void OnPlayerLoggedIn(GameEnginePlayerAccountLoginResult loginResult)
 	{
 		base.OnPlayerLoggedIn(loginResult);
 		if (loginResult.newPlayerAccount)
 		{
-			global::UnityEngine.Debug.Log("PlayerAccount: New user '" + userProfile.userDisplayName + "' logged in");
+			UnityEngine.Debug.Log("PlayerAccount: New user '" + userProfile.userDisplayName + "' logged in");
 		}
 		else
 		{
-			global::UnityEngine.Debug.Log("PlayerAccount: Existing user '" + userProfile.userDisplayName + "' logged in");
+			UnityEngine.Debug.Log("PlayerAccount: Existing user '" + userProfile.userDisplayName + "' logged in");
 		}
 	}
 
-	public override void OnPlayerLogin(global::GameEnginePlayerAccountLoginResult result)
+	public override void OnPlayerLogin(GameEnginePlayerAccountLoginResult result)
 	{
 		base.OnPlayerLogin(result);
 		// After every login the spin state is reset and fetched again from the server.
@@ -40,19 +40,19 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 	public override void OnAccountInfoUpdated()
 	{
 		base.OnAccountInfoUpdated();
-		if (global::GameEngineSingleton<global::PlayerAccount>.Instance.IsUserLoggedIn())
+		if (GameEngineSingleton<PlayerAccount>.Instance.IsUserLoggedIn())
 		{
-			if (global::GameEngineSingleton<global::PlayerAccount>.Instance.IsGuest())
+			if (GameEngineSingleton<PlayerAccount>.Instance.IsGuest())
 			{
-				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.SetCustomDimension(1, "Guest");
+				GameEngineSingleton<GameEngineAnalytics>.Instance.SetCustomDimension(1, "Guest");
 			}
 			else
 			{
-				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.SetCustomDimension(1, "Registered");
+				GameEngineSingleton<GameEngineAnalytics>.Instance.SetCustomDimension(1, "Registered");
 			}
 			// Dimension 1 records whether the account is a guest, and dimension 2 records the
 			// league derived from current XP.
-			global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.SetCustomDimension(2, global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp).league.name);
+			GameEngineSingleton<GameEngineAnalytics>.Instance.SetCustomDimension(2, GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.GetRankInfo(GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp).league.name);
 		}
 	}
 
@@ -60,17 +60,17 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 	/// Server-side check before the event starts; insufficient funds comes from the presence of the
 	/// key, not its value.
 	/// </summary>
-	public void PrepareStartEvent(global::EventDefinition eventDefinition, global::System.Action onReadyToStart, global::System.Action onInsufficientCoins, global::System.Action _error)
+	public void PrepareStartEvent(EventDefinition eventDefinition, System.Action onReadyToStart, System.Action onInsufficientCoins, System.Action _error)
 	{
-		ExecuteCloudScript("PrepareStartEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		ExecuteCloudScript("PrepareStartEvent", new System.Collections.Generic.Dictionary<string, object>
 		{
 			{ "Fee", eventDefinition.fee },
 			{ "Currency", "CN" }
-		}, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		}, delegate(GameEnginePlayerAccountExecuteCloudScriptResult result, System.Collections.Generic.Dictionary<string, object> resultArguments)
 		{
 			if (resultArguments != null && resultArguments.ContainsKey("InsufficientFunds"))
 			{
-				global::UnityEngine.Debug.Log("PrepareStartEvent: InsufficientCoins");
+				UnityEngine.Debug.Log("PrepareStartEvent: InsufficientCoins");
 				// onInsufficientCoins is called without a null check, so callers must always
 				// supply it.
 				onInsufficientCoins();
@@ -88,24 +88,24 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		});
 	}
 
-	public void StartEvent(global::EventDefinition eventDefinition, global::System.Action onReadyToStart, global::System.Action onInsufficientCoins, global::System.Action _error)
+	public void StartEvent(EventDefinition eventDefinition, System.Action onReadyToStart, System.Action onInsufficientCoins, System.Action _error)
 	{
-		ExecuteCloudScript("StartEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		ExecuteCloudScript("StartEvent", new System.Collections.Generic.Dictionary<string, object>
 		{
 			{ "Fee", eventDefinition.fee },
 			{ "Currency", "CN" },
 			{ "Event", eventDefinition.eventID }
-		}, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		}, delegate(GameEnginePlayerAccountExecuteCloudScriptResult result, System.Collections.Generic.Dictionary<string, object> resultArguments)
 		{
 			if (resultArguments != null && resultArguments.ContainsKey("InsufficientFunds"))
 			{
-				global::UnityEngine.Debug.Log("InsufficientCoins");
+				UnityEngine.Debug.Log("InsufficientCoins");
 				onInsufficientCoins();
 			}
 			else
 			{
 				// The fee spent is reported to analytics only after the server accepts the start.
-				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.VirtualCurrencyChanged(-eventDefinition.fee, "CN", null, "Event", eventDefinition.eventName);
+				GameEngineSingleton<GameEngineAnalytics>.Instance.VirtualCurrencyChanged(-eventDefinition.fee, "CN", null, "Event", eventDefinition.eventName);
 				onReadyToStart();
 			}
 		}, delegate
@@ -117,19 +117,19 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		});
 	}
 
-	public void StartFreeRide(global::LevelDefinition levelDefinition, global::System.Action onReadyToStart, global::System.Action onInsufficientCoins, global::System.Action _error)
+	public void StartFreeRide(LevelDefinition levelDefinition, System.Action onReadyToStart, System.Action onInsufficientCoins, System.Action _error)
 	{
 		// Free ride reuses the StartEvent script, sending Level instead of Event.
-		ExecuteCloudScript("StartEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		ExecuteCloudScript("StartEvent", new System.Collections.Generic.Dictionary<string, object>
 		{
 			{ "Fee", levelDefinition.fee },
 			{ "Currency", "CN" },
 			{ "Level", levelDefinition.levelName }
-		}, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		}, delegate(GameEnginePlayerAccountExecuteCloudScriptResult result, System.Collections.Generic.Dictionary<string, object> resultArguments)
 		{
 			if (resultArguments != null && resultArguments.ContainsKey("InsufficientFunds"))
 			{
-				global::UnityEngine.Debug.Log("InsufficientCoins");
+				UnityEngine.Debug.Log("InsufficientCoins");
 				onInsufficientCoins();
 			}
 			else
@@ -137,7 +137,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 				// A free level logs no currency change.
 				if (levelDefinition.fee > 0)
 				{
-					global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.VirtualCurrencyChanged(-levelDefinition.fee, "CN", null, "Freeride", levelDefinition.levelName);
+					GameEngineSingleton<GameEngineAnalytics>.Instance.VirtualCurrencyChanged(-levelDefinition.fee, "CN", null, "Freeride", levelDefinition.levelName);
 				}
 				onReadyToStart();
 			}
@@ -154,9 +154,9 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 	/// Works out the XP and pot from the result: a win pays the prize and xpWin, a draw refunds the
 	/// fee with xpLose, and a loss gives xpLose with no pot.
 	/// </summary>
-	public void FinishedEvent(global::EventDefinition eventDefinition, global::MultiplayerResult multiplayerResult, global::System.Action _result, global::System.Action _error)
+	public void FinishedEvent(EventDefinition eventDefinition, MultiplayerResult multiplayerResult, System.Action _result, System.Action _error)
 	{
-		int xp = global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp;
+		int xp = GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp;
 		int pot = 0;
 		int resultCode = 0;
 		int xpEarned = 0;
@@ -181,8 +181,8 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		bool rankedUp = false;
 		// The rank change is judged on XP before zeroing for XPLoss, so RankedUp and Rank reflect
 		// the gain that would have been earned.
-		global::RankInfo rankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
-		global::RankInfo newRankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp + xpEarned);
+		RankInfo rankInfo = GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.GetRankInfo(GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp);
+		RankInfo newRankInfo = GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.GetRankInfo(GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp + xpEarned);
 		if (rankInfo.rank != newRankInfo.rank)
 		{
 			rankedUp = true;
@@ -192,7 +192,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		{
 			xpEarned = 0;
 		}
-		ExecuteCloudScript("FinishedEvent", new global::System.Collections.Generic.Dictionary<string, object>
+		ExecuteCloudScript("FinishedEvent", new System.Collections.Generic.Dictionary<string, object>
 		{
 			{ "XP", xpEarned },
 			{ "Result", resultCode },
@@ -211,7 +211,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		{
 			if (pot > 0)
 			{
-				global::GameEngineSingleton<global::GameEngineAnalytics>.Instance.VirtualCurrencyChanged(pot, "CN", null, "Event", eventDefinition.eventName);
+				GameEngineSingleton<GameEngineAnalytics>.Instance.VirtualCurrencyChanged(pot, "CN", null, "Event", eventDefinition.eventName);
 			}
 			if (rankedUp)
 			{
@@ -219,8 +219,8 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 			}
 			// The league is read again after the server call, so the achievement matches the
 			// updated XP.
-			global::RankInfo currentRankInfo = global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(global::GameEngineSingleton<global::PlayerAccount>.Instance.userProfile.xp);
-			global::GameEngineSingleton<global::GameEngineGameCenter>.Instance.UnlockAchievement(currentRankInfo.league.achievementIndex);
+			RankInfo currentRankInfo = GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.GetRankInfo(GameEngineSingleton<PlayerAccount>.Instance.userProfile.xp);
+			GameEngineSingleton<GameEngineGameCenter>.Instance.UnlockAchievement(currentRankInfo.league.achievementIndex);
 			if (_result != null)
 			{
 				_result();
@@ -238,10 +238,10 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 	{
 		base.OnCatalogItemsReceived();
 		// The item min and max are rebuilt whenever the catalog arrives.
-		global::GameEngineSingleton<global::Items>.Instance.RebuildMinMax();
+		GameEngineSingleton<Items>.Instance.RebuildMinMax();
 	}
 
-	public override void ExecuteCloudScriptParseResultArguments(global::System.Collections.Generic.Dictionary<string, object> dictionary)
+	public override void ExecuteCloudScriptParseResultArguments(System.Collections.Generic.Dictionary<string, object> dictionary)
 	{
 		base.ExecuteCloudScriptParseResultArguments(dictionary);
 	}
@@ -252,7 +252,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		{
 			// Spins are fetched again only when the player cannot spin now but holds an SF
 			// balance.
-			if (!SpinCanSpin() && global::GameEngineSingleton<global::PlayerAccount>.Instance.GetVirtualCurrencyBalance("SF", null) > 0)
+			if (!SpinCanSpin() && GameEngineSingleton<PlayerAccount>.Instance.GetVirtualCurrencyBalance("SF", null) > 0)
 			{
 				SpinUpdateConfigurations(delegate
 				{
@@ -265,14 +265,14 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		});
 	}
 
-	public void SpinUpdateConfigurations(global::System.Action _result = null, global::System.Action<global::GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
+	public void SpinUpdateConfigurations(System.Action _result = null, System.Action<GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
 	{
 		// The configuration is reset before the call, so until the reply arrives nothing is
 		// spinnable.
-		spinConfigurations = new global::PlayerAccountSpinConfigurations();
+		spinConfigurations = new PlayerAccountSpinConfigurations();
 		if (IsUserLoggedIn())
 		{
-			global::GameEngineSingleton<global::PlayerAccount>.Instance.ExecuteCloudScript("UpdateSpins", null, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+			GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("UpdateSpins", null, delegate(GameEnginePlayerAccountExecuteCloudScriptResult result, System.Collections.Generic.Dictionary<string, object> resultArguments)
 			{
 				// resultArguments is used without a null check here.
 				if (resultArguments.ContainsKey("Spins"))
@@ -283,7 +283,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 				{
 					_result();
 				}
-			}, delegate(global::GameEnginePlayerAccountErrorExecuteCloudScript error)
+			}, delegate(GameEnginePlayerAccountErrorExecuteCloudScript error)
 			{
 				if (_error != null)
 				{
@@ -293,9 +293,9 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		}
 	}
 
-	public void SpinWatchedVideo(global::System.Action _result = null, global::System.Action<global::GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
+	public void SpinWatchedVideo(System.Action _result = null, System.Action<GameEnginePlayerAccountErrorExecuteCloudScript> _error = null)
 	{
-		global::GameEngineSingleton<global::PlayerAccount>.Instance.ExecuteCloudScript("UpdateSpinsVideoWatched", null, delegate(global::GameEnginePlayerAccountExecuteCloudScriptResult result, global::System.Collections.Generic.Dictionary<string, object> resultArguments)
+		GameEngineSingleton<PlayerAccount>.Instance.ExecuteCloudScript("UpdateSpinsVideoWatched", null, delegate(GameEnginePlayerAccountExecuteCloudScriptResult result, System.Collections.Generic.Dictionary<string, object> resultArguments)
 		{
 			if (resultArguments.ContainsKey("Spins"))
 			{
@@ -305,7 +305,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 			{
 				_result();
 			}
-		}, delegate(global::GameEnginePlayerAccountErrorExecuteCloudScript error)
+		}, delegate(GameEnginePlayerAccountErrorExecuteCloudScript error)
 		{
 			if (_error != null)
 			{
@@ -324,11 +324,11 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 		}
 		else
 		{
-			spinConfigurations = global::PlayFab.Json.JsonWrapper.DeserializeObject<global::PlayerAccountSpinConfigurations>(json);
+			spinConfigurations = PlayFab.Json.JsonWrapper.DeserializeObject<PlayerAccountSpinConfigurations>(json);
 		}
 		if (spinConfigurations == null)
 		{
-			spinConfigurations = new global::PlayerAccountSpinConfigurations();
+			spinConfigurations = new PlayerAccountSpinConfigurations();
 		}
 	}
 
@@ -348,7 +348,7 @@ public class PlayerAccount : global::GameEnginePlayerAccount<global::PlayerAccou
 	/// <summary>
 	/// Premium takes precedence over free; null means neither can spin.
 	/// </summary>
-	public global::PlayerAccountSpinConfiguration SpinGetSpinnable()
+	public PlayerAccountSpinConfiguration SpinGetSpinnable()
 	{
 		if (spinConfigurations.Premium.CanSpin)
 		{

@@ -1,13 +1,13 @@
 /// <summary>
 /// Every stat is read fresh from the account on each access; none is cached here.
 /// </summary>
-public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
+public class PlayerAccountProfile : GameEnginePlayerAccountProfile
 {
 	public int xp
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("XP", 0, this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("XP", 0, this);
 		}
 	}
 
@@ -15,7 +15,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.GetRankInfo(xp).rank;
+			return GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.GetRankInfo(xp).rank;
 		}
 	}
 
@@ -23,7 +23,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetVirtualCurrencyBalance("CN", this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetVirtualCurrencyBalance("CN", this);
 		}
 	}
 
@@ -31,7 +31,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetVirtualCurrencyBalance("CA", this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetVirtualCurrencyBalance("CA", this);
 		}
 	}
 
@@ -39,7 +39,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("Wins", 0, this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("Wins", 0, this);
 		}
 	}
 
@@ -48,7 +48,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 		get
 		{
 			// The total is the sum of the weekly, daily and league tournament wins.
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("WonWeeklyTournaments", 0, this) + global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("WonDailyTournaments", 0, this) + global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("WonLeagueTournaments", 0, this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("WonWeeklyTournaments", 0, this) + GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("WonDailyTournaments", 0, this) + GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("WonLeagueTournaments", 0, this);
 		}
 	}
 
@@ -56,7 +56,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("Loses", 0, this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("Loses", 0, this);
 		}
 	}
 
@@ -64,7 +64,7 @@ public class PlayerAccountProfile : global::GameEnginePlayerAccountProfile
 	{
 		get
 		{
-			return global::GameEngineSingleton<global::PlayerAccount>.Instance.GetPlayerStatisticValue("WonCoinsTotal", 0, this);
+			return GameEngineSingleton<PlayerAccount>.Instance.GetPlayerStatisticValue("WonCoinsTotal", 0, this);
 		}
 	}
 

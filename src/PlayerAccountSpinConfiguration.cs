@@ -11,10 +11,10 @@ public class PlayerAccountSpinConfiguration
 	/// <summary>
 	/// Never null after construction, though the JSON may replace it.
 	/// </summary>
-	public global::System.Collections.Generic.List<global::PlayerAccountSpinConfigurationPie> Pies;
+	public System.Collections.Generic.List<PlayerAccountSpinConfigurationPie> Pies;
 
 	public PlayerAccountSpinConfiguration()
 	{
-		Pies = new global::System.Collections.Generic.List<global::PlayerAccountSpinConfigurationPie>();
+		Pies = new System.Collections.Generic.List<PlayerAccountSpinConfigurationPie>();
 	}
 }

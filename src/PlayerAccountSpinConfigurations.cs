@@ -1,16 +1,16 @@
 public class PlayerAccountSpinConfigurations
 {
-	public global::PlayerAccountSpinConfiguration Free;
+	public PlayerAccountSpinConfiguration Free;
 
-	public global::PlayerAccountSpinConfiguration Premium;
+	public PlayerAccountSpinConfiguration Premium;
 
 	/// <summary>
 	/// Both wheels always exist, and only the Premium one is flagged premium.
 	/// </summary>
 	public PlayerAccountSpinConfigurations()
 	{
-		Free = new global::PlayerAccountSpinConfiguration();
-		Premium = new global::PlayerAccountSpinConfiguration();
+		Free = new PlayerAccountSpinConfiguration();
+		Premium = new PlayerAccountSpinConfiguration();
 		Premium.Premium = true;
 	}
 }

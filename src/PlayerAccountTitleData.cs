@@ -1,14 +1,14 @@
 public class PlayerAccountTitleData : GameEnginePlayerAccountTitleData
 {
-	public global::System.Collections.Generic.Dictionary<string, global::PlayerAccountTitleDataEvent> Events;
+	public System.Collections.Generic.Dictionary<string, PlayerAccountTitleDataEvent> Events;
 
-	public global::System.Collections.Generic.Dictionary<string, global::PlayerAccountTitleDataLevel> Levels;
+	public System.Collections.Generic.Dictionary<string, PlayerAccountTitleDataLevel> Levels;
 
-	public global::PlayerAccountTitleDataTournamentsConfiguration Tournaments;
+	public PlayerAccountTitleDataTournamentsConfiguration Tournaments;
 
 	public int[] XP;
 
-	public global::System.Collections.Generic.List<string> Tips;
+	public System.Collections.Generic.List<string> Tips;
 
 	/// <summary>
 	/// The rank table updates first, before the event and level overrides are applied.
@@ -16,14 +16,14 @@ public class PlayerAccountTitleData : GameEnginePlayerAccountTitleData
 	public override void OnTitleDataReceived()
 	{
 		base.OnTitleDataReceived();
-		global::GameEngineSingleton<global::PlayerProfile>.Instance.rankDefinition.UpdateRankDefinition();
+		GameEngineSingleton<PlayerProfile>.Instance.rankDefinition.UpdateRankDefinition();
 		// Title data keys are matched to events by ID and to levels by name; unknown keys are
 		// skipped silently.
 		if (Events != null)
 		{
-			foreach (global::System.Collections.Generic.KeyValuePair<string, global::PlayerAccountTitleDataEvent> eventEntry in Events)
+			foreach (System.Collections.Generic.KeyValuePair<string, PlayerAccountTitleDataEvent> eventEntry in Events)
 			{
-				global::EventDefinition eventDefinition = global::GameEngineSingleton<global::PlayerProfile>.Instance.GetOnlineEventDefinitionWithID(eventEntry.Key);
+				EventDefinition eventDefinition = GameEngineSingleton<PlayerProfile>.Instance.GetOnlineEventDefinitionWithID(eventEntry.Key);
 				if (eventDefinition != null)
 				{
 					eventDefinition.prize = eventEntry.Value.prize;
@@ -37,9 +37,9 @@ public class PlayerAccountTitleData : GameEnginePlayerAccountTitleData
 		}
 		if (Levels != null)
 		{
-			foreach (global::System.Collections.Generic.KeyValuePair<string, global::PlayerAccountTitleDataLevel> level in Levels)
+			foreach (System.Collections.Generic.KeyValuePair<string, PlayerAccountTitleDataLevel> level in Levels)
 			{
-				global::LevelDefinition levelDefinition = global::GameEngineSingleton<global::PlayerProfile>.Instance.GetLevelDefinitionByName(level.Key);
+				LevelDefinition levelDefinition = GameEngineSingleton<PlayerProfile>.Instance.GetLevelDefinitionByName(level.Key);
 				if (levelDefinition != null)
 				{
 					levelDefinition.lockRankFreeRide = level.Value.rank;
@@ -49,6 +49,6 @@ public class PlayerAccountTitleData : GameEnginePlayerAccountTitleData
 			}
 		}
 		// A missing Tips entry leaves tips null.
-		global::GameEngineSingleton<global::PlayerProfile>.Instance.tips = Tips;
+		GameEngineSingleton<PlayerProfile>.Instance.tips = Tips;
 	}
 }

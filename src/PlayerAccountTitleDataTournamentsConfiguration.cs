@@ -4,27 +4,27 @@
 /// </summary>
 public class PlayerAccountTitleDataTournamentsConfiguration
 {
-	public global::PlayerAccountTitleDataTournamentConfiguration WeeklyTournament;
+	public PlayerAccountTitleDataTournamentConfiguration WeeklyTournament;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration DailyTournament;
+	public PlayerAccountTitleDataTournamentConfiguration DailyTournament;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueRookie;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueRookie;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueTalented;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueTalented;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueSkilled;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueSkilled;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueIntermediate;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueIntermediate;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueSeasoned;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueSeasoned;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueProficient;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueProficient;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueExperienced;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueExperienced;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueAdvanced;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueAdvanced;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueSenior;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueSenior;
 
-	public global::PlayerAccountTitleDataTournamentConfiguration LeagueExpert;
+	public PlayerAccountTitleDataTournamentConfiguration LeagueExpert;
 }
