@@ -59,7 +59,7 @@ public class MenuMatchResult : Menu
     public Button buttonRevenge;
     private bool opponentRequestedRevenge;
     private bool requestedRevenge;
-    private bool revengeValueable;
+    private bool revengeFundable;
 
     public CoinMover coinMoverOther;
     public CoinMover coinMoverOwn;
@@ -145,7 +145,7 @@ public class MenuMatchResult : Menu
         timeSinceCoinAnimation = 0f;
         coins = 0f;
 
-        revengeValueable = false;
+        revengeFundable = false;
 
         previewOwn.Set(false, true);
         previewOther.Set(true, true);
@@ -584,7 +584,7 @@ public class MenuMatchResult : Menu
     {
         // The rematch button shows only after the funds check passed, until this player asks, and
         // under the same conditions as the back button.
-        buttonRevenge.gameObject.SetActive(revengeValueable && !requestedRevenge && CanShowBackButton());
+        buttonRevenge.gameObject.SetActive(revengeFundable && !requestedRevenge && CanShowBackButton());
     }
 
     public void CheckRevengeFundable()
@@ -594,7 +594,7 @@ public class MenuMatchResult : Menu
         // All three callbacks end the check; only the first marks the rematch as payable.
         PlayerAccount.Instance.PrepareStartEvent(PlayerProfile.Instance.selectedEventDefinition, delegate
         {
-            revengeValueable = true;
+            revengeFundable = true;
             PostFundableCheck();
         },
         delegate
@@ -613,7 +613,7 @@ public class MenuMatchResult : Menu
         HideSpinner();
 
         // If the rematch cannot be paid for, the opponent is told at once so they do not wait.
-        if (!revengeValueable && NetworkManager.Instance.IsConnected() && NetworkManager.Instance.opponentPlayer != null)
+        if (!revengeFundable && NetworkManager.Instance.IsConnected() && NetworkManager.Instance.opponentPlayer != null)
         {
             NetworkManager.Instance.SendPrivateMessage(NetworkManager.Instance.opponentPlayer.playFabId, "NoRevenge", null, false);
         }
@@ -681,7 +681,7 @@ public class MenuMatchResult : Menu
             {
                 GoToMenu(cachedBackMenu);
             }
-            else if (!revengeValueable)
+            else if (!revengeFundable)
             {
                 buttonBack.gameObject.SetActive(false);
 

@@ -83,15 +83,15 @@ public class MenuOnlineChallenges : Menu
 
         GameEngineMisc.DestroyChildGameObjects(scrollViewGameModes.content);
 
-        List<GameModeDefinition> list = GameEngineSingleton<PlayerProfile>.Instance.onlineGameModeDefinitions;
+        List<GameModeDefinition> gameModeDefinitions = GameEngineSingleton<PlayerProfile>.Instance.onlineGameModeDefinitions;
 
         int index = 0;
 
-        foreach (GameModeDefinition gameModeDefinition in list)
+        foreach (GameModeDefinition gameModeDefinition in gameModeDefinitions)
         {
             // Each node is a fresh instance; the previous ones were destroyed just above so the
             // scroll view holds only the current list.
-            PanelGameModeNode node = ((GameObject)Instantiate(prefabGameModeNode.gameObject)).GetComponent<PanelGameModeNode>();
+            PanelGameModeNode node = Instantiate(prefabGameModeNode.gameObject).GetComponent<PanelGameModeNode>();
             node.gameModeDefinition = gameModeDefinition;
             node.transform.SetParent(scrollViewGameModes.content, false);
 
@@ -319,13 +319,13 @@ public class MenuOnlineChallenges : Menu
         labelEventSmall.text = "SELECT";
         buttonLabelNext.text = "PLAY";
 
-        List<EventDefinition> list = selectedGameMode.eventDefinitions;
+        List<EventDefinition> eventDefinitions = selectedGameMode.eventDefinitions;
 
         int index = 0;
 
         int playerRank = GameEngineSingleton<PlayerAccount>.Instance.userProfile.rank;
 
-        foreach (EventDefinition eventDefinition in list)
+        foreach (EventDefinition eventDefinition in eventDefinitions)
         {
             // Disabled events get no node and no index, so indexToScrollTo counts only visible
             // events.
@@ -334,7 +334,7 @@ public class MenuOnlineChallenges : Menu
                 continue;
             }
 
-            PanelEventNode node = ((GameObject)Instantiate(prefabEventNode.gameObject)).GetComponent<PanelEventNode>();
+            PanelEventNode node = Instantiate(prefabEventNode.gameObject).GetComponent<PanelEventNode>();
             node.gameModeDefinition = selectedGameMode;
             node.eventDefinition = eventDefinition;
             node.transform.SetParent(scrollViewEvents.content, false);
@@ -758,11 +758,11 @@ public class MenuOnlineChallenges : Menu
     {
         HideSpinner();
 
-        // Win: currentElo 5000 to 9999 and eloDelta 1000 to 3999, for example 7000 and 2500.
-        int currentElo = UnityEngine.Random.Range(5000, 10000);
-        int eloDelta = UnityEngine.Random.Range(1000, 4000);
+        // Win: localScore 5000 to 9999 and opponentScore 1000 to 3999, for example 7000 and 2500.
+        int localScore = UnityEngine.Random.Range(5000, 10000);
+        int opponentScore = UnityEngine.Random.Range(1000, 4000);
 
-        MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, currentElo, eloDelta, false);
+        MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, localScore, opponentScore, false);
 
         GameEngineSingleton<PlayerProfile>.Instance.multiplayerResult = multiplayerResult;
 
@@ -777,11 +777,11 @@ public class MenuOnlineChallenges : Menu
     {
         HideSpinner();
 
-        int currentElo = UnityEngine.Random.Range(5000, 10000);
-        // Draw: eloDelta equals currentElo, for example both 6000.
-        int eloDelta = currentElo;
+        int localScore = UnityEngine.Random.Range(5000, 10000);
+        // Draw: opponentScore equals localScore, for example both 6000.
+        int opponentScore = localScore;
 
-        MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, currentElo, eloDelta, false);
+        MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, localScore, opponentScore, false);
 
         GameEngineSingleton<PlayerProfile>.Instance.multiplayerResult = multiplayerResult;
 
@@ -821,11 +821,11 @@ public class MenuOnlineChallenges : Menu
     {
         HideSpinner();
 
-        // Lose: currentElo 1000 to 3999 and eloDelta 5000 to 9999, for example 2000 and 7000.
-        int currentElo = UnityEngine.Random.Range(1000, 4000);
-        int eloDelta = UnityEngine.Random.Range(5000, 10000);
+        // Lose: localScore 1000 to 3999 and opponentScore 5000 to 9999, for example 2000 and 7000.
+        int localScore = UnityEngine.Random.Range(1000, 4000);
+        int opponentScore = UnityEngine.Random.Range(5000, 10000);
 
-        MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, currentElo, eloDelta, false);
+        MultiplayerResult multiplayerResult = new MultiplayerResult(MultiplayerResult.Reason.Simulate, null, null, localScore, opponentScore, false);
 
         GameEngineSingleton<PlayerProfile>.Instance.multiplayerResult = multiplayerResult;
 
@@ -953,11 +953,11 @@ public class MenuOnlineChallenges : Menu
             // 1 gives "1 player", any other count "players".
             if (playersInLobby == 1)
             {
-                selectedEventNode.labelPlayers.text = string.Empty + playersInLobby + " player";
+                selectedEventNode.labelPlayers.text = playersInLobby + " player";
             }
             else
             {
-                selectedEventNode.labelPlayers.text = string.Empty + playersInLobby + " players";
+                selectedEventNode.labelPlayers.text = playersInLobby + " players";
             }
 
             selectedEventNode.labelRegion.text = "(" + GameEngineSingleton<NetworkManager>.Instance.GetConnectedRegion() + " Server)";
@@ -1007,8 +1007,7 @@ public class MenuOnlineChallenges : Menu
                     break;
                 }
 
-                FriendEntry friendEntry = null;
-                friendEntry = Instantiate<GameObject>(prefabFriendEntry.gameObject, Vector3.zero, Quaternion.identity).GetComponent<FriendEntry>();
+                FriendEntry friendEntry = Instantiate<GameObject>(prefabFriendEntry.gameObject, Vector3.zero, Quaternion.identity).GetComponent<FriendEntry>();
 
                 friendEntry.facebookID = entry.facebookID;
                 friendEntry.playerID = entry.playerID;
@@ -1035,17 +1034,17 @@ public class MenuOnlineChallenges : Menu
 
                         if (GameEngineSingleton<GameEnginePushNotification>.Instance.ArePushNotificationEnabled() == false)
                         {
-                            Dialog prefab = Instantiate<GameObject>(prefabDialog.gameObject).GetComponent<Dialog>();
+                            Dialog dialog = Instantiate<GameObject>(prefabDialog.gameObject).GetComponent<Dialog>();
 
-                            prefab.labelHeader.text = "ENABLE NOTIFICATIONS";
-                            prefab.labelButtonRight.text = "OK";
+                            dialog.labelHeader.text = "ENABLE NOTIFICATIONS";
+                            dialog.labelButtonRight.text = "OK";
 
-                            prefab.labelTitle.text = "PLEASE ENABLE NOTIFICATIONS IN THE SETTINGS APP FOR " + GameEngine.buildConfiguration.appName.ToUpper() + " FOR INVITATIONS TO FUNCTION CORRECTLY";
-                            prefab.labelText.text = string.Empty;
+                            dialog.labelTitle.text = "PLEASE ENABLE NOTIFICATIONS IN THE SETTINGS APP FOR " + GameEngine.buildConfiguration.appName.ToUpper() + " FOR INVITATIONS TO FUNCTION CORRECTLY";
+                            dialog.labelText.text = string.Empty;
 
-                            prefab.onRightButton = null;
-                            prefab.initialSelectedGameObject = prefab.panelButtonRight;
-                            menuManager.PushMenu(prefab);
+                            dialog.onRightButton = null;
+                            dialog.initialSelectedGameObject = dialog.panelButtonRight;
+                            menuManager.PushMenu(dialog);
                         }
                     }
                     else
@@ -1064,7 +1063,7 @@ public class MenuOnlineChallenges : Menu
                                 // UniqueRoomID joins the sender's account ID, a random number from
                                 // 0 to 99999 and the friend's player ID, for example 42 + 1234 +
                                 // 77 gives "42123477".
-                                data.Add("UniqueRoomID", string.Empty + GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID + string.Empty + UnityEngine.Random.Range(0, 100000) + string.Empty + friendEntry.playerID);
+                                data.Add("UniqueRoomID", GameEngineSingleton<PlayerAccount>.Instance.userProfile.userPlayerAccountID + UnityEngine.Random.Range(0, 100000) + friendEntry.playerID);
                                 challengeRequest = GameEngineSingleton<NetworkManager>.Instance.SendChallengeRequest(friendEntry.playerID, friendEntry.labelName.text, friendEntry.imageProfile.sprite, data, true, true);
                                 StartSelectedEvent();
                             }, OnInsufficientCoins, OnError);
@@ -1094,10 +1093,10 @@ public class MenuOnlineChallenges : Menu
             // friend to Manage Friends; with no friends the two link directly.
             if (scrollRectFriends.content.childCount > 0)
             {
-                focusableHeaderFriends.SetNavigationDown(((Transform)scrollRectFriends.content.GetChild(0)).GetComponent<FriendEntry>().buttonChallenge.GetComponent<Selectable>());
-                ((Transform)scrollRectFriends.content.GetChild(0)).GetComponent<FriendEntry>().buttonChallenge.GetComponent<GameEngineFocusable>().SetNavigationUp(focusableHeaderFriends.GetComponent<Selectable>());
-                focusableManageFriends.SetNavigationUp(((Transform)scrollRectFriends.content.GetChild(scrollRectFriends.content.childCount - 1)).GetComponent<FriendEntry>().buttonChallenge.GetComponent<Selectable>());
-                ((Transform)scrollRectFriends.content.GetChild(scrollRectFriends.content.childCount - 1)).GetComponent<FriendEntry>().buttonChallenge.GetComponent<GameEngineFocusable>().SetNavigationDown(focusableManageFriends.GetComponent<Selectable>());
+                focusableHeaderFriends.SetNavigationDown(scrollRectFriends.content.GetChild(0).GetComponent<FriendEntry>().buttonChallenge.GetComponent<Selectable>());
+                scrollRectFriends.content.GetChild(0).GetComponent<FriendEntry>().buttonChallenge.GetComponent<GameEngineFocusable>().SetNavigationUp(focusableHeaderFriends.GetComponent<Selectable>());
+                focusableManageFriends.SetNavigationUp(scrollRectFriends.content.GetChild(scrollRectFriends.content.childCount - 1).GetComponent<FriendEntry>().buttonChallenge.GetComponent<Selectable>());
+                scrollRectFriends.content.GetChild(scrollRectFriends.content.childCount - 1).GetComponent<FriendEntry>().buttonChallenge.GetComponent<GameEngineFocusable>().SetNavigationDown(focusableManageFriends.GetComponent<Selectable>());
             }
             else
             {

@@ -508,7 +508,7 @@ public class MenuPrepare : Menu, IGameSynchronizerListener
     // Restores the volume only if it is still at the taunt level, so a change made meanwhile is
     // not overridden.
     if(GameEngineSingleton<GameEngineAudio>.Instance.GetBackGroundMusicVolume() == Defs.kBackgroundTauntVolume)
-      GameEngineSingleton<GameEngineAudio>.Instance.SetBackGroundMusicVolume(1.0f, 0.1f);
+      GameEngineSingleton<GameEngineAudio>.Instance.SetBackGroundMusicVolume(Defs.kBackgroundVolume, 0.1f);
   }
 
   public void OnLeaveGame()

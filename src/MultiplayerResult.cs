@@ -22,7 +22,7 @@ public class MultiplayerResult
     public Sprite                   profileImage;
     public string                   country;
 
-    public string                   oppponenName;
+    public string                   opponentName;
     public int                      opponentRank;
     public Sprite                   opponentProfileImage;
     public string                   opponentCountry;
@@ -66,7 +66,7 @@ public class MultiplayerResult
 
         if (opponentPlayer != null)
         {
-            oppponenName = opponentPlayer.name;
+            opponentName = opponentPlayer.name;
             opponentRank = opponentPlayer.rank;
             opponentProfileImage = opponentPlayer.spriteProfilePicture;
             opponentCountry = opponentPlayer.location;

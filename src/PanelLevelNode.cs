@@ -38,7 +38,7 @@ public class PanelLevelNode : UnityEngine.MonoBehaviour
 			}
 			labelLevelName.text = levelDefinition_.levelName;
 			labelLockRank.text = "Rank " + levelDefinition.lockRankFreeRide;
-			labelFee.text = string.Empty + levelDefinition.fee.ToString("N0");
+			labelFee.text = levelDefinition.fee.ToString("N0");
 			// A fee of zero hides the fee panel, so free levels show no cost.
 			if (levelDefinition.fee == 0)
 			{

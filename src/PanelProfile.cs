@@ -56,7 +56,7 @@ public class PanelProfile : UnityEngine.MonoBehaviour
 		// The 4 units subtracted keep the fill inside the frame's border. For example, a 204-wide
 		// frame at 50% gives a 100-wide fill.
 		xpBarFill.SetSizeWithCurrentAnchors(UnityEngine.RectTransform.Axis.Horizontal, (float)((xpBarFrame.rect.width - 4f) * rankInfo.xpRequiredForNextRankPercent));
-		labelXP.text = string.Concat(string.Empty, rankInfo.xpRelativeToRank, " / ", rankInfo.xpRequiredForNextRank);
+		labelXP.text = string.Concat(rankInfo.xpRelativeToRank, " / ", rankInfo.xpRequiredForNextRank);
 		// Only the local user's coins are shown, and only the local user sees the share hint.
 		if (profile.isLocalUser)
 		{
@@ -92,7 +92,7 @@ public class PanelProfile : UnityEngine.MonoBehaviour
 			imageCountry.sprite = flagForCountryCode;
 		}
 		// Shown as wins out of games played. For example, 3 wins and 2 losses read "3 out of 5".
-		labelWonGames.text = string.Concat(string.Empty, profile.winsTotal, " out of ", profile.winsTotal + profile.losesTotal);
+		labelWonGames.text = string.Concat(profile.winsTotal, " out of ", profile.winsTotal + profile.losesTotal);
 		labelWonCoins.text = profile.wonCoinsTotal.ToString("N0");
 		labelWonTournaments.text = string.Empty + profile.wonTournaments;
 		GameEnginePlayerAccount<PlayerAccount>.GetAvatarFromURL(profile.userAccountInfo.TitleInfo.AvatarUrl, delegate(UnityEngine.Sprite result)

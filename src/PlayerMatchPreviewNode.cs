@@ -70,7 +70,7 @@ public class PlayerMatchPreviewNode : MonoBehaviour {
 					opponentScoreText += " (retired)";
 				}
 			}
-			Set(multiplayerResult.oppponenName, multiplayerResult.opponentRank, multiplayerResult.opponentProfileImage, multiplayerResult.opponentCountry, opponentScoreText);
+			Set(multiplayerResult.opponentName, multiplayerResult.opponentRank, multiplayerResult.opponentProfileImage, multiplayerResult.opponentCountry, opponentScoreText);
 		}
 		else {
 			string scoreText = multiplayerResult.score.ToString();
