@@ -391,7 +391,7 @@ public class NetworkingPeer {
 		// The copy's views carry their ids and owner already while its components wake up.
 		PhotonView[] templates = prefab.GetComponentsInChildren<PhotonView>(true);
 		for (int i = 0; i < templates.Length && i < ids.Length; i++) templates[i].SetUp(ids[i], owner.ID, data, false);
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+		GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
 		foreach (PhotonView t in templates) t.SetUp(0, 0, null, false);
 		PhotonView[] made = go.GetComponentsInChildren<PhotonView>(true);
 		for (int i = 0; i < made.Length && i < ids.Length; i++) made[i].SetUp(ids[i], owner.ID, data, true);

@@ -17,7 +17,7 @@ namespace ExitGames.Client.Photon {
 			public Room room;
 			public int actor;
 			public string chatUser;
-			public int chatStatus = 2;
+			public int chatStatus = Chat.ChatUserStatus.Online;
 			public object chatMessage;
 			public HashSet<string> friends = new HashSet<string>();
 		}
@@ -51,8 +51,7 @@ namespace ExitGames.Client.Photon {
 				try { listener.Start(); }
 				catch (SocketException) { return false; }
 				running = new PhotonRelay();
-				Thread t = new Thread(() => running.Accept(listener)) { IsBackground = true, Name = "PhotonRelay" };
-				t.Start();
+				new Thread(() => running.Accept(listener)) { IsBackground = true, Name = "PhotonRelay" }.Start();
 				UnityEngine.Debug.Log("Photon relay listening on " + host + ":" + port);
 				return true;
 			}
@@ -78,7 +77,7 @@ namespace ExitGames.Client.Photon {
 			lock (gate) {
 				peers.Remove(p);
 				LeaveRoom(p, false);
-				if (p.chatUser != null && !peers.Any(o => o.chatUser == p.chatUser)) { p.chatStatus = 0; TellWatchers(p, true); }
+				if (p.chatUser != null && !peers.Any(o => o.chatUser == p.chatUser)) { p.chatStatus = Chat.ChatUserStatus.Offline; TellWatchers(p, true); }
 				SendStats();
 			}
 		}
@@ -192,7 +191,7 @@ namespace ExitGames.Client.Photon {
 				}
 				case "chat":
 					p.chatUser = (string)m["user"];
-					p.chatStatus = 2;
+					p.chatStatus = Chat.ChatUserStatus.Online;
 					p.link.Send(Msg("chatOk"));
 					TellWatchers(p, false);
 					break;
@@ -206,7 +205,7 @@ namespace ExitGames.Client.Photon {
 					foreach (string f in m["add"] ?? new JArray()) {
 						if (!p.friends.Add(f)) continue;
 						Peer friend = peers.FirstOrDefault(o => o.chatUser == f);
-						if (friend != null && friend.chatStatus > 1) p.link.Send(Status(friend, true));
+						if (friend != null && friend.chatStatus > Chat.ChatUserStatus.Invisible) p.link.Send(Status(friend, true));
 					}
 					break;
 				case "pm": {
@@ -294,7 +293,7 @@ namespace ExitGames.Client.Photon {
 		static JObject Status(Peer p, bool gotMessage) {
 			JObject m = Msg("status");
 			m["user"] = p.chatUser;
-			m["status"] = p.chatStatus == 1 ? 0 : p.chatStatus;	// invisible shows as offline
+			m["status"] = p.chatStatus == Chat.ChatUserStatus.Invisible ? Chat.ChatUserStatus.Offline : p.chatStatus;	// invisible shows as offline
 			m["gotMessage"] = gotMessage;
 			m["message"] = PhotonCodec.Encode(p.chatMessage);
 			return m;

@@ -24,8 +24,6 @@ namespace PlayFab {
 		InvalidGoogleToken,
 		UsersAlreadyFriends,
 		ScriptNotFound,
-		// The game's own number for a game version the title no longer accepts (PlayerAccountResults.cs).
-		InvalidVersion = 1124,
 	}
 
 	public class PlayFabError {

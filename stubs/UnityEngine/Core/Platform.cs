@@ -85,7 +85,7 @@ namespace UnityEngine {
 		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
 	}
 
-	/// <summary>Input: the host sets the state through SetKey, SetMouseButton, SetMousePosition, SetTouches and SetAxis.</summary>
+	/// <summary>Input: key, mouse, touch and axis state, set through SetKey, SetMouseButton, SetMousePosition, SetTouches and SetAxis; the host drives the controller through Rewired and sets none of them.</summary>
 	public static class Input {
 		static readonly Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>(), released = new Dictionary<KeyCode, int>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();

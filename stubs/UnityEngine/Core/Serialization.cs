@@ -100,7 +100,7 @@ namespace UnityEngine {
 		internal static bool IsArt(Type t) { return typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) && !typeof(ScriptableObject).IsAssignableFrom(t); }
 	}
 
-	/// <summary>The wiring a scene file would hold: fills the null serialized references of every component under a root (see DESIGN.md).</summary>
+	/// <summary>The wiring a scene file would hold: fills the null serialized references of every component under a root.</summary>
 	public static class SceneWiring {
 		const int MaxDepth = 3;
 
@@ -115,16 +115,16 @@ namespace UnityEngine {
 			foreach (Component c in go.comps.ToArray()) WireFields(c, go, scope, depth);
 			foreach (Transform k in kids) WireTree(k.go, scope, depth);
 		}
-		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> none = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> leftNone = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
 
 		/// <summary>Marks references that stay None, as a scene file leaves them (a data file says so with an explicit null).</summary>
 		public static void LeaveNone(object component, params string[] fields) {
-			none.GetOrCreateValue(component).UnionWith(fields);
+			leftNone.GetOrCreateValue(component).UnionWith(fields);
 		}
 
 		internal static void WireFields(object target, GameObject owner, List<GameObject> scope, int depth) {
 			HashSet<string> leave;
-			none.TryGetValue(target, out leave);
+			leftNone.TryGetValue(target, out leave);
 			foreach (FieldInfo f in CoreSerial.Fields(target.GetType())) {
 				if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), true)) continue;
 				if (leave != null && leave.Contains(f.Name)) continue;
@@ -239,7 +239,7 @@ namespace UnityEngine {
 		}
 	}
 
-	// Reads the JSON data format of DESIGN.md "Data" into objects.
+	// Reads the JSON data files of Resources (a prefab's components and fields, or an asset's type and fields) into objects.
 	internal static class CoreData {
 		internal static void Build(GameObject go, JObject j, List<KeyValuePair<object, JObject>> fills) {
 			foreach (JProperty p in j.Properties()) {
@@ -345,13 +345,13 @@ namespace UnityEngine {
 		internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot) {
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			if (!(original is GameObject) && !(original is Component)) {
-				var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				Object copy0 = (Object)CoreSerial.New(original.GetType());
-				map0[original] = copy0;
-				foreach (FieldInfo f in CoreSerial.CopyFields(original.GetType())) f.SetValue(copy0, Copy(f.GetValue(original), map0, 0));
-				copy0.name = original.name + "(Clone)";
-				if (copy0 is ScriptableObject so) { CoreLife.assets.Add(so); CoreLife.Call(so, "Awake"); CoreLife.Call(so, "OnEnable"); }
-				return copy0;
+				var assetMap = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+				Object assetCopy = (Object)CoreSerial.New(original.GetType());
+				assetMap[original] = assetCopy;
+				foreach (FieldInfo f in CoreSerial.CopyFields(original.GetType())) f.SetValue(assetCopy, Copy(f.GetValue(original), assetMap, 0));
+				assetCopy.name = original.name + "(Clone)";
+				if (assetCopy is ScriptableObject so) { CoreLife.assets.Add(so); CoreLife.Call(so, "Awake"); CoreLife.Call(so, "OnEnable"); }
+				return assetCopy;
 			}
 			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
