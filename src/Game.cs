@@ -984,7 +984,7 @@ public class Game : MonoBehaviour
             skateboard.SetAttributes(skateboard.GetSkateboardDefinition(-1), skater.GetCharacterDefinition(-1));
 			if ((gameSynchronizer.GetPlayerState(skateboard.photonView) == PlayerState.MultiplayerMine) && GameEngineSingleton<NetworkManager>.Instance.localPlayer.hasTurn)
 			{
-				skateboard.EnsureCorrctRideAudio();
+				skateboard.EnsureCorrectRideAudio();
 			}
 
             GameEngineSingleton<GameEngineAudio>.Instance.SetBackGroundMusicVolume(Defs.kBackgroundVolume);
@@ -1467,7 +1467,7 @@ public class Game : MonoBehaviour
             TrickTextAllTricksEnd();
 
             int variationCount;
-            int bonusScore = CalcVarationBonus(score, out variationCount);
+            int bonusScore = CalcVariationBonus(score, out variationCount);
 
             if (gameSynchronizer.GetPlayerState(skater.photonView) == PlayerState.MultiplayerMine)
             {
@@ -2124,7 +2124,7 @@ public class Game : MonoBehaviour
         trickSequence.Add(trickDef.trickNo);
     }
 
-    public int CalcVarationBonus(int score, out int bonusCount)
+    public int CalcVariationBonus(int score, out int bonusCount)
     {
         bonusCount = 0;
 
@@ -2841,7 +2841,7 @@ public class Game : MonoBehaviour
             if (endRun == 6)
             {
                 if (winner != null && timer < 2f)
-                    winner.doChearJump();
+                    winner.doCheerJump();
             }
         }
     }

@@ -93,7 +93,7 @@ public class GameEngineMenu : MonoBehaviour
     /// <summary>
     /// Called on the menu that is on top again after the menu above it was popped.
     /// </summary>
-    public virtual void OnMenuPoped(GameEngineMenu menu)
+    public virtual void OnMenuPopped(GameEngineMenu menu)
     {
     }
 

@@ -150,7 +150,7 @@ public class GameEngineMenuManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closes the top menu. The menu below is CurrentMenu at once; it hears OnMenuPoped on the next
+	/// Closes the top menu. The menu below is CurrentMenu at once; it hears OnMenuPopped on the next
 	/// frame, so what the caller does after the pop (open another menu, mark the popup's
 	/// notification) is done before the menu below acts on it. A menu pushed over it meanwhile (a
 	/// popup's action opening the login screen) holds the call until that one is popped; a menu
@@ -172,11 +172,11 @@ public class GameEngineMenuManager : MonoBehaviour
 		Close(popped);
 		if (top != null)
 		{
-			StartCoroutine(PopedNextFrame(top, popped));
+			StartCoroutine(PoppedNextFrame(top, popped));
 		}
 	}
 
-	private IEnumerator PopedNextFrame(GameEngineMenu top, GameEngineMenu popped)
+	private IEnumerator PoppedNextFrame(GameEngineMenu top, GameEngineMenu popped)
 	{
 		int request = top.openRequest;
 		do
@@ -186,7 +186,7 @@ public class GameEngineMenuManager : MonoBehaviour
 		while (top != null && top != CurrentMenu && top.openRequest == request && stack.Contains(top));
 		if (top != null && top == CurrentMenu && top.openRequest == request)
 		{
-			top.OnMenuPoped(popped);
+			top.OnMenuPopped(popped);
 			if (top.IsOpen && top == CurrentMenu)
 			{
 				Select(top.initialSelectedGameObject);

@@ -820,7 +820,7 @@ public abstract class GameEnginePlayerAccount<T> : GameEngineSingleton<T> where 
 
     public virtual void UpdateUserInventory()
     {
-        GameEngineSingleton<GameEnginePlayerAccountPlayFab>.Instance.UpdateUserInvectory(null, null);
+        GameEngineSingleton<GameEnginePlayerAccountPlayFab>.Instance.UpdateUserInventory(null, null);
     }
 
     public virtual void CheckForNotifications(Action updateCallback)

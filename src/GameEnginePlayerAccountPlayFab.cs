@@ -403,7 +403,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 
         PlayFabClientAPI.PurchaseItem(request, delegate(PurchaseItemResult result)
         {
-            UpdateUserInvectory(delegate()
+            UpdateUserInventory(delegate()
             {
                 if (_result != null)
                     _result(result);
@@ -426,7 +426,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
 
         PlayFabClientAPI.ValidateGooglePlayPurchase(request, delegate(ValidateGooglePlayPurchaseResult result)
         {
-            UpdateUserInvectory(_result, delegate(PlayFabError error)
+            UpdateUserInventory(_result, delegate(PlayFabError error)
             {
                 if (_result != null)
                     _result();
@@ -434,7 +434,7 @@ public class GameEnginePlayerAccountPlayFab : GameEngineSingleton<GameEnginePlay
         }, OnError(_error));
     }
 
-    public void UpdateUserInvectory(Action _result, Action<PlayFabError> _error)
+    public void UpdateUserInventory(Action _result, Action<PlayFabError> _error)
     {
         PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), delegate(GetUserInventoryResult result)
         {

@@ -439,9 +439,9 @@ public class Menu : GameEngineMenu, INetworkManagerListener, IGameEngineNetworkM
     /// <summary>
     /// When a notification popup closes, tries the next one so queued items show one after another.
     /// </summary>
-    public override void OnMenuPoped(GameEngineMenu menu)
+    public override void OnMenuPopped(GameEngineMenu menu)
     {
-        base.OnMenuPoped(menu);
+        base.OnMenuPopped(menu);
         if (NotificationIsMenu(menu) == true)
         {
             NotificationShow();

@@ -567,7 +567,7 @@ public class MenuMatchResult : Menu
             {
                 NetworkManager.Instance.isRevenge = true;
 
-                // An open notification defers the start until OnMenuPoped retries it.
+                // An open notification defers the start until OnMenuPopped retries it.
                 if (!NotificationIsShown())
                 {
                     StartRevenge();
@@ -661,9 +661,9 @@ public class MenuMatchResult : Menu
         }
     }
 
-    public override void OnMenuPoped(GameEngineMenu menu)
+    public override void OnMenuPopped(GameEngineMenu menu)
     {
-        base.OnMenuPoped(menu);
+        base.OnMenuPopped(menu);
 
         // Runs once a notification closes: disconnects leave, deferred actions run, and a funds
         // check that failed is retried.

@@ -91,7 +91,7 @@ public class Skateboard : MonoBehaviour
 		Global.global.game.audioSourceRide.Play();
 	}
 
-	public void EnsureCorrctRideAudio()
+	public void EnsureCorrectRideAudio()
 	{
 	if (this.currentBoard != null)
 		{

@@ -363,7 +363,7 @@ public class Stick : MonoBehaviour {
 	/// <summary>
 	/// The winner's hops; Game calls it every frame of the cheering, so each call keeps it going.
 	/// </summary>
-	public void doChearJump () {
+	public void doCheerJump () {
 		if (animationState != AnimationState.CheerJump) {
 			SetAnimationState (AnimationState.CheerJump);
 			if (animator != null) {
