@@ -2278,7 +2278,7 @@ public class Game : MonoBehaviour
         {
             return activeMessage.points;
         }
-        // -66666666 tells the caller there is no active message.
+        // kNoPoints tells the caller there is no active message.
         return Message.kNoPoints;
     }
 
@@ -2910,7 +2910,7 @@ public class Game : MonoBehaviour
         }
         else
         {
-            // -66666666 is used throughout as "no value given".
+            // kNoPoints: the message shows no number.
             currentMultiplierMessage = messages.NewMultiplierMessage(text, Message.kNoPoints);
         }
     }

@@ -192,7 +192,7 @@ public class PlayerSkater : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The sentinel -66666666 means "no message points"; receivers skip the points update when they
+	/// The sentinel Message.kNoPoints means "no message points"; receivers skip the points update when they
 	/// see it.
 	/// </summary>
 	public void TrickDataCounterpart (int trick, int trickDefNr, bool boardToFeet, bool boardToHand, Vector3 boardRotation, int messagePoints = Message.kNoPoints) {
