@@ -167,7 +167,6 @@ namespace UnityEngine {
 
 	// Rotation math on the fields alone, so the transform does not rest on which Quaternion members exist.
 	internal static class CoreMath {
-		const float D2R = (float)(Math.PI / 180.0), R2D = (float)(180.0 / Math.PI);
 		internal static Vector3 Add(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		internal static Vector3 Sub(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -186,7 +185,7 @@ namespace UnityEngine {
 			return new Vector3(v.x + q.w * t.x + c.x, v.y + q.w * t.y + c.y, v.z + q.w * t.z + c.z);
 		}
 		internal static Quaternion AngleAxis(float deg, Vector3 axis) {
-			axis = Unit(axis); float h = deg * D2R * 0.5f, s = (float)Math.Sin(h);
+			axis = Unit(axis); float h = deg * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
 		}
 		// Unity's order: z, then x, then y (q = qy * qx * qz).
@@ -203,7 +202,7 @@ namespace UnityEngine {
 				y = Math.Atan2(2.0 * (q.w * q.y + q.x * q.z), 1.0 - 2.0 * (q.x * q.x + q.y * q.y));
 				z = Math.Atan2(2.0 * (q.w * q.z + q.x * q.y), 1.0 - 2.0 * (q.x * q.x + q.z * q.z));
 			}
-			return new Vector3(Wrap(x * R2D), Wrap(y * R2D), Wrap(z * R2D));
+			return new Vector3(Wrap(x * Mathf.Rad2Deg), Wrap(y * Mathf.Rad2Deg), Wrap(z * Mathf.Rad2Deg));
 		}
 		static float Wrap(double a) { a %= 360.0; if (a < 0) a += 360.0; return (float)(a >= 359.9999 ? 0 : a); }
 		internal static Quaternion FromTo(Vector3 a, Vector3 b) {
